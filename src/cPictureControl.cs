@@ -1,0 +1,49 @@
+using System;
+using XSharp;
+
+namespace Classmate
+{
+	#pragma warning disable 1591
+
+	public class cPictureControl : cCustomControl
+	{
+		protected cImage oImage;
+		/// <summary>
+		/// sRect sets the drawing size. The image is drawn inset by 2 pixels on every side.
+		/// </summary>
+		protected VO._winRECT sRect;
+
+		public bool Stretch = false;
+		public bool RetainAspect = false;
+
+		public virtual cImage Image
+		{
+			get { return oImage; }
+			set { }
+		}
+
+		public override bool Destroy()
+		{
+			if (oImage != null)
+			{
+				oImage.Destroy();
+				oImage = null;
+			}
+			return base.Destroy();
+		}
+
+		public override unsafe int OnPaint(cEvent oEvent)
+		{
+			VO._winPAINTSTRUCT ps;
+
+			VOWin32APILibrary.Functions.BeginPaint((void*)(IntPtr)hWnd, &ps);
+			// Assumes oImage is set. The Image setter ignores its value, so oImage must be
+			// assigned by a subclass.
+			oImage.Draw(ps.hdc, 2, 2, sRect.right - 4, sRect.bottom - 4, 0, 0, Stretch, RetainAspect);
+			VOWin32APILibrary.Functions.EndPaint((void*)(IntPtr)hWnd, &ps);
+			return 0;
+		}
+	}
+
+	#pragma warning restore 1591
+}

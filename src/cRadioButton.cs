@@ -1,0 +1,24 @@
+using XSharp;
+
+namespace Classmate
+{
+	#pragma warning disable 1591
+
+	public class cRadioButton : cCheckBox
+	{
+		/// <summary>
+		/// Pressed is an alias for the inherited Checked state.
+		/// </summary>
+		public virtual bool Pressed
+		{
+			get { return this.Checked; }
+			set
+			{
+				bool lTemp = value;
+				this.Checked = lTemp;
+			}
+		}
+	}
+
+	#pragma warning restore 1591
+}

@@ -1,0 +1,121 @@
+using System;
+using VO;
+using XSharp.RT;
+using XSharp;
+using XSharp.Core;
+using VOWin32APILibrary;
+using static VOWin32APILibrary.Functions;
+
+namespace Classmate
+{
+    public unsafe class cSpeedButton : cRadioButton
+    {
+        public virtual void _ClickedButton()
+        {
+            uint nWinStyle = WindowStyle;
+            if ((nWinStyle & BS_CHECKBOX) == BS_CHECKBOX || (nWinStyle & BS_AUTOCHECKBOX) == BS_AUTOCHECKBOX)
+            {
+                if ((nWinStyle & BS_AUTOCHECKBOX) == BS_AUTOCHECKBOX)
+                {
+                    if (SendMessage(BM_GETCHECK, 0, 0) == BST_CHECKED)
+                    {
+                        SendMessage(BM_SETCHECK, BST_UNCHECKED, 0);
+                    }
+                    else
+                    {
+                        SendMessage(BM_SETCHECK, BST_CHECKED, 0);
+                    }
+                }
+                uint nID = 0;
+                nID = (uint)(nID + this.nID);
+                oParent.SendMessage(WM_COMMAND, (int)nID, (int)hWnd);
+            }
+            else
+            {
+                SendMessage(BM_SETSTATE, 1, 0);
+                MouseTrap = true;
+            }
+        }
+
+        public override int Dispatch(cEvent oEvent)
+        {
+            if (oEvent.uMsg == WM_MOUSEACTIVATE)
+            {
+                return MA_NOACTIVATE;
+            }
+            if (oEvent.uMsg == BM_SETSTYLE)
+            {
+                oEvent.wParam = oEvent.wParam & 0xFFFFFFFE;
+            }
+            return base.Dispatch(oEvent);
+        }
+
+        public override int OnMouseButtonDoubleClick(cMouseEvent oEvent)
+        {
+            if (oEvent.IsLeftButton == true)
+            {
+                _ClickedButton();
+                return 0;
+            }
+            else {
+                return base.OnMouseButtonDoubleClick(oEvent);
+            }
+        }
+
+        public override int OnMouseButtonDown(cMouseEvent oEvent)
+        {
+            if (oEvent.IsLeftButton == true)
+            {
+                _ClickedButton();
+                return 0;
+            }
+            else {
+                return base.OnMouseButtonDown(oEvent);
+            }
+        }
+
+        public override int OnMouseButtonUp(cMouseEvent oEvent)
+        {
+            if (oEvent.IsLeftButton == true)
+            {
+                if (((WindowStyle & BS_CHECKBOX) != BS_CHECKBOX) && ((WindowStyle & BS_AUTOCHECKBOX) != BS_AUTOCHECKBOX))
+                {
+                    uint nSendMessage = (uint)SendMessage(BM_GETSTATE, 0, 0);
+                    SendMessage(BM_SETSTATE, 0, 0);
+                    MouseTrap = false;
+                    if (nSendMessage != 0)
+                    {
+                        nSendMessage = 0;
+                        nSendMessage = (uint)(nSendMessage + nID);
+                        oParent.SendMessage(WM_COMMAND, (int)nSendMessage, (int)hWnd);
+                    }
+                }
+                return 0;
+            }
+            else {
+                return base.OnMouseButtonUp(oEvent);
+            }
+        }
+
+        public override int OnMouseMove(cMouseEvent oEvent)
+        {
+            if ((IntPtr)(GetCapture()) == hWnd)
+            {
+                cDimension oSize = Size;
+                cPoint pPoint = oEvent.Position;
+                if (pPoint.X >= 0 && pPoint.X <= oSize.Width && pPoint.Y >= 0 && pPoint.Y <= oSize.Height)
+                {
+                    SendMessage(BM_SETSTATE, 1, 0);
+                }
+                else {
+                    SendMessage(BM_SETSTATE, 0, 0);
+                }
+                return 0;
+            }
+            else {
+                return base.OnMouseMove(oEvent);
+            }
+        }
+
+    }
+}
