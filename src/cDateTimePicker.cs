@@ -18,6 +18,7 @@ namespace Classmate
         private const int GDT_NONE = 1;
 
         public cDateTimePicker() : base() { }
+        public cDateTimePicker(params __Usual[] args) : base("SysDateTimePick32", 0x00010000u /* WS_TABSTOP */, args) { }
         public bool Modified;
         protected cFont oMCFont;
 

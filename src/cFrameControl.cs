@@ -12,6 +12,7 @@ namespace Classmate
         private const int COLOR_BTNHIGHLIGHT = 20;
 
         public cFrameControl() : base() { }
+        public cFrameControl(params XSharp.__Usual[] args) : base(args) { }
         public int OuterBorderStyle;
         public int OuterBorderWidth;
         public int GapWidth;

@@ -10,6 +10,7 @@ namespace Classmate
 {
     public unsafe class cHorizontalSlider : cControl
     {
+        public cHorizontalSlider(params __Usual[] args) : base("msctls_trackbar32", 0x00010000u /* WS_TABSTOP|TBS_HORZ */, args) { }
         public virtual cBoundingBox ChannelBoundingBox
         {
             get

@@ -64,7 +64,7 @@ namespace Classmate
 				{
 					if ((oTemp = GuiFunctions.WindowObjectFromHandle((IntPtr)hTemp)) != null)
 					{
-						XSharp.RT.Functions.AAdd(AChildren, (XSharp.__Usual)(object)oTemp);
+						XSharp.RT.Functions.AAdd(AChildren, new XSharp.__Usual(oTemp));
 					}
 					hTemp = Win32.GetWindow(hTemp, GW_HWNDNEXT);
 				}
@@ -180,34 +180,34 @@ namespace Classmate
 					// shell menu; unmatched menus get an event with no menu.
 					if (ActiveContextMenu != null && (IntPtr)ActiveContextMenu.Handle() == oHandle)
 					{
-						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)ActiveContextMenu }));
+						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(ActiveContextMenu) }));
 					}
 					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && (oChildMenu = oWindowMDIChild.Menu) != null && (IntPtr)oChildMenu.Handle() == oHandle)
 					{
-						return oWindowMDIChild.OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)oChildMenu }));
+						return oWindowMDIChild.OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oChildMenu) }));
 					}
 					else if (oMenu != null && (IntPtr)oMenu.Handle() == oHandle)
 					{
-						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)oMenu }));
+						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oMenu) }));
 					}
-					return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)null }));
+					return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(null) }));
 				case WM_MENUSELECT:
 					// The system-menu flag in wParam's high word wins over all other menus.
 					if ((XSharp.Core.Functions.HiWord(oEvent.wParam) & MF_SYSMENU) == MF_SYSMENU)
 					{
-						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)null }));
+						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(null) }));
 					}
 					else if (ActiveContextMenu != null)
 					{
-						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)ActiveContextMenu }));
+						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(ActiveContextMenu) }));
 					}
 					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && oWindowMDIChild.Menu != null)
 					{
-						return oWindowMDIChild.OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)oWindowMDIChild.Menu }));
+						return oWindowMDIChild.OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oWindowMDIChild.Menu) }));
 					}
 					else
 					{
-						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { (XSharp.__Usual)(object)oEvent, (XSharp.__Usual)(object)oMenu }));
+						return OnMenuSelect(new cMenuSelectEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oMenu) }));
 					}
 				default:
 					return base.Dispatch(oEvent);

@@ -322,7 +322,7 @@ public class cPreviewPage : cCustomControl
       unsafe
       {
          // For the erase message, wParam carries the device context.
-         void* hDC = oEvent.wParam;
+         void* hDC = (void*)oEvent.wParam;
          void* hPageRgn, hPgBdrRgn, hExcludePageRgn;
          cBoundingBox oMyCanvasArea = this.CanvasArea;
          // A page box under 2 pixels is not drawn; the whole canvas is filled with the background.

@@ -12,6 +12,7 @@ namespace Classmate
 		private const uint PBM_SETPOS = 0x0402;
 		private const uint PBM_SETRANGE32 = 0x0406;
 
+		public cProgressBar(params __Usual[] args) : base("msctls_progress32", 0u, args) { oRange = new cRange(0, 100); }
 		protected uint nPosition;
 		protected cRange oRange;
 

@@ -6,6 +6,7 @@ namespace Classmate
 
 	public class cRadioButton : cCheckBox
 	{
+		public cRadioButton(params __Usual[] args) : base("Button", 0x00010009u /* WS_TABSTOP|BS_AUTORADIOBUTTON */, args) { }
 		/// <summary>
 		/// Pressed is an alias for the inherited Checked state.
 		/// </summary>

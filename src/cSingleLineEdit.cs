@@ -18,6 +18,7 @@ namespace Classmate
         /// key toggle.
         /// </summary>
         public int InsertModeOverride;
+        public cSingleLineEdit(params __Usual[] args) : base("Edit", 0x00810080u /* WS_TABSTOP|WS_BORDER|ES_AUTOHSCROLL */, args) { }
 
         public virtual bool CanUndo
         {

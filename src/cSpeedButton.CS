@@ -10,6 +10,7 @@ namespace Classmate
 {
     public unsafe class cSpeedButton : cRadioButton
     {
+        public cSpeedButton(params __Usual[] args) : base(args) { }
         public virtual void _ClickedButton()
         {
             uint nWinStyle = WindowStyle;

@@ -47,7 +47,7 @@ public class cTextBox
             if (IsObject(__caseValue))
             {
                 cWindow x;
-                if ((oParent == (__Usual)(object)null) || (!IsInstanceOf(__Usual.ToObject(oParent), "cWindow")))
+                if ((oParent == __Usual._NIL) || (!IsInstanceOf(__Usual.ToObject(oParent), "cWindow")))
                 {
                     this.hParent = GetActiveWindow();
                 }

@@ -1,0 +1,548 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using Classmate;
+using VO;
+using XSharp;
+using Win32 = VOWin32APILibrary.Functions;
+
+namespace Classmate_Gui
+{
+	/// <summary>
+	/// GUI helpers of the library: the window object link, the application object, the common
+	/// dialog hook procedures, dialog templates, language strings and small Windows helpers.
+	/// </summary>
+	public static unsafe class Functions
+	{
+		private const int RT_DIALOG = 5;
+		private const int LOGPIXELSX = 88;
+		private const int LOGPIXELSY = 90;
+		private const int GWL_STYLE = -16;
+		private const int SM_CXSCREEN = 0;
+		private const int SM_CYSCREEN = 1;
+		private const uint WS_CHILD = 0x40000000;
+		private const uint DS_SETFONT = 0x00000040;
+		private const uint SWP_NOSIZE = 0x0001;
+		private const uint SWP_NOZORDER = 0x0004;
+		private const uint SWP_NOACTIVATE = 0x0010;
+		private const int E_NOTIMPL = unchecked((int)0x80004001);
+
+		/// <summary>
+		/// The window property (an atom value) that holds the GCHandle of a window's object.
+		/// </summary>
+		public static ushort nWindowObjectProp = 0xC0A5;
+
+		/// <summary>
+		/// The application object.
+		/// </summary>
+		public static cApplication oApplication = new cApplication();
+
+		/// <summary>
+		/// Module handles of the CAPaint image DLL and of the resource DLL icons are extracted from.
+		/// </summary>
+		public static void* hCAPaint;
+		public static void* hCMGUIDLL;
+
+		// The hook procedures of the common dialogs and dialogs; kept referenced by these fields.
+		public static readonly _CommonColorDlgProcDelegate delCommonColorDlg = new _CommonColorDlgProcDelegate(_CommonColorDlgProc);
+		public static readonly _CommonFileDlgProcDelegate delCommonFileDlg = new _CommonFileDlgProcDelegate(_CommonFileDlgProc);
+		public static readonly _CommonFindTextDlgProcDelegate delCommonFindTextDlg = new _CommonFindTextDlgProcDelegate(_CommonFindTextDlgProc);
+		public static readonly _CommonFontDlgProcDelegate delCommonFontDlg = new _CommonFontDlgProcDelegate(_CommonFontDlgProc);
+		public static readonly _CommonPageSetupDlgProcDelegate delCommonPageSetupDlg = new _CommonPageSetupDlgProcDelegate(_CommonPageSetupDlgProc);
+		public static readonly _CommonPrintDlgProcDelegate delCommonPrintDlg = new _CommonPrintDlgProcDelegate(_CommonPrintDlgProc);
+		public static readonly _cDialogProcDelegate delDialog = new _cDialogProcDelegate(_DialogProc);
+		public static readonly _RTFSetValueDelegate delRTFSetValue = new _RTFSetValueDelegate(_RTFSetValue);
+
+		#region Hook procedures (completed by the dialog tasks)
+
+		public static int _CommonColorDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _CommonFileDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _CommonFindTextDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _CommonFontDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _CommonPageSetupDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _CommonPrintDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static int _DialogProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			return 0;
+		}
+
+		public static uint _RTFSetValue(uint dwCookie, byte* pbBuff, int cb, int* pcb)
+		{
+			return 0;
+		}
+
+		public static int _CommonBrowseFolderDlgProc(void* hWnd, uint uMsg, int lParam, int pData)
+		{
+			return 0;
+		}
+
+		#endregion
+
+		#region Shell and OLE entry points (completed by later tasks)
+
+		public static void* SHBrowseForFolder(_winBROWSEINFO* lpbi)
+		{
+			return null;
+		}
+
+		public static int SHGetMalloc(void* ppMalloc)
+		{
+			if (ppMalloc != null)
+			{
+				*(void**)ppMalloc = null;
+			}
+			return E_NOTIMPL;
+		}
+
+		public static bool SHGetPathFromIDList(void* pidl, __Psz pszPath)
+		{
+			return false;
+		}
+
+		public static int OleSetMenuDescriptor(void* holemenu, void* hwndFrame, void* hwndActiveObject, void* lpFrame, void* lpActiveObj)
+		{
+			return E_NOTIMPL;
+		}
+
+		/// <summary>
+		/// True for a success HRESULT (not negative).
+		/// </summary>
+		public static bool OLESuccess(int hResult)
+		{
+			return hResult >= 0;
+		}
+
+		public static cIcon GetIconOfClassID(cGUID* sGUID)
+		{
+			return null;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// The object linked to the window (property nWindowObjectProp), or null.
+		/// </summary>
+		public static cWindow WindowObjectFromHandle(IntPtr hWnd)
+		{
+			void* pHandle;
+			if (hWnd == IntPtr.Zero)
+			{
+				return null;
+			}
+			pHandle = Win32.GetProp((void*)hWnd, (IntPtr)nWindowObjectProp);
+			if (pHandle == null)
+			{
+				return null;
+			}
+			try
+			{
+				return GCHandle.FromIntPtr((IntPtr)pHandle).Target as cWindow;
+			}
+			catch (InvalidOperationException)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Centres hWnd over hWndParent, or over its parent/owner when that is null, or over the
+		/// screen when it has none.
+		/// </summary>
+		public static void CenterWindow(void* hWnd, void* hWndParent)
+		{
+			_winRECT sWindow;
+			_winRECT sOver;
+			_winPOINT sPoint;
+			bool lChild;
+
+			if (hWnd == null)
+			{
+				return;
+			}
+			lChild = ((uint)Win32.GetWindowLong(hWnd, GWL_STYLE) & WS_CHILD) == WS_CHILD;
+			if (hWndParent == null)
+			{
+				hWndParent = Win32.GetParent(hWnd);
+			}
+			Win32.GetWindowRect(hWnd, &sWindow);
+			if (hWndParent != null)
+			{
+				Win32.GetWindowRect(hWndParent, &sOver);
+			}
+			else
+			{
+				sOver.left = 0;
+				sOver.top = 0;
+				sOver.right = Win32.GetSystemMetrics(SM_CXSCREEN);
+				sOver.bottom = Win32.GetSystemMetrics(SM_CYSCREEN);
+			}
+			sPoint.x = sOver.left + ((sOver.right - sOver.left) - (sWindow.right - sWindow.left)) / 2;
+			sPoint.y = sOver.top + ((sOver.bottom - sOver.top) - (sWindow.bottom - sWindow.top)) / 2;
+			if (lChild)
+			{
+				// A child window is placed in its parent's client coordinates.
+				Win32.MapWindowPoints(null, Win32.GetParent(hWnd), &sPoint, 1u);
+			}
+			Win32.SetWindowPos(hWnd, null, sPoint.x, sPoint.y, 0, 0, SWP_NOSIZE | SWP_NOZORDER | SWP_NOACTIVATE);
+		}
+
+		/// <summary>
+		/// Horizontal pixels per logical inch of the screen (GetDeviceCaps LOGPIXELSX).
+		/// </summary>
+		public static int CalcHPixelsPerInch()
+		{
+			void* hDC = Win32.GetDC(null);
+			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSX);
+			Win32.ReleaseDC(null, hDC);
+			return n;
+		}
+
+		/// <summary>
+		/// Vertical pixels per logical inch of the screen (GetDeviceCaps LOGPIXELSY).
+		/// </summary>
+		public static int CalcVPixelsPerInch()
+		{
+			void* hDC = Win32.GetDC(null);
+			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSY);
+			Win32.ReleaseDC(null, hDC);
+			return n;
+		}
+
+		/// <summary>
+		/// True while the key is down (high bit of GetKeyState).
+		/// </summary>
+		public static bool IsKeyPressed(uint nVKey)
+		{
+			return (Win32.GetKeyState((int)nVKey) & 0x8000) != 0;
+		}
+
+		/// <summary>
+		/// True while the key is toggled on, e.g. Caps Lock or Insert (low bit of GetKeyState).
+		/// </summary>
+		public static bool IsKeyToggled(uint nVKey)
+		{
+			return (Win32.GetKeyState((int)nVKey) & 0x0001) != 0;
+		}
+
+		/// <summary>
+		/// A COLORREF: red in the low byte, then green, then blue.
+		/// </summary>
+		public static uint RGB(uint r, uint g, uint b)
+		{
+			return (r & 0xFF) | ((g & 0xFF) << 8) | ((b & 0xFF) << 16);
+		}
+
+		/// <summary>
+		/// The string nID of the language DLL (Globals.hLangDLL) when one is loaded and has it, else
+		/// of the library's own string table; "" when neither has it.
+		/// </summary>
+		public static string LanguageString(uint nID)
+		{
+			string cText = null;
+			if (Globals.hLangDLL != null)
+			{
+				cText = _LoadString(Globals.hLangDLL, nID);
+			}
+			if (string.IsNullOrEmpty(cText))
+			{
+				cText = _LoadString((void*)Marshal.GetHINSTANCE(typeof(Functions).Module), nID);
+			}
+			return cText ?? "";
+		}
+
+		private static string _LoadString(void* hModule, uint nID)
+		{
+			const int nBufferSize = 1024;
+			IntPtr pBuffer = XSharp.RT.Functions.MemAlloc(nBufferSize);
+			int nLength = Win32.LoadString(hModule, nID, pBuffer, nBufferSize);
+			string cText = nLength > 0 ? XSharp.RT.Functions.Mem2String(pBuffer, (uint)nLength) : null;
+			XSharp.RT.Functions.MemFree(pBuffer);
+			return cText;
+		}
+
+		/// <summary>
+		/// Queues a move/size of hWnd in the DeferWindowPos batch hWinPosInfo (Win32 DeferWindowPos).
+		/// </summary>
+		public static void* DeferWindowPos(void* hWinPosInfo, void* hWnd, void* hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags)
+		{
+			return Win32.DeferWindowPos(hWinPosInfo, hWnd, hWndInsertAfter, x, y, cx, cy, uFlags);
+		}
+
+		/// <summary>
+		/// Number of palette colours of a DIB: biClrUsed, else 2^biBitCount up to 8 bits, else 0.
+		/// </summary>
+		public static int DIBColors(_WINBITMAPINFOHEADER* pBMI)
+		{
+			if (pBMI->biClrUsed != 0)
+			{
+				return (int)pBMI->biClrUsed;
+			}
+			if (pBMI->biBitCount <= 8)
+			{
+				return 1 << pBMI->biBitCount;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// The colour table of a DIB: right after its header (biSize bytes).
+		/// </summary>
+		public static void* DIBPalette(_WINBITMAPINFO* pBMI)
+		{
+			return (byte*)pBMI + pBMI->bmiHeader.biSize;
+		}
+
+		#region Dialog templates
+
+		/// <summary>
+		/// Creates the controls of the dialog template oResourceID (RT_DIALOG, DIALOGEX or DIALOG)
+		/// as children of oOwner's window, with their template ids, styles and texts. Dialog units
+		/// become pixels by a plain model of the dialog font's base units at 96 dpi: for an 8 point
+		/// font x * 1.5 and y * 1.625 (6 by 13 pixel characters), scaled by point size / 8 for other
+		/// sizes (8 points without a font). *sRect receives the extent of the controls: 0, 0 to the
+		/// largest right and bottom edge. Returns true when at least one control was created.
+		/// </summary>
+		public static bool CreateControlsFromResource(cWindow oOwner, cResourceID oResourceID, _winRECT* sRect)
+		{
+			void* hInstance;
+			void* hResInfo;
+			byte* pTemplate;
+			byte* pEnd;
+			byte* p;
+			bool lEx;
+			uint nStyle;
+			int nItems;
+			double nPointSize = 8;
+			double nScaleX;
+			double nScaleY;
+			int nCreated = 0;
+			int nRight = 0;
+			int nBottom = 0;
+
+			if (sRect != null)
+			{
+				sRect->left = 0;
+				sRect->top = 0;
+				sRect->right = 0;
+				sRect->bottom = 0;
+			}
+			if (oOwner == null || oResourceID == null || oOwner.hWnd == IntPtr.Zero)
+			{
+				return false;
+			}
+			hInstance = oResourceID.HInstance;
+			hResInfo = Win32.FindResource(hInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
+			if (hResInfo == null)
+			{
+				return false;
+			}
+			pTemplate = (byte*)Win32.LockResource(Win32.LoadResource(hInstance, hResInfo));
+			if (pTemplate == null)
+			{
+				return false;
+			}
+			pEnd = pTemplate + Win32.SizeofResource(hInstance, hResInfo);
+
+			lEx = ((ushort*)pTemplate)[0] == 1 && ((ushort*)pTemplate)[1] == 0xFFFF;
+			if (lEx)
+			{
+				_winDLGTEMPLATEEXFIXED* sHeader = (_winDLGTEMPLATEEXFIXED*)pTemplate;
+				nStyle = sHeader->style;
+				nItems = sHeader->cDlgItems;
+				p = pTemplate + sizeof(_winDLGTEMPLATEEXFIXED);
+			}
+			else
+			{
+				_winDLGTEMPLATEFIXED* sHeader = (_winDLGTEMPLATEFIXED*)pTemplate;
+				nStyle = sHeader->style;
+				nItems = sHeader->cDlgItems;
+				p = pTemplate + sizeof(_winDLGTEMPLATEFIXED);
+			}
+			_ReadSzOrOrd(ref p, out _);          // menu
+			_ReadSzOrOrd(ref p, out _);          // window class
+			_ReadSzOrOrd(ref p, out _);          // title
+			if ((nStyle & DS_SETFONT) == DS_SETFONT)
+			{
+				nPointSize = *(ushort*)p;
+				p += 2;
+				if (lEx)
+				{
+					p += 4;                     // weight, italic, charset
+				}
+				_ReadSzOrOrd(ref p, out _);      // typeface
+				if (nPointSize <= 0)
+				{
+					nPointSize = 8;
+				}
+			}
+			nScaleX = 1.5 * nPointSize / 8;
+			nScaleY = 1.625 * nPointSize / 8;
+
+			for (int nItem = 0; nItem < nItems; nItem++)
+			{
+				uint nItemStyle;
+				uint nItemExStyle;
+				int nX, nY, nWidth, nHeight;
+				uint nID;
+				string cClass;
+				string cText;
+				ushort nClassAtom;
+				ushort nTextOrdinal;
+				int nExtra;
+
+				// Each item starts on a DWORD boundary of the template.
+				p = pTemplate + (((p - pTemplate) + 3) & ~3);
+				if (p >= pEnd)
+				{
+					break;
+				}
+				if (lEx)
+				{
+					_winDLGITEMTEMPLATEEXFIXED* sItem = (_winDLGITEMTEMPLATEEXFIXED*)p;
+					nItemStyle = sItem->style;
+					nItemExStyle = sItem->exStyle;
+					nX = sItem->x;
+					nY = sItem->y;
+					nWidth = sItem->cx;
+					nHeight = sItem->cy;
+					nID = sItem->id;
+					p += sizeof(_winDLGITEMTEMPLATEEXFIXED);
+				}
+				else
+				{
+					nItemStyle = *(uint*)p;
+					nItemExStyle = *(uint*)(p + 4);
+					nX = *(short*)(p + 8);
+					nY = *(short*)(p + 10);
+					nWidth = *(short*)(p + 12);
+					nHeight = *(short*)(p + 14);
+					nID = *(ushort*)(p + 16);
+					p += 18;
+				}
+				cClass = _ReadSzOrOrd(ref p, out nClassAtom);
+				if (cClass == null)
+				{
+					cClass = _ClassOfAtom(nClassAtom);
+				}
+				cText = _ReadSzOrOrd(ref p, out nTextOrdinal);
+				nExtra = *(ushort*)p;
+				if (lEx)
+				{
+					p += 2 + nExtra;
+				}
+				else
+				{
+					// In a DIALOG template the count includes its own word.
+					p += nExtra >= 2 ? nExtra : 2;
+				}
+				if (cClass == null)
+				{
+					continue;
+				}
+
+				nX = (int)Math.Round(nX * nScaleX);
+				nY = (int)Math.Round(nY * nScaleY);
+				nWidth = (int)Math.Round(nWidth * nScaleX);
+				nHeight = (int)Math.Round(nHeight * nScaleY);
+				if (_CreateTemplateControl(oOwner, cClass, cText, nItemStyle | WS_CHILD, nItemExStyle, nX, nY, nWidth, nHeight, nID))
+				{
+					nCreated++;
+					nRight = Math.Max(nRight, nX + nWidth);
+					nBottom = Math.Max(nBottom, nY + nHeight);
+				}
+			}
+			if (sRect != null)
+			{
+				sRect->right = nRight;
+				sRect->bottom = nBottom;
+			}
+			return nCreated > 0;
+		}
+
+		/// <summary>
+		/// Reads a template field that is 0 (none), 0xFFFF and an ordinal, or a UTF-16 string ending
+		/// in 0; returns the string (null for none or an ordinal) and moves p past the field.
+		/// </summary>
+		private static string _ReadSzOrOrd(ref byte* p, out ushort nOrdinal)
+		{
+			ushort* pWord = (ushort*)p;
+			nOrdinal = 0;
+			if (pWord[0] == 0)
+			{
+				p += 2;
+				return null;
+			}
+			if (pWord[0] == 0xFFFF)
+			{
+				nOrdinal = pWord[1];
+				p += 4;
+				return null;
+			}
+			string cText = new string((char*)pWord);
+			p += (cText.Length + 1) * 2;
+			return cText;
+		}
+
+		/// <summary>
+		/// The class name of a predefined control class atom of a dialog template.
+		/// </summary>
+		private static string _ClassOfAtom(ushort nAtom)
+		{
+			switch (nAtom)
+			{
+				case 0x0080: return "Button";
+				case 0x0081: return "Edit";
+				case 0x0082: return "Static";
+				case 0x0083: return "ListBox";
+				case 0x0084: return "ScrollBar";
+				case 0x0085: return "ComboBox";
+			}
+			return null;
+		}
+
+		private static bool _CreateTemplateControl(cWindow oOwner, string cClass, string cText, uint nStyle, uint nExStyle, int nX, int nY, int nWidth, int nHeight, uint nID)
+		{
+			List<IntPtr> aPsz = new List<IntPtr>();
+			void* hControl;
+			try
+			{
+				hControl = Win32.CreateWindowEx(nExStyle,
+					XSharp.Internal.CompilerServices.String2Psz(cClass, aPsz),
+					cText == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cText, aPsz),
+					nStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID,
+					(void*)Marshal.GetHINSTANCE(typeof(Functions).Module), null);
+			}
+			finally
+			{
+				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
+			}
+			return hControl != null;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,24 @@
+using XSharp;
+using XSharp.Internal;
+
+namespace Classmate
+{
+	/// <summary>
+	/// An animation control (common control SysAnimate32) that plays a silent AVI clip, such as the
+	/// printer animation of cPrintMsgDialog. Created or bound (from a dialog template) as
+	/// cControl._CreateControl describes.
+	/// </summary>
+	public class cAnimationControl : cControl
+	{
+		private const string ANIMATE_CLASS = "SysAnimate32";
+
+		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
+		public cAnimationControl(params __Usual[] args)
+		{
+			if (args != null && args.Length > 0)
+			{
+				_CreateControl(ANIMATE_CLASS, 0u, args);
+			}
+		}
+	}
+}

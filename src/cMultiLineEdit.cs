@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using VO;
+
+namespace Classmate
+{
+	/// <summary>
+	/// A multi-line edit control; base of cRichEdit. Save2File writes the content through the
+	/// control's stream-out (EM_STREAMOUT), so the format (SF_TEXT, SF_RTF) is the control's.
+	/// </summary>
+	public unsafe class cMultiLineEdit : cSingleLineEdit
+	{
+		private const uint EM_LINEFROMCHAR = 0x00C9;
+		private const uint EM_STREAMOUT = 0x0400 + 74;
+
+		/// <summary>
+		/// Files being written by Save2File, by the cookie the stream callback receives (a small
+		/// number, since the cookie is 32 bits).
+		/// </summary>
+		private static readonly Dictionary<uint, FileStream> aStreams = new Dictionary<uint, FileStream>();
+		private static uint nLastCookie;
+		private static readonly _RTFSaveCallBackDelegate delSave2File = new _RTFSaveCallBackDelegate(_Save2FileCallBack);
+
+		public cMultiLineEdit()
+		{
+		}
+
+		/// <summary>
+		/// The zero-based line that holds the character at nCharPos.
+		/// </summary>
+		public virtual int GetLineFromCharPos(int nCharPos)
+		{
+			return SendMessage(EM_LINEFROMCHAR, nCharPos, 0);
+		}
+
+		/// <summary>
+		/// Writes the content to cFile (created or overwritten) in format nFormat; false when the
+		/// file cannot be written or the control reports a stream error.
+		/// </summary>
+		public virtual bool Save2File(string cFile, uint nFormat)
+		{
+			FileStream oStream;
+			_wineditstream sEditStream;
+			uint nCookie;
+
+			try
+			{
+				oStream = new FileStream(cFile, FileMode.Create, FileAccess.Write);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+			lock (aStreams)
+			{
+				nCookie = ++nLastCookie;
+				aStreams[nCookie] = oStream;
+			}
+			sEditStream.dwCookie = nCookie;
+			sEditStream.dwError = 0;
+			sEditStream.pfnCallback = (void*)Marshal.GetFunctionPointerForDelegate(delSave2File);
+			try
+			{
+				SendMessage(EM_STREAMOUT, (int)nFormat, (void*)&sEditStream);
+			}
+			finally
+			{
+				lock (aStreams)
+				{
+					aStreams.Remove(nCookie);
+				}
+				oStream.Close();
+			}
+			return sEditStream.dwError == 0;
+		}
+
+		/// <summary>
+		/// Stream-out callback: writes the cb bytes the control hands over; a nonzero result stops
+		/// the stream.
+		/// </summary>
+		private static uint _Save2FileCallBack(uint dwCookie, byte* pbBuff, int cb, int* pcb)
+		{
+			FileStream oStream;
+			*pcb = 0;
+			lock (aStreams)
+			{
+				if (!aStreams.TryGetValue(dwCookie, out oStream))
+				{
+					return 1;
+				}
+			}
+			try
+			{
+				oStream.Write(new ReadOnlySpan<byte>(pbBuff, cb));
+			}
+			catch (IOException)
+			{
+				return 1;
+			}
+			*pcb = cb;
+			return 0;
+		}
+	}
+}

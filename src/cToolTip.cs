@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using VO;
+using Win32 = VOWin32APILibrary.Functions;
+
+namespace Classmate
+{
+	/// <summary>
+	/// A tool tip window (common control tooltips_class32) owned by a window; the owner relays its
+	/// mouse messages to it (RelayMsg) so that it can show the tips of its tools.
+	/// </summary>
+	public unsafe class cToolTip
+	{
+		private const string TOOLTIPS_CLASS = "tooltips_class32";
+		private const uint WM_USER = 0x0400;
+		private const uint TTM_RELAYEVENT = WM_USER + 7;
+		private const uint WS_POPUP = 0x80000000;
+		private const uint TTS_ALWAYSTIP = 0x01;
+		private const uint WS_EX_TOPMOST = 0x00000008;
+
+		protected void* hWnd;
+
+		public cToolTip(cWindow oOwner)
+		{
+			List<IntPtr> aPsz = new List<IntPtr>();
+			try
+			{
+				hWnd = Win32.CreateWindowEx(WS_EX_TOPMOST,
+					XSharp.Internal.CompilerServices.String2Psz(TOOLTIPS_CLASS, aPsz), IntPtr.Zero,
+					WS_POPUP | TTS_ALWAYSTIP, 0, 0, 0, 0,
+					oOwner == null ? null : (void*)oOwner.hWnd, null,
+					(void*)Marshal.GetHINSTANCE(typeof(cToolTip).Module), null);
+			}
+			finally
+			{
+				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
+			}
+		}
+
+		public virtual void* Handle()
+		{
+			return hWnd;
+		}
+
+		/// <summary>
+		/// Passes a mouse message of the owner to the tool tip (TTM_RELAYEVENT).
+		/// </summary>
+		public virtual bool RelayMsg(_winMSG* sMsg)
+		{
+			if (hWnd != null && sMsg != null)
+			{
+				Win32.SendMessage(hWnd, TTM_RELAYEVENT, 0u, (int)(long)sMsg);
+			}
+			return true;
+		}
+	}
+}

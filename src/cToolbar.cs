@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using XSharp;
+using XSharp.Internal;
+using VO;
+using Win32 = VOWin32APILibrary.Functions;
+
+namespace Classmate
+{
+	/// <summary>
+	/// A toolbar (common control ToolbarWindow32) of an owner window. Build it with
+	/// cToolbar(oOwner [, xID, oPoint, oDimension, cText, nStyle, nExStyle]) or, for a toolbar made
+	/// with cToolbar() (a subclass), with Create(oOwner ...) later; add buttons with AddItem and
+	/// hand it to the owner (oOwner.ToolBar = oToolbar). A click reaches the owner as WM_COMMAND
+	/// with the item's MenuID and the toolbar as lParam; the owner passes it to _ProcessCommandMsg,
+	/// which calls the owner method named by the item's symCommand. The toolbar lays itself out
+	/// at the top of the owner's client area, 28 pixels high (at the bottom with CCS_BOTTOM).
+	/// </summary>
+	public unsafe class cToolbar : cControl
+	{
+		private const string TOOLBARCLASSNAME = "ToolbarWindow32";
+		private const uint WM_USER = 0x0400;
+		private const uint TB_ADDBUTTONS = WM_USER + 20;
+		private const uint TB_BUTTONCOUNT = WM_USER + 24;
+		private const uint TB_GETITEMRECT = WM_USER + 29;
+		private const uint TB_BUTTONSTRUCTSIZE = WM_USER + 30;
+		private const uint CCS_TOP = 0x0001;
+		private const uint CCS_BOTTOM = 0x0003;
+		private const uint CCS_NORESIZE = 0x0004;
+		private const uint CCS_NOPARENTALIGN = 0x0008;
+		private const uint TBSTYLE_TOOLTIPS = 0x0100;
+		private const uint TBSTYLE_FLAT = 0x0800;
+		private const int TBSTYLE_SEP = 0x0001;
+		private const uint WS_VISIBLE = 0x10000000;
+		private const uint SWP_NOZORDER = 0x0004;
+		private const uint SWP_NOACTIVATE = 0x0010;
+
+		private const int TOOLBAR_HEIGHT = 28;
+
+		/// <summary>
+		/// TBBUTTON as TB_ADDBUTTONS takes it (64-bit layout: 6 reserved bytes, pointer-sized
+		/// dwData and iString).
+		/// </summary>
+		private struct _winTBBUTTON
+		{
+			public int iBitmap;
+			public int idCommand;
+			public byte fsState;
+			public byte fsStyle;
+			public fixed byte bReserved[6];
+			public IntPtr dwData;
+			public IntPtr iString;
+		}
+
+		/// <summary>
+		/// Copies of the items added, in button order.
+		/// </summary>
+		protected List<cToolBarItem> aItems = new List<cToolBarItem>();
+
+		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
+		public cToolbar(params __Usual[] args)
+		{
+			if (args != null && args.Length > 0)
+			{
+				Create(args);
+			}
+		}
+
+		/// <summary>
+		/// Creates the toolbar window in oOwner (arguments as the constructor's) unless it exists,
+		/// and adds the buttons of the items added so far. Returns true when the window exists.
+		/// </summary>
+		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
+		public virtual bool Create(params __Usual[] args)
+		{
+			__Usual[] aArgs;
+			bool lAlign;
+			if (hWnd != IntPtr.Zero)
+			{
+				return true;
+			}
+			// A place and size are always given, so the toolbar is created and never bound to a
+			// child of the owner that happens to have the same id.
+			aArgs = new __Usual[Math.Max(args != null ? args.Length : 0, 4)];
+			for (int i = 0; i < aArgs.Length; i++)
+			{
+				aArgs[i] = args != null && i < args.Length ? args[i] : __Usual._NIL;
+			}
+			if (XSharp.RT.Functions.IsNil(aArgs[2]))
+			{
+				aArgs[2] = new __Usual((object)new cPoint(0, 0));
+			}
+			lAlign = XSharp.RT.Functions.IsNil(aArgs[3]);
+			if (lAlign)
+			{
+				aArgs[3] = new __Usual((object)new cDimension(0, TOOLBAR_HEIGHT));
+			}
+			if (!_CreateControl(TOOLBARCLASSNAME, CCS_TOP | CCS_NORESIZE | CCS_NOPARENTALIGN | TBSTYLE_TOOLTIPS | TBSTYLE_FLAT, aArgs))
+			{
+				return false;
+			}
+			SendMessage(TB_BUTTONSTRUCTSIZE, sizeof(_winTBBUTTON), 0);
+			foreach (cToolBarItem oItem in aItems)
+			{
+				_AddButton(oItem);
+			}
+			if (lAlign)
+			{
+				_AutoAlign(null);
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The number of buttons (separators included).
+		/// </summary>
+		public virtual int ButtonCount
+		{
+			get
+			{
+				if (hWnd == IntPtr.Zero)
+				{
+					return aItems.Count;
+				}
+				return SendMessage(TB_BUTTONCOUNT, 0, 0);
+			}
+		}
+
+		/// <summary>
+		/// Adds a button described by oItem (copied, so the item may be reused for the next one). A
+		/// separator (ButtonStyle 1) gets no command id.
+		/// </summary>
+		public virtual bool AddItem(cToolBarItem oItem)
+		{
+			cToolBarItem oCopy;
+			if (oItem == null)
+			{
+				return false;
+			}
+			oCopy = new cToolBarItem();
+			oCopy.MenuID = oItem.MenuID;
+			oCopy.ImageIndex = oItem.ImageIndex;
+			oCopy.ButtonState = oItem.ButtonState;
+			oCopy.ButtonStyle = oItem.ButtonStyle;
+			oCopy.Caption = oItem.Caption ?? "";
+			oCopy.ToolTip = oItem.ToolTip ?? "";
+			oCopy.symCommand = oItem.symCommand;
+			aItems.Add(oCopy);
+			if (hWnd == IntPtr.Zero)
+			{
+				return true;
+			}
+			return _AddButton(oCopy);
+		}
+
+		protected virtual bool _AddButton(cToolBarItem oItem)
+		{
+			_winTBBUTTON* sButton;
+			__Psz pszCaption = default(__Psz);
+			bool lSeparator = (oItem.ButtonStyle & TBSTYLE_SEP) != 0;
+			int nResult;
+
+			sButton = (_winTBBUTTON*)XSharp.RT.Functions.MemAlloc((uint)sizeof(_winTBBUTTON));
+			sButton->iBitmap = lSeparator ? 0 : oItem.ImageIndex;
+			sButton->idCommand = lSeparator ? 0 : oItem.MenuID;
+			sButton->fsState = (byte)oItem.ButtonState;
+			sButton->fsStyle = (byte)oItem.ButtonStyle;
+			sButton->iString = (IntPtr)(-1);
+			if (!lSeparator && !string.IsNullOrEmpty(oItem.Caption))
+			{
+				pszCaption = XSharp.RT.Functions.StringAlloc(oItem.Caption);
+				sButton->iString = (IntPtr)pszCaption;
+			}
+			nResult = SendMessage(TB_ADDBUTTONS, 1, (void*)sButton);
+			if ((IntPtr)pszCaption != IntPtr.Zero)
+			{
+				XSharp.RT.Functions.MemFree((IntPtr)pszCaption);
+			}
+			XSharp.RT.Functions.MemFree((IntPtr)sButton);
+			return nResult != 0;
+		}
+
+		/// <summary>
+		/// The rectangle of the button at the zero-based position nID (TB_GETITEMRECT), in the
+		/// toolbar's client coordinates; an empty box when there is no such button.
+		/// </summary>
+		public virtual cBoundingBox GetItemBoundingBox(uint nID)
+		{
+			_winRECT sRect = new _winRECT();
+			cBoundingBox oBox = new cBoundingBox();
+			if (hWnd != IntPtr.Zero && SendMessage(TB_GETITEMRECT, (int)nID, (void*)&sRect) != 0)
+			{
+				oBox.Set(sRect.left, sRect.top, sRect.right, sRect.bottom);
+			}
+			return oBox;
+		}
+
+		/// <summary>
+		/// A button click: calls the owner's method named by the symCommand of the button with the
+		/// command id LoWord(wParam) and returns 1; otherwise the default processing.
+		/// </summary>
+		public override int _ProcessCommandMsg(cEvent oEvent)
+		{
+			int nID = XSharp.Core.Functions.LoWord(oEvent.wParam);
+			string cMethod;
+			foreach (cToolBarItem oItem in aItems)
+			{
+				if ((oItem.ButtonStyle & TBSTYLE_SEP) == 0 && oItem.MenuID == nID)
+				{
+					cMethod = XSharp.RT.Functions.Symbol2String(oItem.symCommand);
+					if (oParent != null && XSharp.RT.Functions.IsMethod(oParent, cMethod))
+					{
+						XSharp.RT.Functions.Send(new __Usual(oParent), (__Usual)cMethod, new __Usual[0]);
+						return 1;
+					}
+					break;
+				}
+			}
+			return base._ProcessCommandMsg(oEvent);
+		}
+
+		/// <summary>
+		/// Places the toolbar across the top (CCS_BOTTOM: the bottom) of oCanvasArea, or of the
+		/// parent's client area when it is null, TOOLBAR_HEIGHT pixels high; a visible toolbar takes
+		/// its height off oCanvasArea.
+		/// </summary>
+		public override bool _AutoAlign(cBoundingBox oCanvasArea)
+		{
+			_winRECT sRect;
+			int nLeft;
+			int nTop;
+			int nWidth;
+			uint nStyle;
+			bool lBottom;
+
+			if (hWnd == IntPtr.Zero)
+			{
+				return false;
+			}
+			nStyle = WindowStyle;
+			lBottom = (nStyle & CCS_BOTTOM) == CCS_BOTTOM;
+			if (oCanvasArea != null)
+			{
+				nLeft = oCanvasArea.Left;
+				nWidth = oCanvasArea.Width;
+				nTop = lBottom ? oCanvasArea.Bottom - TOOLBAR_HEIGHT : oCanvasArea.Top;
+				if ((nStyle & WS_VISIBLE) != 0)
+				{
+					if (lBottom)
+					{
+						oCanvasArea.Bottom -= TOOLBAR_HEIGHT;
+					}
+					else
+					{
+						oCanvasArea.Top += TOOLBAR_HEIGHT;
+					}
+				}
+			}
+			else
+			{
+				Win32.GetClientRect(Win32.GetParent((void*)hWnd), &sRect);
+				nLeft = 0;
+				nWidth = sRect.right;
+				nTop = lBottom ? sRect.bottom - TOOLBAR_HEIGHT : 0;
+			}
+			Win32.SetWindowPos((void*)hWnd, null, nLeft, nTop, nWidth, TOOLBAR_HEIGHT, SWP_NOZORDER | SWP_NOACTIVATE);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using XSharp;
+using XSharp.Internal;
+
+namespace Classmate
+{
+	/// <summary>
+	/// A vertical scroll bar: a "ScrollBar" control with SBS_VERT (SB_CTL) when created with the
+	/// control arguments, or the window's own bar (SB_VERT on the owner's window) as cWindow creates
+	/// it for oWinVerScrollBar.
+	/// </summary>
+	public class cVerticalScrollBar : cScrollBar
+	{
+		private const int SB_VERT = 1;
+		private const uint SBS_VERT = 1;
+
+		protected bool lWindowBar;
+
+		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
+		public cVerticalScrollBar(params __Usual[] args) : base(_WithVertStyle(args))
+		{
+		}
+
+		/// <summary>
+		/// The vertical bar of oOwner's window itself.
+		/// </summary>
+		internal cVerticalScrollBar(cWindow oOwner, bool lWindowBar)
+		{
+			this.lWindowBar = lWindowBar;
+			oParent = oOwner;
+			hWnd = oOwner.hWnd;
+			nType = SB_VERT;
+		}
+
+		/// <summary>
+		/// The arguments with SBS_VERT added to nStyle (argument 6).
+		/// </summary>
+		private static __Usual[] _WithVertStyle(__Usual[] args)
+		{
+			__Usual[] aNew;
+			uint nStyle = 0;
+			if (args == null || args.Length == 0)
+			{
+				return args;
+			}
+			aNew = new __Usual[System.Math.Max(args.Length, 6)];
+			for (int i = 0; i < aNew.Length; i++)
+			{
+				aNew[i] = i < args.Length ? args[i] : __Usual._NIL;
+			}
+			if (XSharp.RT.Functions.IsNumeric(aNew[5]))
+			{
+				nStyle = (uint)aNew[5];
+			}
+			aNew[5] = nStyle | SBS_VERT;
+			return aNew;
+		}
+
+		/// <summary>
+		/// A window's own bar is only dropped (the window is not destroyed).
+		/// </summary>
+		public override bool Destroy()
+		{
+			if (lWindowBar)
+			{
+				hWnd = System.IntPtr.Zero;
+				return true;
+			}
+			return base.Destroy();
+		}
+	}
+}

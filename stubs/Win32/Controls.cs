@@ -1,0 +1,978 @@
+// Stand-in for the Windows built-in window classes the library creates (user32 BUTTON, STATIC,
+// EDIT, SCROLLBAR; comctl32 trackbar and progress bar): each keeps the state set by the messages
+// the code sends, answers the messages that read it back, and sends its parent the
+// notifications Windows sends. Nothing is drawn. Registered at first use of any class.
+using System;
+using System.Collections.Generic;
+using VO;
+
+namespace VOWin32APILibrary
+{
+	/// <summary>State and message handling of one built-in control; Message falls back to DefWindowProc.</summary>
+	internal abstract unsafe class __Control
+	{
+		public __Wnd oWnd;
+		public void* Handle => oWnd.Handle;
+		public abstract int Message(uint uMsg, uint wParam, int lParam);
+
+		protected int Default(uint uMsg, uint wParam, int lParam) => Functions.DefWindowProc(Handle, uMsg, wParam, lParam);
+
+		/// <summary>WM_COMMAND MAKEWPARAM(id, nCode) with the control's handle to the parent.</summary>
+		protected void Notify(int nCode)
+		{
+			__Wnd p = oWnd.oParent;
+			if (p == null || p == Functions.__oDesktop)
+				return;
+			Functions.SendMessage(p.Handle, Functions.WM_COMMAND, Functions.__MakeLong((int)oWnd.nId, nCode), oWnd.nHandle);
+		}
+
+		protected bool Enabled => (oWnd.nStyle & Functions.WS_DISABLED) == 0;
+		protected bool KeyDown(int nVKey) => (Functions.__aKeyState[nVKey] & 0x80) != 0;
+	}
+
+	/// <summary>BUTTON: push buttons, check boxes, radio buttons, group boxes, owner-drawn buttons.</summary>
+	internal sealed unsafe class __ButtonControl : __Control
+	{
+		public int nCheck;
+		public bool lPushed;
+		public bool lFocus;
+		public bool lTracking;
+		public void* hBitmap;
+		public void* hIcon;
+
+		private int Type => (int)(oWnd.nStyle & Functions.BS_TYPEMASK);
+
+		public override int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.BM_GETCHECK:
+					return nCheck;
+				case Functions.BM_SETCHECK:
+					nCheck = (int)wParam == Functions.BST_INDETERMINATE && Type != Functions.BS_3STATE && Type != Functions.BS_AUTO3STATE ? Functions.BST_CHECKED : (int)wParam;
+					return 0;
+				case Functions.BM_GETSTATE:
+					return nCheck | (lPushed ? Functions.BST_PUSHED : 0) | (lFocus ? Functions.BST_FOCUS : 0);
+				case Functions.BM_SETSTATE:
+					lPushed = wParam != 0;
+					return 0;
+				case Functions.BM_SETSTYLE:
+					oWnd.nStyle = (oWnd.nStyle & 0xFFFF0000u) | (wParam & 0xFFFF);
+					return 0;
+				case Functions.BM_CLICK:
+					if (!Enabled)
+						return 0;
+					Functions.SendMessage(Handle, Functions.WM_LBUTTONDOWN, Functions.MK_LBUTTON, 0);
+					Functions.SendMessage(Handle, Functions.WM_LBUTTONUP, 0, 0);
+					return 0;
+				case Functions.BM_SETIMAGE:
+					{
+						void* hOld;
+						if ((int)wParam == Functions.IMAGE_ICON) { hOld = hIcon; hIcon = (void*)(long)lParam; }
+						else { hOld = hBitmap; hBitmap = (void*)(long)lParam; }
+						return (int)(long)hOld;
+					}
+				case Functions.BM_GETIMAGE:
+					return (int)(long)((int)wParam == Functions.IMAGE_ICON ? hIcon : hBitmap);
+				case Functions.WM_LBUTTONDOWN:
+				case Functions.WM_LBUTTONDBLCLK:
+					if (!Enabled)
+						return 0;
+					lPushed = true;
+					lTracking = true;
+					Functions.SetCapture(Handle);
+					if (Type != Functions.BS_GROUPBOX)
+						Functions.SetFocus(Handle);
+					return 0;
+				case Functions.WM_LBUTTONUP:
+					if (!lTracking)
+						return 0;
+					{
+						lTracking = false;
+						bool lWasPushed = lPushed;
+						lPushed = false;
+						if (Functions.GetCapture() == Handle)
+							Functions.ReleaseCapture();
+						int x = Functions.__SLoWord(lParam), y = Functions.__SHiWord(lParam);
+						int cx, cy;
+						Functions.__ClientSize(oWnd, out cx, out cy);
+						if (lWasPushed && x >= 0 && y >= 0 && x <= cx && y <= cy)
+							Clicked();
+					}
+					return 0;
+				case Functions.WM_KEYDOWN:
+					if ((int)wParam == Functions.VK_SPACE && Enabled)
+						lPushed = true;
+					return 0;
+				case Functions.WM_KEYUP:
+					if ((int)wParam == Functions.VK_SPACE && lPushed)
+					{
+						lPushed = false;
+						Clicked();
+					}
+					return 0;
+				case Functions.WM_CAPTURECHANGED:
+					if (lTracking && lParam != oWnd.nHandle)
+					{
+						lTracking = false;
+						lPushed = false;
+					}
+					return 0;
+				case Functions.WM_SETFOCUS:
+					lFocus = true;
+					Notify(Functions.BN_SETFOCUS);
+					return 0;
+				case Functions.WM_KILLFOCUS:
+					lFocus = false;
+					if (lTracking)
+					{
+						lTracking = false;
+						lPushed = false;
+						if (Functions.GetCapture() == Handle)
+							Functions.ReleaseCapture();
+					}
+					Notify(Functions.BN_KILLFOCUS);
+					return 0;
+				case Functions.WM_GETDLGCODE:
+					switch (Type)
+					{
+						case Functions.BS_PUSHBUTTON: return Functions.DLGC_BUTTON | Functions.DLGC_UNDEFPUSHBUTTON;
+						case Functions.BS_DEFPUSHBUTTON: return Functions.DLGC_BUTTON | Functions.DLGC_DEFPUSHBUTTON;
+						case Functions.BS_RADIOBUTTON:
+						case Functions.BS_AUTORADIOBUTTON: return Functions.DLGC_BUTTON | Functions.DLGC_RADIOBUTTON;
+						case Functions.BS_GROUPBOX: return Functions.DLGC_STATIC;
+					}
+					return Functions.DLGC_BUTTON;
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+
+		/// <summary>Auto check boxes and radio buttons change state, then the parent gets BN_CLICKED.</summary>
+		private void Clicked()
+		{
+			switch (Type)
+			{
+				case Functions.BS_AUTOCHECKBOX:
+					nCheck = nCheck == Functions.BST_CHECKED ? Functions.BST_UNCHECKED : Functions.BST_CHECKED;
+					break;
+				case Functions.BS_AUTO3STATE:
+					nCheck = (nCheck + 1) % 3;
+					break;
+				case Functions.BS_AUTORADIOBUTTON:
+					UncheckGroup();
+					nCheck = Functions.BST_CHECKED;
+					break;
+			}
+			Notify(Functions.BN_CLICKED);
+		}
+
+		/// <summary>Clears the other auto radio buttons of the group (siblings between WS_GROUP marks).</summary>
+		private void UncheckGroup()
+		{
+			List<__Wnd> a = oWnd.oParent?.aChildren;
+			if (a == null)
+				return;
+			int i = a.IndexOf(oWnd);
+			int nFirst = i;
+			while (nFirst > 0 && (a[nFirst].nStyle & Functions.WS_GROUP) == 0)
+				nFirst--;
+			for (int k = nFirst; k < a.Count; k++)
+			{
+				if (k > nFirst && (a[k].nStyle & Functions.WS_GROUP) != 0)
+					break;
+				__ButtonControl b = a[k].oControl as __ButtonControl;
+				if (b != null && b != this && (a[k].nStyle & Functions.BS_TYPEMASK) == Functions.BS_AUTORADIOBUTTON)
+					b.nCheck = Functions.BST_UNCHECKED;
+			}
+		}
+	}
+
+	/// <summary>STATIC: text, icon and bitmap.</summary>
+	internal sealed unsafe class __StaticControl : __Control
+	{
+		public void* hBitmap;
+		public void* hIcon;
+
+		public override int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.STM_SETIMAGE:
+					{
+						void* hOld;
+						if ((int)wParam == Functions.IMAGE_BITMAP) { hOld = hBitmap; hBitmap = (void*)(long)lParam; }
+						else { hOld = hIcon; hIcon = (void*)(long)lParam; }
+						return (int)(long)hOld;
+					}
+				case Functions.STM_GETIMAGE:
+					return (int)(long)((int)wParam == Functions.IMAGE_BITMAP ? hBitmap : hIcon);
+				case Functions.STM_SETICON:
+					{
+						void* hOld = hIcon;
+						hIcon = (void*)(long)wParam;
+						return (int)(long)hOld;
+					}
+				case Functions.STM_GETICON:
+					return (int)(long)hIcon;
+				case Functions.WM_GETDLGCODE:
+					return Functions.DLGC_STATIC;
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+	}
+
+	/// <summary>
+	/// EDIT (single line): text, selection, limit, read-only, modify flag, one undo step, margins,
+	/// password character, typing and the clipboard commands; EN_CHANGE/EN_SETFOCUS/EN_KILLFOCUS
+	/// to the parent. Virtual so that richer edit classes can extend it.
+	/// </summary>
+	internal class __EditControl : __Control
+	{
+		public int nSelStart;
+		public int nSelEnd;
+		public int nLimit = 30000;
+		public bool lModified;
+		public string cUndo;
+		public int nUndoSel;
+		public int nPasswordChar;
+		public int nLeftMargin;
+		public int nRightMargin;
+		internal static string __cClipboard = "";
+
+		protected string Text
+		{
+			get { return oWnd.cText ?? ""; }
+			set { oWnd.cText = value ?? ""; }
+		}
+
+		protected bool ReadOnly => (oWnd.nStyle & Functions.ES_READONLY) != 0;
+
+		public override unsafe int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.WM_SETTEXT:
+					Default(uMsg, wParam, lParam);
+					nSelStart = nSelEnd = 0;
+					lModified = false;
+					cUndo = null;
+					Notify(Functions.EN_CHANGE);
+					return 1;
+				case Functions.EM_GETSEL:
+					{
+						if (wParam != 0) *(int*)Functions.__Ptr(wParam) = Math.Min(nSelStart, nSelEnd);
+						if (lParam != 0) *(int*)Functions.__Ptr(lParam) = Math.Max(nSelStart, nSelEnd);
+						return (int)Functions.__MakeLong(Math.Min(nSelStart, nSelEnd), Math.Max(nSelStart, nSelEnd));
+					}
+				case Functions.EM_SETSEL:
+					SetSel((int)wParam, lParam);
+					return 0;
+				case Functions.EM_REPLACESEL:
+					ReplaceSel(Functions.__ReadString((IntPtr)Functions.__Ptr(lParam)), wParam != 0);
+					return 0;
+				case Functions.EM_LIMITTEXT:
+					nLimit = wParam == 0 ? 0x7FFFFFFE : (int)Math.Min(wParam, 0x7FFFFFFEu);
+					return 0;
+				case Functions.EM_GETLIMITTEXT:
+					return nLimit;
+				case Functions.EM_SETREADONLY:
+					if (wParam != 0)
+						oWnd.nStyle |= (uint)Functions.ES_READONLY;
+					else
+						oWnd.nStyle &= ~(uint)Functions.ES_READONLY;
+					return 1;
+				case Functions.EM_GETMODIFY:
+					return lModified ? 1 : 0;
+				case Functions.EM_SETMODIFY:
+					lModified = wParam != 0;
+					return 0;
+				case Functions.EM_CANUNDO:
+					return cUndo != null ? 1 : 0;
+				case Functions.EM_UNDO:
+				case Functions.WM_UNDO:
+					if (cUndo == null)
+						return 0;
+					{
+						string cOld = Text;
+						Text = cUndo;
+						cUndo = cOld;
+						nSelStart = nSelEnd = Math.Min(nUndoSel, Text.Length);
+						lModified = true;
+						Notify(Functions.EN_CHANGE);
+					}
+					return 1;
+				case Functions.EM_EMPTYUNDOBUFFER:
+					cUndo = null;
+					return 0;
+				case Functions.EM_SETPASSWORDCHAR:
+					nPasswordChar = (int)wParam;
+					if (wParam != 0)
+						oWnd.nStyle |= (uint)Functions.ES_PASSWORD;
+					else
+						oWnd.nStyle &= ~(uint)Functions.ES_PASSWORD;
+					return 0;
+				case 0x00D2:    // EM_GETPASSWORDCHAR
+					return nPasswordChar;
+				case Functions.EM_SETMARGINS:
+					if ((wParam & Functions.EC_LEFTMARGIN) != 0)
+						nLeftMargin = Functions.__LoWord(lParam);
+					if ((wParam & Functions.EC_RIGHTMARGIN) != 0)
+						nRightMargin = Functions.__HiWord(lParam);
+					return 0;
+				case Functions.EM_GETMARGINS:
+					return (int)Functions.__MakeLong(nLeftMargin, nRightMargin);
+				case Functions.EM_GETFIRSTVISIBLELINE:
+					return 0;
+				case Functions.WM_COPY:
+					if (nPasswordChar == 0 && SelLength > 0)
+						__cClipboard = Text.Substring(SelMin, SelLength);
+					return 0;
+				case Functions.WM_CUT:
+					if (nPasswordChar == 0 && SelLength > 0 && !ReadOnly)
+					{
+						__cClipboard = Text.Substring(SelMin, SelLength);
+						ReplaceSel("", true);
+					}
+					return 0;
+				case Functions.WM_CLEAR:
+					if (SelLength > 0 && !ReadOnly)
+						ReplaceSel("", true);
+					return 0;
+				case Functions.WM_PASTE:
+					if (!ReadOnly)
+						ReplaceSel(__cClipboard, true);
+					return 0;
+				case Functions.WM_CHAR:
+					OnChar((int)wParam);
+					return 0;
+				case Functions.WM_KEYDOWN:
+					OnKeyDown((int)wParam);
+					return 0;
+				case Functions.WM_LBUTTONDOWN:
+					Functions.SetFocus(Handle);
+					return 0;
+				case Functions.WM_SETFOCUS:
+					Notify(Functions.EN_SETFOCUS);
+					return 0;
+				case Functions.WM_KILLFOCUS:
+					Notify(Functions.EN_KILLFOCUS);
+					return 0;
+				case Functions.WM_GETDLGCODE:
+					return Functions.DLGC_WANTCHARS | Functions.DLGC_HASSETSEL | Functions.DLGC_WANTARROWS
+						| ((oWnd.nStyle & Functions.ES_MULTILINE) != 0 ? Functions.DLGC_WANTALLKEYS : 0);
+				case Functions.WM_CONTEXTMENU:
+					return 0;
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+
+		protected int SelMin => Math.Min(nSelStart, nSelEnd);
+		protected int SelLength => Math.Abs(nSelEnd - nSelStart);
+
+		/// <summary>EM_SETSEL: -1 as start removes the selection; -1 as end means the end of the text.</summary>
+		protected void SetSel(int nStart, int nEnd)
+		{
+			int nLen = Text.Length;
+			if (nStart == -1)
+			{
+				nSelStart = nSelEnd;
+				return;
+			}
+			if (nEnd < 0 || nEnd > nLen) nEnd = nLen;
+			if (nStart < 0 || nStart > nLen) nStart = nLen;
+			nSelStart = nStart;
+			nSelEnd = nEnd;
+		}
+
+		/// <summary>Replaces the selection (the limit cuts what does not fit), caret after it, EN_CHANGE.</summary>
+		protected void ReplaceSel(string cNew, bool lCanUndo)
+		{
+			cNew = cNew ?? "";
+			string cText = Text;
+			int nStart = Math.Min(SelMin, cText.Length);
+			int nCount = Math.Min(SelLength, cText.Length - nStart);
+			int nRoom = Math.Max(0, nLimit - (cText.Length - nCount));
+			if (cNew.Length > nRoom)
+			{
+				cNew = cNew.Substring(0, nRoom);
+				Notify(Functions.EN_MAXTEXT);
+			}
+			if (cNew.Length == 0 && nCount == 0)
+				return;
+			if (lCanUndo)
+			{
+				cUndo = cText;
+				nUndoSel = nStart;
+			}
+			Text = cText.Substring(0, nStart) + cNew + cText.Substring(nStart + nCount);
+			nSelStart = nSelEnd = nStart + cNew.Length;
+			lModified = true;
+			Notify(Functions.EN_CHANGE);
+		}
+
+		protected virtual void OnChar(int nChar)
+		{
+			switch (nChar)
+			{
+				case 3: Message(Functions.WM_COPY, 0, 0); return;
+				case 22: Message(Functions.WM_PASTE, 0, 0); return;
+				case 24: Message(Functions.WM_CUT, 0, 0); return;
+				case 26: Message(Functions.EM_UNDO, 0, 0); return;
+				case 1: SetSel(0, -1); return;
+			}
+			if (ReadOnly)
+				return;
+			if (nChar == 8)
+			{
+				if (SelLength == 0 && nSelStart > 0)
+					nSelStart = nSelEnd - 1;
+				ReplaceSel("", true);
+				return;
+			}
+			if (nChar < 32)
+				return;
+			if ((oWnd.nStyle & Functions.ES_NUMBER) != 0 && (nChar < '0' || nChar > '9'))
+			{
+				Functions.MessageBeep(0);
+				return;
+			}
+			string c = ((char)nChar).ToString();
+			if ((oWnd.nStyle & Functions.ES_UPPERCASE) != 0) c = c.ToUpperInvariant();
+			if ((oWnd.nStyle & Functions.ES_LOWERCASE) != 0) c = c.ToLowerInvariant();
+			ReplaceSel(c, true);
+		}
+
+		protected virtual void OnKeyDown(int nKey)
+		{
+			int nLen = Text.Length;
+			bool lShift = KeyDown(Functions.VK_SHIFT);
+			int nCaret = nSelEnd;
+			switch (nKey)
+			{
+				case Functions.VK_DELETE:
+					if (ReadOnly)
+						return;
+					if (SelLength == 0 && nSelEnd < nLen)
+						nSelEnd = nSelStart + 1;
+					ReplaceSel("", true);
+					return;
+				case Functions.VK_LEFT: nCaret = lShift || SelLength == 0 ? Math.Max(0, nCaret - 1) : SelMin; break;
+				case Functions.VK_RIGHT: nCaret = lShift || SelLength == 0 ? Math.Min(nLen, nCaret + 1) : Math.Max(nSelStart, nSelEnd); break;
+				case Functions.VK_HOME: nCaret = 0; break;
+				case Functions.VK_END: nCaret = nLen; break;
+				default:
+					return;
+			}
+			if (!lShift)
+				nSelStart = nCaret;
+			nSelEnd = nCaret;
+		}
+	}
+
+	/// <summary>SCROLLBAR control (SBS_HORZ/SBS_VERT): range, page, position and arrows; keys send WM_HSCROLL/WM_VSCROLL to the parent.</summary>
+	internal sealed unsafe class __ScrollBarControl : __Control
+	{
+		public __ScrollData oData = new __ScrollData { nMax = 0 };
+
+		public override int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.SBM_SETSCROLLINFO:
+					return lParam == 0 ? oData.nPos : Functions.__SetScrollInfo(oData, (_winSCROLLINFO*)Functions.__Ptr(lParam));
+				case Functions.SBM_GETSCROLLINFO:
+					return lParam != 0 && Functions.__GetScrollInfo(oData, (_winSCROLLINFO*)Functions.__Ptr(lParam)) ? 1 : 0;
+				case Functions.SBM_SETPOS:
+					{
+						int nOld = oData.nPos;
+						oData.nPos = (int)wParam;
+						Functions.__ClampScroll(oData);
+						return nOld;
+					}
+				case Functions.SBM_GETPOS:
+					return oData.nPos;
+				case Functions.SBM_SETRANGE:
+				case Functions.SBM_SETRANGEREDRAW:
+					{
+						int nOld = oData.nPos;
+						oData.nMin = (int)wParam;
+						oData.nMax = lParam;
+						Functions.__ClampScroll(oData);
+						return nOld;
+					}
+				case Functions.SBM_GETRANGE:
+					if (wParam != 0) *(int*)Functions.__Ptr(wParam) = oData.nMin;
+					if (lParam != 0) *(int*)Functions.__Ptr(lParam) = oData.nMax;
+					return 0;
+				case Functions.SBM_ENABLE_ARROWS:
+					oData.nArrows = wParam;
+					return 1;
+				case Functions.WM_KEYDOWN:
+					{
+						int nCode = -1;
+						switch ((int)wParam)
+						{
+							case Functions.VK_LEFT: case Functions.VK_UP: nCode = Functions.SB_LINEUP; break;
+							case Functions.VK_RIGHT: case Functions.VK_DOWN: nCode = Functions.SB_LINEDOWN; break;
+							case Functions.VK_PRIOR: nCode = Functions.SB_PAGEUP; break;
+							case Functions.VK_NEXT: nCode = Functions.SB_PAGEDOWN; break;
+							case Functions.VK_HOME: nCode = Functions.SB_TOP; break;
+							case Functions.VK_END: nCode = Functions.SB_BOTTOM; break;
+						}
+						if (nCode >= 0)
+						{
+							Scroll(nCode);
+							Scroll(Functions.SB_ENDSCROLL);
+						}
+					}
+					return 0;
+				case Functions.WM_LBUTTONDOWN:
+					Functions.SetFocus(Handle);
+					return 0;
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+
+		private void Scroll(int nCode)
+		{
+			__Wnd p = oWnd.oParent;
+			if (p == null || p == Functions.__oDesktop)
+				return;
+			uint nMsg = (oWnd.nStyle & Functions.SBS_VERT) != 0 ? (uint)Functions.WM_VSCROLL : (uint)Functions.WM_HSCROLL;
+			Functions.SendMessage(p.Handle, nMsg, (uint)nCode, oWnd.nHandle);
+		}
+	}
+
+	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tics, thumb and channel rectangles.</summary>
+	internal sealed unsafe class __TrackbarControl : __Control
+	{
+		public int nMin;
+		public int nMax = 100;
+		public int nPos;
+		public int nPageSize = 20;
+		public int nLineSize = 1;
+		public int nSelStart;
+		public int nSelEnd;
+		public int nTicFreq = 1;
+		public readonly List<int> aTics = new List<int>();
+		public int nThumbLength = 21;
+		public bool lDragging;
+
+		private bool Vertical => (oWnd.nStyle & Functions.TBS_VERT) != 0;
+
+		public override int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.TBM_GETPOS: return nPos;
+				case Functions.TBM_GETRANGEMIN: return nMin;
+				case Functions.TBM_GETRANGEMAX: return nMax;
+				case Functions.TBM_GETTIC: return (int)wParam < aTics.Count ? aTics[(int)wParam] : -1;
+				case Functions.TBM_SETTIC:
+					if (lParam <= nMin || lParam >= nMax)
+						return 0;
+					if (!aTics.Contains(lParam))
+					{
+						aTics.Add(lParam);
+						aTics.Sort();
+					}
+					return 1;
+				case Functions.TBM_SETPOS:
+					nPos = lParam;
+					Clamp();
+					return 0;
+				case Functions.TBM_SETRANGE:
+					nMin = Functions.__SLoWord(lParam);
+					nMax = Functions.__SHiWord(lParam);
+					RangeChanged();
+					return 0;
+				case Functions.TBM_SETRANGEMIN:
+					nMin = lParam;
+					RangeChanged();
+					return 0;
+				case Functions.TBM_SETRANGEMAX:
+					nMax = lParam;
+					RangeChanged();
+					return 0;
+				case Functions.TBM_CLEARTICS:
+					aTics.Clear();
+					return 0;
+				case Functions.TBM_SETSEL:
+					nSelStart = Functions.__SLoWord(lParam);
+					nSelEnd = Functions.__SHiWord(lParam);
+					return 0;
+				case Functions.TBM_SETSELSTART:
+					nSelStart = lParam;
+					return 0;
+				case Functions.TBM_SETSELEND:
+					nSelEnd = lParam;
+					return 0;
+				case Functions.TBM_GETSELSTART: return nSelStart;
+				case Functions.TBM_GETSELEND: return nSelEnd;
+				case Functions.TBM_CLEARSEL:
+					nSelStart = nSelEnd = 0;
+					return 0;
+				case Functions.TBM_GETPTICS: return 0;
+				case Functions.TBM_GETTICPOS:
+					{
+						if ((int)wParam >= aTics.Count)
+							return -1;
+						_winRECT rc = Channel();
+						return PosToPixel(aTics[(int)wParam], rc);
+					}
+				case Functions.TBM_GETNUMTICS:
+					return (oWnd.nStyle & Functions.TBS_NOTICKS) != 0 ? 0 : aTics.Count + 2;
+				case Functions.TBM_SETTICFREQ:
+					nTicFreq = Math.Max(1, (int)wParam);
+					AutoTics();
+					return 0;
+				case Functions.TBM_SETPAGESIZE:
+					{
+						int nOld = nPageSize;
+						nPageSize = lParam;
+						return nOld;
+					}
+				case Functions.TBM_GETPAGESIZE: return nPageSize;
+				case Functions.TBM_SETLINESIZE:
+					{
+						int nOld = nLineSize;
+						nLineSize = lParam;
+						return nOld;
+					}
+				case Functions.TBM_GETLINESIZE: return nLineSize;
+				case Functions.TBM_GETTHUMBRECT:
+					if (lParam != 0) *(_winRECT*)Functions.__Ptr(lParam) = Thumb();
+					return 0;
+				case Functions.TBM_GETCHANNELRECT:
+					if (lParam != 0) *(_winRECT*)Functions.__Ptr(lParam) = Channel();
+					return 0;
+				case Functions.TBM_SETTHUMBLENGTH:
+					nThumbLength = (int)wParam;
+					return 0;
+				case Functions.TBM_GETTHUMBLENGTH: return ThumbLength;
+				case Functions.WM_KEYDOWN:
+					{
+						int nCode = -1, nNew = nPos;
+						switch ((int)wParam)
+						{
+							case Functions.VK_LEFT: case Functions.VK_UP: nCode = Functions.TB_LINEUP; nNew = nPos - nLineSize; break;
+							case Functions.VK_RIGHT: case Functions.VK_DOWN: nCode = Functions.TB_LINEDOWN; nNew = nPos + nLineSize; break;
+							case Functions.VK_PRIOR: nCode = Functions.TB_PAGEUP; nNew = nPos - nPageSize; break;
+							case Functions.VK_NEXT: nCode = Functions.TB_PAGEDOWN; nNew = nPos + nPageSize; break;
+							case Functions.VK_HOME: nCode = Functions.TB_TOP; nNew = nMin; break;
+							case Functions.VK_END: nCode = Functions.TB_BOTTOM; nNew = nMax; break;
+						}
+						if (nCode >= 0)
+						{
+							nPos = nNew;
+							Clamp();
+							Scroll(nCode, 0);
+						}
+					}
+					return 0;
+				case Functions.WM_KEYUP:
+					switch ((int)wParam)
+					{
+						case Functions.VK_LEFT: case Functions.VK_UP: case Functions.VK_RIGHT: case Functions.VK_DOWN:
+						case Functions.VK_PRIOR: case Functions.VK_NEXT: case Functions.VK_HOME: case Functions.VK_END:
+							Scroll(Functions.TB_ENDTRACK, 0);
+							break;
+					}
+					return 0;
+				case Functions.WM_LBUTTONDOWN:
+					{
+						Functions.SetFocus(Handle);
+						int x = Functions.__SLoWord(lParam), y = Functions.__SHiWord(lParam);
+						_winRECT rcThumb = Thumb();
+						int nAt = Vertical ? y : x;
+						int nThumbFrom = Vertical ? rcThumb.top : rcThumb.left;
+						int nThumbTo = Vertical ? rcThumb.bottom : rcThumb.right;
+						Functions.SetCapture(Handle);
+						if (nAt >= nThumbFrom && nAt < nThumbTo)
+							lDragging = true;
+						else
+						{
+							bool lBefore = nAt < nThumbFrom;
+							nPos += lBefore ? -nPageSize : nPageSize;
+							Clamp();
+							Scroll(lBefore ? Functions.TB_PAGEUP : Functions.TB_PAGEDOWN, 0);
+						}
+					}
+					return 0;
+				case Functions.WM_MOUSEMOVE:
+					if (lDragging)
+					{
+						nPos = PixelToPos(Vertical ? Functions.__SHiWord(lParam) : Functions.__SLoWord(lParam));
+						Clamp();
+						Scroll(Functions.TB_THUMBTRACK, nPos);
+					}
+					return 0;
+				case Functions.WM_LBUTTONUP:
+					if (Functions.GetCapture() == Handle)
+						Functions.ReleaseCapture();
+					if (lDragging)
+					{
+						lDragging = false;
+						Scroll(Functions.TB_THUMBPOSITION, nPos);
+					}
+					Scroll(Functions.TB_ENDTRACK, 0);
+					return 0;
+				case Functions.WM_GETDLGCODE:
+					return Functions.DLGC_WANTARROWS;
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+
+		private void Clamp()
+		{
+			if (nPos > nMax) nPos = nMax;
+			if (nPos < nMin) nPos = nMin;
+		}
+
+		private void RangeChanged()
+		{
+			Clamp();
+			AutoTics();
+		}
+
+		/// <summary>With TBS_AUTOTICKS the tics are every nTicFreq between the range ends.</summary>
+		private void AutoTics()
+		{
+			if ((oWnd.nStyle & Functions.TBS_AUTOTICKS) == 0)
+				return;
+			aTics.Clear();
+			for (long n = (long)nMin + nTicFreq; n < nMax; n += nTicFreq)
+				aTics.Add((int)n);
+		}
+
+		private int ThumbLength
+		{
+			get
+			{
+				int cx, cy;
+				Functions.__ClientSize(oWnd, out cx, out cy);
+				int nAcross = Vertical ? cx : cy;
+				return nAcross > 4 ? Math.Min(nThumbLength, nAcross - 4) : nThumbLength;
+			}
+		}
+
+		/// <summary>The channel: inset by half a thumb plus 2 at both ends, 4 pixels thick, centred on the thumb.</summary>
+		private _winRECT Channel()
+		{
+			int cx, cy;
+			Functions.__ClientSize(oWnd, out cx, out cy);
+			int nAlong = Vertical ? cy : cx;
+			int nCentre = 2 + ThumbLength / 2;
+			_winRECT rc = new _winRECT();
+			int nFrom = 8, nTo = Math.Max(8, nAlong - 8);
+			if (Vertical)
+			{
+				rc.left = nCentre - 2; rc.right = nCentre + 2; rc.top = nFrom; rc.bottom = nTo;
+			}
+			else
+			{
+				rc.left = nFrom; rc.right = nTo; rc.top = nCentre - 2; rc.bottom = nCentre + 2;
+			}
+			return rc;
+		}
+
+		private int PosToPixel(int n, _winRECT rc)
+		{
+			int nFrom = Vertical ? rc.top : rc.left;
+			int nTo = Vertical ? rc.bottom : rc.right;
+			if (nMax <= nMin)
+				return nFrom;
+			return nFrom + (int)((long)(n - nMin) * (nTo - nFrom) / (nMax - nMin));
+		}
+
+		private int PixelToPos(int nPixel)
+		{
+			_winRECT rc = Channel();
+			int nFrom = Vertical ? rc.top : rc.left;
+			int nTo = Vertical ? rc.bottom : rc.right;
+			if (nTo <= nFrom)
+				return nMin;
+			return nMin + (int)Math.Round((double)(nPixel - nFrom) * (nMax - nMin) / (nTo - nFrom));
+		}
+
+		/// <summary>The thumb: 11 pixels along the channel, centred on the position, ThumbLength across.</summary>
+		private _winRECT Thumb()
+		{
+			_winRECT rcChannel = Channel();
+			int nAt = PosToPixel(nPos, rcChannel);
+			_winRECT rc = new _winRECT();
+			if (Vertical)
+			{
+				rc.top = nAt - 5; rc.bottom = nAt + 6; rc.left = 2; rc.right = 2 + ThumbLength;
+			}
+			else
+			{
+				rc.left = nAt - 5; rc.right = nAt + 6; rc.top = 2; rc.bottom = 2 + ThumbLength;
+			}
+			return rc;
+		}
+
+		private void Scroll(int nCode, int nPosition)
+		{
+			__Wnd p = oWnd.oParent;
+			if (p == null || p == Functions.__oDesktop)
+				return;
+			uint nMsg = Vertical ? (uint)Functions.WM_VSCROLL : (uint)Functions.WM_HSCROLL;
+			Functions.SendMessage(p.Handle, nMsg, Functions.__MakeLong(nCode, nPosition), oWnd.nHandle);
+		}
+	}
+
+	/// <summary>msctls_progress32: range, position, step (PBM_STEPIT wraps around) and colours.</summary>
+	internal sealed unsafe class __ProgressControl : __Control
+	{
+		public int nMin;
+		public int nMax = 100;
+		public int nPos;
+		public int nStep = 10;
+		public uint nBarColor = 0xFF000000;
+		public uint nBkColor = 0xFF000000;
+
+		public override int Message(uint uMsg, uint wParam, int lParam)
+		{
+			switch ((int)uMsg)
+			{
+				case Functions.PBM_SETRANGE:
+					{
+						int nOld = (int)Functions.__MakeLong(nMin, nMax);
+						nMin = Functions.__LoWord(lParam);
+						nMax = Functions.__HiWord(lParam);
+						Clamp();
+						return nOld;
+					}
+				case Functions.PBM_SETRANGE32:
+					{
+						int nOld = (int)Functions.__MakeLong(nMin, nMax);
+						nMin = (int)wParam;
+						nMax = lParam;
+						Clamp();
+						return nOld;
+					}
+				case Functions.PBM_GETRANGE:
+					if (lParam != 0)
+					{
+						int* p = (int*)Functions.__Ptr(lParam);
+						p[0] = nMin;
+						p[1] = nMax;
+					}
+					return wParam != 0 ? nMin : nMax;
+				case Functions.PBM_SETPOS:
+					{
+						int nOld = nPos;
+						nPos = (int)wParam;
+						Clamp();
+						return nOld;
+					}
+				case Functions.PBM_GETPOS:
+					return nPos;
+				case Functions.PBM_DELTAPOS:
+					{
+						int nOld = nPos;
+						nPos += (int)wParam;
+						Clamp();
+						return nOld;
+					}
+				case Functions.PBM_SETSTEP:
+					{
+						int nOld = nStep;
+						nStep = (int)wParam;
+						return nOld;
+					}
+				case Functions.PBM_STEPIT:
+					{
+						int nOld = nPos;
+						int nRange = nMax - nMin;
+						if (nRange > 0)
+						{
+							long n = (long)nPos + nStep;
+							if (n > nMax)
+								n = nMin + (n - nMin) % nRange;
+							else if (n < nMin)
+								n = nMax - (nMin - n) % nRange;
+							nPos = (int)n;
+						}
+						return nOld;
+					}
+				case Functions.PBM_SETBARCOLOR:
+					{
+						uint nOld = nBarColor;
+						nBarColor = (uint)lParam;
+						return (int)nOld;
+					}
+				case Functions.PBM_SETBKCOLOR:
+					{
+						uint nOld = nBkColor;
+						nBkColor = (uint)lParam;
+						return (int)nOld;
+					}
+			}
+			return Default(uMsg, wParam, lParam);
+		}
+
+		private void Clamp()
+		{
+			if (nPos > nMax) nPos = nMax;
+			if (nPos < nMin) nPos = nMin;
+		}
+	}
+
+	public static unsafe partial class Functions
+	{
+		public const string TRACKBAR_CLASS = "msctls_trackbar32";
+		public const string PROGRESS_CLASS = "msctls_progress32";
+
+		private static bool __lSystemClasses;
+		private static __WndProcDelegate __dButtonProc, __dStaticProc, __dEditProc, __dScrollBarProc, __dTrackbarProc, __dProgressProc;
+
+		/// <summary>Registers the built-in classes once (their procedures are kept alive in static delegates).</summary>
+		internal static void __EnsureSystemClasses()
+		{
+			if (__lSystemClasses)
+				return;
+			__lSystemClasses = true;
+			__dButtonProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ButtonControl());
+			__dStaticProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __StaticControl());
+			__dEditProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __EditControl());
+			__dScrollBarProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ScrollBarControl());
+			__dTrackbarProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __TrackbarControl());
+			__dProgressProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ProgressControl());
+			__RegisterSystemClass("Button", __dButtonProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
+			__RegisterSystemClass("Static", __dStaticProc, 0);
+			__RegisterSystemClass("Edit", __dEditProc, CS_DBLCLKS);
+			__RegisterSystemClass("ScrollBar", __dScrollBarProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
+			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
+			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
+		}
+
+		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>
+		internal static void __RegisterSystemClass(string cName, __WndProcDelegate d, int nStyle)
+		{
+			__WndClass c = new __WndClass();
+			c.cName = cName;
+			c.nStyle = (uint)(nStyle | CS_GLOBALCLASS);
+			c.pWndProc = __ProcPointer(d);
+			c.nAtom = __AddAtom(cName);
+			__aClasses.Add(c);
+		}
+
+		/// <summary>The procedure of a built-in control: its state object is made at WM_NCCREATE.</summary>
+		internal static int __ControlProc(void* hWnd, uint uMsg, uint wParam, int lParam, Func<__Control> fNew)
+		{
+			__Wnd w = __W(hWnd);
+			if (w == null)
+				return 0;
+			__Control c = w.oControl as __Control;
+			if (c == null)
+			{
+				c = fNew();
+				c.oWnd = w;
+				w.oControl = c;
+			}
+			return c.Message(uMsg, wParam, lParam);
+		}
+	}
+}

@@ -1,0 +1,311 @@
+// Stand-in for the Windows comctl32 image lists (ImageList_*) as the VO SDK wraps them: an image
+// list is a handle (0x50000+) that keeps its image size, flags, number of images, background
+// colour and overlays, and a strip bitmap as wide as its images; drawing is checked and counted in
+// GdiLog; the drag image state is readable through DragState.
+using System;
+using System.Collections.Generic;
+using VO;
+
+namespace VOWin32APILibrary
+{
+	/// <summary>The image list drag operation (ImageList_BeginDrag .. ImageList_EndDrag).</summary>
+	public static class DragState
+	{
+		/// <summary>Between ImageList_BeginDrag and ImageList_EndDrag.</summary>
+		public static bool Dragging { get; internal set; }
+
+		public static IntPtr ImageList { get; internal set; }
+		public static int Index { get; internal set; }
+		public static int HotSpotX { get; internal set; }
+		public static int HotSpotY { get; internal set; }
+
+		/// <summary>The window of ImageList_DragEnter (IntPtr.Zero: the desktop or none).</summary>
+		public static IntPtr LockWindow { get; internal set; }
+
+		/// <summary>Position of the last DragEnter/DragMove, relative to the lock window.</summary>
+		public static int X { get; internal set; }
+		public static int Y { get; internal set; }
+
+		/// <summary>The drag image is shown (DragEnter, DragShowNolock(TRUE)).</summary>
+		public static bool Shown { get; internal set; }
+
+		internal static void Reset()
+		{
+			Dragging = false;
+			ImageList = IntPtr.Zero;
+			Index = 0;
+			HotSpotX = 0;
+			HotSpotY = 0;
+			LockWindow = IntPtr.Zero;
+			X = 0;
+			Y = 0;
+			Shown = false;
+		}
+	}
+
+	public static unsafe partial class Functions
+	{
+		internal sealed class ImageListObject
+		{
+			public int nCx;
+			public int nCy;
+			public uint nFlags;
+			public int nGrow;
+			public int nCount;
+			public uint nBkColor = 0xFFFFFFFF /* CLR_NONE */;
+			/// <summary>Image index of each overlay 1..15 (-1: none).</summary>
+			public int[] aOverlays = { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
+			public nint hbmImage;
+			public nint hbmMask;
+		}
+
+		/// <summary>The image list table, in a class of its own so that it is ready whichever part of Functions runs first.</summary>
+		private static class ImageListState
+		{
+			public static readonly object oLock = new object();
+			public static readonly Dictionary<nint, ImageListObject> aLists = new Dictionary<nint, ImageListObject>();
+			public static nint nNext = 0x50000;
+		}
+
+		private static ImageListObject ImageListGet(void* himl)
+		{
+			lock (ImageListState.oLock) {
+				return ImageListState.aLists.TryGetValue((nint)himl, out ImageListObject o) ? o : null;
+			}
+		}
+
+		/// <summary>The strip bitmaps follow the number of images.</summary>
+		private static void ImageListResize(ImageListObject o)
+		{
+			if (GdiGet((void*)o.hbmImage) is GdiBitmap oImage) {
+				oImage.nWidth = o.nCx * Math.Max(o.nCount, 1);
+			}
+			if (GdiGet((void*)o.hbmMask) is GdiBitmap oMask) {
+				oMask.nWidth = o.nCx * Math.Max(o.nCount, 1);
+			}
+		}
+
+		/// <summary>ILC_COLOR4/8/16/24/32 give the depth (ILC_COLOR: 4); ILC_MASK (1) adds a mask.</summary>
+		public static void* ImageList_Create(int cx, int cy, uint flags, int cInitial, int cGrow)
+		{
+			if (cx <= 0 || cy <= 0 || cInitial < 0) {
+				return null;
+			}
+			int nBits = (int)(flags & 0xFE);
+			if (nBits == 0) {
+				nBits = 4;
+			}
+			var o = new ImageListObject { nCx = cx, nCy = cy, nFlags = flags, nGrow = cGrow };
+			o.hbmImage = (nint)GdiNewBitmap(cx, cy, nBits);
+			if ((flags & 1 /* ILC_MASK */) != 0) {
+				o.hbmMask = (nint)GdiNewBitmap(cx, cy, 1);
+			}
+			lock (ImageListState.oLock) {
+				nint h = ImageListState.nNext++;
+				ImageListState.aLists[h] = o;
+				return (void*)h;
+			}
+		}
+
+		public static bool ImageList_Destroy(void* himl)
+		{
+			ImageListObject o;
+			lock (ImageListState.oLock) {
+				if (!ImageListState.aLists.TryGetValue((nint)himl, out o)) {
+					return false;
+				}
+				ImageListState.aLists.Remove((nint)himl);
+			}
+			DeleteObject((void*)o.hbmImage);
+			DeleteObject((void*)o.hbmMask);
+			return true;
+		}
+
+		/// <summary>Adds as many images as the bitmap is wide (bitmap width / cx, at least 1); returns the first index, -1 on error.</summary>
+		public static int ImageList_Add(void* himi, void* hbmImage, void* hbmMask)
+		{
+			ImageListObject o = ImageListGet(himi);
+			var oBitmap = GdiGet(hbmImage) as GdiBitmap;
+			if (o == null || oBitmap == null || (hbmMask != null && !(GdiGet(hbmMask) is GdiBitmap))) {
+				return -1;
+			}
+			return ImageListAppend(o, Math.Max(oBitmap.nWidth / o.nCx, 1));
+		}
+
+		public static int ImageList_AddMasked(void* himo, void* hbmImage, uint crMasg)
+		{
+			return ImageList_Add(himo, hbmImage, null);
+		}
+
+		private static int ImageListAppend(ImageListObject o, int nImages)
+		{
+			int nFirst;
+			lock (ImageListState.oLock) {
+				nFirst = o.nCount;
+				o.nCount += nImages;
+			}
+			ImageListResize(o);
+			return nFirst;
+		}
+
+		public static int ImageList_AddIcon(void* himl, void* hicon)
+		{
+			return ImageList_ReplaceIcon(himl, -1, hicon);
+		}
+
+		/// <summary>i = -1 appends the icon; returns its index, -1 on error.</summary>
+		public static int ImageList_ReplaceIcon(void* himl, int i, void* hicon)
+		{
+			ImageListObject o = ImageListGet(himl);
+			if (o == null || IconGet(hicon) == null || i < -1 || i >= o.nCount) {
+				return -1;
+			}
+			return i == -1 ? ImageListAppend(o, 1) : i;
+		}
+
+		public static int ImageList_GetImageCount(void* himi)
+		{
+			ImageListObject o = ImageListGet(himi);
+			return o == null ? 0 : o.nCount;
+		}
+
+		public static bool ImageList_GetIconSize(void* himl, int* cx, int* cy)
+		{
+			ImageListObject o = ImageListGet(himl);
+			if (o == null || cx == null || cy == null) {
+				return false;
+			}
+			*cx = o.nCx;
+			*cy = o.nCy;
+			return true;
+		}
+
+		/// <summary>Returns the previous colour (CLR_NONE 0xFFFFFFFF at first).</summary>
+		public static uint ImageList_SetBkColor(void* himl, uint clrBK)
+		{
+			ImageListObject o = ImageListGet(himl);
+			if (o == null) {
+				return 0xFFFFFFFF /* CLR_NONE */;
+			}
+			uint nOld = o.nBkColor;
+			o.nBkColor = clrBK;
+			return nOld;
+		}
+
+		public static uint ImageList_GetBkColor(void* himl)
+		{
+			ImageListObject o = ImageListGet(himl);
+			return o == null ? 0xFFFFFFFF /* CLR_NONE */ : o.nBkColor;
+		}
+
+		/// <summary>Makes image iImage the overlay mask iOverlay (1..15).</summary>
+		public static bool ImageList_SetOverlayImage(void* himl, int iImage, int iOverlay)
+		{
+			ImageListObject o = ImageListGet(himl);
+			if (o == null || iOverlay < 1 || iOverlay > 15 || iImage < -1 || iImage >= o.nCount) {
+				return false;
+			}
+			o.aOverlays[iOverlay] = iImage;
+			return true;
+		}
+
+		public static bool ImageList_Draw(void* himl, int i, void* hdcDst, int X, int Y, uint fStyle)
+		{
+			return ImageList_DrawEx(himl, i, hdcDst, X, Y, 0, 0, 0xFFFFFFFF /* CLR_DEFAULT */, 0xFFFFFFFF, fStyle);
+		}
+
+		/// <summary>dx or dy 0: the image size.</summary>
+		public static bool ImageList_DrawEx(void* himl, int i, void* hdcDst, int x, int y, int dx, int dy, uint rgbBk, uint rgbFg, uint fStyle)
+		{
+			ImageListObject o = ImageListGet(himl);
+			GdiDC oDC = GdiDrawDC(hdcDst);
+			if (o == null || oDC == null || i < 0 || i >= o.nCount) {
+				return false;
+			}
+			GdiRecord(oDC, "ImageList_Draw", x, y, x + (dx != 0 ? dx : o.nCx), y + (dy != 0 ? dy : o.nCy));
+			return true;
+		}
+
+		/// <summary>The strip bitmaps and the image's rectangle in them.</summary>
+		public static bool ImageList_GetImageInfo(void* himl, int i, _winIMAGEINFO* pImageInfo)
+		{
+			ImageListObject o = ImageListGet(himl);
+			if (o == null || pImageInfo == null || i < 0 || i >= o.nCount) {
+				return false;
+			}
+			pImageInfo->hbmImage = (void*)o.hbmImage;
+			pImageInfo->hbmMask = (void*)o.hbmMask;
+			pImageInfo->Unused1 = 0;
+			pImageInfo->Unused2 = 0;
+			pImageInfo->rcImage = new _winRECT { left = i * o.nCx, top = 0, right = (i + 1) * o.nCx, bottom = o.nCy };
+			return true;
+		}
+
+		#region Drag
+
+		public static bool ImageList_BeginDrag(void* himlTrack, int iTrack, int dxHotspot, int dyHotspot)
+		{
+			ImageListObject o = ImageListGet(himlTrack);
+			if (o == null || iTrack < 0 || iTrack >= o.nCount || DragState.Dragging) {
+				return false;
+			}
+			DragState.Reset();
+			DragState.Dragging = true;
+			DragState.ImageList = (IntPtr)himlTrack;
+			DragState.Index = iTrack;
+			DragState.HotSpotX = dxHotspot;
+			DragState.HotSpotY = dyHotspot;
+			return true;
+		}
+
+		/// <summary>Locks the window (null: the desktop) and shows the drag image at (x, y).</summary>
+		public static bool ImageList_DragEnter(void* hwndLock, int x, int Y)
+		{
+			if (!DragState.Dragging || (hwndLock != null && !IsWindow(hwndLock))) {
+				return false;
+			}
+			DragState.LockWindow = (IntPtr)hwndLock;
+			DragState.X = x;
+			DragState.Y = Y;
+			DragState.Shown = true;
+			return true;
+		}
+
+		public static bool ImageList_DragMove(int x, int Y)
+		{
+			if (!DragState.Dragging) {
+				return false;
+			}
+			DragState.X = x;
+			DragState.Y = Y;
+			return true;
+		}
+
+		public static bool ImageList_DragShowNolock(bool fShow)
+		{
+			if (!DragState.Dragging) {
+				return false;
+			}
+			DragState.Shown = fShow;
+			return true;
+		}
+
+		/// <summary>Hides the drag image and unlocks the window.</summary>
+		public static bool ImageList_DragLeave(void* hwndLock)
+		{
+			if (!DragState.Dragging) {
+				return false;
+			}
+			DragState.Shown = false;
+			DragState.LockWindow = IntPtr.Zero;
+			return true;
+		}
+
+		public static void ImageList_EndDrag()
+		{
+			DragState.Reset();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,397 @@
+// Stand-in for Windows printing (gdi32 printer DCs and print jobs: CreateDC/CreateIC, StartDoc,
+// StartPage, EndPage, EndDoc, AbortDoc, SetAbortProc) and kernel32 global memory (GlobalAlloc and
+// friends, over the X# arena), as the VO SDK wraps them. Any printer name gives one plain printer:
+// 600 dpi, A4 (4960x7016 pixels) unless a DEVMODE asks for another paper or landscape, 0.25 inch
+// unprintable margins. Nothing is printed; PrinterLog counts documents and pages.
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using VO;
+using XSharp;
+using XSharp.Internal;
+
+namespace VO
+{
+	/// <summary>DOCINFO (StartDoc).</summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct _winDOCINFO
+	{
+		public int cbSize;
+		public __Psz lpszDocName;
+		public __Psz lpszOutput;
+		public __Psz lpszDatatype;
+		public uint fwType;
+	}
+}
+
+namespace VOWin32APILibrary
+{
+	/// <summary>What was printed through the printer DCs (documents, pages, aborts).</summary>
+	public static class PrinterLog
+	{
+		/// <summary>Documents started (StartDoc).</summary>
+		public static int Documents { get; internal set; }
+
+		/// <summary>Documents ended by EndDoc.</summary>
+		public static int Completed { get; internal set; }
+
+		/// <summary>Pages ended (EndPage), all documents.</summary>
+		public static int Pages { get; internal set; }
+
+		/// <summary>Pages ended in the last document started.</summary>
+		public static int LastDocumentPages { get; internal set; }
+
+		/// <summary>Documents aborted (AbortDoc, or the abort procedure answered FALSE).</summary>
+		public static int Aborted { get; internal set; }
+
+		/// <summary>Calls of the abort procedure.</summary>
+		public static int AbortProcCalls { get; internal set; }
+
+		/// <summary>lpszDocName of the last StartDoc.</summary>
+		public static string LastDocumentName { get; internal set; }
+
+		/// <summary>lpszOutput of the last StartDoc (null: the printer).</summary>
+		public static string LastOutput { get; internal set; }
+
+		/// <summary>Device name of the last printer DC created.</summary>
+		public static string LastDevice { get; internal set; }
+
+		public static void Clear()
+		{
+			Documents = 0;
+			Completed = 0;
+			Pages = 0;
+			LastDocumentPages = 0;
+			Aborted = 0;
+			AbortProcCalls = 0;
+			LastDocumentName = null;
+			LastOutput = null;
+			LastDevice = null;
+		}
+	}
+
+	public static unsafe partial class Functions
+	{
+		#region Printer DCs
+
+		/// <summary>The printer every name stands for (PrintDlg's DEVNAMES give it).</summary>
+		internal const string PrinterName = "Stand-in Printer";
+
+		/// <summary>Paper sizes known to the DEVMODE: DMPAPER id, pixels at 600 dpi, 0.1 mm.</summary>
+		private static int[,] aPrinterPapers => new int[,] {
+			{ 9 /* DMPAPER_A4 */, 4960, 7016, 2100, 2970 },
+			{ 1 /* DMPAPER_LETTER */, 5100, 6600, 2159, 2794 },
+			{ 5 /* DMPAPER_LEGAL */, 5100, 8400, 2159, 3556 },
+			{ 8 /* DMPAPER_A3 */, 7016, 9920, 2970, 4200 },
+			{ 11 /* DMPAPER_A5 */, 3496, 4960, 1480, 2100 } };
+
+		/// <summary>
+		/// lpszDriver "DISPLAY" gives a screen DC; any other driver or device name a printer DC.
+		/// lpInitData is an ANSI DEVMODE: dmOrientation (DMORIENT_LANDSCAPE 2) and dmPaperSize
+		/// (A4, Letter, Legal, A3, A5) are honoured when dmFields says so.
+		/// </summary>
+		public static void* CreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
+		{
+			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Printer);
+		}
+
+		/// <summary>As CreateDC, but an information context: it answers GetDeviceCaps and is not drawn into.</summary>
+		public static void* CreateIC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
+		{
+			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Info);
+		}
+
+		private static void* PrinterCreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData, GdiDCKind nDCKind)
+		{
+			return PrinterCreateDC(MiscPszToString(lpszDriver), MiscPszToString(lpszDevice), lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpszOutput), lpInitData, nDCKind);
+		}
+
+		internal static void* PrinterCreateDC(string cDriver, string cDevice, string cOutput, void* lpInitData, GdiDCKind nDCKind)
+		{
+			if (string.Equals(cDriver, "DISPLAY", StringComparison.OrdinalIgnoreCase)) {
+				return GdiAdd(GdiNewDC(nDCKind == GdiDCKind.Info ? GdiDCKind.Info : GdiDCKind.Screen, false));
+			}
+			if (cDriver.Length == 0 && cDevice.Length == 0) {
+				return null;
+			}
+			GdiDC oDC = GdiNewDC(nDCKind, true);
+			oDC.cDevice = cDevice.Length > 0 ? cDevice : cDriver;
+			oDC.cOutput = cOutput;
+			if (lpInitData != null) {
+				byte* pDevMode = (byte*)lpInitData;
+				uint nFields = *(uint*)(pDevMode + 40);
+				if ((nFields & 1 /* DM_ORIENTATION */) != 0) {
+					oDC.lLandscape = *(short*)(pDevMode + 44) == 2 /* DMORIENT_LANDSCAPE */;
+				}
+				if ((nFields & 2 /* DM_PAPERSIZE */) != 0) {
+					short nPaper = *(short*)(pDevMode + 46);
+					int[,] aPapers = aPrinterPapers;
+					for (int i = 0; i < aPapers.GetLength(0); i++) {
+						if (aPapers[i, 0] == nPaper) {
+							oDC.nPaperWidth = aPapers[i, 1];
+							oDC.nPaperHeight = aPapers[i, 2];
+						}
+					}
+				}
+			}
+			PrinterLog.LastDevice = oDC.cDevice;
+			return GdiAdd(oDC);
+		}
+
+		/// <summary>
+		/// 600 dpi; PHYSICALWIDTH/HEIGHT the paper (A4 4960x7016), PHYSICALOFFSETX/Y 150 (0.25 inch),
+		/// HORZRES/VERTRES the printable area (A4: 4660x6716), HORZSIZE/VERTSIZE in mm (197x284).
+		/// </summary>
+		internal static int PrinterDeviceCaps(GdiDC oDC, int nIndex)
+		{
+			int nPhysX = oDC.lLandscape ? oDC.nPaperHeight : oDC.nPaperWidth;
+			int nPhysY = oDC.lLandscape ? oDC.nPaperWidth : oDC.nPaperHeight;
+			const int nDpi = 600;
+			const int nOffset = 150;
+			switch (nIndex) {
+				case 0 /* DRIVERVERSION */: return 0x400;
+				case 2 /* TECHNOLOGY */: return 2 /* DT_RASPRINTER */;
+				case 4 /* HORZSIZE */: return (int)Math.Round((nPhysX - 2 * nOffset) * 25.4 / nDpi);
+				case 6 /* VERTSIZE */: return (int)Math.Round((nPhysY - 2 * nOffset) * 25.4 / nDpi);
+				case 8 /* HORZRES */: return nPhysX - 2 * nOffset;
+				case 10 /* VERTRES */: return nPhysY - 2 * nOffset;
+				case 12 /* BITSPIXEL */: return 24;
+				case 14 /* PLANES */: return 1;
+				case 16 /* NUMBRUSHES */: return -1;
+				case 18 /* NUMPENS */: return -1;
+				case 24 /* NUMCOLORS */: return -1;
+				case 28 /* CURVECAPS */: return 0xFF;
+				case 30 /* LINECAPS */: return 0xFE;
+				case 32 /* POLYGONALCAPS */: return 0xFF;
+				case 34 /* TEXTCAPS */: return 0x7807;
+				case 36 /* CLIPCAPS */: return 1;
+				case 38 /* RASTERCAPS */: return 0x2E9B;
+				case 40 /* ASPECTX */: return nDpi;
+				case 42 /* ASPECTY */: return nDpi;
+				case 44 /* ASPECTXY */: return 849;
+				case 88 /* LOGPIXELSX */: return nDpi;
+				case 90 /* LOGPIXELSY */: return nDpi;
+				case 108 /* COLORRES */: return 24;
+				case 110 /* PHYSICALWIDTH */: return nPhysX;
+				case 111 /* PHYSICALHEIGHT */: return nPhysY;
+				case 112 /* PHYSICALOFFSETX */: return nOffset;
+				case 113 /* PHYSICALOFFSETY */: return nOffset;
+			}
+			return 0;
+		}
+
+		#endregion
+
+		#region Print jobs
+
+		/// <summary>A printer DC (not an IC) that is not in a document starts one; returns a job id > 0, SP_ERROR (-1) otherwise.</summary>
+		public static int StartDoc(void* hdc, _winDOCINFO* lpdi)
+		{
+			GdiDC oDC = GdiGetDC(hdc);
+			if (oDC == null || oDC.nDCKind != GdiDCKind.Printer || oDC.lInDoc || lpdi == null) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.lInDoc = true;
+			oDC.lInPage = false;
+			oDC.cDocName = MiscPszToString(lpdi->lpszDocName);
+			PrinterLog.Documents++;
+			PrinterLog.LastDocumentPages = 0;
+			PrinterLog.LastDocumentName = oDC.cDocName;
+			PrinterLog.LastOutput = (IntPtr)lpdi->lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpdi->lpszOutput);
+			return PrinterLog.Documents;
+		}
+
+		public static int StartPage(void* hDC)
+		{
+			GdiDC oDC = GdiGetDC(hDC);
+			if (oDC == null || !oDC.lInDoc || oDC.lInPage) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.lInPage = true;
+			return 1;
+		}
+
+		/// <summary>
+		/// Ends the page (counted), then calls the abort procedure with (hdc, 0): a FALSE answer
+		/// aborts the document and EndPage returns SP_APPABORT (-2).
+		/// </summary>
+		public static int EndPage(void* hdc)
+		{
+			GdiDC oDC = GdiGetDC(hdc);
+			if (oDC == null || !oDC.lInPage) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.lInPage = false;
+			PrinterLog.Pages++;
+			PrinterLog.LastDocumentPages++;
+			if (oDC.pAbortProc != 0) {
+				PrinterLog.AbortProcCalls++;
+				if (((delegate* unmanaged<void*, int, int>)oDC.pAbortProc)(hdc, 0) == 0) {
+					oDC.lInDoc = false;
+					PrinterLog.Aborted++;
+					return -2 /* SP_APPABORT */;
+				}
+			}
+			return 1;
+		}
+
+		public static int EndDoc(void* hdc)
+		{
+			GdiDC oDC = GdiGetDC(hdc);
+			if (oDC == null || !oDC.lInDoc) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.lInDoc = false;
+			oDC.lInPage = false;
+			PrinterLog.Completed++;
+			return 1;
+		}
+
+		public static int AbortDoc(void* hdc)
+		{
+			GdiDC oDC = GdiGetDC(hdc);
+			if (oDC == null || !oDC.lInDoc) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.lInDoc = false;
+			oDC.lInPage = false;
+			PrinterLog.Aborted++;
+			return 1;
+		}
+
+		/// <summary>Keeps the procedure (BOOL CALLBACK AbortProc(HDC, int)); EndPage calls it.</summary>
+		public static int SetAbortProc(void* hdc, void* lpAbortProc)
+		{
+			GdiDC oDC = GdiGetDC(hdc);
+			if (oDC == null || oDC.nDCKind != GdiDCKind.Printer) {
+				return -1 /* SP_ERROR */;
+			}
+			oDC.pAbortProc = (nint)lpAbortProc;
+			return 1;
+		}
+
+		#endregion
+
+		#region Device mode and names (PrintDlg, PageSetupDlg)
+
+		/// <summary>A global handle of an ANSI DEVMODE (156 bytes) for the printer: A4, portrait, one copy, 600 dpi.</summary>
+		internal static void* PrinterNewDevMode()
+		{
+			void* hDevMode = GlobalAlloc(0x42 /* GHND */, 156);
+			byte* p = (byte*)GlobalLock(hDevMode);
+			byte[] aName = Encoding.ASCII.GetBytes(PrinterName);
+			Marshal.Copy(aName, 0, (IntPtr)p, aName.Length);
+			*(ushort*)(p + 32) = 0x0401;                  // dmSpecVersion
+			*(ushort*)(p + 36) = 156;                     // dmSize
+			*(uint*)(p + 40) = 0x1 | 0x2 | 0x100 | 0x400 | 0x2000;   // orientation, paper, copies, quality, y resolution
+			*(short*)(p + 44) = 1 /* DMORIENT_PORTRAIT */;
+			*(short*)(p + 46) = 9 /* DMPAPER_A4 */;
+			*(short*)(p + 48) = 2970;                     // dmPaperLength, 0.1 mm
+			*(short*)(p + 50) = 2100;                     // dmPaperWidth
+			*(short*)(p + 52) = 100;                      // dmScale
+			*(short*)(p + 54) = 1;                        // dmCopies
+			*(short*)(p + 58) = 600;                      // dmPrintQuality
+			*(short*)(p + 60) = 2 /* DMCOLOR_COLOR */;
+			*(short*)(p + 64) = 600;                      // dmYResolution
+			GlobalUnlock(hDevMode);
+			return hDevMode;
+		}
+
+		/// <summary>A global handle of DEVNAMES: driver "winspool", the printer's name, port "LPT1:", default.</summary>
+		internal static void* PrinterNewDevNames()
+		{
+			string[] aStrings = { "winspool", PrinterName, "LPT1:" };
+			void* hDevNames = GlobalAlloc(0x42 /* GHND */, 64);
+			byte* p = (byte*)GlobalLock(hDevNames);
+			ushort nOffset = 4;                           // in characters, after the four words
+			for (int i = 0; i < aStrings.Length; i++) {
+				((ushort*)p)[i] = nOffset;
+				byte[] a = Encoding.ASCII.GetBytes(aStrings[i]);
+				Marshal.Copy(a, 0, (IntPtr)(p + nOffset), a.Length);
+				nOffset += (ushort)(a.Length + 1);
+			}
+			((ushort*)p)[3] = 1 /* DN_DEFAULTPRN */;
+			GlobalUnlock(hDevNames);
+			return hDevNames;
+		}
+
+		#endregion
+
+		#region Global memory
+
+		// A global block is an arena block: a 16-byte header (mark, size, lock count) and the data.
+		// A moveable block's handle is the header, a fixed block's handle the data itself.
+		private const ulong GlobalMarkMoveable = 0x474D454D4D4F5645;
+		private const ulong GlobalMarkFixed = 0x474D454D46495844;
+
+		private static byte* GlobalHeader(void* hMem)
+		{
+			byte* p = (byte*)hMem;
+			if (p == null) {
+				return null;
+			}
+			if (Arena.Contains((IntPtr)p) && *(ulong*)p == ((ulong)p ^ GlobalMarkMoveable)) {
+				return p;
+			}
+			byte* q = p - 16;
+			if (Arena.Contains((IntPtr)q) && *(ulong*)q == ((ulong)q ^ GlobalMarkFixed)) {
+				return q;
+			}
+			return null;
+		}
+
+		/// <summary>GMEM_MOVEABLE (2) gives a handle to lock; otherwise the handle is the memory. Always zeroed.</summary>
+		public static void* GlobalAlloc(uint uFlags, uint dwBytes)
+		{
+			byte* p = (byte*)Arena.Alloc(dwBytes + 16);
+			if (p == null) {
+				return null;
+			}
+			bool lMoveable = (uFlags & 2 /* GMEM_MOVEABLE */) != 0;
+			*(ulong*)p = (ulong)p ^ (lMoveable ? GlobalMarkMoveable : GlobalMarkFixed);
+			*(uint*)(p + 8) = dwBytes;
+			*(int*)(p + 12) = 0;
+			return lMoveable ? p : p + 16;
+		}
+
+		public static void* GlobalLock(void* hMem)
+		{
+			byte* p = GlobalHeader(hMem);
+			if (p == null) {
+				return null;
+			}
+			(*(int*)(p + 12))++;
+			return p + 16;
+		}
+
+		/// <summary>TRUE while the block stays locked, FALSE when unlocked (or not a block).</summary>
+		public static bool GlobalUnlock(void* hMem)
+		{
+			byte* p = GlobalHeader(hMem);
+			if (p == null || *(int*)(p + 12) <= 0) {
+				return false;
+			}
+			return --(*(int*)(p + 12)) > 0;
+		}
+
+		/// <summary>null when freed, the handle when it is not a global block.</summary>
+		public static void* GlobalFree(void* hMem)
+		{
+			byte* p = GlobalHeader(hMem);
+			if (p == null) {
+				return hMem;
+			}
+			*(ulong*)p = 0;
+			Arena.Free((IntPtr)p);
+			return null;
+		}
+
+		public static uint GlobalSize(void* hMem)
+		{
+			byte* p = GlobalHeader(hMem);
+			return p == null ? 0u : *(uint*)(p + 8);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the X# runtime's XSharp.Internal.VoStructAttribute: marks a VO STRUCTURE with its
+// VO size and largest member size (informational only here).
+using System;
+
+namespace XSharp.Internal
+{
+	/// <summary>
+	/// Marks a struct that was declared as a VO STRUCTURE.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Struct)]
+	public sealed class VoStructAttribute : Attribute
+	{
+		private readonly int nSize;
+		private readonly int nLargestMemberSize;
+
+		public VoStructAttribute(int size, int largestMemberSize)
+		{
+			this.nSize = size;
+			this.nLargestMemberSize = largestMemberSize;
+		}
+	}
+}
