@@ -168,11 +168,7 @@ namespace VOWin32APILibrary
 				CommDlgFail(0xFFFF /* CDERR_DIALOGFAILURE */);
 				return null;
 			}
-			IntPtr pClass = __ArenaString("#32770");
-			IntPtr pTitle = __ArenaString(lReplace ? "Replace" : "Find");
-			void* hDlg = CreateWindowEx(0, pClass, pTitle, (uint)(WS_POPUP | WS_CAPTION | WS_SYSMENU | WS_VISIBLE), 100, 100, 350, lReplace ? 180 : 130, lpfr->hwndOwner, (void*)null, null, null);
-			Arena.Free(pClass);
-			Arena.Free(pTitle);
+			void* hDlg = __CreateDialogWindow(lReplace ? "Replace" : "Find", (uint)(WS_POPUP | WS_CAPTION | WS_SYSMENU | WS_VISIBLE), 100, 100, 350, lReplace ? 180 : 130, lpfr->hwndOwner, null);
 			if (hDlg == null) {
 				CommDlgFail(0xFFFF /* CDERR_DIALOGFAILURE */);
 				return null;
