@@ -28,6 +28,12 @@ namespace Classmate
 		protected __Array aSelected;
 		protected bool lSuspendSelect;
 
+		public cMultiSelectDataBrowser()
+		{
+			aSelected = __Array.__ArrayNew();
+			lRowSelect = true;
+		}
+
 		public override bool RowSelect
 		{
 			set
@@ -562,7 +568,7 @@ namespace Classmate
 				_SelectRecord(nRecNo);
 			}
 
-			base._FireEvent(SelectionChangedEvent, new cDataBrowserCellSelectionChangeEvent(new __Usual[] { new __Usual(this) }));
+			if (!lSuspendSelect) base._FireEvent(SelectionChangedEvent, new cDataBrowserCellSelectionChangeEvent(new __Usual[] { new __Usual(this) }));
 			return true;
 		}
 	}
