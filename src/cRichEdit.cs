@@ -26,6 +26,7 @@ namespace Classmate
         public void* pBuffer;
         public uint nCopied;
         public uint nSize;
+        public cRichEdit(params __Usual[] args) { _CreateControl("RichEdit20A", 0x00A11044u /* WS_TABSTOP|WS_BORDER|WS_VSCROLL|ES_MULTILINE|ES_AUTOVSCROLL|ES_WANTRETURN */, args); }
 
         public override cColor BackgroundColor
         {
@@ -634,7 +635,7 @@ namespace Classmate
             // only after the synchronous StreamIn has returned.
             ptrfStreamCallBack = Marshal.GetFunctionPointerForDelegate(delRTFSetValue);
             ptrThis = GCHandle.Alloc(this);
-            sEditStream.dwCookie = (uint)(int)GCHandle.ToIntPtr(ptrThis);
+            sEditStream.dwCookie = (uint)(int)hWnd;
             sEditStream.pfnCallback = (void*)ptrfStreamCallBack;
             sEditStream.dwError = 0;
             StreamIn(nFormat, &sEditStream);

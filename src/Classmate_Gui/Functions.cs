@@ -90,8 +90,21 @@ namespace Classmate_Gui
 			return 0;
 		}
 
+		/// <summary>
+		/// Stream-in callback of cRichEdit.SetText: dwCookie is the control's window; hands over the
+		/// next bytes of its pBuffer (nSize long, nCopied given so far); none left ends the stream.
+		/// </summary>
 		public static uint _RTFSetValue(uint dwCookie, byte* pbBuff, int cb, int* pcb)
 		{
+			cRichEdit oEdit = WindowObjectFromHandle((IntPtr)dwCookie) as cRichEdit;
+			if (oEdit == null)
+			{
+				return 1;
+			}
+			uint n = Math.Min((uint)cb, oEdit.nSize - oEdit.nCopied);
+			Buffer.MemoryCopy((byte*)oEdit.pBuffer + oEdit.nCopied, pbBuff, cb, n);
+			oEdit.nCopied += n;
+			*pcb = (int)n;
 			return 0;
 		}
 

@@ -323,6 +323,8 @@ namespace VOWin32APILibrary
 					return (int)Functions.__MakeLong(nLeftMargin, nRightMargin);
 				case Functions.EM_GETFIRSTVISIBLELINE:
 					return 0;
+				case 0x00C9:    // EM_LINEFROMCHAR (-1: the line of the selection)
+					return LineOf((int)wParam < 0 ? SelMin : (int)wParam);
 				case Functions.WM_COPY:
 					if (nPasswordChar == 0 && SelLength > 0)
 						__cClipboard = Text.Substring(SelMin, SelLength);
@@ -367,6 +369,14 @@ namespace VOWin32APILibrary
 		}
 
 		protected int SelMin => Math.Min(nSelStart, nSelEnd);
+		/// <summary>The zero-based line of character n: the line breaks (\n) before it.</summary>
+		protected int LineOf(int n)
+		{
+			int nLine = 0;
+			for (int i = 0; i < Math.Min(n, Text.Length); i++)
+				if (Text[i] == '\n') nLine++;
+			return nLine;
+		}
 		protected int SelLength => Math.Abs(nSelEnd - nSelStart);
 
 		/// <summary>EM_SETSEL: -1 as start removes the selection; -1 as end means the end of the text.</summary>
@@ -946,6 +956,7 @@ namespace VOWin32APILibrary
 			__RegisterSystemClass("ScrollBar", __dScrollBarProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
 			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
 			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
+			__RegisterRichEditClasses();
 		}
 
 		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>
