@@ -133,6 +133,15 @@ namespace Classmate.Tests
 		}
 
 		[Fact]
+		public void RichEditStreamsTextLongerThanOneCallbackCall()
+		{
+			cRichEdit oRich = new cRichEdit(U(new EditWindow()), 705, U(new cPoint(0, 40)), U(new cDimension(300, 200)));
+			string cText = new string('x', 9000) + "\r\nend \u00e9";
+			oRich.TextValue = cText;
+			Assert.Equal(cText, oRich.TextValue);
+		}
+
+		[Fact]
 		public void DateTimePickerHoldsDateTimeFormatRangeAndCalendarLook()
 		{
 			EditWindow oWin = new EditWindow();
