@@ -631,8 +631,8 @@ namespace Classmate
             nCopied = 0;
             nSize = SLen(cText);
 
-            // The GCHandle lets the static callback find this instance from dwCookie; it is freed
-            // only after the synchronous StreamIn has returned.
+            // The window handle in dwCookie lets the static callback find this instance (a GCHandle
+            // does not fit the 32-bit cookie); the GCHandle is freed after StreamIn has returned.
             ptrfStreamCallBack = Marshal.GetFunctionPointerForDelegate(delRTFSetValue);
             ptrThis = GCHandle.Alloc(this);
             sEditStream.dwCookie = (uint)(int)hWnd;
