@@ -206,6 +206,7 @@ namespace VOWin32APILibrary
 		public const int WM_SETICON = 0x0080;
 		public const int WM_NCCREATE = 0x0081;
 		public const int WM_NCDESTROY = 0x0082;
+		public const int WM_NCPAINT = 0x0085;
 		public const int WM_NCACTIVATE = 0x0086;
 		public const int WM_GETDLGCODE = 0x0087;
 		public const int WM_KEYFIRST = 0x0100;

@@ -49,6 +49,9 @@ namespace VOWin32APILibrary
 		/// <summary>Text of the last text call (DrawText, TextOut, ExtTextOut).</summary>
 		public static string LastText { get; private set; }
 
+		/// <summary>The colours of the pens created since the last Clear.</summary>
+		public static readonly List<uint> PenColors = new List<uint>();
+
 		/// <summary>Number of calls of that name into any DC since the last Clear.</summary>
 		public static int Count(string cName)
 		{
@@ -74,6 +77,7 @@ namespace VOWin32APILibrary
 		{
 			lock (aCounts) {
 				aCounts.Clear();
+				PenColors.Clear();
 				LastCall = null;
 				LastRect = default;
 				LastText = null;
@@ -388,6 +392,7 @@ namespace VOWin32APILibrary
 			if (fnPenStyle < 0 || fnPenStyle > 6 /* PS_INSIDEFRAME */) {
 				return null;
 			}
+			GdiLog.PenColors.Add(clrref);
 			return GdiAdd(new GdiPen { nKind = GdiKind.Pen, nStyle = fnPenStyle, nWidth = nWidth, nColor = clrref });
 		}
 

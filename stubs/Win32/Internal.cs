@@ -70,6 +70,7 @@ namespace VOWin32APILibrary
 		public bool lInvalid;
 		public bool lPaintDue;
 		public bool lErase;
+		public bool lNcPaint;
 		public _winRECT rcUpdate;
 		public object oControl;     // state of a built-in control
 		public bool lDestroyed;

@@ -1349,6 +1349,7 @@ namespace VOWin32APILibrary
 			w.lInvalid = true;
 			w.lPaintDue = true;
 			w.lErase |= lErase;
+			w.lNcPaint = true;
 			foreach (__Wnd c in w.aChildren)
 				__Invalidate(c, lErase);
 		}
@@ -1459,6 +1460,12 @@ namespace VOWin32APILibrary
 			w.lInvalid = false;
 			w.lPaintDue = false;
 			w.lErase = false;
+			// The frame of a window shown, sized or invalidated whole is painted first.
+			if (w.lNcPaint)
+			{
+				w.lNcPaint = false;
+				SendMessage(hWnd, WM_NCPAINT, 1, 0);
+			}
 			int nErased = lErase ? SendMessage(hWnd, WM_ERASEBKGND, (uint)(long)hDC, 0) : 1;
 			lpPaint->hdc = hDC;
 			lpPaint->fErase = nErased == 0 ? 1 : 0;
@@ -1699,6 +1706,9 @@ namespace VOWin32APILibrary
 				lChanged |= s.nArrows != wArrows;
 				s.nArrows = wArrows;
 			}
+			// A scroll bar control with both arrows enabled or disabled is enabled or disabled itself.
+			if (wSBflags == SB_CTL && (wArrows == ESB_ENABLE_BOTH || wArrows == ESB_DISABLE_BOTH))
+				EnableWindow(hWnd, wArrows == ESB_ENABLE_BOTH);
 			return lChanged;
 		}
 
