@@ -16,10 +16,21 @@ namespace Classmate
 		public bool Stretch = false;
 		public bool RetainAspect = false;
 
+		/// <summary>
+		/// Creates the control as cCustomControl does; it paints its image into its client area.
+		/// </summary>
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension" })]
+		public unsafe cPictureControl(params __Usual[] args) : base(args)
+		{
+			VO._winRECT r;
+			VOWin32APILibrary.Functions.GetClientRect((void*)hWnd, &r);
+			sRect = r;
+		}
+
 		public virtual cImage Image
 		{
 			get { return oImage; }
-			set { }
+			set { oImage = value; }
 		}
 
 		public override bool Destroy()
@@ -37,8 +48,7 @@ namespace Classmate
 			VO._winPAINTSTRUCT ps;
 
 			VOWin32APILibrary.Functions.BeginPaint((void*)(IntPtr)hWnd, &ps);
-			// Assumes oImage is set. The Image setter ignores its value, so oImage must be
-			// assigned by a subclass.
+			// Assumes oImage is set (the Image setter keeps the image it is given).
 			oImage.Draw(ps.hdc, 2, 2, sRect.right - 4, sRect.bottom - 4, 0, 0, Stretch, RetainAspect);
 			VOWin32APILibrary.Functions.EndPaint((void*)(IntPtr)hWnd, &ps);
 			return 0;

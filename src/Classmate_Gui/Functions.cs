@@ -41,7 +41,7 @@ namespace Classmate_Gui
 		/// Module handles of the CAPaint image DLL and of the resource DLL icons are extracted from.
 		/// </summary>
 		public static void* hCAPaint;
-		public static void* hCMGUIDLL;
+		public static void* hCMGUIDLL = (void*)Marshal.GetHINSTANCE(typeof(Functions).Module);
 
 		// The hook procedures of the common dialogs and dialogs; kept referenced by these fields.
 		public static readonly _CommonColorDlgProcDelegate delCommonColorDlg = new _CommonColorDlgProcDelegate(_CommonColorDlgProc);
@@ -136,9 +136,20 @@ namespace Classmate_Gui
 			return hResult >= 0;
 		}
 
+		/// <summary>
+		/// The icon of a COM class (its registered DefaultIcon "file,index"), owned by the cIcon; null
+		/// when it has none, as always without a Windows registry.
+		/// </summary>
 		public static cIcon GetIconOfClassID(cGUID* sGUID)
 		{
-			return null;
+			if (!OperatingSystem.IsWindows())
+				return null;
+			string cValue = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("CLSID\\" + (*(Guid*)sGUID).ToString("B") + "\\DefaultIcon")?.GetValue("") as string;
+			if (cValue == null)
+				return null;
+			int nComma = cValue.LastIndexOf(',');
+			cIcon oIcon = new cIcon();
+			return oIcon.ExtractIcon((nComma < 0 ? cValue : cValue.Substring(0, nComma)).Trim('"'), nComma < 0 ? 0 : int.Parse(cValue.Substring(nComma + 1))) ? oIcon : null;
 		}
 
 		#endregion
@@ -309,11 +320,23 @@ namespace Classmate_Gui
 		}
 
 		/// <summary>
-		/// The colour table of a DIB: right after its header (biSize bytes).
+		/// A logical palette of the DIB's colour table (right after its header), null when it has none.
 		/// </summary>
 		public static void* DIBPalette(_WINBITMAPINFO* pBMI)
 		{
-			return (byte*)pBMI + pBMI->bmiHeader.biSize;
+			int nColors = DIBColors(&pBMI->bmiHeader);
+			if (nColors == 0)
+				return null;
+			byte* pQuad = (byte*)pBMI + pBMI->bmiHeader.biSize;
+			_winLOGPALETTE* pPal = (_winLOGPALETTE*)XSharp.RT.Functions.MemAlloc((uint)(4 + nColors * 4));
+			pPal->palVersion = 0x300;
+			pPal->palNumEntries = (ushort)nColors;
+			// RGBQUAD is blue, green, red; PALETTEENTRY red, green, blue, flags.
+			for (byte* p = (byte*)&pPal->palPalEntry; nColors-- > 0; p += 4, pQuad += 4)
+				*(uint*)p = (uint)(pQuad[2] | pQuad[1] << 8 | pQuad[0] << 16);
+			void* hPalette = Win32.CreatePalette(pPal);
+			XSharp.RT.Functions.MemFree((IntPtr)pPal);
+			return hPalette;
 		}
 
 		#region Dialog templates

@@ -1,5 +1,5 @@
 // Stand-in for the Windows user32 icon and cursor objects and the mouse pointer (LoadCursor,
-// SetCursor, ShowCursor, GetCursorPos/SetCursorPos, ClipCursor, DestroyCursor, DestroyIcon), as
+// SetCursor, ShowCursor, GetCursorPos/SetCursorPos, ClipCursor, DestroyIcon), as
 // the VO SDK wraps them. Icons and cursors are handles 0x40000+ that keep their size, colour
 // depth and hot spot; the stock IDC_*/IDI_* ones are shared handles (0x40000 + id - 32512 for
 // cursors, 0x40100 + id - 32512 for icons). The pointer is a position on the 1024x768 screen.
@@ -108,11 +108,6 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		public static bool DestroyCursor(void* hCursor)
-		{
-			return DestroyIcon(hCursor);
-		}
-
 		#endregion
 
 		#region The pointer
@@ -152,11 +147,6 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		public static void* GetCursor()
-		{
-			return (void*)IconState.hCurrent;
-		}
-
 		/// <summary>The display counter (starts at 0; the pointer shows while it is >= 0).</summary>
 		public static int ShowCursor(bool bShow)
 		{
@@ -194,16 +184,6 @@ namespace VOWin32APILibrary
 			sCursorClip = *lpRect;
 			lCursorClipped = true;
 			return SetCursorPos(nCursorX, nCursorY);
-		}
-
-		/// <summary>The ClipCursor rectangle, or the screen when the pointer is not confined.</summary>
-		public static bool GetClipCursor(_winRECT* lpRect)
-		{
-			if (lpRect == null) {
-				return false;
-			}
-			*lpRect = CursorLimits();
-			return true;
 		}
 
 		private static _winRECT CursorLimits()

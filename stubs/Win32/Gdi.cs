@@ -28,6 +28,15 @@ namespace VO
 		public uint lbColor;
 		public nint lbHatch;
 	}
+
+	/// <summary>LOGPALETTE: palNumEntries PALETTEENTRY values (red, green, blue, flags) from palPalEntry on.</summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct _winLOGPALETTE
+	{
+		public ushort palVersion;
+		public ushort palNumEntries;
+		public uint palPalEntry;
+	}
 }
 
 namespace VOWin32APILibrary
@@ -520,6 +529,11 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = 256 });
+		}
+
+		public static void* CreatePalette(_winLOGPALETTE* lplgpl)
+		{
+			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = lplgpl->palNumEntries });
 		}
 
 		public static void* CreateCompatibleDC(void* hDc)

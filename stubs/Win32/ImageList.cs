@@ -148,19 +148,11 @@ namespace VOWin32APILibrary
 			return nFirst;
 		}
 
+		/// <summary>Appends the icon; returns its index, -1 on error.</summary>
 		public static int ImageList_AddIcon(void* himl, void* hicon)
 		{
-			return ImageList_ReplaceIcon(himl, -1, hicon);
-		}
-
-		/// <summary>i = -1 appends the icon; returns its index, -1 on error.</summary>
-		public static int ImageList_ReplaceIcon(void* himl, int i, void* hicon)
-		{
 			ImageListObject o = ImageListGet(himl);
-			if (o == null || IconGet(hicon) == null || i < -1 || i >= o.nCount) {
-				return -1;
-			}
-			return i == -1 ? ImageListAppend(o, 1) : i;
+			return o == null || IconGet(hicon) == null ? -1 : ImageListAppend(o, 1);
 		}
 
 		public static int ImageList_GetImageCount(void* himi)
@@ -209,20 +201,14 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		public static bool ImageList_Draw(void* himl, int i, void* hdcDst, int X, int Y, uint fStyle)
-		{
-			return ImageList_DrawEx(himl, i, hdcDst, X, Y, 0, 0, 0xFFFFFFFF /* CLR_DEFAULT */, 0xFFFFFFFF, fStyle);
-		}
-
-		/// <summary>dx or dy 0: the image size.</summary>
-		public static bool ImageList_DrawEx(void* himl, int i, void* hdcDst, int x, int y, int dx, int dy, uint rgbBk, uint rgbFg, uint fStyle)
+		public static bool ImageList_Draw(void* himl, int i, void* hdcDst, int x, int y, uint fStyle)
 		{
 			ImageListObject o = ImageListGet(himl);
 			GdiDC oDC = GdiDrawDC(hdcDst);
 			if (o == null || oDC == null || i < 0 || i >= o.nCount) {
 				return false;
 			}
-			GdiRecord(oDC, "ImageList_Draw", x, y, x + (dx != 0 ? dx : o.nCx), y + (dy != 0 ? dy : o.nCy));
+			GdiRecord(oDC, "ImageList_Draw", x, y, x + o.nCx, y + o.nCy);
 			return true;
 		}
 

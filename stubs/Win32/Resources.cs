@@ -1,6 +1,6 @@
 // Stand-in for the Windows resource and module functions of kernel32, user32 and shell32
-// (FindResource, LoadResource, LockResource, SizeofResource, FreeResource, LoadString, LoadImage,
-// LoadBitmap, LoadIcon, ExtractIcon, LoadLibrary, FreeLibrary, GetProcAddress, GetModuleHandle) as
+// (FindResource, LoadResource, LockResource, SizeofResource, LoadString, LoadImage, LoadIcon,
+// ExtractIcon, LoadLibrary, GetProcAddress) as
 // the VO SDK wraps them. The resources are the Win32 resources (.rsrc section) compiled into the
 // loaded assemblies, read from their files with System.Reflection.PortableExecutable. Each loaded
 // assembly with resources is a module (handle 0x30000+n); an instance handle of null, -1 (what
@@ -31,8 +31,6 @@ namespace VOWin32APILibrary
 			public List<ResEntry> aEntries = new List<ResEntry>();
 			public Dictionary<string, ResEntry> aIndex = new Dictionary<string, ResEntry>();
 			public bool lCAPaint;
-			/// <summary>LoadLibrary count of the CAPaint library.</summary>
-			public int nLoads;
 		}
 
 		/// <summary>One resource; keys are "#id" or the upper-case name.</summary>
@@ -280,12 +278,6 @@ namespace VOWin32APILibrary
 			return oEntry == null ? 0u : (uint)oEntry.aData.Length;
 		}
 
-		/// <summary>Obsolete in Win32: does nothing and returns FALSE.</summary>
-		public static bool FreeResource(void* hResData)
-		{
-			return false;
-		}
-
 		#endregion
 
 		#region Strings
@@ -393,11 +385,6 @@ namespace VOWin32APILibrary
 		public static void* LoadImage(int hinst, IntPtr lpszName, uint uType, int cxDesired, int cydesired, uint fuLoad)
 		{
 			return LoadImage((void*)(nint)hinst, lpszName, uType, cxDesired, cydesired, fuLoad);
-		}
-
-		public static void* LoadBitmap(void* hInstance, IntPtr lpBitmapName)
-		{
-			return LoadImage(hInstance, lpBitmapName, 0 /* IMAGE_BITMAP */, 0, 0, 0);
 		}
 
 		/// <summary>hInstance null: the stock icons IDI_APPLICATION .. IDI_SHIELD; else an icon resource at 32x32.</summary>
@@ -629,26 +616,10 @@ namespace VOWin32APILibrary
 						oCAPaint = new ResModule { cName = ResCAPaintName, lCAPaint = true, hModule = ResState.nNextModule++ };
 						ResState.aModules.Add(oCAPaint);
 					}
-					oCAPaint.nLoads++;
 					return (void*)oCAPaint.hModule;
 				}
 				ResModule oModule = ResState.aModules.Find(o => !o.lCAPaint && string.Equals(o.cName, cName, StringComparison.OrdinalIgnoreCase));
 				return oModule == null ? null : (void*)oModule.hModule;
-			}
-		}
-
-		/// <summary>Unloads the CAPaint library at its last FreeLibrary; assemblies stay loaded.</summary>
-		public static bool FreeLibrary(void* hModule)
-		{
-			lock (ResState.oLock) {
-				ResModule oModule = ResState.aModules.Find(o => o.hModule == (nint)hModule);
-				if (oModule == null || (oModule.lCAPaint && oModule.nLoads == 0)) {
-					return false;
-				}
-				if (oModule.lCAPaint) {
-					oModule.nLoads--;
-				}
-				return true;
 			}
 		}
 
@@ -657,27 +628,11 @@ namespace VOWin32APILibrary
 		{
 			lock (ResState.oLock) {
 				ResModule oModule = ResState.aModules.Find(o => o.hModule == (nint)hModule);
-				if (oModule == null || !oModule.lCAPaint || oModule.nLoads == 0 || __IsAtom(lpProcName)) {
+				if (oModule == null || !oModule.lCAPaint || __IsAtom(lpProcName)) {
 					return null;
 				}
 			}
 			return CAPaint.Export(MiscPszToString(lpProcName));
-		}
-
-		/// <summary>null: the entry assembly's module (else the first module); a name: that module if loaded.</summary>
-		public static void* GetModuleHandle(IntPtr lpModuleName)
-		{
-			ResRefresh();
-			lock (ResState.oLock) {
-				if (lpModuleName == IntPtr.Zero) {
-					string cEntry = Assembly.GetEntryAssembly()?.GetName().Name;
-					ResModule oEntry = ResState.aModules.Find(o => !o.lCAPaint && o.cName == cEntry) ?? ResState.aModules.Find(o => !o.lCAPaint);
-					return oEntry == null ? null : (void*)oEntry.hModule;
-				}
-				string cName = ResLibraryName(lpModuleName);
-				ResModule oModule = ResState.aModules.Find(o => string.Equals(o.cName, cName, StringComparison.OrdinalIgnoreCase) && (!o.lCAPaint || o.nLoads > 0));
-				return oModule == null ? null : (void*)oModule.hModule;
-			}
 		}
 
 		#endregion
