@@ -28,6 +28,15 @@ namespace VO
 		public uint lbColor;
 		public nint lbHatch;
 	}
+
+	/// <summary>LOGPALETTE: palNumEntries PALETTEENTRY values (red, green, blue, flags) from palPalEntry on.</summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct _winLOGPALETTE
+	{
+		public ushort palVersion;
+		public ushort palNumEntries;
+		public uint palPalEntry;
+	}
 }
 
 namespace VOWin32APILibrary
@@ -525,6 +534,11 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = 256 });
+		}
+
+		public static void* CreatePalette(_winLOGPALETTE* lplgpl)
+		{
+			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = lplgpl->palNumEntries });
 		}
 
 		public static void* CreateCompatibleDC(void* hDc)
