@@ -26,6 +26,13 @@ namespace Classmate
     {
         protected unsafe _winPAGESETUPDLG* sPS;
 
+        public unsafe cPageSetupDialog(cWindow oOwner = null) : base(oOwner)
+        {
+            sPS = (_winPAGESETUPDLG*)MemAlloc((uint)sizeof(_winPAGESETUPDLG));
+            (*sPS).lStructSize = (UInt32)sizeof(_winPAGESETUPDLG);
+            (*sPS).hwndOwner = ParenthWnd;
+        }
+
         //** Properties **//
         public virtual unsafe UInt32 Flags
         {
@@ -207,6 +214,17 @@ namespace Classmate
         /// supplied from outside is left alone.
         /// </summary>
         protected bool lAllocPD;
+
+        public unsafe cPrintDialog(cWindow oOwner = null) : base(oOwner)
+        {
+            sPD = (_WINPRINTDLG*)MemAlloc((uint)sizeof(_WINPRINTDLG));
+            (*sPD).lStructSize = (UInt32)sizeof(_WINPRINTDLG);
+            (*sPD).hwndOwner = ParenthWnd;
+            (*sPD).nCopies = 1;
+            (*sPD).nMinPage = 1;
+            (*sPD).nMaxPage = 0xFFFF;
+            lAllocPD = true;
+        }
 
         //** Properties **//
         public virtual unsafe UInt16 Copies
@@ -393,6 +411,10 @@ namespace Classmate
     /// </summary>
     public class cPrintSetupDialog : cPrintDialog
     {
+        public cPrintSetupDialog(cWindow oOwner = null) : base(oOwner)
+        {
+        }
+
         //** Methods **//
         public override unsafe bool Show(Int32 nShowState)
         {
@@ -428,6 +450,11 @@ namespace Classmate
     /// </summary>
     public class cReplaceDialog : cFindDialog
     {
+        public cReplaceDialog(cWindow oOwner = null, String cFindText = "", String cReplaceText = "") : base(oOwner, cFindText)
+        {
+            ReplaceText = cReplaceText;
+        }
+
         //** Properties **//
         public virtual unsafe String ReplaceText
         {
@@ -476,6 +503,10 @@ namespace Classmate
     /// </summary>
     public class cSaveFileDialog : cOpenFileDialog
     {
+        public cSaveFileDialog(cWindow oOwner = null, String cFileName = "") : base(oOwner, cFileName)
+        {
+        }
+
         //** Methods **//
         public override unsafe bool Show(Int32 nShowState)
         {

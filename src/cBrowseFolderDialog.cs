@@ -22,6 +22,18 @@ namespace Classmate
         protected string cDirectory;
 
         /// <summary>
+        /// cTitle: the Instructions.
+        /// </summary>
+        public unsafe cBrowseFolderDialog(cWindow oOwner = null, string cTitle = "") : base(oOwner)
+        {
+            sBI = (_winBROWSEINFO*)RT.MemAlloc((uint)sizeof(_winBROWSEINFO));
+            sBI->hwndOwner = ParenthWnd;
+            sBI->ulFlags = 5u; // BIF_RETURNONLYFSDIRS | BIF_STATUSTEXT
+            cDirectory = "";
+            Instructions = cTitle;
+        }
+
+        /// <summary>
         /// While the dialog is open, setting the directory also moves the selection; before that it
         /// is only stored, and BFFM_INITIALIZED applies it.
         /// </summary>

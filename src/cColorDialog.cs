@@ -19,6 +19,25 @@ namespace Classmate
         protected unsafe _winCHOOSECOLOR* sCC;
         protected unsafe _winCUSTOMCOLORS* sCustColors;
 
+        /// <summary>
+        /// The custom colours start white.
+        /// </summary>
+        public unsafe cColorDialog(cWindow oOwner = null, cColor oColor = null) : base(oOwner)
+        {
+            sCC = (_winCHOOSECOLOR*)RT.MemAlloc((uint)sizeof(_winCHOOSECOLOR));
+            sCC->lStructSize = (uint)sizeof(_winCHOOSECOLOR);
+            sCC->hwndOwner = ParenthWnd;
+            sCustColors = (_winCUSTOMCOLORS*)RT.MemAlloc((uint)sizeof(_winCUSTOMCOLORS));
+            for (int i = 0; i < 16; i++)
+            {
+                ((uint*)sCustColors)[i] = 0xFFFFFFu;
+            }
+            if (oColor != null)
+            {
+                Color = oColor;
+            }
+        }
+
         public virtual unsafe cColor Color
         {
             get

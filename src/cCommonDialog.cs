@@ -16,6 +16,12 @@ namespace Classmate
         /// </summary>
         protected uint nError = 0;
 
+        public unsafe cCommonDialog(cWindow oOwner = null)
+        {
+            oParent = oOwner;
+            sSelf = (SelfPtr*)XSharp.RT.Functions.MemAlloc((uint)sizeof(SelfPtr));
+        }
+
         public virtual uint Error
         {
             get

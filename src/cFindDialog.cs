@@ -18,6 +18,26 @@ namespace Classmate
         protected unsafe _winFINDREPLACE* sFR;
         protected uint nMsgID;
 
+        /// <summary>
+        /// The owner receives MessageID; the text buffers hold 256 bytes.
+        /// </summary>
+        public unsafe cFindDialog(cWindow oOwner = null, string cFindText = "") : base(oOwner)
+        {
+            __Psz pName = RT.StringAlloc("commdlg_FindReplace");
+
+            sFR = (_winFINDREPLACE*)RT.MemAlloc((uint)sizeof(_winFINDREPLACE));
+            sFR->lStructSize = (uint)sizeof(_winFINDREPLACE);
+            sFR->hwndOwner = ParenthWnd;
+            sFR->Flags = 1u; // FR_DOWN
+            sFR->lpstrFindWhat = new __Psz(RT.MemAlloc(256u));
+            sFR->wFindWhatLen = 256;
+            sFR->lpstrReplaceWith = new __Psz(RT.MemAlloc(256u));
+            sFR->wReplaceWithLen = 256;
+            FindText = cFindText;
+            nMsgID = Win32.RegisterWindowMessage((IntPtr)pName);
+            RT.MemFree((IntPtr)pName);
+        }
+
         public virtual unsafe string FindText
         {
             get

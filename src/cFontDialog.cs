@@ -21,6 +21,15 @@ namespace Classmate
         protected unsafe _winCHOOSEFONT* sCF;
         protected cFont oFont;
 
+        public unsafe cFontDialog(cWindow oOwner = null, cFont oFont = null) : base(oOwner)
+        {
+            sCF = (_winCHOOSEFONT*)RT.MemAlloc((uint)sizeof(_winCHOOSEFONT));
+            sCF->lStructSize = (uint)sizeof(_winCHOOSEFONT);
+            sCF->hwndOwner = ParenthWnd;
+            sCF->Flags = 1u; // CF_SCREENFONTS
+            this.oFont = oFont;
+        }
+
         public virtual unsafe cColor Color
         {
             get

@@ -26,6 +26,20 @@ namespace Classmate
         // validation callback for the selected file
         protected __Usual bValid;
 
+        /// <summary>
+        /// The name buffer has room for a multi-select answer.
+        /// </summary>
+        public unsafe cOpenFileDialog(cWindow oOwner = null, string cFileName = "") : base(oOwner)
+        {
+            sOFN = (_WINOPENFILENAME*)RT.MemAlloc((uint)sizeof(_WINOPENFILENAME));
+            sOFN->lStructSize = (uint)sizeof(_WINOPENFILENAME);
+            sOFN->hwndOwner = ParenthWnd;
+            sOFN->lpstrFile = new __Psz(RT.MemAlloc(8192u));
+            sOFN->nMaxFile = 8192u;
+            sOFN->Flags = OFN_EXPLORER;
+            File = cFileName;
+        }
+
         public override unsafe string Caption
         {
             set

@@ -26,6 +26,10 @@ namespace Classmate_Gui
 		private const uint SWP_NOZORDER = 0x0004;
 		private const uint SWP_NOACTIVATE = 0x0010;
 		private const int E_NOTIMPL = unchecked((int)0x80004001);
+		private const uint WM_DESTROY = 0x0002;
+		private const uint WM_INITDIALOG = 0x0110;
+		private const uint BFFM_INITIALIZED = 1;
+		private const uint FR_DIALOGTERM = 0x0040;
 
 		/// <summary>
 		/// The window property (an atom value) that holds the GCHandle of a window's object.
@@ -55,34 +59,68 @@ namespace Classmate_Gui
 
 		#region Hook procedures (completed by the dialog tasks)
 
+		private static cWindow _CommonDlgObject(int nSelf)
+		{
+			return (cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(nSelf))->pSelf).Target;
+		}
+
+		/// <summary>
+		/// Every common dialog hook: WM_INITDIALOG links the object (nSelf: the structure's
+		/// lCustData, sSelf) to the window; each message goes to its Dispatch.
+		/// </summary>
+		private static int _CommonDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam, int nSelf)
+		{
+			cWindow oDialog;
+
+			if (uMsg == WM_INITDIALOG)
+			{
+				(oDialog = _CommonDlgObject(nSelf))._LinkWindow(hWnd);
+			}
+			else if ((oDialog = WindowObjectFromHandle((IntPtr)hWnd)) == null)
+			{
+				return 0;
+			}
+			return oDialog.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
+		}
+
 		public static int _CommonColorDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_winCHOOSECOLOR*)Win32.__Ptr(lParam))->lCustData : 0);
 		}
 
 		public static int _CommonFileDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_WINOPENFILENAME*)Win32.__Ptr(lParam))->lCustData : 0);
 		}
 
+		/// <summary>
+		/// Destroyed with FR_DIALOGTERM set, the dialog ends (EndDialog).
+		/// </summary>
 		public static int _CommonFindTextDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			cFindDialog oFind = WindowObjectFromHandle((IntPtr)hWnd) as cFindDialog;
+			int nResult = _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_winFINDREPLACE*)Win32.__Ptr(lParam))->lCustData : 0);
+
+			if (uMsg == WM_DESTROY && oFind != null && (oFind.Flags & FR_DIALOGTERM) != 0)
+			{
+				oFind.EndDialog(0);
+			}
+			return nResult;
 		}
 
 		public static int _CommonFontDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_winCHOOSEFONT*)Win32.__Ptr(lParam))->lCustData : 0);
 		}
 
 		public static int _CommonPageSetupDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_winPAGESETUPDLG*)Win32.__Ptr(lParam))->lCustData : 0);
 		}
 
 		public static int _CommonPrintDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? ((_WINPRINTDLG*)Win32.__Ptr(lParam))->lCustData : 0);
 		}
 
 		public static int _DialogProc(void* hWnd, uint uMsg, uint wParam, int lParam)
@@ -95,9 +133,18 @@ namespace Classmate_Gui
 			return 0;
 		}
 
+		/// <summary>
+		/// pData is sSelf; BFFM_INITIALIZED links the object to the window.
+		/// </summary>
 		public static int _CommonBrowseFolderDlgProc(void* hWnd, uint uMsg, int lParam, int pData)
 		{
-			return 0;
+			cWindow oDialog = _CommonDlgObject(pData);
+
+			if (uMsg == BFFM_INITIALIZED)
+			{
+				oDialog._LinkWindow(hWnd);
+			}
+			return oDialog.Dispatch(new cEvent(hWnd, uMsg, 0u, lParam));
 		}
 
 		#endregion
@@ -106,21 +153,17 @@ namespace Classmate_Gui
 
 		public static void* SHBrowseForFolder(_winBROWSEINFO* lpbi)
 		{
-			return null;
+			return Win32.SHBrowseForFolder(lpbi);
 		}
 
 		public static int SHGetMalloc(void* ppMalloc)
 		{
-			if (ppMalloc != null)
-			{
-				*(void**)ppMalloc = null;
-			}
-			return E_NOTIMPL;
+			return Win32.SHGetMalloc(ppMalloc);
 		}
 
 		public static bool SHGetPathFromIDList(void* pidl, __Psz pszPath)
 		{
-			return false;
+			return Win32.SHGetPathFromIDList(pidl, (IntPtr)pszPath);
 		}
 
 		public static int OleSetMenuDescriptor(void* holemenu, void* hwndFrame, void* hwndActiveObject, void* lpFrame, void* lpActiveObj)
