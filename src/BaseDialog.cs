@@ -134,6 +134,48 @@ namespace Classmate
 		// if .t. in _ModalExec
 		protected Boolean lModalExec;
 
+		private static readonly unsafe _cDialogProcDelegate delDialogWindowProc = new _cDialogProcDelegate(_DialogWindowProc);
+
+		/// <summary>
+		/// (oOwner, xResourceID, lModal): creates the dialog of the template xResourceID (cResourceID,
+		/// number or name) hidden, owned by oOwner, with the template's caption and controls, and
+		/// sends it WM_INITDIALOG; lModal makes Show run it modally. Without arguments nothing is
+		/// created: a subclass sets its fields first, then calls _CreateDialog.
+		/// </summary>
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xResourceID", "lModal" })]
+		public cDialog(params __Usual[] args)
+		{
+			if (args.Length > 0)
+			{
+				_CreateDialog(__Usual.ToObject(args[0]) as cWindow, args.Length > 1 ? args[1] : __Usual._NIL, args.Length > 2 && (Boolean)args[2]);
+			}
+		}
+
+		protected unsafe Boolean _CreateDialog(cWindow oOwner, __Usual xResourceID, Boolean lModal)
+		{
+			oParent = oOwner;
+			oResourceID = __Usual.ToObject(xResourceID) as cResourceID ?? new cResourceID(xResourceID);
+			nModal = lModal ? 1 : 0;
+			// WS_POPUP | WS_CAPTION | WS_SYSMENU | DS_MODALFRAME
+			if (!_CreateWindow("cDialog", CS_DBLCLKS, (void*)Marshal.GetFunctionPointerForDelegate(delDialogWindowProc), 0, DialogTemplateCaption(oResourceID), 0x80C80080u, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, ParenthWnd, null))
+			{
+				return false;
+			}
+			SendMessage(WM_INITDIALOG, 0, 0);
+			return true;
+		}
+
+		/// <summary>
+		/// The procedure of cDialog windows: the shared one; a message the dialog leaves unhandled
+		/// (0, as cBaseDialog._Default answers) gets the default processing, as from the dialog
+		/// manager.
+		/// </summary>
+		private static unsafe Int32 _DialogWindowProc(void* hWnd, UInt32 uMsg, UInt32 wParam, Int32 lParam)
+		{
+			Int32 nResult = _WindowProc(hWnd, uMsg, wParam, lParam);
+			return nResult != 0 ? nResult : DefWindowProc(hWnd, uMsg, wParam, lParam);
+		}
+
 
 		//** Properties **//
 		public virtual Boolean IsModal
@@ -357,6 +399,20 @@ namespace Classmate
 	/// </summary>
 	public class cModalDialog : cBaseDialog
 	{
+		/// <summary>
+		/// (oOwner, xResourceID): the dialog of the template xResourceID (cResourceID, number or
+		/// name) owned by oOwner; Show runs it. The dialog procedure finds this object through sSelf.
+		/// </summary>
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xResourceID" })]
+		public unsafe cModalDialog(params __Usual[] args)
+		{
+			oParent = args.Length > 0 ? __Usual.ToObject(args[0]) as cWindow : null;
+			oResourceID = args.Length > 1 ? __Usual.ToObject(args[1]) as cResourceID ?? new cResourceID(args[1]) : null;
+			gch = GCHandle.Alloc(this);
+			sSelf = (SelfPtr*)MemAlloc((UInt32)sizeof(SelfPtr));
+			sSelf->pSelf = GCHandle.ToIntPtr(gch);
+		}
+
 		//** Methods **//
 		public override unsafe Boolean EndWindow()
 		{

@@ -26,6 +26,7 @@ namespace Classmate_Gui
 		private const uint SWP_NOZORDER = 0x0004;
 		private const uint SWP_NOACTIVATE = 0x0010;
 		private const int E_NOTIMPL = unchecked((int)0x80004001);
+		private const uint WM_INITDIALOG = 0x0110;
 
 		/// <summary>
 		/// The window property (an atom value) that holds the GCHandle of a window's object.
@@ -85,9 +86,19 @@ namespace Classmate_Gui
 			return 0;
 		}
 
+		/// <summary>
+		/// The dialog procedure of cModalDialog (DialogBoxParam): WM_INITDIALOG links the object
+		/// whose GCHandle the init parameter (a SelfPtr) holds; then every message goes to its
+		/// Dispatch (0: not handled, the dialog manager's default runs).
+		/// </summary>
 		public static int _DialogProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			return 0;
+			cWindow oWindow = WindowObjectFromHandle((IntPtr)hWnd);
+			if (oWindow == null && uMsg == WM_INITDIALOG)
+			{
+				(oWindow = (cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(lParam))->pSelf).Target)._LinkWindow(hWnd);
+			}
+			return oWindow == null ? 0 : oWindow.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
 		}
 
 		public static uint _RTFSetValue(uint dwCookie, byte* pbBuff, int cb, int* pcb)
@@ -123,10 +134,12 @@ namespace Classmate_Gui
 			return false;
 		}
 
-		public static int OleSetMenuDescriptor(void* holemenu, void* hwndFrame, void* hwndActiveObject, void* lpFrame, void* lpActiveObj)
-		{
-			return E_NOTIMPL;
-		}
+		/// <summary>
+		/// OLE's own (ole32): installs (holemenu not null) or removes the dispatching of the shared
+		/// menu's commands to the in-place object.
+		/// </summary>
+		[DllImport("ole32.dll")]
+		public static extern int OleSetMenuDescriptor(void* holemenu, void* hwndFrame, void* hwndActiveObject, void* lpFrame, void* lpActiveObj);
 
 		/// <summary>
 		/// True for a success HRESULT (not negative).
@@ -481,6 +494,23 @@ namespace Classmate_Gui
 				sRect->bottom = nBottom;
 			}
 			return nCreated > 0;
+		}
+
+		/// <summary>
+		/// The caption of the dialog template oResourceID ("" when it has none or is missing).
+		/// </summary>
+		public static string DialogTemplateCaption(cResourceID oResourceID)
+		{
+			void* hResInfo = Win32.FindResource(oResourceID.HInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
+			if (hResInfo == null)
+			{
+				return "";
+			}
+			byte* p = (byte*)Win32.LockResource(Win32.LoadResource(oResourceID.HInstance, hResInfo));
+			p += *(uint*)p == 0xFFFF0001 ? sizeof(_winDLGTEMPLATEEXFIXED) : sizeof(_winDLGTEMPLATEFIXED);
+			_ReadSzOrOrd(ref p, out _);          // menu
+			_ReadSzOrOrd(ref p, out _);          // window class
+			return _ReadSzOrOrd(ref p, out _) ?? "";
 		}
 
 		/// <summary>
