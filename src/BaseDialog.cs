@@ -474,6 +474,17 @@ namespace Classmate
 		// if .t., window is scrolled automatically when control got focus
 		public Boolean ScrollOnControlFocus;
 
+		/// <summary>
+		/// (oShell, xResourceID): the MDI child of oShell laid out from the dialog template
+		/// xResourceID (cResourceID, number or name), captioned as the template.
+		/// </summary>
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xResourceID" })]
+		public cDesignedMDIChild(params __Usual[] args)
+		{
+			oResourceID = __Usual.ToObject(args[1]) as cResourceID ?? new cResourceID(args[1]);
+			_CreateMDIChild(__Usual.ToObject(args[0]) as cMDIShell, DialogTemplateCaption(oResourceID));
+		}
+
 		//** Methods **//
 		public virtual unsafe void _ScrollWindow(Int32 nX, Int32 nY)
 		{

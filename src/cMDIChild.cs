@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
 
@@ -36,6 +38,61 @@ namespace Classmate
 		protected cToolbar oLocalToolbar;
 		protected unsafe void* hLastFocusedControl;
 		protected cIOleInPlaceUIWindow oIOleInPlaceUIWindow;
+
+		private static readonly unsafe _cMDIChildProcDelegate delMDIChildProc = new _cMDIChildProcDelegate(_MDIChildProc);
+
+		/// <summary>
+		/// (oShell): creates the child, visible and active, in the MDI client of oShell (its owner).
+		/// Without arguments nothing is created: a subclass sets its fields first, then calls
+		/// _CreateMDIChild.
+		/// </summary>
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner" })]
+		public cMDIChild(params XSharp.__Usual[] args)
+		{
+			if (args.Length > 0)
+			{
+				_CreateMDIChild(XSharp.__Usual.ToObject(args[0]) as cMDIShell, "");
+			}
+		}
+
+		protected unsafe bool _CreateMDIChild(cMDIShell oShell, string cCaption)
+		{
+			List<IntPtr> aPsz = new List<IntPtr>();
+			VO._winMDICREATESTRUCT sMCS;
+			SelfPtr sSelfPtr;
+
+			oParent = oShell;
+			_RegisterWindowClass("cMDIChild", 11u, (void*)Marshal.GetFunctionPointerForDelegate(delMDIChildProc));
+			if (!gch.IsAllocated)
+			{
+				gch = GCHandle.Alloc(this);
+				lOwnGCHandle = true;
+			}
+			sSelfPtr.pSelf = GCHandle.ToIntPtr(gch);
+			sMCS.szClass = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz("cMDIChild", aPsz));
+			sMCS.szTitle = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz));
+			sMCS.hOwner = (void*)Marshal.GetHINSTANCE(typeof(cWindow).Module);
+			sMCS.x = sMCS.y = sMCS.cx = sMCS.cy = Win32.CW_USEDEFAULT;
+			sMCS.style = 0x10CF0000u;		// WS_VISIBLE | WS_OVERLAPPEDWINDOW
+			sMCS.lParam = (int)&sSelfPtr;
+			Win32.SendMessage(oShell.Handle(MDICLIENT), 0x0220u, 0u, (int)&sMCS);		// WM_MDICREATE
+			XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
+			return hWnd != IntPtr.Zero;
+		}
+
+		/// <summary>
+		/// The procedure of MDI children: WM_NCCREATE links the object whose GCHandle the
+		/// MDICREATESTRUCT's lParam (a SelfPtr) holds; then as the shared procedure.
+		/// </summary>
+		private static unsafe int _MDIChildProc(void* hWnd, uint uMsg, uint wParam, int lParam)
+		{
+			if (uMsg == 0x0081u && GuiFunctions.WindowObjectFromHandle((IntPtr)hWnd) == null)		// WM_NCCREATE
+			{
+				VO._winMDICREATESTRUCT* sMCS = (VO._winMDICREATESTRUCT*)((VO._winCREATESTRUCT*)Win32.__Ptr(lParam))->lpCreateParams;
+				((cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(sMCS->lParam))->pSelf).Target)._LinkWindow(hWnd);
+			}
+			return _WindowProc(hWnd, uMsg, wParam, lParam);
+		}
 
 		public override cToolbar ActiveToolbar
 		{

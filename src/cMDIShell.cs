@@ -31,6 +31,15 @@ namespace Classmate
 
 		protected unsafe void* hWndClient;
 
+		/// <summary>
+		/// Creates the frame window, hidden until Show, with its MDI client (OnCreate).
+		/// </summary>
+		public unsafe cMDIShell()
+		{
+			// WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN
+			_CreateWindow("cMDIShell", 0u, null, 0x02CF0000u, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, null, null);
+		}
+
 		public override cToolbar ActiveToolbar
 		{
 			get
