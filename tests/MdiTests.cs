@@ -68,7 +68,9 @@ namespace Classmate.Tests
 			Assert.Equal("Doc item", oShell.StatusBar.Caption);
 			oShell.SendMessage(WM_COMMAND, 231, 0);
 			SendMessage(o1.ToolBar.Handle(), WM_LBUTTONUP, 0, 5);
-			Assert.Equal(2, o1.nDone);
+			o1.Accelerator = new cAccelerator(new cResourceID(240));
+			Assert.True(Key(oShell, 0x44));     // Ctrl+D
+			Assert.Equal(3, o1.nDone);
 
 			Assert.True(Key(oShell, 0x75));     // Ctrl+F6
 			Assert.Same(o2, oShell.GetActiveMDIChild());

@@ -934,6 +934,7 @@ namespace VOWin32APILibrary
 			if (__lSystemClasses)
 				return;
 			__lSystemClasses = true;
+			__RegisterBarAndMdiClasses();
 			__dButtonProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ButtonControl());
 			__dStaticProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __StaticControl());
 			__dEditProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __EditControl());
@@ -946,7 +947,6 @@ namespace VOWin32APILibrary
 			__RegisterSystemClass("ScrollBar", __dScrollBarProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
 			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
 			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
-			__RegisterBarAndMdiClasses();
 		}
 
 		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>
