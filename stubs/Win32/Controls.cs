@@ -944,6 +944,7 @@ namespace VOWin32APILibrary
 			if (__lSystemClasses)
 				return;
 			__lSystemClasses = true;
+			__RegisterBarAndMdiClasses();
 			__dButtonProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ButtonControl());
 			__dStaticProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __StaticControl());
 			__dEditProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __EditControl());
