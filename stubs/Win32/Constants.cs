@@ -172,7 +172,6 @@ namespace VOWin32APILibrary
 		public static readonly void* RT_BITMAP = (void*)2;
 
 		// ---- window manager, messages, controls (the stand-in's own use) ----
-		public const int WM_NULL = 0x0000;
 		public const int WM_CREATE = 0x0001;
 		public const int WM_DESTROY = 0x0002;
 		public const int WM_MOVE = 0x0003;
@@ -181,7 +180,6 @@ namespace VOWin32APILibrary
 		public const int WM_SETFOCUS = 0x0007;
 		public const int WM_KILLFOCUS = 0x0008;
 		public const int WM_ENABLE = 0x000A;
-		public const int WM_SETREDRAW = 0x000B;
 		public const int WM_SETTEXT = 0x000C;
 		public const int WM_GETTEXT = 0x000D;
 		public const int WM_GETTEXTLENGTH = 0x000E;
@@ -190,16 +188,8 @@ namespace VOWin32APILibrary
 		public const int WM_QUIT = 0x0012;
 		public const int WM_ERASEBKGND = 0x0014;
 		public const int WM_SHOWWINDOW = 0x0018;
-		public const int WM_ACTIVATEAPP = 0x001C;
-		public const int WM_CANCELMODE = 0x001F;
 		public const int WM_SETCURSOR = 0x0020;
-		public const int WM_GETMINMAXINFO = 0x0024;
-		public const int WM_NEXTDLGCTL = 0x0028;
-		public const int WM_DRAWITEM = 0x002B;
 		public const int WM_SETFONT = 0x0030;
-		public const int WM_GETFONT = 0x0031;
-		public const int WM_WINDOWPOSCHANGING = 0x0046;
-		public const int WM_WINDOWPOSCHANGED = 0x0047;
 		public const int WM_NOTIFY = 0x004E;
 		public const int WM_CONTEXTMENU = 0x007B;
 		public const int WM_GETICON = 0x007F;
@@ -209,13 +199,11 @@ namespace VOWin32APILibrary
 		public const int WM_NCPAINT = 0x0085;
 		public const int WM_NCACTIVATE = 0x0086;
 		public const int WM_GETDLGCODE = 0x0087;
-		public const int WM_KEYFIRST = 0x0100;
 		public const int WM_KEYUP = 0x0101;
 		public const int WM_CHAR = 0x0102;
 		public const int WM_SYSKEYDOWN = 0x0104;
 		public const int WM_SYSKEYUP = 0x0105;
 		public const int WM_SYSCHAR = 0x0106;
-		public const int WM_KEYLAST = 0x0108;
 		public const int WM_TIMER = 0x0113;
 		public const int WM_HSCROLL = 0x0114;
 		public const int WM_VSCROLL = 0x0115;
@@ -223,7 +211,6 @@ namespace VOWin32APILibrary
 		public const int WM_CTLCOLORBTN = 0x0135;
 		public const int WM_CTLCOLORSCROLLBAR = 0x0137;
 		public const int WM_CTLCOLORSTATIC = 0x0138;
-		public const int WM_MOUSEFIRST = 0x0200;
 		public const int WM_MOUSEMOVE = 0x0200;
 		public const int WM_LBUTTONDOWN = 0x0201;
 		public const int WM_LBUTTONUP = 0x0202;
@@ -234,12 +221,10 @@ namespace VOWin32APILibrary
 		public const int WM_MBUTTONDOWN = 0x0207;
 		public const int WM_MBUTTONUP = 0x0208;
 		public const int WM_MOUSEWHEEL = 0x020A;
-		public const int WM_MOUSELAST = 0x020A;
 		public const int WM_CAPTURECHANGED = 0x0215;
 		public const int WM_UNDO = 0x0304;
 		public const int WM_USER = 0x0400;
 
-		public const uint WS_OVERLAPPED = 0x00000000;
 		public const uint WS_POPUP = 0x80000000;
 		public const int WS_MINIMIZE = 0x20000000;
 		public const int WS_DISABLED = 0x08000000;
@@ -254,18 +239,11 @@ namespace VOWin32APILibrary
 		public const int WS_SYSMENU = 0x00080000;
 		public const int WS_THICKFRAME = 0x00040000;
 		public const int WS_GROUP = 0x00020000;
-		public const int WS_MINIMIZEBOX = 0x00020000;
-		public const int WS_MAXIMIZEBOX = 0x00010000;
 		public const int WS_OVERLAPPEDWINDOW = 0x00CF0000;
 		public const int WS_EX_DLGMODALFRAME = 0x00000001;
-		public const int WS_EX_NOPARENTNOTIFY = 0x00000004;
 		public const int WS_EX_TOPMOST = 0x00000008;
 		public const int WS_EX_MDICHILD = 0x00000040;
-		public const int WS_EX_TOOLWINDOW = 0x00000080;
-		public const int WS_EX_WINDOWEDGE = 0x00000100;
 		public const int WS_EX_CLIENTEDGE = 0x00000200;
-		public const int WS_EX_CONTROLPARENT = 0x00010000;
-		public const int WS_EX_STATICEDGE = 0x00020000;
 
 		public const int CS_VREDRAW = 0x0001;
 		public const int CS_HREDRAW = 0x0002;
@@ -279,9 +257,6 @@ namespace VOWin32APILibrary
 		public const int GWL_EXSTYLE = -20;
 		public const int GWL_USERDATA = -21;
 		public const int DWL_MSGRESULT = 0;
-		public const int DWL_DLGPROC = 4;
-		public const int DWL_USER = 8;
-		public const int DLGWINDOWEXTRA = 30;
 
 		public const int GW_HWNDFIRST = 0;
 		public const int GW_HWNDLAST = 1;
@@ -305,25 +280,16 @@ namespace VOWin32APILibrary
 		public const int SWP_NOZORDER = 0x0004;
 		public const int SWP_NOREDRAW = 0x0008;
 		public const int SWP_NOACTIVATE = 0x0010;
-		public const int SWP_FRAMECHANGED = 0x0020;
 		public const int SWP_SHOWWINDOW = 0x0040;
 		public const int SWP_HIDEWINDOW = 0x0080;
-		public const int SWP_NOCOPYBITS = 0x0100;
-		public const int SWP_NOOWNERZORDER = 0x0200;
 		public static readonly void* HWND_TOP = (void*)0;
 		public static readonly void* HWND_BOTTOM = (void*)1;
-		public static readonly void* HWND_TOPMOST = (void*)-1;
-		public static readonly void* HWND_NOTOPMOST = (void*)-2;
 
 		public const int SIZE_MINIMIZED = 1;
 		public const int WA_INACTIVE = 0;
 		public const int WA_ACTIVE = 1;
-		public const int WA_CLICKACTIVE = 2;
 		public const int MA_ACTIVATE = 1;
-		public const int MA_ACTIVATEANDEAT = 2;
 
-		public const int SC_SIZE = 0xF000;
-		public const int SC_MOVE = 0xF010;
 		public const int SC_MINIMIZE = 0xF020;
 		public const int SC_MAXIMIZE = 0xF030;
 		public const int SC_RESTORE = 0xF120;
@@ -365,21 +331,12 @@ namespace VOWin32APILibrary
 		public const int SB_VERT = 1;
 		public const int SB_CTL = 2;
 		public const int SB_BOTH = 3;
-		public const int SB_LINELEFT = 0;
-		public const int SB_LINERIGHT = 1;
-		public const int SB_PAGELEFT = 2;
-		public const int SB_PAGERIGHT = 3;
 		public const int SB_THUMBPOSITION = 4;
 		public const int SB_TOP = 6;
-		public const int SB_LEFT = 6;
 		public const int SB_BOTTOM = 7;
-		public const int SB_RIGHT = 7;
 		public const int SB_ENDSCROLL = 8;
 		public const int SIF_DISABLENOSCROLL = 8;
 		public const int SIF_TRACKPOS = 0x10;
-		public const int SIF_ALL = 0x17;
-		public const int ESB_DISABLE_LTUP = 1;
-		public const int ESB_DISABLE_RTDN = 2;
 		public const int SBS_HORZ = 0;
 		public const int SBS_VERT = 1;
 		public const int SBM_SETPOS = 0x00E0;
@@ -403,11 +360,9 @@ namespace VOWin32APILibrary
 		public const int BS_AUTO3STATE = 6;
 		public const int BS_GROUPBOX = 7;
 		public const int BS_AUTORADIOBUTTON = 9;
-		public const int BS_OWNERDRAW = 11;
 		public const int BS_TYPEMASK = 15;
 		public const int BS_ICON = 0x40;
 		public const int BS_BITMAP = 0x80;
-		public const int BS_NOTIFY = 0x4000;
 		public const int BN_CLICKED = 0;
 		public const int BN_DOUBLECLICKED = 5;
 		public const int BN_SETFOCUS = 6;
@@ -424,7 +379,6 @@ namespace VOWin32APILibrary
 		public const int ES_LOWERCASE = 0x0010;
 		public const int ES_PASSWORD = 0x0020;
 		public const int ES_NUMBER = 0x2000;
-		public const int EN_UPDATE = 0x0400;
 		public const int EN_MAXTEXT = 0x0501;
 
 		public const int DLGC_WANTARROWS = 0x0001;
@@ -437,7 +391,6 @@ namespace VOWin32APILibrary
 		public const int DLGC_WANTCHARS = 0x0080;
 		public const int DLGC_STATIC = 0x0100;
 		public const int DLGC_BUTTON = 0x2000;
-		public const int DM_SETDEFID = 1025;
 
 		public const int TBM_GETTIC = 1027;
 		public const int TBM_SETTIC = 1028;
@@ -450,7 +403,6 @@ namespace VOWin32APILibrary
 		public const int TBS_AUTOTICKS = 0x0001;
 		public const int TBS_VERT = 0x0002;
 		public const int TBS_NOTICKS = 0x0010;
-		public const int TBS_ENABLESELRANGE = 0x0020;
 		public const int TB_LINEUP = 0;
 		public const int TB_LINEDOWN = 1;
 		public const int TB_PAGEUP = 2;
@@ -472,9 +424,6 @@ namespace VOWin32APILibrary
 		public const int PBM_SETBARCOLOR = 0x0409;
 		public const int PBM_SETBKCOLOR = 0x2001;
 
-		public const int VK_LBUTTON = 0x01;
-		public const int VK_RBUTTON = 0x02;
-		public const int VK_MBUTTON = 0x04;
 		public const int VK_BACK = 0x08;
 		public const int VK_RETURN = 0x0D;
 		public const int VK_SHIFT = 0x10;
@@ -490,14 +439,8 @@ namespace VOWin32APILibrary
 		public const int VK_RIGHT = 0x27;
 		public const int VK_DOWN = 0x28;
 		public const int VK_DELETE = 0x2E;
-		public const int VK_F1 = 0x70;
-		public const int VK_NUMLOCK = 0x90;
-		public const int VK_SCROLL = 0x91;
 		public const int MK_LBUTTON = 0x0001;
 		public const int MK_RBUTTON = 0x0002;
-		public const int MK_SHIFT = 0x0004;
-		public const int MK_CONTROL = 0x0008;
-		public const int MK_MBUTTON = 0x0010;
 
 		public const int IDOK = 1;
 		public const int IDCANCEL = 2;
@@ -506,36 +449,23 @@ namespace VOWin32APILibrary
 		public const int IDIGNORE = 5;
 		public const int IDYES = 6;
 		public const int IDNO = 7;
-		public const int MB_OK = 0x0000;
 		public const int MB_OKCANCEL = 0x0001;
 		public const int MB_ABORTRETRYIGNORE = 0x0002;
 		public const int MB_YESNOCANCEL = 0x0003;
 		public const int MB_YESNO = 0x0004;
 		public const int MB_RETRYCANCEL = 0x0005;
-		public const int MB_ICONHAND = 0x0010;
-		public const int MB_ICONQUESTION = 0x0020;
-		public const int MB_ICONEXCLAMATION = 0x0030;
-		public const int MB_ICONASTERISK = 0x0040;
-		public const int MB_DEFBUTTON1 = 0x0000;
 		public const int MB_DEFBUTTON2 = 0x0100;
-		public const int MB_DEFBUTTON3 = 0x0200;
 		public const int MB_TYPEMASK = 0x000F;
 		public const int MB_DEFMASK = 0x0F00;
 
-		public const int PM_NOREMOVE = 0x0000;
 		public const int PM_REMOVE = 0x0001;
-		public const int PM_NOYIELD = 0x0002;
 
 		public const int RDW_INVALIDATE = 0x0001;
-		public const int RDW_INTERNALPAINT = 0x0002;
 		public const int RDW_ERASE = 0x0004;
 		public const int RDW_VALIDATE = 0x0008;
-		public const int RDW_NOERASE = 0x0020;
-		public const int RDW_NOCHILDREN = 0x0040;
 		public const int RDW_ALLCHILDREN = 0x0080;
 		public const int RDW_UPDATENOW = 0x0100;
 		public const int RDW_ERASENOW = 0x0200;
-		public const int RDW_FRAME = 0x0400;
 	}
 }
 

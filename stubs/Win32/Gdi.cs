@@ -75,12 +75,6 @@ namespace VOWin32APILibrary
 			return Functions.GdiCountCalls(hDC, cName);
 		}
 
-		/// <summary>Name of the last drawing call into one DC, null when none.</summary>
-		public static string LastCallOf(void* hDC)
-		{
-			return Functions.GdiLastCallOf(hDC);
-		}
-
 		/// <summary>Forgets the global counts and the last call (the DCs keep their own).</summary>
 		public static void Clear()
 		{
@@ -557,20 +551,6 @@ namespace VOWin32APILibrary
 			return GdiAdd(oDC);
 		}
 
-		/// <summary>A bitmap of the DC's colour format (a memory DC: that of its selected bitmap).</summary>
-		public static void* CreateCompatibleBitmap(void* hdc, int nWidth, int nHeight)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || nWidth < 0 || nHeight < 0) {
-				return null;
-			}
-			int nBits = GdiDeviceCaps(oDC, 12 /* BITSPIXEL */);
-			if (oDC.nDCKind == GdiDCKind.Memory && GdiGet((void*)oDC.hBitmap) is GdiBitmap oSel) {
-				nBits = oSel.nBitsPixel;
-			}
-			return GdiAdd(new GdiBitmap { nKind = GdiKind.Bitmap, nWidth = nWidth, nHeight = nHeight, nPlanes = 1, nBitsPixel = nBits });
-		}
-
 		public static void* CreateBitmap(int nWidth, int nHeight, uint cPlanes, uint cBitsPerPel, void* lpvBits)
 		{
 			if (nWidth < 0 || nHeight < 0) {
@@ -814,18 +794,6 @@ namespace VOWin32APILibrary
 			nHeight = sTM.tmHeight;
 		}
 
-		public static bool GetTextExtentPoint32(void* hdc, IntPtr lpString, int c, _winSIZE* psizl)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || psizl == null || c < 0) {
-				return false;
-			}
-			GdiTextSize(oDC, MiscPszToString(lpString, c), out int nWidth, out int nHeight);
-			psizl->cx = nWidth;
-			psizl->cy = nHeight;
-			return true;
-		}
-
 		#endregion
 
 		#region Device contexts
@@ -940,17 +908,6 @@ namespace VOWin32APILibrary
 			return nOld;
 		}
 
-		public static int SetBkMode(void* hdc, int iBkMode)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || iBkMode < 1 || iBkMode > 2) {
-				return 0;
-			}
-			int nOld = oDC.nBkMode;
-			oDC.nBkMode = iBkMode;
-			return nOld;
-		}
-
 		public static int SetStretchBltMode(void* hdc, int iStretchMode)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
@@ -959,28 +916,6 @@ namespace VOWin32APILibrary
 			}
 			int nOld = oDC.nStretchMode;
 			oDC.nStretchMode = iStretchMode;
-			return nOld;
-		}
-
-		public static int SetMapMode(void* hdc, int fnMapMode)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || fnMapMode < 1 || fnMapMode > 8) {
-				return 0;
-			}
-			int nOld = oDC.nMapMode;
-			oDC.nMapMode = fnMapMode;
-			return nOld;
-		}
-
-		public static int SetROP2(void* hdc, int fnDrawMode)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || fnDrawMode < 1 || fnDrawMode > 16) {
-				return 0;
-			}
-			int nOld = oDC.nROP2;
-			oDC.nROP2 = fnDrawMode;
 			return nOld;
 		}
 
@@ -1274,12 +1209,6 @@ namespace VOWin32APILibrary
 			return nIndex >= 0 && nIndex < GdiState.aSysColors.Length ? GdiState.aSysColors[nIndex] : 0u;
 		}
 
-		/// <summary>A system-owned solid brush of that colour (DeleteObject refuses it).</summary>
-		public static void* GetSysColorBrush(int nIndex)
-		{
-			return nIndex >= 0 && nIndex < GdiState.aSysColors.Length ? (void*)(nint)(GdiSysColorBrushBase + nIndex) : null;
-		}
-
 		public static byte GetRValue(uint rgb)
 		{
 			return (byte)(rgb & 0xFF);
@@ -1310,49 +1239,6 @@ namespace VOWin32APILibrary
 			lprc->right = xRight;
 			lprc->bottom = yBottom;
 			return true;
-		}
-
-		public static bool InflateRect(_winRECT* lprc, int dx, int dy)
-		{
-			if (lprc == null) {
-				return false;
-			}
-			lprc->left -= dx;
-			lprc->top -= dy;
-			lprc->right += dx;
-			lprc->bottom += dy;
-			return true;
-		}
-
-		public static bool OffsetRect(_winRECT* lprc, int dx, int dy)
-		{
-			if (lprc == null) {
-				return false;
-			}
-			lprc->left += dx;
-			lprc->top += dy;
-			lprc->right += dx;
-			lprc->bottom += dy;
-			return true;
-		}
-
-		public static bool PtInRect(_winRECT* lprc, _winPOINT pt)
-		{
-			return lprc != null && pt.x >= lprc->left && pt.x < lprc->right && pt.y >= lprc->top && pt.y < lprc->bottom;
-		}
-
-		/// <summary>An empty intersection gives an empty rectangle (all zero) and FALSE.</summary>
-		public static bool IntersectRect(_winRECT* lprcDst, _winRECT* lprcSrc1, _winRECT* lprcSrc2)
-		{
-			if (lprcDst == null || lprcSrc1 == null || lprcSrc2 == null) {
-				return false;
-			}
-			if (GdiIntersect(*lprcSrc1, *lprcSrc2, out _winRECT r)) {
-				*lprcDst = r;
-				return true;
-			}
-			*lprcDst = default;
-			return false;
 		}
 
 		#endregion

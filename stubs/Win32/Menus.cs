@@ -34,8 +34,6 @@ namespace VOWin32APILibrary
 			return (void*)__nNextMenu;
 		}
 
-		public static void* CreatePopupMenu() => CreateMenu();
-
 		public static bool AppendMenu(void* hMenu, uint uFlags, uint uIDNewItem, IntPtr lpNewItem)
 		{
 			if (!__aMenus.TryGetValue((long)hMenu, out List<__MenuItem> aItems))
@@ -60,8 +58,6 @@ namespace VOWin32APILibrary
 		}
 
 		public static bool IsMenu(void* hMenu) => __aMenus.ContainsKey((long)hMenu);
-
-		public static int GetMenuItemCount(void* hMenu) => __aMenus.TryGetValue((long)hMenu, out List<__MenuItem> a) ? a.Count : -1;
 
 		public static bool SetMenu(void* hWnd, void* hMenu)
 		{
@@ -102,8 +98,6 @@ namespace VOWin32APILibrary
 			__aAccelerators[++__nNextAccel] = aTable;
 			return (void*)__nNextAccel;
 		}
-
-		public static bool DestroyAcceleratorTable(void* hAccel) => __aAccelerators.Remove((long)hAccel);
 
 		/// <summary>A key that matches an entry of the table sends WM_COMMAND (high word 1) to hWnd.</summary>
 		public static int TranslateAccelerator(void* hWnd, void* hAccTable, _winMSG* lpMsg)

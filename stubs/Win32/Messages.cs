@@ -42,11 +42,6 @@ namespace VOWin32APILibrary
 			return SendMessage(hWnd, Msg, (uint)(long)wParam, lParam);
 		}
 
-		public static bool InSendMessage()
-		{
-			return false;
-		}
-
 		// ================= posting =================
 
 		public static bool PostMessage(void* hWnd, uint Msg, uint wParam, int lParam)
@@ -54,12 +49,6 @@ namespace VOWin32APILibrary
 			if (hWnd != null && __W(hWnd) == null)
 				return false;
 			__aQueue.Add(new __QueuedMsg { hWnd = hWnd, nMsg = Msg, wParam = wParam, lParam = lParam, nTime = (uint)__nClock });
-			return true;
-		}
-
-		public static bool PostThreadMessage(uint idThread, uint Msg, uint wParam, int lParam)
-		{
-			__aQueue.Add(new __QueuedMsg { hWnd = null, nMsg = Msg, wParam = wParam, lParam = lParam, nTime = (uint)__nClock });
 			return true;
 		}
 
@@ -82,18 +71,6 @@ namespace VOWin32APILibrary
 		public static bool PeekMessage(_winMSG* lpMsg, void* hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg)
 		{
 			return __TakeMessage(lpMsg, hWnd, wMsgFilterMin, wMsgFilterMax, (wRemoveMsg & PM_REMOVE) != 0, false);
-		}
-
-		/// <summary>Returns at once; the virtual clock moves to the next timer when nothing else waits.</summary>
-		public static bool WaitMessage()
-		{
-			if (__aQueue.Count == 0 && !__lQuit && __FindPaint(null, 0, 0) == null)
-			{
-				__Timer t = __NextTimer(null, 0, 0, true);
-				if (t != null && t.nDue > __nClock)
-					__nClock = t.nDue;
-			}
-			return true;
 		}
 
 		private static bool __InFilter(uint nMsg, uint nMin, uint nMax)

@@ -386,12 +386,6 @@ namespace VOWin32APILibrary
 			return null;
 		}
 
-		public static uint GlobalSize(void* hMem)
-		{
-			byte* p = GlobalHeader(hMem);
-			return p == null ? 0u : *(uint*)(p + 8);
-		}
-
 		#endregion
 	}
 }

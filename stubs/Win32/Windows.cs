@@ -56,24 +56,6 @@ namespace VOWin32APILibrary
 			return c.nAtom;
 		}
 
-		public static ushort RegisterClass(_winWNDCLASS* lpWndClass)
-		{
-			if (lpWndClass == null)
-				return 0;
-			__WndClass c = new __WndClass();
-			c.cName = __ReadString((IntPtr)lpWndClass->lpszClassName);
-			c.nStyle = lpWndClass->style;
-			c.pWndProc = lpWndClass->lpfnWndProc;
-			c.nClsExtra = lpWndClass->cbClsExtra;
-			c.nWndExtra = lpWndClass->cbWndExtra;
-			c.hInstance = lpWndClass->hInstance;
-			c.hIcon = lpWndClass->hIcon;
-			c.hCursor = lpWndClass->hCursor;
-			c.hbrBackground = lpWndClass->hbrBackground;
-			c.pMenuName = (IntPtr)lpWndClass->lpszMenuName;
-			return __RegisterClass(c);
-		}
-
 		public static ushort RegisterClassEx(_winWNDCLASSEX* lpWndClass)
 		{
 			if (lpWndClass == null)
@@ -91,53 +73,6 @@ namespace VOWin32APILibrary
 			c.hbrBackground = lpWndClass->hbrBackground;
 			c.pMenuName = (IntPtr)lpWndClass->lpszMenuName;
 			return __RegisterClass(c);
-		}
-
-		public static bool UnregisterClass(IntPtr lpClassName, void* hInstance)
-		{
-			__WndClass c = __FindClass(lpClassName);
-			if (c == null)
-				return false;
-			foreach (__Wnd w in __aWindows.Values)
-				if (w.oClass == c && !w.lDestroyed)
-					return false;
-			__aClasses.Remove(c);
-			return true;
-		}
-
-		public static bool GetClassInfo(void* hInstance, IntPtr lpClassName, _winWNDCLASS* lpWndClass)
-		{
-			__WndClass c = __FindClass(lpClassName);
-			if (c == null || lpWndClass == null)
-				return false;
-			lpWndClass->style = c.nStyle;
-			lpWndClass->lpfnWndProc = c.pWndProc;
-			lpWndClass->cbClsExtra = c.nClsExtra;
-			lpWndClass->cbWndExtra = c.nWndExtra;
-			lpWndClass->hInstance = c.hInstance;
-			lpWndClass->hIcon = c.hIcon;
-			lpWndClass->hCursor = c.hCursor;
-			lpWndClass->hbrBackground = c.hbrBackground;
-			lpWndClass->lpszMenuName = new XSharp.__Psz(c.pMenuName);
-			return true;
-		}
-
-		public static bool GetClassInfoEx(void* hInstance, IntPtr lpszClass, _winWNDCLASSEX* lpWndClass)
-		{
-			__WndClass c = __FindClass(lpszClass);
-			if (c == null || lpWndClass == null)
-				return false;
-			lpWndClass->style = c.nStyle;
-			lpWndClass->lpfnWndProc = c.pWndProc;
-			lpWndClass->cbClsExtra = c.nClsExtra;
-			lpWndClass->cbWndExtra = c.nWndExtra;
-			lpWndClass->hInstance = c.hInstance;
-			lpWndClass->hIcon = c.hIcon;
-			lpWndClass->hIconSm = c.hIconSm;
-			lpWndClass->hCursor = c.hCursor;
-			lpWndClass->hbrBackground = c.hbrBackground;
-			lpWndClass->lpszMenuName = new XSharp.__Psz(c.pMenuName);
-			return true;
 		}
 
 		public static int GetClassName(void* hWnd, IntPtr lpClassName, int nMaxCount)
@@ -369,11 +304,6 @@ namespace VOWin32APILibrary
 				if (t != w && !t.lDestroying && t.IsVisible && (t.nStyle & WS_DISABLED) == 0)
 					return t;
 			return null;
-		}
-
-		public static void* GetDesktopWindow()
-		{
-			return __oDesktop.Handle;
 		}
 
 		// ================= relations =================
@@ -647,18 +577,6 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		public static bool ScreenToClient(void* hWnd, _winPOINT* lpPoint)
-		{
-			__Wnd w = __W(hWnd);
-			if (w == null || lpPoint == null)
-				return false;
-			int x, y;
-			__ClientOrigin(w, out x, out y);
-			lpPoint->x -= x;
-			lpPoint->y -= y;
-			return true;
-		}
-
 		/// <summary>Maps points from one window's client area to another's (null: the screen); returns MAKELONG(dx, dy).</summary>
 		public static int MapWindowPoints(void* hWndFrom, void* hWndTo, _winPOINT* lpPoints, uint cPoints)
 		{
@@ -751,16 +669,6 @@ namespace VOWin32APILibrary
 				a.Insert(a.IndexOf(oAfter) + 1, w);
 			else
 				a.Insert(0, w);
-		}
-
-		public static bool MoveWindow(void* hWnd, int x, int y, int nWidth, int nHeight, bool bRepaint)
-		{
-			return SetWindowPos(hWnd, null, x, y, nWidth, nHeight, (uint)(SWP_NOZORDER | SWP_NOACTIVATE | (bRepaint ? 0 : SWP_NOREDRAW)));
-		}
-
-		public static bool BringWindowToTop(void* hWnd)
-		{
-			return SetWindowPos(hWnd, HWND_TOP, 0, 0, 0, 0, (uint)(SWP_NOMOVE | SWP_NOSIZE));
 		}
 
 		public static void* BeginDeferWindowPos(int nNumWindows)
@@ -999,13 +907,6 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		public static int GetWindowTextLength(void* hWnd)
-		{
-			if (__W(hWnd) == null)
-				return 0;
-			return SendMessage(hWnd, WM_GETTEXTLENGTH, 0, 0);
-		}
-
 		public static int GetWindowLong(void* hWnd, int nIndex)
 		{
 			__Wnd w = __W(hWnd);
@@ -1168,20 +1069,6 @@ namespace VOWin32APILibrary
 			return (void*)p;
 		}
 
-		public static ushort GlobalAddAtom(IntPtr lpString)
-		{
-			if (__IsAtom(lpString))
-				return (ushort)(long)lpString;
-			return __AddAtom(__ReadString(lpString));
-		}
-
-		public static ushort GlobalFindAtom(IntPtr lpString)
-		{
-			if (__IsAtom(lpString))
-				return (ushort)(long)lpString;
-			return __FindAtom(__ReadString(lpString));
-		}
-
 		public static void* GetDlgItem(void* hDlg, int nIDDlgItem)
 		{
 			__Wnd w = __W(hDlg);
@@ -1191,18 +1078,6 @@ namespace VOWin32APILibrary
 				if ((int)c.nId == nIDDlgItem && !c.lDestroyed)
 					return c.Handle;
 			return null;
-		}
-
-		public static int GetDlgCtrlID(void* hWnd)
-		{
-			__Wnd w = __W(hWnd);
-			return w == null ? 0 : (int)w.nId;
-		}
-
-		public static int SendDlgItemMessage(void* hDlg, int nIDDlgItem, uint Msg, uint wParam, int lParam)
-		{
-			void* h = GetDlgItem(hDlg, nIDDlgItem);
-			return h == null ? 0 : SendMessage(h, Msg, wParam, lParam);
 		}
 
 		// ================= focus, activation, capture =================
@@ -1257,11 +1132,6 @@ namespace VOWin32APILibrary
 				return null;
 			__Activate(__TopLevel(w));
 			return hOld;
-		}
-
-		public static void* GetForegroundWindow()
-		{
-			return __H(__oActive);
 		}
 
 		public static bool SetForegroundWindow(void* hWnd)
@@ -1405,33 +1275,6 @@ namespace VOWin32APILibrary
 			{
 				w.lPaintDue = false;
 				SendMessage(hWnd, WM_PAINT, 0, 0);
-			}
-			return true;
-		}
-
-		public static bool RedrawWindow(void* hWnd, _winRECT* lprcUpdate, void* hrgnUpdate, uint flags)
-		{
-			__Wnd w = hWnd == null ? __oDesktop : __W(hWnd);
-			if (w == null)
-				return false;
-			List<__Wnd> aTargets = new List<__Wnd>();
-			if (w == __oDesktop)
-				aTargets.AddRange(w.aChildren);
-			else
-				aTargets.Add(w);
-			foreach (__Wnd t in aTargets)
-			{
-				if ((flags & RDW_INVALIDATE) != 0)
-				{
-					if ((flags & RDW_ALLCHILDREN) != 0)
-						__Invalidate(t, (flags & RDW_ERASE) != 0);
-					else
-						InvalidateRect(t.Handle, lprcUpdate, (flags & RDW_ERASE) != 0);
-				}
-				if ((flags & RDW_VALIDATE) != 0)
-					ValidateRect(t.Handle, lprcUpdate);
-				if ((flags & (RDW_UPDATENOW | RDW_ERASENOW)) != 0)
-					__UpdateTree(t, (flags & RDW_ALLCHILDREN) != 0);
 			}
 			return true;
 		}
@@ -1636,41 +1479,6 @@ namespace VOWin32APILibrary
 			return __GetScrollInfo(s, lpsi);
 		}
 
-		public static bool SetScrollRange(void* hWnd, int nBar, int nMinPos, int nMaxPos, bool bRedraw)
-		{
-			_winSCROLLINFO si = new _winSCROLLINFO();
-			si.cbSize = (uint)sizeof(_winSCROLLINFO);
-			si.fMask = SIF_RANGE;
-			si.nMin = nMinPos;
-			si.nMax = nMaxPos;
-			if (__Scroll(__W(hWnd), nBar) == null)
-				return false;
-			SetScrollInfo(hWnd, nBar, &si, bRedraw);
-			return true;
-		}
-
-		public static bool GetScrollRange(void* hWnd, int nBar, int* lpMinPos, int* lpMaxPos)
-		{
-			__ScrollData s = __Scroll(__W(hWnd), nBar);
-			if (s == null)
-				return false;
-			if (lpMinPos != null) *lpMinPos = s.nMin;
-			if (lpMaxPos != null) *lpMaxPos = s.nMax;
-			return true;
-		}
-
-		/// <summary>Returns the previous position.</summary>
-		public static int SetScrollPos(void* hWnd, int nBar, int nPos, bool bRedraw)
-		{
-			__ScrollData s = __Scroll(__W(hWnd), nBar);
-			if (s == null)
-				return 0;
-			int nOld = s.nPos;
-			s.nPos = nPos;
-			__ClampScroll(s);
-			return nOld;
-		}
-
 		public static int GetScrollPos(void* hWnd, int nBar)
 		{
 			__ScrollData s = __Scroll(__W(hWnd), nBar);
@@ -1791,13 +1599,6 @@ namespace VOWin32APILibrary
 				return 0;
 			byte b = __aKeyState[nVirtKey];
 			return (short)(((b & 0x80) != 0 ? 0xFF80 : 0) | (b & 1));
-		}
-
-		public static short GetAsyncKeyState(int vKey)
-		{
-			if (vKey < 0 || vKey > 255)
-				return 0;
-			return (short)((__aKeyState[vKey] & 0x80) != 0 ? 0x8000 : 0);
 		}
 
 		public static bool GetKeyboardState(byte* lpKeyState)
