@@ -11,45 +11,10 @@ namespace Classmate
 	/// pIOleInPlaceActiveObject/objIOleInPlaceActiveObject.
 	/// </summary>
 	[ComVisible(true), ClassInterface(ClassInterfaceType.None)]
-	public unsafe class cIOleInPlaceFrame : xIOleInPlaceFrame, xIOleInPlaceUIWindow
+	public unsafe class cIOleInPlaceFrame : cIOleInPlaceUIWindow, xIOleInPlaceFrame
 	{
-		protected cWindow oOwner;
-
-		public cIOleInPlaceFrame(cWindow oOwner)
+		public cIOleInPlaceFrame(cWindow oOwner) : base(oOwner)
 		{
-			this.oOwner = oOwner;
-		}
-
-		public virtual int GetWindow(out IntPtr phwnd)
-		{
-			phwnd = oOwner.hWnd;
-			return 0;
-		}
-
-		public virtual int ContextSensitiveHelp(bool fEnterMode)
-		{
-			return 0;
-		}
-
-		public virtual int GetBorder(_winRECT* lprectBorder)
-		{
-			return oOwner.OnIOleInPlaceUIWindow_GetBorder(lprectBorder);
-		}
-
-		public virtual int RequestBorderSpace(_winRECT* pborderwidths)
-		{
-			// Any border space the object asks for is granted.
-			return 0;
-		}
-
-		public virtual int SetBorderSpace(_winRECT* pborderwidths)
-		{
-			return oOwner.OnIOleInPlaceUIWindow_SetBorderSpace(pborderwidths);
-		}
-
-		public virtual int SetActiveObject(IntPtr pActiveObject, string pszObjName)
-		{
-			return cIOleInPlaceActiveObject._SetActiveObject(oOwner, pActiveObject);
 		}
 
 		public virtual int InsertMenus(IntPtr hmenuShared, _winOLEMENUGROUPWIDTHS* lpMenuWidths)
