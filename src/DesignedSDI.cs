@@ -422,12 +422,12 @@ public class cSDI : cWindow
 	}
 
 	/// <summary>
-	/// Creates the window (class ClassmateSDI, the shared window procedure) owned by oOwner's window.
+	/// Creates the window (class cSDI, the shared window procedure) owned by oOwner's window.
 	/// </summary>
 	protected unsafe bool _CreateSDI(cWindow oOwner)
 	{
 		oParent = oOwner;
-		return _CreateWindow("ClassmateSDI", 0, null, WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, oOwner == null ? null : (void*)oOwner.hWnd, null);
+		return _CreateWindow("cSDI", 0, null, WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, oOwner == null ? null : (void*)oOwner.hWnd, null);
 	}
 
     /// <inheritdoc />

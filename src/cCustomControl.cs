@@ -15,7 +15,7 @@ namespace Classmate
 		private const uint CS_HREDRAW = 0x0002;
 		private const uint CS_DBLCLKS = 0x0008;
 
-		public const string CUSTOMCONTROLCLASS = "ClassmateCustomControl";
+		public const string CUSTOMCONTROLCLASS = "cCustomControl";
 
 		private static readonly _cCustomControlProcDelegate delCustomControlProc = new _cCustomControlProcDelegate(_WindowProc);
 		internal static readonly void* pCustomControlProc = (void*)Marshal.GetFunctionPointerForDelegate(delCustomControlProc);
