@@ -6,7 +6,8 @@ namespace Classmate
 	/// </summary>
 	public class cMaskedEdit : cSingleLineEdit
 	{
-		public cMaskedEdit()
+		[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
+		public cMaskedEdit(params XSharp.__Usual[] args) : base(args)
 		{
 		}
 	}

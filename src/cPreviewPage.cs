@@ -25,6 +25,60 @@ public class cPreviewPage : cCustomControl
    protected cPointer oZoomPointer;
    protected unsafe PrintMetaPage* sMetaPage;
 
+   /// <summary>
+   /// A page of oPrinter shown in oOwner (window id nID) with its own scroll bars; GetMetaPage
+   /// loads a page into it, CalcPageSize fits it.
+   /// </summary>
+   public unsafe cPreviewPage(cWindow oOwner, int nID, cPrinter oPrinter)
+   {
+      this.oPrinter = oPrinter;
+      oPgBdr = new cBoundingBox();
+      oBkGndBrush = new cBrush(2);   // GRAY_BRUSH
+      sMetaPage = (PrintMetaPage*)XSharp.RT.Functions.MemAlloc((uint)sizeof(PrintMetaPage));
+      _CreateControl(CUSTOMCONTROLCLASS, 0u, new __Usual[] { oOwner, nID });
+      oVScrollBar = new cVerticalScrollBar(this, 1, new cPoint(0, 0), new cDimension(VOWin32APILibrary.Functions.GetSystemMetrics(2 /* SM_CXVSCROLL */), 1));
+      oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(3 /* SM_CYHSCROLL */)));
+      oNormalPointer = new cPointer((IntPtr)32512);   // IDC_ARROW
+      oZoomPointer = new cPointer((IntPtr)32515);   // IDC_CROSS
+      void* hScreenDC = VOWin32APILibrary.Functions.GetDC(null);
+      nHPixelsPerInch = VOWin32APILibrary.Functions.GetDeviceCaps(hScreenDC, 88 /* LOGPIXELSX */);
+      nVPixelsPerInch = VOWin32APILibrary.Functions.GetDeviceCaps(hScreenDC, 90 /* LOGPIXELSY */);
+      VOWin32APILibrary.Functions.ReleaseDC(null, hScreenDC);
+      CalcPageSize();
+   }
+
+   /// <summary>
+   /// Until the constructor has made the scroll bars, messages (the WM_SIZE of the creation) get
+   /// the default processing only.
+   /// </summary>
+   public override int Dispatch(cEvent oEvent)
+   {
+      return oHScrollBar == null ? _Default(oEvent) : base.Dispatch(oEvent);
+   }
+
+   /// <summary>
+   /// Plays the page's metafile into the page border, scaled to it in fit and fit-width modes
+   /// (1:1 in full zoom) and moved by the scrolled part.
+   /// </summary>
+   public override int OnPaint(cEvent oEvent)
+   {
+      unsafe
+      {
+         VO._winPAINTSTRUCT sPS;
+         VO._winRECT sRect;
+         double dScale = nZoomMode == 2U ? 1 : (double)oPgBdr.Width / Math.Max(1, nPageWidth);
+         void* hDC = VOWin32APILibrary.Functions.BeginPaint((void*)hWnd, &sPS);
+         sRect.left = oPgBdr.Left - (int)(nPixels2Left * dScale);
+         sRect.top = oPgBdr.Top - (int)(nPixels2Top * dScale);
+         sRect.right = sRect.left + (int)(nPageWidth * dScale);
+         sRect.bottom = sRect.top + (int)(nPageLength * dScale);
+         VOWin32APILibrary.Functions.IntersectClipRect(hDC, oPgBdr.Left, oPgBdr.Top, oPgBdr.Right, oPgBdr.Bottom);
+         VOWin32APILibrary.Functions.PlayEnhMetaFile(hDC, sMetaPage->hMetaFile, &sRect);
+         VOWin32APILibrary.Functions.EndPaint((void*)hWnd, &sPS);
+      }
+      return 0;
+   }
+
    public virtual bool NoZoom
    {
       get

@@ -21,6 +21,20 @@ namespace Classmate
         public int PageNo;
 
         /// <summary>
+        /// The modal dialog of template PRINTGOPAGEDIALOG owned by oParent; uExtra goes to PostInit.
+        /// </summary>
+        public cPrintGoPageDialog(cWindow oParent, __Usual uExtra) : base(oParent, "PRINTGOPAGEDIALOG", true)
+        {
+            oDCFixedText = new cTextControl(this, 101);
+            oDCPageNoEdit = new cMaskedEdit(this, 102);
+            oCCOkBtn = new cPushButton(this, 1);
+            oCCOkBtn.InvokeMethod = "OkBtn";
+            oCCCancelBtn = new cPushButton(this, 2);
+            oCCCancelBtn.InvokeMethod = "CancelBtn";
+            PostInit(oParent, uExtra);
+        }
+
+        /// <summary>
         /// Ends with result 0, which the caller reads as "no page chosen"; PageNo is left
         /// untouched.
         /// </summary>

@@ -22,6 +22,21 @@ namespace Classmate
         protected cPushButton oCCCancelBtn;
         protected cPrinter oPrinter;
 
+        /// <summary>
+        /// The modal dialog of template PRINTMSGDIALOG owned by oParent; uExtra (the cPrinter) goes
+        /// to PostInit.
+        /// </summary>
+        public cPrintMsgDialog(cWindow oParent, __Usual uExtra) : base(oParent, "PRINTMSGDIALOG", true)
+        {
+            oDCPrinterAnimation = new cAnimationControl(this, 101);
+            oDCMessage1 = new cTextControl(this, 102);
+            oDCPageNo = new cTextControl(this, 103);
+            oDCMessage2 = new cTextControl(this, 104);
+            oCCCancelBtn = new cPushButton(this, 2);
+            oCCCancelBtn.InvokeMethod = "CancelBtn";
+            PostInit(oParent, uExtra);
+        }
+
         public virtual void CancelBtn()
         {
             oPrinter.Terminate();

@@ -19,6 +19,16 @@ namespace Classmate
         protected cPreviewControl oPreviewControl;
 
         /// <summary>
+        /// The modeless preview dialog (template PRINTPREVIEWDIALOG) of oPrinter's pages, owned by
+        /// oOwner.
+        /// </summary>
+        public cPrintPreviewDialog(cWindow oOwner, cPrinter oPrinter)
+        {
+            this.oPrinter = oPrinter;
+            _CreateDialog(oOwner, "PRINTPREVIEWDIALOG", false);
+        }
+
+        /// <summary>
         /// Returning 2 keeps the window open while the preview control refuses to terminate.
         /// </summary>
         public override int OnClose(cEvent oEvent)

@@ -19,6 +19,15 @@ namespace Classmate
         protected cPreviewControl oPreviewControl;
 
         /// <summary>
+        /// The preview window of oPrinter's pages in the MDI shell oOwner.
+        /// </summary>
+        public cPrintPreviewMDIChild(cWindow oOwner, cPrinter oPrinter)
+        {
+            this.oPrinter = oPrinter;
+            // TODO: creation through cMDIChild (i4)
+        }
+
+        /// <summary>
         /// Returning 2 keeps the window open while the preview control refuses to terminate.
         /// </summary>
         public override int OnClose(cEvent oEvent)

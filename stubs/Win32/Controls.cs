@@ -946,6 +946,8 @@ namespace VOWin32APILibrary
 			__RegisterSystemClass("ScrollBar", __dScrollBarProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
 			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
 			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
+			// The animation control plays nothing: a static that keeps its text.
+			__RegisterSystemClass("SysAnimate32", __dStaticProc, 0);
 		}
 
 		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>

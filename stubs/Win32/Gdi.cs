@@ -587,6 +587,12 @@ namespace VOWin32APILibrary
 			}
 		}
 
+		/// <summary>The clipping region is not kept (nothing is rendered): SIMPLEREGION for a DC, ERROR (0) otherwise.</summary>
+		public static int IntersectClipRect(void* hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect)
+		{
+			return GdiGetDC(hdc) == null ? 0 : 2;
+		}
+
 		/// <summary>Deletes a DC made by CreateDC/CreateIC/CreateCompatibleDC (not one from GetDC).</summary>
 		public static bool DeleteDC(void* hdc)
 		{
