@@ -13,9 +13,7 @@ namespace Classmate
 	public unsafe class cPreviewControl : cCustomControl
 	{
 		protected cPrinter oPrinter;
-		/// <summary>
-		/// The page shown (the left one in double page mode), and the page controls.
-		/// </summary>
+		// The page shown (the left one in double page mode).
 		protected int nPageNo = 1;
 		protected cPreviewPage[] aPages = new cPreviewPage[2];
 		protected bool lSplitBarLocked;
@@ -26,9 +24,7 @@ namespace Classmate
 			cPreviewToolBar oBar = new cPreviewToolBar();
 			IntPtr* aAddBitmap = stackalloc IntPtr[2];
 			if (args != null && args.Length >= 7)
-			{
 				oPrinter = __Usual.ToObject(args[6]) as cPrinter;
-			}
 			oBar.Create(this);
 			oBar.AddToolbarItems();
 			// TB_ADDBITMAP: the 75 images of the library's strip (bitmap 1000).
@@ -78,9 +74,7 @@ namespace Classmate
 		{
 			int nResult = base.OnSize(oEvent);
 			if (aPages[0] != null)
-			{
 				_ShowPages(nPageNo);
-			}
 			return nResult;
 		}
 
@@ -118,9 +112,7 @@ namespace Classmate
 			cPrintGoPageDialog oDialog = new cPrintGoPageDialog(this, __Usual._NIL);
 			oDialog.Show(1);
 			if (oDialog.Result == 1)
-			{
 				_ShowPages(oDialog.PageNo);
-			}
 		}
 
 		public virtual void OnToolBarSinglePage()
@@ -142,9 +134,7 @@ namespace Classmate
 			}
 		}
 
-		/// <summary>
-		/// Locks (or frees) the split between the two pages of double page mode.
-		/// </summary>
+		// Locks (or frees) the split between the two pages of double page mode.
 		public virtual void OnToolBarSplitBarLock()
 		{
 			lSplitBarLocked = !lSplitBarLocked;

@@ -21,10 +21,10 @@ namespace Classmate
         /// <summary>
         /// The preview window of oPrinter's pages in the MDI shell oOwner.
         /// </summary>
-        public cPrintPreviewMDIChild(cWindow oOwner, cPrinter oPrinter)
+        public cPrintPreviewMDIChild(cMDIShell oOwner, cPrinter oPrinter)
         {
             this.oPrinter = oPrinter;
-            // TODO: creation through cMDIChild (i4)
+            _CreateMDIChild(oOwner, "");
         }
 
         /// <summary>

@@ -8,9 +8,8 @@ namespace Classmate
 	/// <summary>
 	/// A printer: its device contexts, paper and printable area (in 0.1 mm), the captions and
 	/// messages of the print and preview windows, and the print run itself (_PrintStart,
-	/// Terminate) with the recorded pages of the preview (GetPrintMetaPage).
-	/// A program creates it with its cPrintServer subclass and owner window, then calls Print or
-	/// Preview.
+	/// Terminate) with the recorded pages of the preview (GetPrintMetaPage). A program creates it
+	/// with its cPrintServer subclass and owner window, then calls Print or Preview.
 	/// </summary>
 	public unsafe class cPrinter
 	{
@@ -26,9 +25,7 @@ namespace Classmate
 		protected cPrintMsgDialog oMsgDialog;
 		protected bool lPreview;
 		protected bool lTerminated;
-		/// <summary>
-		/// The pages of the last preview run (enhanced metafiles), page 1 first.
-		/// </summary>
+		// The pages the last preview recorded (enhanced metafiles).
 		protected List<IntPtr> aMetaPages = new List<IntPtr>();
 		protected _winRECT sFrame;
 
@@ -53,43 +50,19 @@ namespace Classmate
 		/// The DC the server draws into: the printer's while printing, a page's metafile while a
 		/// preview records.
 		/// </summary>
-		public virtual void* DeviceContext
-		{
-			get { return hDC; }
-		}
+		public virtual void* DeviceContext => hDC;
 
-		public virtual void* PrinterDeviceContext
-		{
-			get { return hPrinterDC; }
-		}
+		public virtual void* PrinterDeviceContext => hPrinterDC;
 
-		/// <summary>
-		/// The number of pages the last preview recorded.
-		/// </summary>
-		public int PageCount
-		{
-			get { return aMetaPages.Count; }
-		}
+		public int PageCount => aMetaPages.Count;
 
-		public virtual string PreviewCaption
-		{
-			get { return "Print Preview"; }
-		}
+		public virtual string PreviewCaption => "Print Preview";
 
-		public virtual string PrintCaption
-		{
-			get { return "Printing"; }
-		}
+		public virtual string PrintCaption => "Printing";
 
-		public virtual string PrintMessage1
-		{
-			get { return "Printing page"; }
-		}
+		public virtual string PrintMessage1 => "Printing page";
 
-		public virtual string PrintMessage2
-		{
-			get { return "Press Cancel to stop printing."; }
-		}
+		public virtual string PrintMessage2 => "Press Cancel to stop printing.";
 
 		/// <summary>
 		/// A new DC of the default printer (PrintDlg with PD_RETURNDEFAULT | PD_RETURNDC).
@@ -126,16 +99,14 @@ namespace Classmate
 		public virtual cWindow Preview()
 		{
 			cWindow oWindow;
+			Terminate();
 			lTerminated = false;
 			lPreview = true;
-			_FreePages();
 			_PrintStart();
 			lPreview = false;
 			if (aMetaPages.Count == 0)
-			{
 				return null;
-			}
-			oWindow = oOwner is cMDIShell ? new cPrintPreviewMDIChild(oOwner, this) : new cPrintPreviewDialog(oOwner, this);
+			oWindow = oOwner is cMDIShell oShell ? new cPrintPreviewMDIChild(oShell, this) : new cPrintPreviewDialog(oOwner, this);
 			oWindow.Show(1);
 			return oWindow;
 		}
@@ -150,9 +121,7 @@ namespace Classmate
 			_winRECT sRect = sFrame;
 			void* hCopyDC;
 			if (nPage < 1 || nPage > aMetaPages.Count)
-			{
 				return false;
-			}
 			hCopyDC = Win32.CreateEnhMetaFile(hPrinterDC, IntPtr.Zero, &sRect, IntPtr.Zero);
 			sRect.right = Win32.GetDeviceCaps(hPrinterDC, 110 /* PHYSICALWIDTH */);
 			sRect.bottom = Win32.GetDeviceCaps(hPrinterDC, 111 /* PHYSICALHEIGHT */);
@@ -192,17 +161,11 @@ namespace Classmate
 			for (int nPage = 1; !lLast && !lTerminated && (nPages < 0 || nPage <= nPages); nPage++)
 			{
 				if (oServer.PrintSetPage(nPage) == -2)
-				{
 					break;
-				}
 				if (lPreview)
-				{
 					hDC = Win32.CreateEnhMetaFile(hPrinterDC, IntPtr.Zero, &sRect, IntPtr.Zero);
-				}
 				else
-				{
 					Win32.StartPage(hDC);
-				}
 				oMsgDialog?.SetPageNo(nPage);
 				// All three run; any of them may say that this page is the last.
 				lLast = (oServer.PrintPageHeader() == -2) | (oServer.PrintPageBody() == -2) | (oServer.PrintPageFooter() == -2);
@@ -212,9 +175,7 @@ namespace Classmate
 					hDC = hPrinterDC;
 				}
 				else
-				{
 					Win32.EndPage(hDC);
-				}
 				while (Win32.PeekMessage(&sMsg, null, 0, 0, 1 /* PM_REMOVE */))
 				{
 					Win32.TranslateMessage(&sMsg);
@@ -222,17 +183,10 @@ namespace Classmate
 				}
 			}
 			oServer.PrintEnd();
-			if (sDocInfo.cbSize != 0)
-			{
-				if (lTerminated)
-				{
-					Win32.AbortDoc(hPrinterDC);
-				}
-				else
-				{
-					Win32.EndDoc(hPrinterDC);
-				}
-			}
+			if (sDocInfo.cbSize != 0 && lTerminated)
+				Win32.AbortDoc(hPrinterDC);
+			else if (sDocInfo.cbSize != 0)
+				Win32.EndDoc(hPrinterDC);
 			oMsgDialog?.EndDialog(1);
 			return !lTerminated;
 		}
@@ -246,18 +200,11 @@ namespace Classmate
 			lTerminated = true;
 			if (oMsgDialog == null)
 			{
-				_FreePages();
+				foreach (IntPtr hMeta in aMetaPages)
+					Win32.DeleteEnhMetaFile((void*)hMeta);
+				aMetaPages.Clear();
 			}
 			return true;
-		}
-
-		protected void _FreePages()
-		{
-			foreach (IntPtr hMeta in aMetaPages)
-			{
-				Win32.DeleteEnhMetaFile((void*)hMeta);
-			}
-			aMetaPages.Clear();
 		}
 	}
 }

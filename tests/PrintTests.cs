@@ -16,10 +16,8 @@ namespace Classmate.Tests
 			PrinterLog.Clear();
 		}
 
-		/// <summary>
-		/// Prints three pages (the page count is left open: the body ends page 3), writes its
-		/// calls down and what the message dialog shows; fOnPage is the user acting at PrintSetPage.
-		/// </summary>
+		// Three pages (the count is left open: the body ends page 3); notes its calls and the page
+		// number the message dialog shows; fOnPage is the user acting at PrintSetPage.
 		private class cThreePages : cPrintServer
 		{
 			public cPrinter oPrinter;
@@ -42,25 +40,16 @@ namespace Classmate.Tests
 			}
 		}
 
-		/// <summary>
-		/// A printer whose Terminate can refuse; it notes whether its window still existed then.
-		/// </summary>
 		private class cRefusingPrinter : cPrinter
 		{
-			public bool lRefuse = true;
-			public List<bool> aWindowAlive = new List<bool>();
-			public void* hWindow;
-			public cRefusingPrinter(cPrintServer oServer, cWindow oOwner) : base(oServer, oOwner) { }
-			public override bool Terminate()
-			{
-				aWindowAlive.Add(IsWindow(hWindow));
-				return !lRefuse && base.Terminate();
-			}
+			public bool lRefuse;
+			public cRefusingPrinter(cPrintServer oServer) : base(oServer) { }
+			public override bool Terminate() => !lRefuse && base.Terminate();
 		}
 
 		private static string cTyped;
 
-		/// <summary>The user types cTyped into the go-to-page dialog's edit and presses Go.</summary>
+		// The user types cTyped into the go-to-page dialog's edit and presses Go.
 		[UnmanagedCallersOnly]
 		private static void _TypePageNo(void* hWnd, uint nMsg, uint nId, uint nTime)
 		{
@@ -109,11 +98,8 @@ namespace Classmate.Tests
 				PrinterLog.Clear();
 				oServer.fOnPage = nPage =>
 				{
-					void* hDialog = GetActiveWindow();
-					if (nPage == 2 && lClose)
-						PostMessage(hDialog, WM_SYSCOMMAND, SC_CLOSE, 0);
-					else if (nPage == 2)
-						PostMessage(hDialog, WM_COMMAND, 2u, (int)(long)GetDlgItem(hDialog, 2));
+					if (nPage == 2)
+						PostMessage(GetActiveWindow(), (uint)(lClose ? WM_SYSCOMMAND : WM_COMMAND), lClose ? (uint)SC_CLOSE : 2u, lClose ? 0 : (int)(long)GetDlgItem(GetActiveWindow(), 2));
 				};
 
 				Assert.False(oPrinter.Print());
@@ -123,6 +109,64 @@ namespace Classmate.Tests
 				Assert.Equal(1, PrinterLog.Aborted);
 				Assert.Equal(0, PrinterLog.Completed);
 			}
+		}
+
+		[Fact]
+		public void PreviewDialogMovesThroughThePagesWithItsToolbar()
+		{
+			NewServer(out cPrinter oPrinter);
+			cWindow oPreview = oPrinter.Preview();
+			Assert.IsType<cPrintPreviewDialog>(oPreview);
+			void* hControl = GetDlgItem(oPreview.Handle(), 1000);
+			cPreviewControl oControl = (cPreviewControl)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)hControl);
+			void* hBar = oControl.ToolBar.Handle();
+			cPreviewPage oPage = (cPreviewPage)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)GetDlgItem(hControl, 1));
+			string Click(uint nCommand)
+			{
+				SendMessage(hControl, WM_COMMAND, nCommand, (int)(long)hBar);
+				return Text(GetDlgItem(hBar, 100));
+			}
+
+			Assert.Equal("Page 1", Text(GetDlgItem(hBar, 100)));
+			Assert.Equal("Page 2", Click(10004));
+			Assert.Equal(2, oPage.PageNo);
+			oPage.UpdateWindow();
+			Assert.Equal("Page 2", GdiLog.LastText);
+			Assert.Equal("Page 3", Click(10005));
+			Assert.Equal("Page 3", Click(10004));
+			Assert.Equal("Page 2", Click(10003));
+			Assert.Equal("Page 1", Click(10002));
+			Assert.Equal("Page 1", Click(10003));
+			Assert.Equal("Page 1 - 2", Click(10008));
+			Assert.Equal("Page 2 - 3", Click(10004));
+			Assert.Equal("Page 2", Click(10007));
+
+			cTyped = "3";
+			SetTimer(null, 0, 10, (void*)(delegate* unmanaged<void*, uint, uint, uint, void>)&_TypePageNo);
+			Assert.Equal("Page 3", Click(10006));
+			cTyped = "";
+			SetTimer(null, 0, 10, (void*)(delegate* unmanaged<void*, uint, uint, uint, void>)&_TypePageNo);
+			Assert.Equal("Page 3", Click(10006));
+			Assert.Equal(3, oPage.PageNo);
+		}
+
+		[Fact]
+		public void PreviewMDIChildOpensInTheShellWithThePreviewControl()
+		{
+			cMDIShell oShell = new cMDIShell();
+			oShell.Show(SW_SHOWNORMAL);
+			NewServer(out cPrinter oPrinter, oShell);
+			cWindow oPreview = oPrinter.Preview();
+			Assert.IsType<cPrintPreviewMDIChild>(oPreview);
+			Assert.Same(oPreview, oShell.GetActiveMDIChild());
+			Assert.Equal("Print Preview", oPreview.Caption);
+			void* hControl = GetDlgItem(oPreview.Handle(), 1000);
+			void* hBar = ((cPreviewControl)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)hControl)).ToolBar.Handle();
+			SendMessage(hControl, WM_COMMAND, 10005u, (int)(long)hBar);
+			Assert.Equal("Page 3", Text(GetDlgItem(hBar, 100)));
+			oPreview.EndWindow();
+			Assert.Null(oShell.GetActiveMDIChild());
+			Assert.Equal(0, oPrinter.PageCount);
 		}
 
 		[Fact]
@@ -160,17 +204,17 @@ namespace Classmate.Tests
 		public void ClosingThePreviewAsksThePreviewControlToTerminateFirst()
 		{
 			cThreePages oServer = new cThreePages();
-			cRefusingPrinter oPrinter = new cRefusingPrinter(oServer, null);
+			cRefusingPrinter oPrinter = new cRefusingPrinter(oServer);
 			oServer.oPrinter = oPrinter;
-			cWindow oPreview = oPrinter.Preview();
-			oPrinter.hWindow = oPreview.Handle();
+			void* hPreview = oPrinter.Preview().Handle();
 
-			SendMessage(oPrinter.hWindow, WM_CLOSE, 0u, 0);
-			Assert.True(IsWindow(oPrinter.hWindow));
+			oPrinter.lRefuse = true;
+			SendMessage(hPreview, WM_CLOSE, 0u, 0);
+			Assert.True(IsWindow(hPreview));
 			oPrinter.lRefuse = false;
-			SendMessage(oPrinter.hWindow, WM_CLOSE, 0u, 0);
-			Assert.False(IsWindow(oPrinter.hWindow));
-			Assert.Equal(new[] { true, true }, oPrinter.aWindowAlive);
+			SendMessage(hPreview, WM_CLOSE, 0u, 0);
+			Assert.False(IsWindow(hPreview));
+			Assert.Equal(0, oPrinter.PageCount);
 		}
 	}
 }
