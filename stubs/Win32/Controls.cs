@@ -1,6 +1,6 @@
 // Stand-in for the Windows built-in window classes the library creates (user32 BUTTON, STATIC,
-// EDIT, SCROLLBAR; comctl32 trackbar and progress bar): each keeps the state set by the messages
-// the code sends, answers the messages that read it back, and sends its parent the
+// EDIT, SCROLLBAR; comctl32 trackbar, progress bar and animation): each keeps the state set by
+// the messages the code sends, answers the messages that read it back, and sends its parent the
 // notifications Windows sends. Nothing is drawn. Registered at first use of any class.
 using System;
 using System.Collections.Generic;
