@@ -24,11 +24,6 @@ namespace Classmate.Tests
 			public override int OnDateTimePickerChange(cControlNotifyEvent oEvent) { nDateChanges++; return 0; }
 		}
 
-		private class PrinterWithDC : cPrinter
-		{
-			public PrinterWithDC(void* h) { hPrinterDC = h; _PrintAreaWidth10thMM = 2000; _PrintAreaLength10thMM = 2870; }
-		}
-
 		private static __Usual U(object o) => new __Usual(o);
 		private static int Key(cWindow o, uint nMsg, int nKey) => SendMessage((void*)o.hWnd, nMsg, (uint)nKey, 0);
 
@@ -114,8 +109,9 @@ namespace Classmate.Tests
 			Assert.Equal(oRich.TextValue, File.ReadAllText(cFile));
 			File.Delete(cFile);
 
-			void* hPrinterDC = CreateDC((IntPtr)XSharp.RT.Functions.StringAlloc("winspool"), (IntPtr)XSharp.RT.Functions.StringAlloc("Printer"), IntPtr.Zero, null);
-			Assert.True(oRich.SetTargetDevice(new PrinterWithDC(hPrinterDC)));
+			cPrinter oPrinter = new cPrinter(new cPrintServer());
+			Assert.True(oRich.SetTargetDevice(oPrinter));
+			Assert.Equal(oRich.TextLength, oRich.Print(oPrinter, null, null, true));
 			Assert.True(oRich.SetTargetDevice(null));
 		}
 

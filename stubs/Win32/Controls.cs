@@ -1,6 +1,6 @@
 // Stand-in for the Windows built-in window classes the library creates (user32 BUTTON, STATIC,
-// EDIT, SCROLLBAR; comctl32 trackbar and progress bar): each keeps the state set by the messages
-// the code sends, answers the messages that read it back, and sends its parent the
+// EDIT, SCROLLBAR; comctl32 trackbar, progress bar and animation): each keeps the state set by
+// the messages the code sends, answers the messages that read it back, and sends its parent the
 // notifications Windows sends. Nothing is drawn. Registered at first use of any class.
 using System;
 using System.Collections.Generic;
@@ -958,6 +958,8 @@ namespace VOWin32APILibrary
 			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
 			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
 			__RegisterRichEditClasses();
+			// The animation control plays nothing: a static that keeps its text.
+			__RegisterSystemClass("SysAnimate32", __dStaticProc, 0);
 		}
 
 		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>
