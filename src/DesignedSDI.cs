@@ -21,16 +21,16 @@ public class cDesignedSDI : cSDI
     public bool AutoScrollBars;
     public bool ScrollOnControlFocus;
 
-	/// <summary>
-	/// (oOwner, xResourceID): a cSDI whose controls are laid out from the dialog template xResourceID
-	/// (a cResourceID, number or name) and sized to them.
-	/// </summary>
-	[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xResourceID" })]
-	public cDesignedSDI(params __Usual[] args)
-	{
-		oResourceID = __Usual.ToObject(args[1]) as cResourceID ?? new cResourceID(args[1]);
-		_CreateSDI(__Usual.ToObject(args[0]) as cWindow);
-	}
+    /// <summary>
+    /// (oOwner, xResourceID): a cSDI whose controls are laid out from the dialog template xResourceID
+    /// (a cResourceID, number or name) and sized to them.
+    /// </summary>
+    [XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner", "xResourceID" })]
+    public cDesignedSDI(params __Usual[] args)
+    {
+        oResourceID = __Usual.ToObject(args[1]) as cResourceID ?? new cResourceID(args[1]);
+        _CreateSDI(__Usual.ToObject(args[0]) as cWindow);
+    }
 
     /// <summary>
     /// Moves the controls by nX and nY pixels within the content size nMaxX by nMaxY, clamped to
@@ -405,30 +405,30 @@ public class cSDI : cWindow
     /// </summary>
     protected unsafe void *hLastFocusedControl;
 
-	/// <summary>
-	/// (oOwner): an overlapping top-level window, owned by oOwner's window when given.
-	/// </summary>
-	[XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner" })]
-	public cSDI(params __Usual[] args)
-	{
-		_CreateSDI(args.Length > 0 ? __Usual.ToObject(args[0]) as cWindow : null);
-	}
+    /// <summary>
+    /// (oOwner): an overlapping top-level window, owned by oOwner's window when given.
+    /// </summary>
+    [XSharp.Internal.ClipperCallingConvention(new string[] { "oOwner" })]
+    public cSDI(params __Usual[] args)
+    {
+        _CreateSDI(args.Length > 0 ? __Usual.ToObject(args[0]) as cWindow : null);
+    }
 
-	/// <summary>
-	/// For subclasses that create the window later with _CreateSDI.
-	/// </summary>
-	protected cSDI()
-	{
-	}
+    /// <summary>
+    /// For subclasses that create the window later with _CreateSDI.
+    /// </summary>
+    protected cSDI()
+    {
+    }
 
-	/// <summary>
-	/// Creates the window (class cSDI, the shared window procedure) owned by oOwner's window.
-	/// </summary>
-	protected unsafe bool _CreateSDI(cWindow oOwner)
-	{
-		oParent = oOwner;
-		return _CreateWindow("cSDI", 0, null, WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, oOwner == null ? null : (void*)oOwner.hWnd, null);
-	}
+    /// <summary>
+    /// Creates the window (class cSDI, the shared window procedure) owned by oOwner's window.
+    /// </summary>
+    protected unsafe bool _CreateSDI(cWindow oOwner)
+    {
+        oParent = oOwner;
+        return _CreateWindow("cSDI", 0, null, WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, CW_USEDEFAULT, oOwner == null ? null : (void*)oOwner.hWnd, null);
+    }
 
     /// <inheritdoc />
     public override unsafe int OnActivate(cEvent oEvent)
