@@ -178,6 +178,12 @@ namespace Classmate
 					Win32.EndPage(hDC);
 				while (Win32.PeekMessage(&sMsg, null, 0, 0, 1 /* PM_REMOVE */))
 				{
+					// A WM_QUIT taken here is posted again for the program's own loop.
+					if (sMsg.message == 0x0012)
+					{
+						Win32.PostQuitMessage((int)sMsg.wParam);
+						break;
+					}
 					Win32.TranslateMessage(&sMsg);
 					Win32.DispatchMessage(&sMsg);
 				}
