@@ -192,8 +192,6 @@ namespace VOWin32APILibrary
 		public const int WM_SETFONT = 0x0030;
 		public const int WM_NOTIFY = 0x004E;
 		public const int WM_CONTEXTMENU = 0x007B;
-		public const int WM_GETICON = 0x007F;
-		public const int WM_SETICON = 0x0080;
 		public const int WM_NCCREATE = 0x0081;
 		public const int WM_NCDESTROY = 0x0082;
 		public const int WM_NCPAINT = 0x0085;
@@ -290,42 +288,14 @@ namespace VOWin32APILibrary
 		public const int WA_ACTIVE = 1;
 		public const int MA_ACTIVATE = 1;
 
-		public const int SC_MINIMIZE = 0xF020;
-		public const int SC_MAXIMIZE = 0xF030;
-		public const int SC_RESTORE = 0xF120;
-
 		public const int SM_CXSCREEN = 0;
 		public const int SM_CYSCREEN = 1;
 		public const int SM_CYCAPTION = 4;
 		public const int SM_CXBORDER = 5;
-		public const int SM_CYBORDER = 6;
-		public const int SM_CXDLGFRAME = 7;
-		public const int SM_CYDLGFRAME = 8;
-		public const int SM_CYVTHUMB = 9;
-		public const int SM_CXHTHUMB = 10;
-		public const int SM_CXICON = 11;
-		public const int SM_CYICON = 12;
-		public const int SM_CXCURSOR = 13;
-		public const int SM_CYCURSOR = 14;
 		public const int SM_CYMENU = 15;
-		public const int SM_CXFULLSCREEN = 16;
-		public const int SM_CYFULLSCREEN = 17;
-		public const int SM_CYVSCROLL = 20;
-		public const int SM_CXHSCROLL = 21;
-		public const int SM_CXMIN = 28;
-		public const int SM_CYMIN = 29;
-		public const int SM_CXSIZE = 30;
-		public const int SM_CYSIZE = 31;
 		public const int SM_CXFRAME = 32;
 		public const int SM_CYFRAME = 33;
-		public const int SM_CXDOUBLECLK = 36;
-		public const int SM_CYDOUBLECLK = 37;
 		public const int SM_CXEDGE = 45;
-		public const int SM_CYEDGE = 46;
-		public const int SM_CXSMICON = 49;
-		public const int SM_CYSMICON = 50;
-		public const int SM_CXMAXIMIZED = 61;
-		public const int SM_CYMAXIMIZED = 62;
 
 		public const int SB_HORZ = 0;
 		public const int SB_VERT = 1;
@@ -459,13 +429,6 @@ namespace VOWin32APILibrary
 		public const int MB_DEFMASK = 0x0F00;
 
 		public const int PM_REMOVE = 0x0001;
-
-		public const int RDW_INVALIDATE = 0x0001;
-		public const int RDW_ERASE = 0x0004;
-		public const int RDW_VALIDATE = 0x0008;
-		public const int RDW_ALLCHILDREN = 0x0080;
-		public const int RDW_UPDATENOW = 0x0100;
-		public const int RDW_ERASENOW = 0x0200;
 	}
 }
 

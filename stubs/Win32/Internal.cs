@@ -61,8 +61,6 @@ namespace VOWin32APILibrary
 		public void* pWndProc;
 		public byte[] aExtra;
 		public void* pUserData;
-		public void* hIconBig;
-		public void* hIconSmall;
 		public bool lDestroying;
 		public readonly Dictionary<int, IntPtr> aProps = new Dictionary<int, IntPtr>();
 		public __ScrollData oHScroll;

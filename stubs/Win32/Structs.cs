@@ -23,13 +23,6 @@ namespace VO
 	}
 
 	[StructLayout(LayoutKind.Sequential)]
-	public struct _winSIZE
-	{
-		public int cx;
-		public int cy;
-	}
-
-	[StructLayout(LayoutKind.Sequential)]
 	public unsafe struct _winMSG
 	{
 		public void* hwnd;
@@ -414,21 +407,6 @@ namespace VO
 	}
 
 	[StructLayout(LayoutKind.Sequential)]
-	public unsafe struct _winWNDCLASS
-	{
-		public uint style;
-		public void* lpfnWndProc;
-		public int cbClsExtra;
-		public int cbWndExtra;
-		public void* hInstance;
-		public void* hIcon;
-		public void* hCursor;
-		public void* hbrBackground;
-		public __Psz lpszMenuName;
-		public __Psz lpszClassName;
-	}
-
-	[StructLayout(LayoutKind.Sequential)]
 	public unsafe struct _winWNDCLASSEX
 	{
 		public uint cbSize;
@@ -477,16 +455,6 @@ namespace VO
 	}
 
 	[StructLayout(LayoutKind.Sequential)]
-	public struct _winMINMAXINFO
-	{
-		public _winPOINT ptReserved;
-		public _winPOINT ptMaxSize;
-		public _winPOINT ptMaxPosition;
-		public _winPOINT ptMinTrackSize;
-		public _winPOINT ptMaxTrackSize;
-	}
-
-	[StructLayout(LayoutKind.Sequential)]
 	public unsafe struct _winWINDOWPOS
 	{
 		public void* hwnd;
@@ -496,21 +464,5 @@ namespace VO
 		public int cx;
 		public int cy;
 		public uint flags;
-	}
-
-	[StructLayout(LayoutKind.Sequential)]
-	public unsafe struct _winMENUITEMINFO
-	{
-		public uint cbSize;
-		public uint fMask;
-		public uint fType;
-		public uint fState;
-		public uint wID;
-		public void* hSubMenu;
-		public void* hbmpChecked;
-		public void* hbmpUnchecked;
-		public uint dwItemData;
-		public __Psz dwTypeData;
-		public uint cch;
 	}
 }

@@ -1255,17 +1255,6 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		public static bool ValidateRect(void* hWnd, _winRECT* lpRect)
-		{
-			__Wnd w = __W(hWnd);
-			if (w == null)
-				return false;
-			w.lInvalid = false;
-			w.lPaintDue = false;
-			w.lErase = false;
-			return true;
-		}
-
 		public static bool UpdateWindow(void* hWnd)
 		{
 			__Wnd w = __W(hWnd);
@@ -1337,34 +1326,10 @@ namespace VOWin32APILibrary
 				case SM_CYHSCROLL: return 17;
 				case SM_CYCAPTION: return 23;
 				case SM_CXBORDER: return 1;
-				case SM_CYBORDER: return 1;
-				case SM_CXDLGFRAME: return 3;
-				case SM_CYDLGFRAME: return 3;
-				case SM_CYVTHUMB: return 17;
-				case SM_CXHTHUMB: return 17;
-				case SM_CXICON: return 32;
-				case SM_CYICON: return 32;
-				case SM_CXCURSOR: return 32;
-				case SM_CYCURSOR: return 32;
 				case SM_CYMENU: return 20;
-				case SM_CXFULLSCREEN: return 1024;
-				case SM_CYFULLSCREEN: return 768 - 23;
-				case SM_CYVSCROLL: return 17;
-				case SM_CXHSCROLL: return 17;
-				case SM_CXMIN: return 112;
-				case SM_CYMIN: return 27;
-				case SM_CXSIZE: return 18;
-				case SM_CYSIZE: return 18;
 				case SM_CXFRAME: return 4;
 				case SM_CYFRAME: return 4;
-				case SM_CXDOUBLECLK: return 4;
-				case SM_CYDOUBLECLK: return 4;
 				case SM_CXEDGE: return 2;
-				case SM_CYEDGE: return 2;
-				case SM_CXSMICON: return 16;
-				case SM_CYSMICON: return 16;
-				case SM_CXMAXIMIZED: return 1024 + 8;
-				case SM_CYMAXIMIZED: return 768 + 8;
 			}
 			return 0;
 		}
@@ -1544,13 +1509,8 @@ namespace VOWin32APILibrary
 					DestroyWindow(hWnd);
 					return 0;
 				case WM_SYSCOMMAND:
-					switch ((int)(wParam & 0xFFF0))
-					{
-						case SC_CLOSE: SendMessage(hWnd, WM_CLOSE, 0, 0); break;
-						case SC_MAXIMIZE: ShowWindow(hWnd, SW_MAXIMIZE); break;
-						case SC_MINIMIZE: ShowWindow(hWnd, SW_MINIMIZE); break;
-						case SC_RESTORE: ShowWindow(hWnd, SW_RESTORE); break;
-					}
+					if ((wParam & 0xFFF0) == SC_CLOSE)
+						SendMessage(hWnd, WM_CLOSE, 0, 0);
 					return 0;
 				case WM_ERASEBKGND:
 					return 1;
@@ -1578,15 +1538,6 @@ namespace VOWin32APILibrary
 					if (w.IsChild && w.oParent != null && w.oParent != __oDesktop)
 						return SendMessage(w.oParent.Handle, Msg, wParam, lParam);
 					return 0;
-				case WM_SETICON:
-					{
-						void* hOld;
-						if (wParam == 0) { hOld = w.hIconSmall; w.hIconSmall = (void*)(long)lParam; }
-						else { hOld = w.hIconBig; w.hIconBig = (void*)(long)lParam; }
-						return (int)(long)hOld;
-					}
-				case WM_GETICON:
-					return (int)(long)(wParam == 0 ? w.hIconSmall : w.hIconBig);
 			}
 			return 0;
 		}
