@@ -1,8 +1,7 @@
 // Stand-in for the comctl32 toolbar (ToolbarWindow32) and status bar (msctls_statusbar32) as the
-// library uses them, and the registration of these and of MDICLIENT: the toolbar keeps its
-// buttons, lays them out left to right (24 pixels wide, separators 8, 22 high) and sends
-// WM_COMMAND to its parent when an enabled button is clicked; the status bar keeps the text of
-// part 0 as its window text. Nothing is drawn.
+// library uses them: the toolbar keeps its buttons, lays them out left to right (24 pixels wide,
+// separators 8, 22 high) and sends WM_COMMAND to its parent when an enabled button is clicked;
+// the status bar keeps the text of part 0 as its window text. Nothing is drawn.
 using System.Collections.Generic;
 using VO;
 
@@ -63,16 +62,6 @@ namespace VOWin32APILibrary
 					return (wParam & 0xFF) == 0 ? Functions.__WriteString((System.IntPtr)Functions.__Ptr(lParam), oWnd.cText, oWnd.cText.Length + 1) : 0;
 			}
 			return Default(uMsg, wParam, lParam);
-		}
-	}
-
-	public static unsafe partial class Functions
-	{
-		internal static void __RegisterBarAndMdiClasses()
-		{
-			__RegisterSystemClass("ToolbarWindow32", (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ToolbarControl()), CS_DBLCLKS);
-			__RegisterSystemClass("msctls_statusbar32", (h, m, w, l) => __ControlProc(h, m, w, l, () => new __StatusBarControl()), 0);
-			__RegisterSystemClass("MDIClient", (h, m, w, l) => __ControlProc(h, m, w, l, () => new __MdiClient()), 0);
 		}
 	}
 }

@@ -220,7 +220,6 @@ namespace VOWin32APILibrary
 		public const int WM_MBUTTONUP = 0x0208;
 		public const int WM_MOUSEWHEEL = 0x020A;
 		public const int WM_CAPTURECHANGED = 0x0215;
-		public const int WM_UNDO = 0x0304;
 		public const int WM_USER = 0x0400;
 
 		public const uint WS_POPUP = 0x80000000;
@@ -246,20 +245,10 @@ namespace VOWin32APILibrary
 		public const int CS_VREDRAW = 0x0001;
 		public const int CS_HREDRAW = 0x0002;
 		public const int CS_DBLCLKS = 0x0008;
-		public const int CS_GLOBALCLASS = 0x4000;
 		public const int CW_USEDEFAULT = unchecked((int)0x80000000);
 
 		public const int GWL_WNDPROC = -4;
-		public const int GWL_HINSTANCE = -6;
-		public const int GWL_HWNDPARENT = -8;
-		public const int GWL_EXSTYLE = -20;
-		public const int GWL_USERDATA = -21;
 		public const int DWL_MSGRESULT = 0;
-
-		public const int GW_HWNDFIRST = 0;
-		public const int GW_HWNDLAST = 1;
-		public const int GW_HWNDPREV = 3;
-		public const int GW_OWNER = 4;
 
 		public const int SW_HIDE = 0;
 		public const int SW_SHOWMINIMIZED = 2;
@@ -309,14 +298,6 @@ namespace VOWin32APILibrary
 		public const int SIF_TRACKPOS = 0x10;
 		public const int SBS_HORZ = 0;
 		public const int SBS_VERT = 1;
-		public const int SBM_SETPOS = 0x00E0;
-		public const int SBM_GETPOS = 0x00E1;
-		public const int SBM_SETRANGE = 0x00E2;
-		public const int SBM_GETRANGE = 0x00E3;
-		public const int SBM_ENABLE_ARROWS = 0x00E4;
-		public const int SBM_SETRANGEREDRAW = 0x00E6;
-		public const int SBM_SETSCROLLINFO = 0x00E9;
-		public const int SBM_GETSCROLLINFO = 0x00EA;
 
 		public const int BM_CLICK = 245;
 		public const int BM_GETIMAGE = 246;
@@ -339,11 +320,6 @@ namespace VOWin32APILibrary
 		public const int BN_KILLFOCUS = 7;
 		public const int IMAGE_ICON = 1;
 
-		public const int STM_SETICON = 0x0170;
-		public const int STM_GETICON = 0x0171;
-		public const int STM_SETIMAGE = 0x0172;
-		public const int STM_GETIMAGE = 0x0173;
-
 		public const int ES_MULTILINE = 0x0004;
 		public const int ES_UPPERCASE = 0x0008;
 		public const int ES_LOWERCASE = 0x0010;
@@ -362,14 +338,6 @@ namespace VOWin32APILibrary
 		public const int DLGC_STATIC = 0x0100;
 		public const int DLGC_BUTTON = 0x2000;
 
-		public const int TBM_GETTIC = 1027;
-		public const int TBM_SETTIC = 1028;
-		public const int TBM_SETRANGE = 1030;
-		public const int TBM_SETSEL = 1034;
-		public const int TBM_GETPTICS = 1038;
-		public const int TBM_GETTICPOS = 1039;
-		public const int TBM_SETTHUMBLENGTH = 1051;
-		public const int TBM_GETTHUMBLENGTH = 1052;
 		public const int TBS_AUTOTICKS = 0x0001;
 		public const int TBS_VERT = 0x0002;
 		public const int TBS_NOTICKS = 0x0010;
@@ -385,14 +353,9 @@ namespace VOWin32APILibrary
 
 		public const int PBM_SETRANGE = 0x0401;
 		public const int PBM_SETPOS = 0x0402;
-		public const int PBM_DELTAPOS = 0x0403;
-		public const int PBM_SETSTEP = 0x0404;
-		public const int PBM_STEPIT = 0x0405;
 		public const int PBM_SETRANGE32 = 0x0406;
 		public const int PBM_GETRANGE = 0x0407;
 		public const int PBM_GETPOS = 0x0408;
-		public const int PBM_SETBARCOLOR = 0x0409;
-		public const int PBM_SETBKCOLOR = 0x2001;
 
 		public const int VK_BACK = 0x08;
 		public const int VK_RETURN = 0x0D;

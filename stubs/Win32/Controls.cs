@@ -187,43 +187,15 @@ namespace VOWin32APILibrary
 		}
 	}
 
-	/// <summary>STATIC: text, icon and bitmap.</summary>
+	/// <summary>STATIC: its text.</summary>
 	internal sealed unsafe class __StaticControl : __Control
 	{
-		public void* hBitmap;
-		public void* hIcon;
-
-		public override int Message(uint uMsg, uint wParam, int lParam)
-		{
-			switch ((int)uMsg)
-			{
-				case Functions.STM_SETIMAGE:
-					{
-						void* hOld;
-						if ((int)wParam == Functions.IMAGE_BITMAP) { hOld = hBitmap; hBitmap = (void*)(long)lParam; }
-						else { hOld = hIcon; hIcon = (void*)(long)lParam; }
-						return (int)(long)hOld;
-					}
-				case Functions.STM_GETIMAGE:
-					return (int)(long)((int)wParam == Functions.IMAGE_BITMAP ? hBitmap : hIcon);
-				case Functions.STM_SETICON:
-					{
-						void* hOld = hIcon;
-						hIcon = (void*)(long)wParam;
-						return (int)(long)hOld;
-					}
-				case Functions.STM_GETICON:
-					return (int)(long)hIcon;
-				case Functions.WM_GETDLGCODE:
-					return Functions.DLGC_STATIC;
-			}
-			return Default(uMsg, wParam, lParam);
-		}
+		public override int Message(uint uMsg, uint wParam, int lParam) => uMsg == Functions.WM_GETDLGCODE ? Functions.DLGC_STATIC : Default(uMsg, wParam, lParam);
 	}
 
 	/// <summary>
 	/// EDIT (single line): text, selection, limit, read-only, modify flag, one undo step, margins,
-	/// password character, typing and the clipboard commands; EN_CHANGE/EN_SETFOCUS/EN_KILLFOCUS
+	/// password style, typing and the clipboard commands; EN_CHANGE/EN_SETFOCUS/EN_KILLFOCUS
 	/// to the parent. Virtual so that richer edit classes can extend it.
 	/// </summary>
 	internal class __EditControl : __Control
@@ -234,7 +206,6 @@ namespace VOWin32APILibrary
 		public bool lModified;
 		public string cUndo;
 		public int nUndoSel;
-		public int nPasswordChar;
 		public int nLeftMargin;
 		public int nRightMargin;
 		internal static string __cClipboard = "";
@@ -246,6 +217,7 @@ namespace VOWin32APILibrary
 		}
 
 		protected bool ReadOnly => (oWnd.nStyle & Functions.ES_READONLY) != 0;
+		private bool Password => (oWnd.nStyle & Functions.ES_PASSWORD) != 0;
 
 		public override unsafe int Message(uint uMsg, uint wParam, int lParam)
 		{
@@ -289,7 +261,6 @@ namespace VOWin32APILibrary
 				case Functions.EM_CANUNDO:
 					return cUndo != null ? 1 : 0;
 				case Functions.EM_UNDO:
-				case Functions.WM_UNDO:
 					if (cUndo == null)
 						return 0;
 					{
@@ -305,14 +276,11 @@ namespace VOWin32APILibrary
 					cUndo = null;
 					return 0;
 				case Functions.EM_SETPASSWORDCHAR:
-					nPasswordChar = (int)wParam;
 					if (wParam != 0)
 						oWnd.nStyle |= (uint)Functions.ES_PASSWORD;
 					else
 						oWnd.nStyle &= ~(uint)Functions.ES_PASSWORD;
 					return 0;
-				case 0x00D2:    // EM_GETPASSWORDCHAR
-					return nPasswordChar;
 				case Functions.EM_SETMARGINS:
 					if ((wParam & Functions.EC_LEFTMARGIN) != 0)
 						nLeftMargin = Functions.__LoWord(lParam);
@@ -326,11 +294,11 @@ namespace VOWin32APILibrary
 				case 0x00C9:    // EM_LINEFROMCHAR (-1: the line of the selection)
 					return LineOf((int)wParam < 0 ? SelMin : (int)wParam);
 				case Functions.WM_COPY:
-					if (nPasswordChar == 0 && SelLength > 0)
+					if (!Password && SelLength > 0)
 						__cClipboard = Text.Substring(SelMin, SelLength);
 					return 0;
 				case Functions.WM_CUT:
-					if (nPasswordChar == 0 && SelLength > 0 && !ReadOnly)
+					if (!Password && SelLength > 0 && !ReadOnly)
 					{
 						__cClipboard = Text.Substring(SelMin, SelLength);
 						ReplaceSel("", true);
@@ -479,7 +447,7 @@ namespace VOWin32APILibrary
 		}
 	}
 
-	/// <summary>SCROLLBAR control (SBS_HORZ/SBS_VERT): range, page, position and arrows; keys send WM_HSCROLL/WM_VSCROLL to the parent.</summary>
+	/// <summary>SCROLLBAR control (SBS_HORZ/SBS_VERT): the scroll data of SB_CTL; keys send WM_HSCROLL/WM_VSCROLL to the parent.</summary>
 	internal sealed unsafe class __ScrollBarControl : __Control
 	{
 		public __ScrollData oData = new __ScrollData { nMax = 0 };
@@ -488,35 +456,6 @@ namespace VOWin32APILibrary
 		{
 			switch ((int)uMsg)
 			{
-				case Functions.SBM_SETSCROLLINFO:
-					return lParam == 0 ? oData.nPos : Functions.__SetScrollInfo(oData, (_winSCROLLINFO*)Functions.__Ptr(lParam));
-				case Functions.SBM_GETSCROLLINFO:
-					return lParam != 0 && Functions.__GetScrollInfo(oData, (_winSCROLLINFO*)Functions.__Ptr(lParam)) ? 1 : 0;
-				case Functions.SBM_SETPOS:
-					{
-						int nOld = oData.nPos;
-						oData.nPos = (int)wParam;
-						Functions.__ClampScroll(oData);
-						return nOld;
-					}
-				case Functions.SBM_GETPOS:
-					return oData.nPos;
-				case Functions.SBM_SETRANGE:
-				case Functions.SBM_SETRANGEREDRAW:
-					{
-						int nOld = oData.nPos;
-						oData.nMin = (int)wParam;
-						oData.nMax = lParam;
-						Functions.__ClampScroll(oData);
-						return nOld;
-					}
-				case Functions.SBM_GETRANGE:
-					if (wParam != 0) *(int*)Functions.__Ptr(wParam) = oData.nMin;
-					if (lParam != 0) *(int*)Functions.__Ptr(lParam) = oData.nMax;
-					return 0;
-				case Functions.SBM_ENABLE_ARROWS:
-					oData.nArrows = wParam;
-					return 1;
 				case Functions.WM_KEYDOWN:
 					{
 						int nCode = -1;
@@ -553,7 +492,7 @@ namespace VOWin32APILibrary
 		}
 	}
 
-	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tics, thumb and channel rectangles.</summary>
+	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tic count, thumb and channel rectangles.</summary>
 	internal sealed unsafe class __TrackbarControl : __Control
 	{
 		public int nMin;
@@ -564,8 +503,7 @@ namespace VOWin32APILibrary
 		public int nSelStart;
 		public int nSelEnd;
 		public int nTicFreq = 1;
-		public readonly List<int> aTics = new List<int>();
-		public int nThumbLength = 21;
+		public int nTics;
 		public bool lDragging;
 
 		private bool Vertical => (oWnd.nStyle & Functions.TBS_VERT) != 0;
@@ -577,24 +515,9 @@ namespace VOWin32APILibrary
 				case Functions.TBM_GETPOS: return nPos;
 				case Functions.TBM_GETRANGEMIN: return nMin;
 				case Functions.TBM_GETRANGEMAX: return nMax;
-				case Functions.TBM_GETTIC: return (int)wParam < aTics.Count ? aTics[(int)wParam] : -1;
-				case Functions.TBM_SETTIC:
-					if (lParam <= nMin || lParam >= nMax)
-						return 0;
-					if (!aTics.Contains(lParam))
-					{
-						aTics.Add(lParam);
-						aTics.Sort();
-					}
-					return 1;
 				case Functions.TBM_SETPOS:
 					nPos = lParam;
 					Clamp();
-					return 0;
-				case Functions.TBM_SETRANGE:
-					nMin = Functions.__SLoWord(lParam);
-					nMax = Functions.__SHiWord(lParam);
-					RangeChanged();
 					return 0;
 				case Functions.TBM_SETRANGEMIN:
 					nMin = lParam;
@@ -605,11 +528,7 @@ namespace VOWin32APILibrary
 					RangeChanged();
 					return 0;
 				case Functions.TBM_CLEARTICS:
-					aTics.Clear();
-					return 0;
-				case Functions.TBM_SETSEL:
-					nSelStart = Functions.__SLoWord(lParam);
-					nSelEnd = Functions.__SHiWord(lParam);
+					nTics = 0;
 					return 0;
 				case Functions.TBM_SETSELSTART:
 					nSelStart = lParam;
@@ -622,16 +541,8 @@ namespace VOWin32APILibrary
 				case Functions.TBM_CLEARSEL:
 					nSelStart = nSelEnd = 0;
 					return 0;
-				case Functions.TBM_GETPTICS: return 0;
-				case Functions.TBM_GETTICPOS:
-					{
-						if ((int)wParam >= aTics.Count)
-							return -1;
-						_winRECT rc = Channel();
-						return PosToPixel(aTics[(int)wParam], rc);
-					}
 				case Functions.TBM_GETNUMTICS:
-					return (oWnd.nStyle & Functions.TBS_NOTICKS) != 0 ? 0 : aTics.Count + 2;
+					return (oWnd.nStyle & Functions.TBS_NOTICKS) != 0 ? 0 : nTics + 2;
 				case Functions.TBM_SETTICFREQ:
 					nTicFreq = Math.Max(1, (int)wParam);
 					AutoTics();
@@ -656,10 +567,6 @@ namespace VOWin32APILibrary
 				case Functions.TBM_GETCHANNELRECT:
 					if (lParam != 0) *(_winRECT*)Functions.__Ptr(lParam) = Channel();
 					return 0;
-				case Functions.TBM_SETTHUMBLENGTH:
-					nThumbLength = (int)wParam;
-					return 0;
-				case Functions.TBM_GETTHUMBLENGTH: return ThumbLength;
 				case Functions.WM_KEYDOWN:
 					{
 						int nCode = -1, nNew = nPos;
@@ -748,11 +655,8 @@ namespace VOWin32APILibrary
 		/// <summary>With TBS_AUTOTICKS the tics are every nTicFreq between the range ends.</summary>
 		private void AutoTics()
 		{
-			if ((oWnd.nStyle & Functions.TBS_AUTOTICKS) == 0)
-				return;
-			aTics.Clear();
-			for (long n = (long)nMin + nTicFreq; n < nMax; n += nTicFreq)
-				aTics.Add((int)n);
+			if ((oWnd.nStyle & Functions.TBS_AUTOTICKS) != 0)
+				nTics = (int)Math.Max(0, ((long)nMax - nMin - 1) / nTicFreq);
 		}
 
 		private int ThumbLength
@@ -762,7 +666,7 @@ namespace VOWin32APILibrary
 				int cx, cy;
 				Functions.__ClientSize(oWnd, out cx, out cy);
 				int nAcross = Vertical ? cx : cy;
-				return nAcross > 4 ? Math.Min(nThumbLength, nAcross - 4) : nThumbLength;
+				return nAcross > 4 ? Math.Min(21, nAcross - 4) : 21;
 			}
 		}
 
@@ -832,15 +736,12 @@ namespace VOWin32APILibrary
 		}
 	}
 
-	/// <summary>msctls_progress32: range, position, step (PBM_STEPIT wraps around) and colours.</summary>
+	/// <summary>msctls_progress32: range and position.</summary>
 	internal sealed unsafe class __ProgressControl : __Control
 	{
 		public int nMin;
 		public int nMax = 100;
 		public int nPos;
-		public int nStep = 10;
-		public uint nBarColor = 0xFF000000;
-		public uint nBkColor = 0xFF000000;
 
 		public override int Message(uint uMsg, uint wParam, int lParam)
 		{
@@ -879,46 +780,6 @@ namespace VOWin32APILibrary
 					}
 				case Functions.PBM_GETPOS:
 					return nPos;
-				case Functions.PBM_DELTAPOS:
-					{
-						int nOld = nPos;
-						nPos += (int)wParam;
-						Clamp();
-						return nOld;
-					}
-				case Functions.PBM_SETSTEP:
-					{
-						int nOld = nStep;
-						nStep = (int)wParam;
-						return nOld;
-					}
-				case Functions.PBM_STEPIT:
-					{
-						int nOld = nPos;
-						int nRange = nMax - nMin;
-						if (nRange > 0)
-						{
-							long n = (long)nPos + nStep;
-							if (n > nMax)
-								n = nMin + (n - nMin) % nRange;
-							else if (n < nMin)
-								n = nMax - (nMin - n) % nRange;
-							nPos = (int)n;
-						}
-						return nOld;
-					}
-				case Functions.PBM_SETBARCOLOR:
-					{
-						uint nOld = nBarColor;
-						nBarColor = (uint)lParam;
-						return (int)nOld;
-					}
-				case Functions.PBM_SETBKCOLOR:
-					{
-						uint nOld = nBkColor;
-						nBkColor = (uint)lParam;
-						return (int)nOld;
-					}
 			}
 			return Default(uMsg, wParam, lParam);
 		}
@@ -936,57 +797,46 @@ namespace VOWin32APILibrary
 		public const string PROGRESS_CLASS = "msctls_progress32";
 
 		private static bool __lSystemClasses;
-		private static __WndProcDelegate __dButtonProc, __dStaticProc, __dEditProc, __dScrollBarProc, __dTrackbarProc, __dProgressProc;
 
-		/// <summary>Registers the built-in classes once (their procedures are kept alive in static delegates).</summary>
+		/// <summary>Registers the built-in classes once.</summary>
 		internal static void __EnsureSystemClasses()
 		{
 			if (__lSystemClasses)
 				return;
 			__lSystemClasses = true;
-			__RegisterBarAndMdiClasses();
-			__dButtonProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ButtonControl());
-			__dStaticProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __StaticControl());
-			__dEditProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __EditControl());
-			__dScrollBarProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ScrollBarControl());
-			__dTrackbarProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __TrackbarControl());
-			__dProgressProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __ProgressControl());
-			__RegisterSystemClass("Button", __dButtonProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
-			__RegisterSystemClass("Static", __dStaticProc, 0);
-			__RegisterSystemClass("Edit", __dEditProc, CS_DBLCLKS);
-			__RegisterSystemClass("ScrollBar", __dScrollBarProc, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW);
-			__RegisterSystemClass(TRACKBAR_CLASS, __dTrackbarProc, CS_DBLCLKS);
-			__RegisterSystemClass(PROGRESS_CLASS, __dProgressProc, CS_HREDRAW | CS_VREDRAW);
-			__RegisterRichEditClasses();
+			__RegisterControlClass("Button", () => new __ButtonControl());
+			__RegisterControlClass("Static", () => new __StaticControl());
 			// The animation control plays nothing: a static that keeps its text.
-			__RegisterSystemClass("SysAnimate32", __dStaticProc, 0);
+			__RegisterControlClass("SysAnimate32", () => new __StaticControl());
+			__RegisterControlClass("Edit", () => new __EditControl());
+			__RegisterControlClass("ScrollBar", () => new __ScrollBarControl());
+			__RegisterControlClass(TRACKBAR_CLASS, () => new __TrackbarControl());
+			__RegisterControlClass(PROGRESS_CLASS, () => new __ProgressControl());
+			__RegisterControlClass("RichEdit20A", () => new __RichEditControl());
+			__RegisterControlClass("SysDateTimePick32", () => new __DateTimePickerControl());
+			__RegisterControlClass("ToolbarWindow32", () => new __ToolbarControl());
+			__RegisterControlClass("msctls_statusbar32", () => new __StatusBarControl());
+			__RegisterControlClass("MDIClient", () => new __MdiClient());
+			__RegisterClass(new __WndClass { cName = "#32770", pWndProc = __ProcPointer(DefDlgProc) });
 		}
 
-		/// <summary>Registers a class whose procedure is managed code of the stand-in (also for later built-in classes).</summary>
-		internal static void __RegisterSystemClass(string cName, __WndProcDelegate d, int nStyle)
+		/// <summary>A built-in control class: the state object fNew makes is attached at the first message (WM_NCCREATE).</summary>
+		private static void __RegisterControlClass(string cName, Func<__Control> fNew)
 		{
-			__WndClass c = new __WndClass();
-			c.cName = cName;
-			c.nStyle = (uint)(nStyle | CS_GLOBALCLASS);
-			c.pWndProc = __ProcPointer(d);
-			c.nAtom = __AddAtom(cName);
-			__aClasses.Add(c);
-		}
-
-		/// <summary>The procedure of a built-in control: its state object is made at WM_NCCREATE.</summary>
-		internal static int __ControlProc(void* hWnd, uint uMsg, uint wParam, int lParam, Func<__Control> fNew)
-		{
-			__Wnd w = __W(hWnd);
-			if (w == null)
-				return 0;
-			__Control c = w.oControl as __Control;
-			if (c == null)
+			__RegisterClass(new __WndClass { cName = cName, pWndProc = __ProcPointer((hWnd, uMsg, wParam, lParam) =>
 			{
-				c = fNew();
-				c.oWnd = w;
-				w.oControl = c;
-			}
-			return c.Message(uMsg, wParam, lParam);
+				__Wnd w = __W(hWnd);
+				if (w == null)
+					return 0;
+				__Control c = w.oControl as __Control;
+				if (c == null)
+				{
+					c = fNew();
+					c.oWnd = w;
+					w.oControl = c;
+				}
+				return c.Message(uMsg, wParam, lParam);
+			}) });
 		}
 	}
 }

@@ -17,16 +17,8 @@ namespace VOWin32APILibrary
 	{
 		public string cName;
 		public ushort nAtom;
-		public uint nStyle;
 		public void* pWndProc;
-		public int nClsExtra;
 		public int nWndExtra;
-		public void* hInstance;
-		public void* hIcon;
-		public void* hIconSm;
-		public void* hCursor;
-		public void* hbrBackground;
-		public IntPtr pMenuName;
 	}
 
 	/// <summary>Scroll bar state of a window bar (SB_HORZ/SB_VERT) or a SCROLLBAR control.</summary>
@@ -50,7 +42,6 @@ namespace VOWin32APILibrary
 		public uint nExStyle;
 		public uint nId;
 		public void* hMenu;
-		public void* hInstance;
 		public __Wnd oParent;       // null for the desktop; the desktop for top-level windows
 		public __Wnd oOwner;
 		public readonly List<__Wnd> aChildren = new List<__Wnd>();   // z-order, top first
@@ -60,7 +51,6 @@ namespace VOWin32APILibrary
 		public bool lRestoreToZoomed;
 		public void* pWndProc;
 		public byte[] aExtra;
-		public void* pUserData;
 		public bool lDestroying;
 		public readonly Dictionary<int, IntPtr> aProps = new Dictionary<int, IntPtr>();
 		public __ScrollData oHScroll;

@@ -17,7 +17,6 @@ namespace VOWin32APILibrary
 	public static unsafe partial class Functions
 	{
 		internal static readonly Dictionary<long, IntPtr> __aDlgProcs = new Dictionary<long, IntPtr>();
-		private static __WndProcDelegate __dDialogProc;
 		private static readonly Dictionary<long, int> __aDlgEnded = new Dictionary<long, int>();
 
 		/// <summary>
@@ -26,11 +25,6 @@ namespace VOWin32APILibrary
 		/// </summary>
 		internal static void* __CreateDialogWindow(string cCaption, uint nStyle, int nX, int nY, int nWidth, int nHeight, void* hParent, void* pDlgProc)
 		{
-			if (__dDialogProc == null)
-			{
-				__dDialogProc = DefDlgProc;
-				__RegisterSystemClass("#32770", __dDialogProc, CS_DBLCLKS);
-			}
 			IntPtr pClass = __ArenaString("#32770");
 			IntPtr pCaption = __ArenaString(cCaption);
 			void* hDlg = CreateWindowEx(0, pClass, pCaption, nStyle, nX, nY, nWidth, nHeight, hParent, null, null, null);

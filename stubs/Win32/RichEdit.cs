@@ -217,11 +217,7 @@ namespace VOWin32APILibrary
 						Show();
 						return 1;
 					}
-				case 0x1003:    // DTM_GETRANGE: GDTR_MIN 1, GDTR_MAX 2
-					if (dMin != null) Put(dMin.Value, p);
-					if (dMax != null) Put(dMax.Value, p + 1);
-					return (dMin != null ? 1 : 0) | (dMax != null ? 2 : 0);
-				case 0x1004:    // DTM_SETRANGE
+				case 0x1004:    // DTM_SETRANGE: GDTR_MIN 1, GDTR_MAX 2
 					dMin = (wParam & 1) != 0 ? Get(p) : null;
 					dMax = (wParam & 2) != 0 ? Get(p + 1) : null;
 					return 1;
@@ -282,20 +278,6 @@ namespace VOWin32APILibrary
 		static void Put(DateTime d, _WINSYSTEMTIME* p)
 		{
 			*p = new _WINSYSTEMTIME { wYear = (ushort)d.Year, wMonth = (ushort)d.Month, wDayOfWeek = (ushort)d.DayOfWeek, wDay = (ushort)d.Day, wHour = (ushort)d.Hour, wMinute = (ushort)d.Minute, wSecond = (ushort)d.Second };
-		}
-	}
-
-	public static unsafe partial class Functions
-	{
-		private static __WndProcDelegate __dRichEditProc, __dDateTimePickProc;
-
-		/// <summary>Registers the rich edit and date-time picker classes (from __EnsureSystemClasses).</summary>
-		internal static void __RegisterRichEditClasses()
-		{
-			__dRichEditProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __RichEditControl());
-			__dDateTimePickProc = (h, m, w, l) => __ControlProc(h, m, w, l, () => new __DateTimePickerControl());
-			__RegisterSystemClass("RichEdit20A", __dRichEditProc, CS_DBLCLKS);
-			__RegisterSystemClass("SysDateTimePick32", __dDateTimePickProc, CS_DBLCLKS);
 		}
 	}
 }

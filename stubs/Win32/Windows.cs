@@ -62,16 +62,8 @@ namespace VOWin32APILibrary
 				return 0;
 			__WndClass c = new __WndClass();
 			c.cName = __ReadString((IntPtr)lpWndClass->lpszClassName);
-			c.nStyle = lpWndClass->style;
 			c.pWndProc = lpWndClass->lpfnWndProc;
-			c.nClsExtra = lpWndClass->cbClsExtra;
 			c.nWndExtra = lpWndClass->cbWndExtra;
-			c.hInstance = lpWndClass->hInstance;
-			c.hIcon = lpWndClass->hIcon;
-			c.hIconSm = lpWndClass->hIconSm;
-			c.hCursor = lpWndClass->hCursor;
-			c.hbrBackground = lpWndClass->hbrBackground;
-			c.pMenuName = (IntPtr)lpWndClass->lpszMenuName;
 			return __RegisterClass(c);
 		}
 
@@ -103,7 +95,6 @@ namespace VOWin32APILibrary
 			w.nStyle = dwStyle & ~(uint)(WS_VISIBLE | WS_MAXIMIZE | WS_MINIMIZE);
 			if (!lChild && (dwStyle & WS_POPUP) == 0)
 				w.nStyle |= (uint)(WS_CAPTION | WS_CLIPSIBLINGS);
-			w.hInstance = hInstance;
 			w.pWndProc = c.pWndProc;
 			w.aExtra = new byte[Math.Max(0, c.nWndExtra)];
 			if (lChild)
@@ -313,31 +304,11 @@ namespace VOWin32APILibrary
 			__Wnd w = __W(hWnd);
 			if (w == null)
 				return null;
+			if (uCmd == GW_CHILD)
+				return w.aChildren.Count > 0 ? w.aChildren[0].Handle : null;
 			List<__Wnd> a = w.oParent?.aChildren;
-			switch ((int)uCmd)
-			{
-				case GW_CHILD:
-					return w.aChildren.Count > 0 ? w.aChildren[0].Handle : null;
-				case GW_OWNER:
-					return __H(w.oOwner);
-				case GW_HWNDFIRST:
-					return a == null || a.Count == 0 ? null : a[0].Handle;
-				case GW_HWNDLAST:
-					return a == null || a.Count == 0 ? null : a[a.Count - 1].Handle;
-				case GW_HWNDNEXT:
-					{
-						if (a == null) return null;
-						int i = a.IndexOf(w);
-						return i >= 0 && i + 1 < a.Count ? a[i + 1].Handle : null;
-					}
-				case GW_HWNDPREV:
-					{
-						if (a == null) return null;
-						int i = a.IndexOf(w);
-						return i > 0 ? a[i - 1].Handle : null;
-					}
-			}
-			return null;
+			int i = a == null ? -1 : a.IndexOf(w);
+			return uCmd == GW_HWNDNEXT && i >= 0 && i + 1 < a.Count ? a[i + 1].Handle : null;
 		}
 
 		public static void* GetParent(void* hWnd)
@@ -915,12 +886,7 @@ namespace VOWin32APILibrary
 			switch (nIndex)
 			{
 				case GWL_STYLE: return (int)w.nStyle;
-				case GWL_EXSTYLE: return (int)w.nExStyle;
 				case GWL_ID: return (int)w.nId;
-				case GWL_USERDATA: return (int)(long)w.pUserData;
-				case GWL_WNDPROC: return (int)(long)w.pWndProc;
-				case GWL_HINSTANCE: return (int)(long)w.hInstance;
-				case GWL_HWNDPARENT: return (int)(long)(w.IsChild ? __H(w.oParent) : __H(w.oOwner));
 			}
 			if (nIndex < 0)
 				return 0;
@@ -937,13 +903,8 @@ namespace VOWin32APILibrary
 			int nOld = GetWindowLong(hWnd, nIndex);
 			switch (nIndex)
 			{
-				case GWL_STYLE: __SetStyle(w, (uint)dwNewLong); return nOld;
-				case GWL_EXSTYLE: w.nExStyle = (uint)dwNewLong; return nOld;
+				case GWL_STYLE: w.nStyle = (uint)dwNewLong; return nOld;     // visibility set this way changes the flag only, as in Windows
 				case GWL_ID: w.nId = (uint)dwNewLong; return nOld;
-				case GWL_USERDATA: w.pUserData = (void*)(long)dwNewLong; return nOld;
-				case GWL_WNDPROC: w.pWndProc = (void*)(long)dwNewLong; return nOld;
-				case GWL_HINSTANCE: w.hInstance = (void*)(long)dwNewLong; return nOld;
-				case GWL_HWNDPARENT: w.oOwner = __W((void*)(long)dwNewLong); return nOld;
 			}
 			if (nIndex < 0)
 				return 0;
@@ -953,53 +914,20 @@ namespace VOWin32APILibrary
 			return nOld;
 		}
 
-		/// <summary>The full-width form for procedure pointers (subclassing) and pointer data.</summary>
+		/// <summary>The window procedure (GWL_WNDPROC, subclassing) at full width.</summary>
 		public static void* GetWindowLongPtr(void* hWnd, int nIndex)
 		{
 			__Wnd w = __W(hWnd);
-			if (w == null)
-				return null;
-			switch (nIndex)
-			{
-				case GWL_WNDPROC: return w.pWndProc;
-				case GWL_USERDATA: return w.pUserData;
-				case GWL_HINSTANCE: return w.hInstance;
-				case GWL_HWNDPARENT: return w.IsChild ? __H(w.oParent) : __H(w.oOwner);
-				case GWL_STYLE:
-				case GWL_EXSTYLE:
-				case GWL_ID:
-					return (void*)(long)(uint)GetWindowLong(hWnd, nIndex);
-			}
-			if (nIndex < 0)
-				return null;
-			__GrowExtra(w, nIndex + 8);
-			fixed (byte* p = w.aExtra)
-				return *(void**)(p + nIndex);
+			return w == null || nIndex != GWL_WNDPROC ? null : w.pWndProc;
 		}
 
 		public static void* SetWindowLongPtr(void* hWnd, int nIndex, void* dwNewLong)
 		{
 			__Wnd w = __W(hWnd);
-			if (w == null)
+			if (w == null || nIndex != GWL_WNDPROC)
 				return null;
-			void* pOld = GetWindowLongPtr(hWnd, nIndex);
-			switch (nIndex)
-			{
-				case GWL_WNDPROC: w.pWndProc = dwNewLong; return pOld;
-				case GWL_USERDATA: w.pUserData = dwNewLong; return pOld;
-				case GWL_HINSTANCE: w.hInstance = dwNewLong; return pOld;
-				case GWL_HWNDPARENT: w.oOwner = __W(dwNewLong); return pOld;
-				case GWL_STYLE:
-				case GWL_EXSTYLE:
-				case GWL_ID:
-					SetWindowLong(hWnd, nIndex, (int)(long)dwNewLong);
-					return pOld;
-			}
-			if (nIndex < 0)
-				return null;
-			__GrowExtra(w, nIndex + 8);
-			fixed (byte* p = w.aExtra)
-				*(void**)(p + nIndex) = dwNewLong;
+			void* pOld = w.pWndProc;
+			w.pWndProc = dwNewLong;
 			return pOld;
 		}
 
@@ -1012,12 +940,6 @@ namespace VOWin32APILibrary
 					Array.Copy(w.aExtra, a, w.aExtra.Length);
 				w.aExtra = a;
 			}
-		}
-
-		/// <summary>A new style word; visibility set this way changes the flag only, as in Windows.</summary>
-		private static void __SetStyle(__Wnd w, uint nStyle)
-		{
-			w.nStyle = nStyle;
 		}
 
 		public static int CallWindowProc(void* lpPrevWndFunc, void* hWnd, uint Msg, uint wParam, int lParam)
