@@ -1,59 +1,43 @@
 // Stand-in for Windows user32 menus and keyboard accelerators as the VO SDK wraps them: menus are
-// handles (0x20000+) that keep their items; accelerator tables are read from the loaded modules'
-// RT_ACCELERATOR resources.
+// handles (0x20000+) that keep their popups (destroyed with them); accelerator tables are read
+// from the loaded modules' RT_ACCELERATOR resources.
 using System;
 using System.Collections.Generic;
 using VO;
 
 namespace VOWin32APILibrary
 {
-	internal sealed class __MenuItem
-	{
-		public uint nFlags;
-		public uint nID;
-		public string cText;
-		public long hSubMenu;
-	}
-
 	public static unsafe partial class Functions
 	{
-		internal static readonly Dictionary<long, List<__MenuItem>> __aMenus = new Dictionary<long, List<__MenuItem>>();
+		private static readonly Dictionary<long, List<long>> __aMenus = new Dictionary<long, List<long>>();
 		internal static readonly Dictionary<long, ushort[]> __aAccelerators = new Dictionary<long, ushort[]>();
 		private static long __nNextMenu = 0x20000;
 		private static long __nNextAccel = 0x80000;
 
-		public const uint MF_BITMAP = 0x0004;
 		public const uint MF_POPUP = 0x0010;
-		public const uint MF_OWNERDRAW = 0x0100;
-		public const uint MF_SEPARATOR = 0x0800;
 		public const uint TPM_RETURNCMD = 0x0100;
 
 		public static void* CreateMenu()
 		{
-			__aMenus[++__nNextMenu] = new List<__MenuItem>();
+			__aMenus[++__nNextMenu] = new List<long>();
 			return (void*)__nNextMenu;
 		}
 
 		public static bool AppendMenu(void* hMenu, uint uFlags, uint uIDNewItem, IntPtr lpNewItem)
 		{
-			if (!__aMenus.TryGetValue((long)hMenu, out List<__MenuItem> aItems))
+			if (!__aMenus.TryGetValue((long)hMenu, out List<long> aPopups))
 				return false;
-			__MenuItem oItem = new __MenuItem { nFlags = uFlags, cText = (uFlags & (MF_SEPARATOR | MF_BITMAP | MF_OWNERDRAW)) == 0 ? __ReadString(lpNewItem) : "" };
 			if ((uFlags & MF_POPUP) != 0)
-				oItem.hSubMenu = uIDNewItem;
-			else
-				oItem.nID = uIDNewItem;
-			aItems.Add(oItem);
+				aPopups.Add(uIDNewItem);
 			return true;
 		}
 
 		public static bool DestroyMenu(void* hMenu)
 		{
-			if (!__aMenus.Remove((long)hMenu, out List<__MenuItem> aItems))
+			if (!__aMenus.Remove((long)hMenu, out List<long> aPopups))
 				return false;
-			foreach (__MenuItem oItem in aItems)
-				if (oItem.hSubMenu != 0)
-					DestroyMenu((void*)oItem.hSubMenu);
+			foreach (long h in aPopups)
+				DestroyMenu((void*)h);
 			return true;
 		}
 
