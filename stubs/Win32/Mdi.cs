@@ -17,7 +17,7 @@ namespace VOWin32APILibrary
 	public static unsafe partial class Functions
 	{
 		internal static readonly Dictionary<long, IntPtr> __aDlgProcs = new Dictionary<long, IntPtr>();
-		private static readonly Dictionary<long, int> __aDlgEnded = new Dictionary<long, int>();
+		internal static readonly Dictionary<long, int> __aDlgEnded = new Dictionary<long, int>();
 
 		/// <summary>
 		/// Creates a window of the dialog class "#32770" whose messages go to pDlgProc first (a
@@ -38,10 +38,8 @@ namespace VOWin32APILibrary
 		/// <summary>The dialog class procedure: the dialog procedure first, then WM_CLOSE as IDCANCEL, then DefWindowProc.</summary>
 		public static int DefDlgProc(void* hDlg, uint uMsg, uint wParam, int lParam)
 		{
-			if (__aDlgProcs.TryGetValue((long)hDlg, out IntPtr pProc) && pProc != IntPtr.Zero && __CallProc((void*)pProc, hDlg, uMsg, wParam, lParam) != 0)
+			if (__aDlgProcs.TryGetValue((long)hDlg, out IntPtr pProc) && __CallProc((void*)pProc, hDlg, uMsg, wParam, lParam) != 0)
 				return uMsg == WM_INITDIALOG ? 1 : 0;
-			if (uMsg == WM_NCDESTROY)
-				__aDlgProcs.Remove((long)hDlg);
 			if (uMsg == WM_CLOSE)
 			{
 				PostMessage(hDlg, WM_COMMAND, IDCANCEL, 0);

@@ -286,12 +286,14 @@ namespace VOWin32APILibrary
 			return n > 0;
 		}
 
-		/// <summary>Drops the timers and queued messages of a destroyed window.</summary>
+		/// <summary>Drops the timers, queued messages and dialog procedure and result of a destroyed window.</summary>
 		internal static void __ForgetWindow(__Wnd w)
 		{
 			void* h = w.Handle;
 			__aTimers.RemoveAll(t => t.hWnd == h);
 			__aQueue.RemoveAll(q => q.hWnd == h);
+			__aDlgProcs.Remove(w.nHandle);
+			__aDlgEnded.Remove(w.nHandle);
 		}
 
 		public static uint RegisterWindowMessage(IntPtr lpString)
