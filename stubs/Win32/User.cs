@@ -60,6 +60,7 @@ namespace VOWin32APILibrary
 			Functions.__oLockUpdate = null;
 			Array.Clear(Functions.__aKeyState, 0, Functions.__aKeyState.Length);
 			aMessageBoxAnswers.Clear();
+			aMenuCommands.Clear();
 			__aAnswers.Clear();
 			MessageBoxCount = 0;
 			LastMessageBoxText = null;
