@@ -115,7 +115,6 @@ namespace VOWin32APILibrary
 		internal static readonly Dictionary<long, __Wnd> __aWindows = new Dictionary<long, __Wnd>();
 		internal static readonly List<__WndClass> __aClasses = new List<__WndClass>();
 		internal static readonly Dictionary<string, ushort> __aAtoms = new Dictionary<string, ushort>(StringComparer.OrdinalIgnoreCase);
-		internal static readonly Dictionary<ushort, string> __aAtomNames = new Dictionary<ushort, string>();
 		internal static readonly Dictionary<IntPtr, __WndProcDelegate> __aManagedProcs = new Dictionary<IntPtr, __WndProcDelegate>();
 		internal static int __nNextHandle = 0x101;
 		internal static ushort __nNextAtom = 0xC000;
@@ -176,7 +175,6 @@ namespace VOWin32APILibrary
 				return n;
 			n = __nNextAtom++;
 			__aAtoms[cName] = n;
-			__aAtomNames[n] = cName;
 			return n;
 		}
 

@@ -115,23 +115,11 @@ namespace VOWin32APILibrary
 
 			// CW_USEDEFAULT: a cascading position and 3/4 of the screen for top-level windows, 0 for children.
 			if (x == CW_USEDEFAULT)
-			{
-				if (lChild)
-					x = y = 0;
-				else
-				{
-					x = y = 26 * (__nDefaultPos++ % 8);
-				}
-			}
+				x = y = lChild ? 0 : 26 * (__nDefaultPos++ % 8);
 			if (nWidth == CW_USEDEFAULT)
 			{
-				if (lChild)
-					nWidth = nHeight = 0;
-				else
-				{
-					nWidth = 768;
-					nHeight = 576;
-				}
+				nWidth = lChild ? 0 : 768;
+				nHeight = lChild ? 0 : 576;
 			}
 			w.nX = x;
 			w.nY = y;
@@ -184,7 +172,7 @@ namespace VOWin32APILibrary
 				__SetSizeState(w, SW_MAXIMIZE);
 			else if ((dwStyle & WS_MINIMIZE) != 0)
 				__SetSizeState(w, SW_MINIMIZE);
-			if ((dwStyle & WS_VISIBLE) != 0 && __W(hWnd) != null)
+			if ((dwStyle & WS_VISIBLE) != 0)
 				ShowWindow(hWnd, (dwStyle & WS_MAXIMIZE) != 0 ? SW_SHOWMAXIMIZED : ((dwStyle & WS_MINIMIZE) != 0 ? SW_SHOWMINIMIZED : SW_SHOW));
 			return __W(hWnd) == null ? null : hWnd;
 		}
@@ -210,21 +198,9 @@ namespace VOWin32APILibrary
 
 			if (__IsInTree(w, __oCapture))
 				ReleaseCapture();
-			bool lWasActive = __oActive == w;
-			if (w.IsVisible)
-			{
-				w.nStyle &= ~(uint)WS_VISIBLE;
-				__Invalidate(w.oParent, false);
-			}
-			if (lWasActive)
-				__Activate(__NextToActivate(w));
+			__Hide(w, false);
 			if (__IsInTree(w, __oFocus))
-			{
-				__Wnd oOld = __oFocus;
-				__oFocus = null;
-				if (__W(oOld.Handle) != null)
-					SendMessage(oOld.Handle, WM_KILLFOCUS, 0, 0);
-			}
+				SetFocus(null);
 			__DestroyTree(w);
 			return true;
 		}
@@ -283,6 +259,18 @@ namespace VOWin32APILibrary
 			while (w != null && w.oParent != null && w.oParent != __oDesktop)
 				w = w.oParent;
 			return w;
+		}
+
+		/// <summary>Hides w (its parent is to be repainted) and passes the activation on when w had it.</summary>
+		private static void __Hide(__Wnd w, bool lErase)
+		{
+			if (w.IsVisible)
+			{
+				w.nStyle &= ~(uint)WS_VISIBLE;
+				__Invalidate(w.oParent, lErase);
+			}
+			if (__oActive == w)
+				__Activate(__NextToActivate(w));
 		}
 
 		/// <summary>After a top-level window closes or hides: its owner when it can take it, else none.</summary>
@@ -497,7 +485,7 @@ namespace VOWin32APILibrary
 				int nType = w.IsIconic ? SIZE_MINIMIZED : (w.IsZoomed ? SIZE_MAXIMIZED : SIZE_RESTORED);
 				SendMessage(w.Handle, WM_SIZE, (uint)nType, (int)__MakeLong(cx, cy));
 			}
-			if (__W(w.Handle) != null && (x != w.nSentX || y != w.nSentY))
+			if (x != w.nSentX || y != w.nSentY)
 			{
 				w.nSentX = x;
 				w.nSentY = y;
@@ -610,12 +598,7 @@ namespace VOWin32APILibrary
 				__Invalidate(w, true);
 			}
 			else if ((uFlags & SWP_HIDEWINDOW) != 0 && w.IsVisible)
-			{
-				w.nStyle &= ~(uint)WS_VISIBLE;
-				__Invalidate(w.oParent, true);
-				if (__oActive == w)
-					__Activate(__NextToActivate(w));
-			}
+				__Hide(w, true);
 			if (lSized && (uFlags & SWP_NOREDRAW) == 0)
 				__Invalidate(w, true);
 			__NotifyPosChange(w, false);
@@ -705,12 +688,8 @@ namespace VOWin32APILibrary
 				if (!lWasVisible)
 					return false;
 				SendMessage(hWnd, WM_SHOWWINDOW, 0, 0);
-				if (__W(hWnd) == null)
-					return true;
-				w.nStyle &= ~(uint)WS_VISIBLE;
-				__Invalidate(w.oParent, true);
-				if (__oActive == w)
-					__Activate(__NextToActivate(w));
+				if (__W(hWnd) != null)
+					__Hide(w, true);
 				return true;
 			}
 
@@ -1034,9 +1013,9 @@ namespace VOWin32APILibrary
 			if (oOld == w)
 				return hBefore;
 			__oFocus = w;
-			if (oOld != null && __W(oOld.Handle) != null)
+			if (oOld != null)
 				SendMessage(oOld.Handle, WM_KILLFOCUS, (uint)w.nHandle, 0);
-			if (__oFocus == w && __W(hWnd) != null)
+			if (__oFocus == w)
 				SendMessage(hWnd, WM_SETFOCUS, oOld == null ? 0u : (uint)oOld.nHandle, 0);
 			return hBefore;
 		}
@@ -1079,24 +1058,19 @@ namespace VOWin32APILibrary
 				__oDesktop.aChildren.Remove(wNew);
 				__oDesktop.aChildren.Insert(0, wNew);
 			}
-			if (wOld != null && __W(wOld.Handle) != null)
+			if (wOld != null)
 			{
 				SendMessage(wOld.Handle, WM_NCACTIVATE, 0, 0);
 				SendMessage(wOld.Handle, WM_ACTIVATE, __MakeLong(WA_INACTIVE, wOld.IsIconic ? 1 : 0), wNew == null ? 0 : wNew.nHandle);
 			}
-			if (wNew != null && __W(wNew.Handle) != null && __oActive == wNew)
+			if (wNew != null && __oActive == wNew)
 			{
 				SendMessage(wNew.Handle, WM_NCACTIVATE, 1, 0);
 				SendMessage(wNew.Handle, WM_ACTIVATE, __MakeLong(WA_ACTIVE, wNew.IsIconic ? 1 : 0), wOld == null ? 0 : wOld.nHandle);
 			}
 			// The focus does not stay in a window that is no longer active.
 			if (__oFocus != null && (__oActive == null || !__IsInTree(__oActive, __oFocus)))
-			{
-				__Wnd f = __oFocus;
-				__oFocus = null;
-				if (__W(f.Handle) != null)
-					SendMessage(f.Handle, WM_KILLFOCUS, 0, 0);
-			}
+				SetFocus(null);
 		}
 
 		public static void* GetCapture()
@@ -1111,7 +1085,7 @@ namespace VOWin32APILibrary
 			if (w == null)
 				return __H(oOld);
 			__oCapture = w;
-			if (oOld != null && oOld != w && __W(oOld.Handle) != null)
+			if (oOld != null && oOld != w)
 				SendMessage(oOld.Handle, WM_CAPTURECHANGED, 0, w.nHandle);
 			return __H(oOld);
 		}
@@ -1120,7 +1094,7 @@ namespace VOWin32APILibrary
 		{
 			__Wnd oOld = __oCapture;
 			__oCapture = null;
-			if (oOld != null && __W(oOld.Handle) != null)
+			if (oOld != null)
 				SendMessage(oOld.Handle, WM_CAPTURECHANGED, 0, 0);
 			return true;
 		}
