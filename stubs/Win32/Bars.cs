@@ -41,7 +41,7 @@ namespace VOWin32APILibrary
 				case Functions.WM_LBUTTONUP:
 					for (int i = 0; i < aButtons.Count; i++)
 						if (Functions.__SLoWord(lParam) >= Left(i) && Functions.__SLoWord(lParam) < Left(i + 1) && (aButtons[i].nStyle & 1) == 0 && (aButtons[i].nState & 4) != 0)
-							Functions.SendMessage(oWnd.oParent.Handle, Functions.WM_COMMAND, (uint)aButtons[i].nId & 0xFFFF, oWnd.nHandle);
+							ToParent(Functions.WM_COMMAND, (uint)aButtons[i].nId & 0xFFFF);
 					return 0;
 			}
 			return Default(uMsg, wParam, lParam);

@@ -17,14 +17,16 @@ namespace VOWin32APILibrary
 
 		protected int Default(uint uMsg, uint wParam, int lParam) => Functions.DefWindowProc(Handle, uMsg, wParam, lParam);
 
-		/// <summary>WM_COMMAND MAKEWPARAM(id, nCode) with the control's handle to the parent.</summary>
-		protected void Notify(int nCode)
+		/// <summary>Sends the parent (not the desktop) nMsg with wParam and the control's handle.</summary>
+		protected void ToParent(int nMsg, uint wParam)
 		{
 			__Wnd p = oWnd.oParent;
-			if (p == null || p == Functions.__oDesktop)
-				return;
-			Functions.SendMessage(p.Handle, Functions.WM_COMMAND, Functions.__MakeLong((int)oWnd.nId, nCode), oWnd.nHandle);
+			if (p != null && p != Functions.__oDesktop)
+				Functions.SendMessage(p.Handle, (uint)nMsg, wParam, oWnd.nHandle);
 		}
+
+		/// <summary>WM_COMMAND MAKEWPARAM(id, nCode) to the parent.</summary>
+		protected void Notify(int nCode) => ToParent(Functions.WM_COMMAND, Functions.__MakeLong((int)oWnd.nId, nCode));
 
 		protected bool Enabled => (oWnd.nStyle & Functions.WS_DISABLED) == 0;
 		protected bool KeyDown(int nVKey) => (Functions.__aKeyState[nVKey] & 0x80) != 0;
@@ -470,7 +472,7 @@ namespace VOWin32APILibrary
 						}
 						if (nCode >= 0)
 						{
-							Scroll(nCode);
+							Scroll((uint)nCode);
 							Scroll(Functions.SB_ENDSCROLL);
 						}
 					}
@@ -482,14 +484,7 @@ namespace VOWin32APILibrary
 			return Default(uMsg, wParam, lParam);
 		}
 
-		private void Scroll(int nCode)
-		{
-			__Wnd p = oWnd.oParent;
-			if (p == null || p == Functions.__oDesktop)
-				return;
-			uint nMsg = (oWnd.nStyle & Functions.SBS_VERT) != 0 ? (uint)Functions.WM_VSCROLL : (uint)Functions.WM_HSCROLL;
-			Functions.SendMessage(p.Handle, nMsg, (uint)nCode, oWnd.nHandle);
-		}
+		private void Scroll(uint nCode) => ToParent((oWnd.nStyle & Functions.SBS_VERT) != 0 ? Functions.WM_VSCROLL : Functions.WM_HSCROLL, nCode);
 	}
 
 	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tic count, thumb and channel rectangles.</summary>
@@ -726,14 +721,7 @@ namespace VOWin32APILibrary
 			return rc;
 		}
 
-		private void Scroll(int nCode, int nPosition)
-		{
-			__Wnd p = oWnd.oParent;
-			if (p == null || p == Functions.__oDesktop)
-				return;
-			uint nMsg = Vertical ? (uint)Functions.WM_VSCROLL : (uint)Functions.WM_HSCROLL;
-			Functions.SendMessage(p.Handle, nMsg, Functions.__MakeLong(nCode, nPosition), oWnd.nHandle);
-		}
+		private void Scroll(int nCode, int nPosition) => ToParent(Vertical ? Functions.WM_VSCROLL : Functions.WM_HSCROLL, Functions.__MakeLong(nCode, nPosition));
 	}
 
 	/// <summary>msctls_progress32: range and position.</summary>
