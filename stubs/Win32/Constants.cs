@@ -295,7 +295,6 @@ namespace VOWin32APILibrary
 		public const int SB_BOTTOM = 7;
 		public const int SB_ENDSCROLL = 8;
 		public const int SIF_DISABLENOSCROLL = 8;
-		public const int SIF_TRACKPOS = 0x10;
 		public const int SBS_HORZ = 0;
 		public const int SBS_VERT = 1;
 

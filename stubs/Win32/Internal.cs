@@ -28,7 +28,6 @@ namespace VOWin32APILibrary
 		public int nMax = 100;
 		public uint nPage;
 		public int nPos;
-		public int nTrackPos;
 		public uint nArrows;    // ESB_* disabled arrows
 	}
 

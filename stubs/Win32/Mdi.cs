@@ -213,9 +213,8 @@ namespace VOWin32APILibrary
 			__SzOrOrd(ref p);
 			string cCaption = __SzOrOrd(ref p);
 			double f = (nStyle & 0x40) != 0 ? *(ushort*)p / 8.0 : 1;     // DS_SETFONT: point size, weight, italic, charset, face
-			_winRECT r = new _winRECT { right = (int)(s[2] * 1.5 * f), bottom = (int)(s[3] * 1.625 * f) };
-			AdjustWindowRect(&r, nStyle, false);
-			void* hDlg = __CreateDialogWindow(cCaption, nStyle & ~(uint)(WS_VISIBLE | WS_CHILD), (int)(s[0] * 1.5 * f), (int)(s[1] * 1.625 * f), r.right - r.left, r.bottom - r.top, hwndParent, lpDialogFunc);
+			__FrameWidths(nStyle, 0, false, out int l, out int u, out int r, out int b);
+			void* hDlg = __CreateDialogWindow(cCaption, nStyle & ~(uint)(WS_VISIBLE | WS_CHILD), (int)(s[0] * 1.5 * f), (int)(s[1] * 1.625 * f), (int)(s[2] * 1.5 * f) + l + r, (int)(s[3] * 1.625 * f) + u + b, hwndParent, lpDialogFunc);
 			if (hDlg == null)
 				return -1;
 			if ((nStyle & 0x40) != 0)

@@ -201,16 +201,11 @@ namespace VOWin32APILibrary
 			__Hide(w, false);
 			if (__IsInTree(w, __oFocus))
 				SetFocus(null);
-			__DestroyTree(w);
-			return true;
-		}
-
-		/// <summary>WM_DESTROY parent first, WM_NCDESTROY children first, then the table entries go.</summary>
-		private static void __DestroyTree(__Wnd w)
-		{
+			// WM_DESTROY parent first, WM_NCDESTROY children first, then the table entries go.
 			__MarkDestroying(w);
 			__SendDestroy(w);
 			__SendNcDestroy(w);
+			return true;
 		}
 
 		private static void __MarkDestroying(__Wnd w)
@@ -553,24 +548,6 @@ namespace VOWin32APILibrary
 				lpPoints[i].y += dy;
 			}
 			return (int)__MakeLong(dx, dy);
-		}
-
-		public static bool AdjustWindowRect(_winRECT* lpRect, uint dwStyle, bool bMenu)
-		{
-			return AdjustWindowRectEx(lpRect, dwStyle, bMenu, 0);
-		}
-
-		public static bool AdjustWindowRectEx(_winRECT* lpRect, uint dwStyle, bool bMenu, uint dwExStyle)
-		{
-			if (lpRect == null)
-				return false;
-			int l, t, r, b;
-			__FrameWidths(dwStyle, dwExStyle, bMenu, out l, out t, out r, out b);
-			lpRect->left -= l;
-			lpRect->top -= t;
-			lpRect->right += r;
-			lpRect->bottom += b;
-			return true;
 		}
 
 		public static bool SetWindowPos(void* hWnd, void* hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags)
@@ -1164,15 +1141,6 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		private static void __UpdateTree(__Wnd w, bool lChildren)
-		{
-			UpdateWindow(w.Handle);
-			if (lChildren)
-				foreach (__Wnd c in new List<__Wnd>(w.aChildren))
-					if (!c.lDestroyed)
-						__UpdateTree(c, true);
-		}
-
 		public static void* BeginPaint(void* hWnd, _winPAINTSTRUCT* lpPaint)
 		{
 			__Wnd w = __W(hWnd);
@@ -1246,64 +1214,6 @@ namespace VOWin32APILibrary
 			return null;
 		}
 
-		/// <summary>Clamps the page into the range and the position into [min, max - max(page - 1, 0)].</summary>
-		internal static void __ClampScroll(__ScrollData s)
-		{
-			long nRange = (long)s.nMax - s.nMin + 1;
-			if (nRange < 0) nRange = 0;
-			if (s.nPage > nRange)
-				s.nPage = (uint)nRange;
-			long nTop = (long)s.nMax - Math.Max((long)s.nPage - 1, 0);
-			if (s.nPos > nTop) s.nPos = (int)nTop;
-			if (s.nPos < s.nMin) s.nPos = s.nMin;
-		}
-
-		internal static int __SetScrollInfo(__ScrollData s, _winSCROLLINFO* lpsi)
-		{
-			if ((lpsi->fMask & SIF_RANGE) != 0)
-			{
-				s.nMin = lpsi->nMin;
-				s.nMax = lpsi->nMax;
-			}
-			if ((lpsi->fMask & SIF_PAGE) != 0)
-				s.nPage = lpsi->nPage;
-			if ((lpsi->fMask & SIF_POS) != 0)
-				s.nPos = lpsi->nPos;
-			__ClampScroll(s);
-			return s.nPos;
-		}
-
-		internal static bool __GetScrollInfo(__ScrollData s, _winSCROLLINFO* lpsi)
-		{
-			if ((lpsi->fMask & SIF_RANGE) != 0)
-			{
-				lpsi->nMin = s.nMin;
-				lpsi->nMax = s.nMax;
-			}
-			if ((lpsi->fMask & SIF_PAGE) != 0)
-				lpsi->nPage = s.nPage;
-			if ((lpsi->fMask & SIF_POS) != 0)
-				lpsi->nPos = s.nPos;
-			if ((lpsi->fMask & SIF_TRACKPOS) != 0)
-				lpsi->nTrackPos = s.nTrackPos;
-			return true;
-		}
-
-		/// <summary>Shows a window's standard bar when its range needs one and hides it when not (SIF_DISABLENOSCROLL disables instead).</summary>
-		private static void __AutoShowBar(__Wnd w, int nBar, __ScrollData s, bool lDisableNoScroll)
-		{
-			bool lNeeded = s.nMax > s.nMin && (s.nPage == 0 || (long)s.nPage <= (long)s.nMax - s.nMin);
-			if (!lNeeded && lDisableNoScroll)
-			{
-				s.nArrows = ESB_DISABLE_BOTH;
-				__ShowBar(w, nBar, true);
-				return;
-			}
-			if (lNeeded)
-				s.nArrows = ESB_ENABLE_BOTH;
-			__ShowBar(w, nBar, lNeeded);
-		}
-
 		private static void __ShowBar(__Wnd w, int nBar, bool lShow)
 		{
 			uint nBits = nBar == SB_HORZ ? (uint)WS_HSCROLL : (nBar == SB_VERT ? (uint)WS_VSCROLL : (uint)(WS_HSCROLL | WS_VSCROLL));
@@ -1319,25 +1229,57 @@ namespace VOWin32APILibrary
 			}
 		}
 
+		/// <summary>
+		/// Sets the fields the mask names, then clamps the page into the range and the position into
+		/// [min, max - max(page - 1, 0)]. A window's own bar shows when its range needs one and hides
+		/// when not (SIF_DISABLENOSCROLL: it stays, arrows disabled).
+		/// </summary>
 		public static int SetScrollInfo(void* hWnd, int fnBar, _winSCROLLINFO* lpsi, bool fRedraw)
 		{
 			__Wnd w = __W(hWnd);
 			__ScrollData s = __Scroll(w, fnBar);
 			if (s == null || lpsi == null)
 				return 0;
-			int nPos = __SetScrollInfo(s, lpsi);
-			if (fnBar != SB_CTL && (lpsi->fMask & (SIF_RANGE | SIF_PAGE)) != 0)
-				__AutoShowBar(w, fnBar, s, (lpsi->fMask & SIF_DISABLENOSCROLL) != 0);
-			return nPos;
+			uint m = lpsi->fMask;
+			if ((m & SIF_RANGE) != 0)
+			{
+				s.nMin = lpsi->nMin;
+				s.nMax = lpsi->nMax;
+			}
+			if ((m & SIF_PAGE) != 0)
+				s.nPage = lpsi->nPage;
+			if ((m & SIF_POS) != 0)
+				s.nPos = lpsi->nPos;
+			long nRange = Math.Max(0, (long)s.nMax - s.nMin + 1);
+			if (s.nPage > nRange)
+				s.nPage = (uint)nRange;
+			s.nPos = (int)Math.Max(s.nMin, Math.Min(s.nPos, (long)s.nMax - Math.Max((long)s.nPage - 1, 0)));
+			if (fnBar != SB_CTL && (m & (SIF_RANGE | SIF_PAGE)) != 0)
+			{
+				bool lNeeded = s.nMax > s.nMin && (s.nPage == 0 || (long)s.nPage <= (long)s.nMax - s.nMin);
+				bool lShow = lNeeded || (m & SIF_DISABLENOSCROLL) != 0;
+				if (lShow)
+					s.nArrows = lNeeded ? ESB_ENABLE_BOTH : (uint)ESB_DISABLE_BOTH;
+				__ShowBar(w, fnBar, lShow);
+			}
+			return s.nPos;
 		}
 
 		public static bool GetScrollInfo(void* hWnd, int fnBar, _winSCROLLINFO* lpsi)
 		{
-			__Wnd w = __W(hWnd);
-			__ScrollData s = __Scroll(w, fnBar);
+			__ScrollData s = __Scroll(__W(hWnd), fnBar);
 			if (s == null || lpsi == null)
 				return false;
-			return __GetScrollInfo(s, lpsi);
+			if ((lpsi->fMask & SIF_RANGE) != 0)
+			{
+				lpsi->nMin = s.nMin;
+				lpsi->nMax = s.nMax;
+			}
+			if ((lpsi->fMask & SIF_PAGE) != 0)
+				lpsi->nPage = s.nPage;
+			if ((lpsi->fMask & SIF_POS) != 0)
+				lpsi->nPos = s.nPos;
+			return true;
 		}
 
 		public static int GetScrollPos(void* hWnd, int nBar)
