@@ -816,14 +816,12 @@ namespace VOWin32APILibrary
 				__Wnd w = __W(hWnd);
 				if (w == null)
 					return 0;
-				__Control c = w.oControl as __Control;
-				if (c == null)
+				if (w.oControl == null)
 				{
-					c = fNew();
-					c.oWnd = w;
-					w.oControl = c;
+					w.oControl = fNew();
+					w.oControl.oWnd = w;
 				}
-				return c.Message(uMsg, wParam, lParam);
+				return w.oControl.Message(uMsg, wParam, lParam);
 			}) });
 		}
 	}

@@ -59,7 +59,7 @@ namespace VOWin32APILibrary
 		public bool lErase;
 		public bool lNcPaint;
 		public _winRECT rcUpdate;
-		public object oControl;     // state of a built-in control
+		public __Control oControl;  // state of a built-in control
 		public bool lDestroyed;
 		public bool lCreated;
 		public int nSentCx = -1, nSentCy = -1, nSentX = int.MinValue, nSentY = int.MinValue;

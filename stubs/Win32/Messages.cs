@@ -321,15 +321,11 @@ namespace VOWin32APILibrary
 			if (lpMsg->message == WM_KEYDOWN)
 			{
 				int nKey = (int)lpMsg->wParam;
-				int nCode = 0;
-				if (hTarget != null)
-				{
-					// The control sees the message (in the arena: it may read it through a 32-bit lParam).
-					if (__pDlgCodeMsg == null)
-						__pDlgCodeMsg = (_winMSG*)Arena.Alloc((uint)sizeof(_winMSG));
-					*__pDlgCodeMsg = *lpMsg;
-					nCode = SendMessage(hTarget, WM_GETDLGCODE, (uint)nKey, (int)(long)__pDlgCodeMsg);
-				}
+				// The control sees the message (in the arena: it may read it through a 32-bit lParam).
+				if (__pDlgCodeMsg == null)
+					__pDlgCodeMsg = (_winMSG*)Arena.Alloc((uint)sizeof(_winMSG));
+				*__pDlgCodeMsg = *lpMsg;
+				int nCode = SendMessage(hTarget, WM_GETDLGCODE, (uint)nKey, (int)(long)__pDlgCodeMsg);
 				if ((nCode & DLGC_WANTALLKEYS) == 0)
 				{
 					switch (nKey)
