@@ -186,17 +186,8 @@ namespace VOWin32APILibrary
 		/// <summary>A string/atom parameter: values below 0x10000 are atoms (MAKEINTATOM), else an ANSI string.</summary>
 		internal static bool __IsAtom(IntPtr p) => (ulong)(long)p < 0x10000UL;
 
-		// ---- ANSI strings (Latin-1, one byte a character, like the X# stand-in) ----
-		internal static string __ReadString(IntPtr p)
-		{
-			if (p == IntPtr.Zero)
-				return "";
-			byte* b = (byte*)p;
-			int n = 0;
-			while (b[n] != 0)
-				n++;
-			return Encoding.Latin1.GetString(b, n);
-		}
+		// ---- ANSI strings (Latin-1, one byte a character, read and allocated by the X# stand-in) ----
+		internal static string __ReadString(IntPtr p) => XSharp.RT.Functions.Psz2String(new XSharp.__Psz(p));
 
 		/// <summary>ANSI bytes: one byte a character (Latin-1), as the X# stand-in's StringAlloc writes them.</summary>
 		internal static byte[] __Bytes(string c) => Encoding.Latin1.GetBytes(c ?? "");
@@ -214,13 +205,7 @@ namespace VOWin32APILibrary
 		}
 
 		/// <summary>A zero-terminated copy of c in the arena (free with Arena.Free).</summary>
-		internal static IntPtr __ArenaString(string c)
-		{
-			byte[] a = __Bytes(c);
-			IntPtr p = Arena.Alloc((uint)a.Length + 1);
-			Marshal.Copy(a, 0, p, a.Length);
-			return p;
-		}
+		internal static IntPtr __ArenaString(string c) => XSharp.RT.Functions.StringAlloc(c);
 
 		internal static int __LoWord(long n) => (int)(n & 0xFFFF);
 		internal static int __HiWord(long n) => (int)((n >> 16) & 0xFFFF);
