@@ -220,6 +220,7 @@ namespace VOWin32APILibrary
 
 		protected bool ReadOnly => (oWnd.nStyle & Functions.ES_READONLY) != 0;
 		private bool Password => (oWnd.nStyle & Functions.ES_PASSWORD) != 0;
+		private void SetStyle(int nBit, bool lOn) => oWnd.nStyle = lOn ? oWnd.nStyle | (uint)nBit : oWnd.nStyle & ~(uint)nBit;
 
 		public override unsafe int Message(uint uMsg, uint wParam, int lParam)
 		{
@@ -250,10 +251,7 @@ namespace VOWin32APILibrary
 				case Functions.EM_GETLIMITTEXT:
 					return nLimit;
 				case Functions.EM_SETREADONLY:
-					if (wParam != 0)
-						oWnd.nStyle |= (uint)Functions.ES_READONLY;
-					else
-						oWnd.nStyle &= ~(uint)Functions.ES_READONLY;
+					SetStyle(Functions.ES_READONLY, wParam != 0);
 					return 1;
 				case Functions.EM_GETMODIFY:
 					return lModified ? 1 : 0;
@@ -278,10 +276,7 @@ namespace VOWin32APILibrary
 					cUndo = null;
 					return 0;
 				case Functions.EM_SETPASSWORDCHAR:
-					if (wParam != 0)
-						oWnd.nStyle |= (uint)Functions.ES_PASSWORD;
-					else
-						oWnd.nStyle &= ~(uint)Functions.ES_PASSWORD;
+					SetStyle(Functions.ES_PASSWORD, wParam != 0);
 					return 0;
 				case Functions.EM_SETMARGINS:
 					if ((wParam & Functions.EC_LEFTMARGIN) != 0)
@@ -487,12 +482,23 @@ namespace VOWin32APILibrary
 		private void Scroll(uint nCode) => ToParent((oWnd.nStyle & Functions.SBS_VERT) != 0 ? Functions.WM_VSCROLL : Functions.WM_HSCROLL, nCode);
 	}
 
-	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tic count, thumb and channel rectangles.</summary>
-	internal sealed unsafe class __TrackbarControl : __Control
+	/// <summary>A control with a range (0 to 100 at first) and a position kept in it: trackbar, progress bar.</summary>
+	internal abstract class __RangeControl : __Control
 	{
 		public int nMin;
 		public int nMax = 100;
 		public int nPos;
+
+		protected void Clamp()
+		{
+			if (nPos > nMax) nPos = nMax;
+			if (nPos < nMin) nPos = nMin;
+		}
+	}
+
+	/// <summary>msctls_trackbar32: range, position, page/line size, selection, tic count, thumb and channel rectangles.</summary>
+	internal sealed unsafe class __TrackbarControl : __RangeControl
+	{
 		public int nPageSize = 20;
 		public int nLineSize = 1;
 		public int nSelStart;
@@ -635,12 +641,6 @@ namespace VOWin32APILibrary
 			return Default(uMsg, wParam, lParam);
 		}
 
-		private void Clamp()
-		{
-			if (nPos > nMax) nPos = nMax;
-			if (nPos < nMin) nPos = nMin;
-		}
-
 		private void RangeChanged()
 		{
 			Clamp();
@@ -725,11 +725,8 @@ namespace VOWin32APILibrary
 	}
 
 	/// <summary>msctls_progress32: range and position.</summary>
-	internal sealed unsafe class __ProgressControl : __Control
+	internal sealed unsafe class __ProgressControl : __RangeControl
 	{
-		public int nMin;
-		public int nMax = 100;
-		public int nPos;
 
 		public override int Message(uint uMsg, uint wParam, int lParam)
 		{
@@ -770,12 +767,6 @@ namespace VOWin32APILibrary
 					return nPos;
 			}
 			return Default(uMsg, wParam, lParam);
-		}
-
-		private void Clamp()
-		{
-			if (nPos > nMax) nPos = nMax;
-			if (nPos < nMin) nPos = nMin;
 		}
 	}
 
