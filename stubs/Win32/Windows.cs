@@ -844,11 +844,7 @@ namespace VOWin32APILibrary
 				case GWL_STYLE: return (int)w.nStyle;
 				case GWL_ID: return (int)w.nId;
 			}
-			if (nIndex < 0)
-				return 0;
-			__GrowExtra(w, nIndex + 4);
-			fixed (byte* p = w.aExtra)
-				return *(int*)(p + nIndex);
+			return nIndex < 0 ? 0 : __Extra(w, nIndex);
 		}
 
 		public static int SetWindowLong(void* hWnd, int nIndex, int dwNewLong)
@@ -857,17 +853,21 @@ namespace VOWin32APILibrary
 			if (w == null)
 				return 0;
 			int nOld = GetWindowLong(hWnd, nIndex);
-			switch (nIndex)
-			{
-				case GWL_STYLE: w.nStyle = (uint)dwNewLong; return nOld;     // visibility set this way changes the flag only, as in Windows
-				case GWL_ID: w.nId = (uint)dwNewLong; return nOld;
-			}
-			if (nIndex < 0)
-				return 0;
-			__GrowExtra(w, nIndex + 4);
-			fixed (byte* p = w.aExtra)
-				*(int*)(p + nIndex) = dwNewLong;
+			if (nIndex == GWL_STYLE)
+				w.nStyle = (uint)dwNewLong;     // visibility set this way changes the flag only, as in Windows
+			else if (nIndex == GWL_ID)
+				w.nId = (uint)dwNewLong;
+			else if (nIndex >= 0)
+				__Extra(w, nIndex) = dwNewLong;
 			return nOld;
+		}
+
+		/// <summary>The window's extra bytes at nIndex as a long (the bytes grow to hold it).</summary>
+		private static ref int __Extra(__Wnd w, int nIndex)
+		{
+			if (w.aExtra == null || w.aExtra.Length < nIndex + 4)
+				Array.Resize(ref w.aExtra, nIndex + 4);
+			return ref System.Runtime.CompilerServices.Unsafe.As<byte, int>(ref w.aExtra[nIndex]);
 		}
 
 		/// <summary>The window procedure (GWL_WNDPROC, subclassing) at full width.</summary>
@@ -885,17 +885,6 @@ namespace VOWin32APILibrary
 			void* pOld = w.pWndProc;
 			w.pWndProc = dwNewLong;
 			return pOld;
-		}
-
-		private static void __GrowExtra(__Wnd w, int nSize)
-		{
-			if (w.aExtra == null || w.aExtra.Length < nSize)
-			{
-				byte[] a = new byte[nSize];
-				if (w.aExtra != null)
-					Array.Copy(w.aExtra, a, w.aExtra.Length);
-				w.aExtra = a;
-			}
 		}
 
 		public static int CallWindowProc(void* lpPrevWndFunc, void* hWnd, uint Msg, uint wParam, int lParam)
