@@ -956,33 +956,24 @@ namespace VOWin32APILibrary
 
 		public static void* SetFocus(void* hWnd)
 		{
-			__Wnd oBefore = __oFocus;
-			void* hBefore = __H(oBefore);
-			if (hWnd == null)
-			{
-				if (oBefore != null)
-				{
-					__oFocus = null;
-					SendMessage(oBefore.Handle, WM_KILLFOCUS, 0, 0);
-				}
-				return hBefore;
-			}
+			void* hBefore = __H(__oFocus);
 			__Wnd w = __W(hWnd);
-			if (w == null || w == __oDesktop)
-				return null;
-			__Wnd oTop = __TopLevel(w);
-			if (oTop != __oActive)
-				__Activate(oTop);
-			if (__W(hWnd) == null)
-				return hBefore;
+			if (hWnd != null)
+			{
+				if (w == null || w == __oDesktop)
+					return null;
+				__Activate(__TopLevel(w));
+				if (__W(hWnd) == null)
+					return hBefore;
+			}
 			__Wnd oOld = __oFocus;
 			if (oOld == w)
 				return hBefore;
 			__oFocus = w;
 			if (oOld != null)
-				SendMessage(oOld.Handle, WM_KILLFOCUS, (uint)w.nHandle, 0);
-			if (__oFocus == w)
-				SendMessage(hWnd, WM_SETFOCUS, oOld == null ? 0u : (uint)oOld.nHandle, 0);
+				SendMessage(oOld.Handle, WM_KILLFOCUS, (uint)(w?.nHandle ?? 0), 0);
+			if (w != null && __oFocus == w)
+				SendMessage(hWnd, WM_SETFOCUS, (uint)(oOld?.nHandle ?? 0), 0);
 			return hBefore;
 		}
 
