@@ -494,10 +494,7 @@ namespace VOWin32APILibrary
 			if (w == null || lpRect == null)
 				return false;
 			int x, y;
-			if (w == __oDesktop)
-				x = y = 0;
-			else
-				__WindowOrigin(w, out x, out y);
+			__WindowOrigin(w, out x, out y);
 			lpRect->left = x;
 			lpRect->top = y;
 			lpRect->right = x + w.nCx;
