@@ -90,11 +90,8 @@ namespace VOWin32APILibrary
 					if (!lTracking)
 						return 0;
 					{
-						lTracking = false;
 						bool lWasPushed = lPushed;
-						lPushed = false;
-						if (Functions.GetCapture() == Handle)
-							Functions.ReleaseCapture();
+						EndTracking();
 						int x = Functions.__SLoWord(lParam), y = Functions.__SHiWord(lParam);
 						int cx, cy;
 						Functions.__ClientSize(oWnd, out cx, out cy);
@@ -115,10 +112,7 @@ namespace VOWin32APILibrary
 					return 0;
 				case Functions.WM_CAPTURECHANGED:
 					if (lTracking && lParam != oWnd.nHandle)
-					{
-						lTracking = false;
-						lPushed = false;
-					}
+						EndTracking();
 					return 0;
 				case Functions.WM_SETFOCUS:
 					lFocus = true;
@@ -127,12 +121,7 @@ namespace VOWin32APILibrary
 				case Functions.WM_KILLFOCUS:
 					lFocus = false;
 					if (lTracking)
-					{
-						lTracking = false;
-						lPushed = false;
-						if (Functions.GetCapture() == Handle)
-							Functions.ReleaseCapture();
-					}
+						EndTracking();
 					Notify(Functions.BN_KILLFOCUS);
 					return 0;
 				case Functions.WM_GETDLGCODE:
@@ -147,6 +136,14 @@ namespace VOWin32APILibrary
 					return Functions.DLGC_BUTTON;
 			}
 			return Default(uMsg, wParam, lParam);
+		}
+
+		/// <summary>Ends a click in progress: not pushed, the capture released.</summary>
+		private void EndTracking()
+		{
+			lTracking = lPushed = false;
+			if (Functions.GetCapture() == Handle)
+				Functions.ReleaseCapture();
 		}
 
 		/// <summary>Auto check boxes and radio buttons change state, then the parent gets BN_CLICKED.</summary>
