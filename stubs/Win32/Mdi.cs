@@ -242,13 +242,11 @@ namespace VOWin32APILibrary
 			if (nResult != 0 && hFirst != null)
 				SetFocus(hFirst);
 			_winMSG m;
-			nResult = IDCANCEL;
-			while (IsWindow(hDlg) && !__aDlgEnded.Remove((long)hDlg, out nResult))
+			while (IsWindow(hDlg) && !__aDlgEnded.ContainsKey((long)hDlg))
 			{
 				if (!GetMessage(&m, null, 0, 0))
 				{
 					PostQuitMessage((int)m.wParam);
-					nResult = IDCANCEL;
 					break;
 				}
 				if (!IsDialogMessage(hDlg, &m))
@@ -257,6 +255,8 @@ namespace VOWin32APILibrary
 					DispatchMessage(&m);
 				}
 			}
+			if (!__aDlgEnded.Remove((long)hDlg, out nResult))
+				nResult = IDCANCEL;
 			if (!lWasDisabled)
 				EnableWindow(hwndParent, true);
 			DestroyWindow(hDlg);
