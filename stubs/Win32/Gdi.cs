@@ -55,7 +55,7 @@ namespace VOWin32APILibrary
 		/// <summary>Rectangle of the last drawing call, in the DC's logical units.</summary>
 		public static VO._winRECT LastRect { get; private set; }
 
-		/// <summary>Text of the last text call (DrawText, TextOut, ExtTextOut).</summary>
+		/// <summary>Text of the last TextOut.</summary>
 		public static string LastText { get; private set; }
 
 		/// <summary>The colours of the pens created since the last Clear.</summary>
@@ -105,13 +105,10 @@ namespace VOWin32APILibrary
 	{
 		#region GDI object table
 
-		internal enum GdiKind { Pen = 1, Brush = 2, DC = 3, Palette = 5, Font = 6, Bitmap = 7, Region = 8 }
-
 		internal enum GdiDCKind { Screen, Window, Memory, Printer, Info, MetaFile }
 
 		internal class GdiObject
 		{
-			public GdiKind nKind;
 			public bool lStock;
 			/// <summary>Number of DCs that have this object selected.</summary>
 			public int nSelected;
@@ -179,13 +176,9 @@ namespace VOWin32APILibrary
 			/// <summary>Obtained by GetDC/GetWindowDC/BeginPaint: ReleaseDC frees it.</summary>
 			public bool lReleasable;
 			public nint hPen, hBrush, hFont, hBitmap, hPalette;
-			public List<_winRECT> aClip;
 			public uint nBkColor = 0xFFFFFF;
 			public uint nTextColor = 0;
-			public int nBkMode = 2 /* OPAQUE */;
 			public int nStretchMode = 1 /* BLACKONWHITE */;
-			public int nMapMode = 1 /* MM_TEXT */;
-			public int nROP2 = 13 /* R2_COPYPEN */;
 			public int nX, nY;
 			public List<GdiCall> aCalls = new List<GdiCall>();
 			// enhanced metafile recording
@@ -203,7 +196,6 @@ namespace VOWin32APILibrary
 			public List<GdiCall> aRecords;
 			/// <summary>Picture frame in 0.01 mm.</summary>
 			public _winRECT sFrame;
-			public bool lPrinter;
 		}
 
 		/// <summary>The GDI tables, in a class of their own so that they are ready whichever part of Functions runs first.</summary>
@@ -228,11 +220,11 @@ namespace VOWin32APILibrary
 		private static Dictionary<nint, GdiObject> GdiCreateStockObjects()
 		{
 			var a = new Dictionary<nint, GdiObject>();
-			void Brush(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiBrush { nKind = GdiKind.Brush, lStock = true, nStyle = nStyle, nColor = nColor };
-			void Pen(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiPen { nKind = GdiKind.Pen, lStock = true, nStyle = nStyle, nWidth = 1, nColor = nColor };
+			void Brush(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiBrush { lStock = true, nStyle = nStyle, nColor = nColor };
+			void Pen(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiPen { lStock = true, nStyle = nStyle, nWidth = 1, nColor = nColor };
 			void Font(int nId, int nHeight, int nWidth, int nWeight, byte nCharSet, byte nPitch, string cFace)
 			{
-				var o = new GdiFont { nKind = GdiKind.Font, lStock = true };
+				var o = new GdiFont { lStock = true };
 				o.sLogFont.lfHeight = nHeight;
 				o.sLogFont.lfWidth = nWidth;
 				o.sLogFont.lfWeight = nWeight;
@@ -257,15 +249,15 @@ namespace VOWin32APILibrary
 			Font(12 /* ANSI_VAR_FONT */, 12, 9, 400, 0, 0x22, "MS Sans Serif");
 			Font(13 /* SYSTEM_FONT */, 16, 7, 700, 0, 0x22, "System");
 			Font(14 /* DEVICE_DEFAULT_FONT */, 16, 7, 700, 0, 0x22, "System");
-			a[GdiStockBase + 15 /* DEFAULT_PALETTE */] = new GdiPalette { nKind = GdiKind.Palette, lStock = true, nEntries = 20 };
+			a[GdiStockBase + 15 /* DEFAULT_PALETTE */] = new GdiPalette { lStock = true, nEntries = 20 };
 			Font(16 /* SYSTEM_FIXED_FONT */, 15, 8, 400, 0, 0x31, "Fixedsys");
 			Font(17 /* DEFAULT_GUI_FONT */, -11, 0, 400, 0, 0, "MS Shell Dlg");
 			Brush(18 /* DC_BRUSH */, 0, 0xFFFFFF);
 			Pen(19 /* DC_PEN */, 0, 0x000000);
 			// The 1x1 monochrome bitmap every memory DC starts with.
-			a[GdiStockBase + 21] = new GdiBitmap { nKind = GdiKind.Bitmap, lStock = true, nWidth = 1, nHeight = 1, nPlanes = 1, nBitsPixel = 1 };
+			a[GdiStockBase + 21] = new GdiBitmap { lStock = true, nWidth = 1, nHeight = 1, nPlanes = 1, nBitsPixel = 1 };
 			for (int i = 0; i < GdiState.aSysColors.Length; i++) {
-				a[GdiSysColorBrushBase + i] = new GdiBrush { nKind = GdiKind.Brush, lStock = true, nStyle = 0, nColor = GdiState.aSysColors[i] };
+				a[GdiSysColorBrushBase + i] = new GdiBrush { lStock = true, nStyle = 0, nColor = GdiState.aSysColors[i] };
 			}
 			return a;
 		}
@@ -306,7 +298,7 @@ namespace VOWin32APILibrary
 		/// <summary>A new DC with the default objects selected.</summary>
 		internal static GdiDC GdiNewDC(GdiDCKind nDCKind, bool lPrinter)
 		{
-			var o = new GdiDC { nKind = GdiKind.DC, nDCKind = nDCKind, lPrinter = lPrinter };
+			var o = new GdiDC { nDCKind = nDCKind, lPrinter = lPrinter };
 			GdiSelect(o, ref o.hPen, GdiStockBase + 7 /* BLACK_PEN */);
 			GdiSelect(o, ref o.hBrush, GdiStockBase + 0 /* WHITE_BRUSH */);
 			GdiSelect(o, ref o.hFont, GdiStockBase + 13 /* SYSTEM_FONT */);
@@ -375,17 +367,6 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		internal static string GdiLastCallOf(void* hDC)
-		{
-			GdiDC oDC = GdiGetDC(hDC);
-			if (oDC == null) {
-				return null;
-			}
-			lock (GdiState.oLock) {
-				return oDC.aCalls.Count == 0 ? null : oDC.aCalls[oDC.aCalls.Count - 1].cName;
-			}
-		}
-
 		#endregion
 
 		#region Objects
@@ -396,12 +377,12 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			GdiLog.PenColors.Add(clrref);
-			return GdiAdd(new GdiPen { nKind = GdiKind.Pen, nStyle = fnPenStyle, nWidth = nWidth, nColor = clrref });
+			return GdiAdd(new GdiPen { nStyle = fnPenStyle, nWidth = nWidth, nColor = clrref });
 		}
 
 		public static void* CreateSolidBrush(uint crColor)
 		{
-			return GdiAdd(new GdiBrush { nKind = GdiKind.Brush, nStyle = 0 /* BS_SOLID */, nColor = crColor });
+			return GdiAdd(new GdiBrush { nStyle = 0 /* BS_SOLID */, nColor = crColor });
 		}
 
 		public static void* CreateHatchBrush(int fnStyle, uint clref)
@@ -409,7 +390,7 @@ namespace VOWin32APILibrary
 			if (fnStyle < 0 || fnStyle > 5 /* HS_DIAGCROSS */) {
 				return null;
 			}
-			return GdiAdd(new GdiBrush { nKind = GdiKind.Brush, nStyle = 2 /* BS_HATCHED */, nColor = clref, nHatch = fnStyle });
+			return GdiAdd(new GdiBrush { nStyle = 2 /* BS_HATCHED */, nColor = clref, nHatch = fnStyle });
 		}
 
 		public static void* CreateFontIndirect(_winLOGFONT* lplf)
@@ -417,12 +398,12 @@ namespace VOWin32APILibrary
 			if (lplf == null) {
 				return null;
 			}
-			return GdiAdd(new GdiFont { nKind = GdiKind.Font, sLogFont = *lplf });
+			return GdiAdd(new GdiFont { sLogFont = *lplf });
 		}
 
 		public static void* CreateRectRgn(int X1, int X2, int X3, int X4)
 		{
-			var o = new GdiRegion { nKind = GdiKind.Region };
+			var o = new GdiRegion();
 			var sRect = new _winRECT { left = Math.Min(X1, X3), top = Math.Min(X2, X4), right = Math.Max(X1, X3), bottom = Math.Max(X2, X4) };
 			if (sRect.right > sRect.left && sRect.bottom > sRect.top) {
 				o.aRects.Add(sRect);
@@ -527,28 +508,34 @@ namespace VOWin32APILibrary
 			if (GdiGetDC(hdc) == null) {
 				return null;
 			}
-			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = 256 });
+			return GdiAdd(new GdiPalette { nEntries = 256 });
 		}
 
 		public static void* CreatePalette(_winLOGPALETTE* lplgpl)
 		{
-			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = lplgpl->palNumEntries });
+			return GdiAdd(new GdiPalette { nEntries = lplgpl->palNumEntries });
 		}
 
 		public static void* CreateCompatibleDC(void* hDc)
 		{
-			GdiDC oDC = GdiNewDC(GdiDCKind.Memory, false);
-			if (hDc != null) {
-				GdiDC oRef = GdiGetDC(hDc);
-				if (oRef == null) {
-					return null;
-				}
-				oDC.lPrinter = oRef.lPrinter;
+			GdiDC oDC = GdiNewDCOf(GdiDCKind.Memory, hDc);
+			return oDC == null ? null : GdiAdd(oDC);
+		}
+
+		/// <summary>A new DC for the device of hDCRef (null: the screen); null when hDCRef is no DC.</summary>
+		private static GdiDC GdiNewDCOf(GdiDCKind nDCKind, void* hDCRef)
+		{
+			GdiDC oRef = GdiGetDC(hDCRef);
+			if (hDCRef != null && oRef == null) {
+				return null;
+			}
+			GdiDC oDC = GdiNewDC(nDCKind, oRef != null && oRef.lPrinter);
+			if (oRef != null) {
 				oDC.lLandscape = oRef.lLandscape;
 				oDC.nPaperWidth = oRef.nPaperWidth;
 				oDC.nPaperHeight = oRef.nPaperHeight;
 			}
-			return GdiAdd(oDC);
+			return oDC;
 		}
 
 		public static void* CreateBitmap(int nWidth, int nHeight, uint cPlanes, uint cBitsPerPel, void* lpvBits)
@@ -556,13 +543,13 @@ namespace VOWin32APILibrary
 			if (nWidth < 0 || nHeight < 0) {
 				return null;
 			}
-			return GdiAdd(new GdiBitmap { nKind = GdiKind.Bitmap, nWidth = nWidth, nHeight = nHeight, nPlanes = (int)cPlanes, nBitsPixel = (int)(cPlanes * cBitsPerPel) });
+			return GdiAdd(new GdiBitmap { nWidth = nWidth, nHeight = nHeight, nPlanes = (int)cPlanes, nBitsPixel = (int)(cPlanes * cBitsPerPel) });
 		}
 
 		/// <summary>A bitmap object for the stand-in's own loaders (LoadImage, image lists).</summary>
 		internal static void* GdiNewBitmap(int nWidth, int nHeight, int nBitsPixel)
 		{
-			return GdiAdd(new GdiBitmap { nKind = GdiKind.Bitmap, nWidth = nWidth, nHeight = nHeight, nPlanes = 1, nBitsPixel = nBitsPixel });
+			return GdiAdd(new GdiBitmap { nWidth = nWidth, nHeight = nHeight, nPlanes = 1, nBitsPixel = nBitsPixel });
 		}
 
 		/// <summary>WHITE_BRUSH 0 .. DC_PEN 19; the handle of a stock object is 0x10000 + its id.</summary>
@@ -605,7 +592,7 @@ namespace VOWin32APILibrary
 
 		/// <summary>
 		/// Returns the previously selected object of that kind. A bitmap goes only into a memory DC
-		/// and into one DC at a time; a region becomes the clipping region (a copy) and the region
+		/// and into one DC at a time; for a region (the clip, not kept) the region
 		/// type is returned, as in Windows; palettes need SelectPalette.
 		/// </summary>
 		public static void* SelectObject(void* hdc, void* hgdiobj)
@@ -633,8 +620,7 @@ namespace VOWin32APILibrary
 					oBitmap.hDC = (nint)hdc;
 					return hOld;
 				case GdiRegion oRegion:
-					oDC.aClip = new List<_winRECT>(oRegion.aRects);
-					return (void*)(nint)GdiRegionType(oDC.aClip);
+					return (void*)(nint)GdiRegionType(oRegion.aRects);
 			}
 			return null;
 		}
@@ -790,14 +776,6 @@ namespace VOWin32APILibrary
 			}
 			*lpMetries = GdiTextMetrics(oDC);
 			return true;
-		}
-
-		/// <summary>Width and height of one line of text: average width per character, the cell height.</summary>
-		private static void GdiTextSize(GdiDC oDC, string cText, out int nWidth, out int nHeight)
-		{
-			_WINTEXTMETRIC sTM = GdiTextMetrics(oDC);
-			nWidth = cText.Length * sTM.tmAveCharWidth;
-			nHeight = sTM.tmHeight;
 		}
 
 		#endregion
@@ -961,11 +939,6 @@ namespace VOWin32APILibrary
 			return GdiDraw(hdc, "Rectangle", X1, Y1, X2, Y2);
 		}
 
-		public static bool Ellipse(void* hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect)
-		{
-			return GdiDraw(hdc, "Ellipse", nLeftRect, nTopRect, nRightRect, nBottomRect);
-		}
-
 		public static bool PatBlt(void* hdc, int nXLeft, int nYLeft, int nWidth, int nHeight, uint Rop)
 		{
 			return GdiDraw(hdc, "PatBlt", nXLeft, nYLeft, nXLeft + nWidth, nYLeft + nHeight);
@@ -997,16 +970,6 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		public static bool StretchBlt(void* hdcDest, int nXOriginDest, int nYOriginDest, int nWidthDest, int nHeightDest, void* hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc, int nHeightSrc, uint dwRop)
-		{
-			GdiDC oDC = GdiDrawDC(hdcDest);
-			if (oDC == null || (GdiRopUsesSource(dwRop) && GdiGetDC(hdcSrc) == null)) {
-				return false;
-			}
-			GdiRecord(oDC, "StretchBlt", nXOriginDest, nYOriginDest, nXOriginDest + nWidthDest, nYOriginDest + nHeightDest);
-			return true;
-		}
-
 		/// <summary>
 		/// lpBits arrives as a 32-bit address (cImage computes it from the DIB in the arena) and is
 		/// widened with __Ptr; returns the number of scan lines, nSrcHeight, or 0 on bad arguments.
@@ -1022,52 +985,6 @@ namespace VOWin32APILibrary
 			return Math.Abs(nSrcHeight);
 		}
 
-		/// <summary>hbr: a brush or a system colour index + 1.</summary>
-		private static bool GdiIsBrush(void* hbr)
-		{
-			return GdiGet(hbr) is GdiBrush || ((nint)hbr >= 1 && (nint)hbr <= GdiState.aSysColors.Length);
-		}
-
-		public static int FillRect(void* hDC, _winRECT* lprc, void* hbr)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null || !GdiIsBrush(hbr)) {
-				return 0;
-			}
-			GdiRecord(oDC, "FillRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return 1;
-		}
-
-		public static int FrameRect(void* hDC, _winRECT* lprc, void* hbr)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null || !GdiIsBrush(hbr)) {
-				return 0;
-			}
-			GdiRecord(oDC, "FrameRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return 1;
-		}
-
-		public static bool InvertRect(void* hDC, _winRECT* lprc)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "InvertRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return true;
-		}
-
-		public static bool DrawFocusRect(void* hDC, _winRECT* lprc)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawFocusRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return true;
-		}
-
 		public static bool FillRgn(void* hdc, void* hrgn, void* hbr)
 		{
 			GdiDC oDC = GdiDrawDC(hdc);
@@ -1077,27 +994,6 @@ namespace VOWin32APILibrary
 			}
 			_winRECT s = GdiBounds(oRegion.aRects);
 			GdiRecord(oDC, "FillRgn", s.left, s.top, s.right, s.bottom);
-			return true;
-		}
-
-		/// <summary>
-		/// Edge width: 1 for each of the outer (BDR_RAISEDOUTER/SUNKENOUTER) and inner parts;
-		/// BF_ADJUST shrinks the rectangle by it on the sides drawn.
-		/// </summary>
-		public static bool DrawEdge(void* hdc, _winRECT* qrc, uint edge, uint grfFlags)
-		{
-			GdiDC oDC = GdiDrawDC(hdc);
-			if (oDC == null || qrc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawEdge", qrc->left, qrc->top, qrc->right, qrc->bottom);
-			if ((grfFlags & 0x2000 /* BF_ADJUST */) != 0) {
-				int n = ((edge & 0x3) != 0 ? 1 : 0) + ((edge & 0xC) != 0 ? 1 : 0);
-				if ((grfFlags & 1 /* BF_LEFT */) != 0) qrc->left += n;
-				if ((grfFlags & 2 /* BF_TOP */) != 0) qrc->top += n;
-				if ((grfFlags & 4 /* BF_RIGHT */) != 0) qrc->right -= n;
-				if ((grfFlags & 8 /* BF_BOTTOM */) != 0) qrc->bottom -= n;
-			}
 			return true;
 		}
 
@@ -1133,76 +1029,9 @@ namespace VOWin32APILibrary
 				return false;
 			}
 			string cText = MiscPszToString(lpString, cbString);
-			GdiTextSize(oDC, cText, out int nWidth, out int nHeight);
-			GdiRecord(oDC, "TextOut", nXStart, nYStart, nXStart + nWidth, nYStart + nHeight, cText);
-			return true;
-		}
-
-		public static bool ExtTextOut(void* hdc, int X, int Y, uint fuOptions, _winRECT* lprc, IntPtr lpString, uint cbCount, int* lpDx)
-		{
-			GdiDC oDC = GdiDrawDC(hdc);
-			if (oDC == null) {
-				return false;
-			}
-			string cText = MiscPszToString(lpString, (int)cbCount);
-			GdiTextSize(oDC, cText, out int nWidth, out int nHeight);
-			GdiRecord(oDC, "ExtTextOut", X, Y, X + nWidth, Y + nHeight, cText);
-			return true;
-		}
-
-		/// <summary>
-		/// Lays the text out with the plain font model (lines split at CR/LF unless DT_SINGLELINE,
-		/// words wrapped at the rectangle width with DT_WORDBREAK, '&amp;' prefixes removed unless
-		/// DT_NOPREFIX); DT_CALCRECT sets the rectangle to the text and draws nothing. Returns the
-		/// text height.
-		/// </summary>
-		public static int DrawText(void* hDC, IntPtr lpString, int nCount, _winRECT* lpRect, uint uFormat)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lpRect == null) {
-				return 0;
-			}
-			string cText = MiscPszToString(lpString, nCount);
-			if ((uFormat & 0x800 /* DT_NOPREFIX */) == 0) {
-				cText = cText.Replace("&&", "\u0001").Replace("&", "").Replace("\u0001", "&");
-			}
 			_WINTEXTMETRIC sTM = GdiTextMetrics(oDC);
-			int nCharWidth = Math.Max(sTM.tmAveCharWidth, 1);
-			var aLines = new List<string>();
-			if ((uFormat & 0x20 /* DT_SINGLELINE */) != 0) {
-				aLines.Add(cText.Replace("\r", "").Replace("\n", ""));
-			}
-			else {
-				int nMaxChars = Math.Max((lpRect->right - lpRect->left) / nCharWidth, 1);
-				foreach (string cLine in cText.Replace("\r\n", "\n").Split('\n')) {
-					if ((uFormat & 0x10 /* DT_WORDBREAK */) == 0 || cLine.Length <= nMaxChars) {
-						aLines.Add(cLine);
-						continue;
-					}
-					string cRest = cLine;
-					while (cRest.Length > nMaxChars) {
-						int nBreak = cRest.LastIndexOf(' ', nMaxChars);
-						if (nBreak <= 0) {
-							nBreak = nMaxChars;
-						}
-						aLines.Add(cRest.Substring(0, nBreak).TrimEnd());
-						cRest = cRest.Substring(nBreak).TrimStart();
-					}
-					aLines.Add(cRest);
-				}
-			}
-			int nWidth = 0;
-			foreach (string cLine in aLines) {
-				nWidth = Math.Max(nWidth, cLine.Length * nCharWidth);
-			}
-			int nHeight = aLines.Count * sTM.tmHeight;
-			if ((uFormat & 0x400 /* DT_CALCRECT */) != 0) {
-				lpRect->right = lpRect->left + nWidth;
-				lpRect->bottom = lpRect->top + nHeight;
-				return nHeight;
-			}
-			GdiRecord(oDC, "DrawText", lpRect->left, lpRect->top, lpRect->right, lpRect->bottom, cText);
-			return nHeight;
+			GdiRecord(oDC, "TextOut", nXStart, nYStart, nXStart + cText.Length * sTM.tmAveCharWidth, nYStart + sTM.tmHeight, cText);
+			return true;
 		}
 
 		#endregion
@@ -1257,23 +1086,10 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* CreateEnhMetaFile(void* hdcRef, IntPtr lpFilename, _winRECT* lpRect, IntPtr lpDescription)
 		{
-			bool lPrinter = false;
-			bool lLandscape = false;
-			int nPaperWidth = 4960, nPaperHeight = 7016;
-			if (hdcRef != null) {
-				GdiDC oRef = GdiGetDC(hdcRef);
-				if (oRef == null) {
-					return null;
-				}
-				lPrinter = oRef.lPrinter;
-				lLandscape = oRef.lLandscape;
-				nPaperWidth = oRef.nPaperWidth;
-				nPaperHeight = oRef.nPaperHeight;
+			GdiDC oDC = GdiNewDCOf(GdiDCKind.MetaFile, hdcRef);
+			if (oDC == null) {
+				return null;
 			}
-			GdiDC oDC = GdiNewDC(GdiDCKind.MetaFile, lPrinter);
-			oDC.lLandscape = lLandscape;
-			oDC.nPaperWidth = nPaperWidth;
-			oDC.nPaperHeight = nPaperHeight;
 			if (lpRect != null) {
 				oDC.lHasFrame = true;
 				oDC.sFrame = *lpRect;
@@ -1288,7 +1104,7 @@ namespace VOWin32APILibrary
 			if (oDC == null || oDC.nDCKind != GdiDCKind.MetaFile) {
 				return null;
 			}
-			var oMeta = new GdiMetaFile { aRecords = new List<GdiCall>(oDC.aCalls), lPrinter = oDC.lPrinter };
+			var oMeta = new GdiMetaFile { aRecords = new List<GdiCall>(oDC.aCalls) };
 			if (oDC.lHasFrame) {
 				oMeta.sFrame = oDC.sFrame;
 			}
