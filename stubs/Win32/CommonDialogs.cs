@@ -345,7 +345,7 @@ namespace VOWin32APILibrary
 			CommDlgDevice(ref lppd->hDevMode, ref lppd->hDevNames);
 			if ((lppd->Flags & 0x300 /* PD_RETURNDC | PD_RETURNIC */) != 0) {
 				void* pDevMode = GlobalLock(lppd->hDevMode);
-				lppd->hDC = PrinterCreateDC("winspool", PrinterName, null, pDevMode, (lppd->Flags & 0x100) != 0 ? GdiDCKind.Printer : GdiDCKind.Info);
+				lppd->hDC = PrinterCreateDC("winspool", PrinterName, pDevMode, (lppd->Flags & 0x100) != 0 ? GdiDCKind.Printer : GdiDCKind.Info);
 				GlobalUnlock(lppd->hDevMode);
 			}
 			return true;

@@ -170,8 +170,6 @@ namespace VOWin32APILibrary
 			/// <summary>Printer paper in device pixels, portrait (A4 at 600 dpi by default).</summary>
 			public int nPaperWidth = 4960;
 			public int nPaperHeight = 7016;
-			public string cDevice;
-			public string cOutput;
 			public nint hWnd;
 			/// <summary>Obtained by GetDC/GetWindowDC/BeginPaint: ReleaseDC frees it.</summary>
 			public bool lReleasable;
@@ -181,21 +179,9 @@ namespace VOWin32APILibrary
 			public int nStretchMode = 1 /* BLACKONWHITE */;
 			public int nX, nY;
 			public List<GdiCall> aCalls = new List<GdiCall>();
-			// enhanced metafile recording
-			public bool lHasFrame;
-			public _winRECT sFrame;
 			// printing
 			public bool lInDoc;
 			public bool lInPage;
-			public nint pAbortProc;
-			public string cDocName;
-		}
-
-		internal sealed class GdiMetaFile
-		{
-			public List<GdiCall> aRecords;
-			/// <summary>Picture frame in 0.01 mm.</summary>
-			public _winRECT sFrame;
 		}
 
 		/// <summary>The GDI tables, in a class of their own so that they are ready whichever part of Functions runs first.</summary>
@@ -209,7 +195,7 @@ namespace VOWin32APILibrary
 				0xE1FFFF, 0x000000, 0xCC6600, 0xEAD1B9, 0xF2E4D7, 0xFF9933, 0xF0F0F0 };
 			public static readonly object oLock = new object();
 			public static readonly Dictionary<nint, GdiObject> aObjects = GdiCreateStockObjects();
-			public static readonly Dictionary<nint, GdiMetaFile> aMetaFiles = new Dictionary<nint, GdiMetaFile>();
+			public static readonly Dictionary<nint, List<GdiCall>> aMetaFiles = new Dictionary<nint, List<GdiCall>>();
 			public static nint nNext = 0x10100;
 			public static nint nNextMetaFile = 0x60000;
 		}
@@ -1081,20 +1067,13 @@ namespace VOWin32APILibrary
 		#region Enhanced metafiles
 
 		/// <summary>
-		/// A recording DC: what is drawn into it is kept (call names and rectangles); the file name
-		/// is not written. lpRect is the picture frame in 0.01 mm (null: the bounds of what is drawn).
+		/// A recording DC: what is drawn into it is kept (call names and rectangles); the file name,
+		/// frame and description are not kept.
 		/// </summary>
 		public static void* CreateEnhMetaFile(void* hdcRef, IntPtr lpFilename, _winRECT* lpRect, IntPtr lpDescription)
 		{
 			GdiDC oDC = GdiNewDCOf(GdiDCKind.MetaFile, hdcRef);
-			if (oDC == null) {
-				return null;
-			}
-			if (lpRect != null) {
-				oDC.lHasFrame = true;
-				oDC.sFrame = *lpRect;
-			}
-			return GdiAdd(oDC);
+			return oDC == null ? null : GdiAdd(oDC);
 		}
 
 		/// <summary>Ends the recording: the DC is deleted and a metafile handle (0x60000+) returned.</summary>
@@ -1104,24 +1083,10 @@ namespace VOWin32APILibrary
 			if (oDC == null || oDC.nDCKind != GdiDCKind.MetaFile) {
 				return null;
 			}
-			var oMeta = new GdiMetaFile { aRecords = new List<GdiCall>(oDC.aCalls) };
-			if (oDC.lHasFrame) {
-				oMeta.sFrame = oDC.sFrame;
-			}
-			else {
-				var aRects = new List<_winRECT>();
-				foreach (GdiCall oCall in oDC.aCalls) {
-					aRects.Add(oCall.sRect);
-				}
-				_winRECT s = GdiBounds(aRects);
-				int nDpiX = GdiDeviceCaps(oDC, 88 /* LOGPIXELSX */);
-				int nDpiY = GdiDeviceCaps(oDC, 90 /* LOGPIXELSY */);
-				oMeta.sFrame = new _winRECT { left = s.left * 2540 / nDpiX, top = s.top * 2540 / nDpiY, right = s.right * 2540 / nDpiX, bottom = s.bottom * 2540 / nDpiY };
-			}
 			GdiFreeDC(hdc, oDC);
 			lock (GdiState.oLock) {
 				nint h = GdiState.nNextMetaFile++;
-				GdiState.aMetaFiles[h] = oMeta;
+				GdiState.aMetaFiles[h] = oDC.aCalls;
 				return (void*)h;
 			}
 		}
@@ -1130,15 +1095,15 @@ namespace VOWin32APILibrary
 		public static bool PlayEnhMetaFile(void* hdc, void* hemf, _winRECT* lpRect)
 		{
 			GdiDC oDC = GdiDrawDC(hdc);
-			GdiMetaFile oMeta;
+			List<GdiCall> aRecords;
 			lock (GdiState.oLock) {
-				GdiState.aMetaFiles.TryGetValue((nint)hemf, out oMeta);
+				GdiState.aMetaFiles.TryGetValue((nint)hemf, out aRecords);
 			}
-			if (oDC == null || oMeta == null || lpRect == null) {
+			if (oDC == null || aRecords == null || lpRect == null) {
 				return false;
 			}
 			GdiRecord(oDC, "PlayEnhMetaFile", lpRect->left, lpRect->top, lpRect->right, lpRect->bottom);
-			foreach (GdiCall oCall in oMeta.aRecords) {
+			foreach (GdiCall oCall in aRecords) {
 				GdiRecord(oDC, oCall.cName, oCall.sRect.left, oCall.sRect.top, oCall.sRect.right, oCall.sRect.bottom, oCall.cText);
 			}
 			return true;

@@ -1,5 +1,5 @@
-// Stand-in for Windows printing (gdi32 printer DCs and print jobs: CreateDC/CreateIC, StartDoc,
-// StartPage, EndPage, EndDoc, AbortDoc, SetAbortProc) and kernel32 global memory (GlobalAlloc and
+// Stand-in for Windows printing (gdi32 printer DCs and print jobs: CreateIC, StartDoc,
+// StartPage, EndPage, EndDoc, AbortDoc) and kernel32 global memory (GlobalAlloc and
 // friends, over the X# arena), as the VO SDK wraps them. Any printer name gives one plain printer:
 // 600 dpi, A4 (4960x7016 pixels) unless a DEVMODE asks for another paper or landscape, 0.25 inch
 // unprintable margins. Nothing is printed; PrinterLog counts documents and pages.
@@ -35,38 +35,18 @@ namespace VOWin32APILibrary
 		/// <summary>Documents ended by EndDoc.</summary>
 		public static int Completed { get; internal set; }
 
-		/// <summary>Pages ended (EndPage), all documents.</summary>
-		public static int Pages { get; internal set; }
-
 		/// <summary>Pages ended in the last document started.</summary>
 		public static int LastDocumentPages { get; internal set; }
 
-		/// <summary>Documents aborted (AbortDoc, or the abort procedure answered FALSE).</summary>
+		/// <summary>Documents aborted (AbortDoc).</summary>
 		public static int Aborted { get; internal set; }
-
-		/// <summary>Calls of the abort procedure.</summary>
-		public static int AbortProcCalls { get; internal set; }
-
-		/// <summary>lpszDocName of the last StartDoc.</summary>
-		public static string LastDocumentName { get; internal set; }
-
-		/// <summary>lpszOutput of the last StartDoc (null: the printer).</summary>
-		public static string LastOutput { get; internal set; }
-
-		/// <summary>Device name of the last printer DC created.</summary>
-		public static string LastDevice { get; internal set; }
 
 		public static void Clear()
 		{
 			Documents = 0;
 			Completed = 0;
-			Pages = 0;
 			LastDocumentPages = 0;
 			Aborted = 0;
-			AbortProcCalls = 0;
-			LastDocumentName = null;
-			LastOutput = null;
-			LastDevice = null;
 		}
 	}
 
@@ -86,27 +66,17 @@ namespace VOWin32APILibrary
 			{ 11 /* DMPAPER_A5 */, 3496, 4960, 1480, 2100 } };
 
 		/// <summary>
-		/// lpszDriver "DISPLAY" gives a screen DC; any other driver or device name a printer DC.
-		/// lpInitData is an ANSI DEVMODE: dmOrientation (DMORIENT_LANDSCAPE 2) and dmPaperSize
-		/// (A4, Letter, Legal, A3, A5) are honoured when dmFields says so.
+		/// An information context (it answers GetDeviceCaps and is not drawn into): lpszDriver
+		/// "DISPLAY" of the screen, any other driver or device name of the printer. lpInitData is an
+		/// ANSI DEVMODE: dmOrientation (DMORIENT_LANDSCAPE 2) and dmPaperSize (A4, Letter, Legal, A3,
+		/// A5) are honoured when dmFields says so.
 		/// </summary>
-		public static void* CreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
-		{
-			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Printer);
-		}
-
-		/// <summary>As CreateDC, but an information context: it answers GetDeviceCaps and is not drawn into.</summary>
 		public static void* CreateIC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
 		{
-			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Info);
+			return PrinterCreateDC(MiscPszToString(lpszDriver), MiscPszToString(lpszDevice), lpInitData, GdiDCKind.Info);
 		}
 
-		private static void* PrinterCreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData, GdiDCKind nDCKind)
-		{
-			return PrinterCreateDC(MiscPszToString(lpszDriver), MiscPszToString(lpszDevice), lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpszOutput), lpInitData, nDCKind);
-		}
-
-		internal static void* PrinterCreateDC(string cDriver, string cDevice, string cOutput, void* lpInitData, GdiDCKind nDCKind)
+		internal static void* PrinterCreateDC(string cDriver, string cDevice, void* lpInitData, GdiDCKind nDCKind)
 		{
 			if (string.Equals(cDriver, "DISPLAY", StringComparison.OrdinalIgnoreCase)) {
 				return GdiAdd(GdiNewDC(nDCKind == GdiDCKind.Info ? GdiDCKind.Info : GdiDCKind.Screen, false));
@@ -115,8 +85,6 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			GdiDC oDC = GdiNewDC(nDCKind, true);
-			oDC.cDevice = cDevice.Length > 0 ? cDevice : cDriver;
-			oDC.cOutput = cOutput;
 			if (lpInitData != null) {
 				byte* pDevMode = (byte*)lpInitData;
 				uint nFields = *(uint*)(pDevMode + 40);
@@ -134,7 +102,6 @@ namespace VOWin32APILibrary
 					}
 				}
 			}
-			PrinterLog.LastDevice = oDC.cDevice;
 			return GdiAdd(oDC);
 		}
 
@@ -193,11 +160,8 @@ namespace VOWin32APILibrary
 			}
 			oDC.lInDoc = true;
 			oDC.lInPage = false;
-			oDC.cDocName = MiscPszToString(lpdi->lpszDocName);
 			PrinterLog.Documents++;
 			PrinterLog.LastDocumentPages = 0;
-			PrinterLog.LastDocumentName = oDC.cDocName;
-			PrinterLog.LastOutput = (IntPtr)lpdi->lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpdi->lpszOutput);
 			return PrinterLog.Documents;
 		}
 
@@ -211,10 +175,7 @@ namespace VOWin32APILibrary
 			return 1;
 		}
 
-		/// <summary>
-		/// Ends the page (counted), then calls the abort procedure with (hdc, 0): a FALSE answer
-		/// aborts the document and EndPage returns SP_APPABORT (-2).
-		/// </summary>
+		/// <summary>Ends the page (counted).</summary>
 		public static int EndPage(void* hdc)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
@@ -222,16 +183,7 @@ namespace VOWin32APILibrary
 				return -1 /* SP_ERROR */;
 			}
 			oDC.lInPage = false;
-			PrinterLog.Pages++;
 			PrinterLog.LastDocumentPages++;
-			if (oDC.pAbortProc != 0) {
-				PrinterLog.AbortProcCalls++;
-				if (((delegate* unmanaged<void*, int, int>)oDC.pAbortProc)(hdc, 0) == 0) {
-					oDC.lInDoc = false;
-					PrinterLog.Aborted++;
-					return -2 /* SP_APPABORT */;
-				}
-			}
 			return 1;
 		}
 
@@ -256,17 +208,6 @@ namespace VOWin32APILibrary
 			oDC.lInDoc = false;
 			oDC.lInPage = false;
 			PrinterLog.Aborted++;
-			return 1;
-		}
-
-		/// <summary>Keeps the procedure (BOOL CALLBACK AbortProc(HDC, int)); EndPage calls it.</summary>
-		public static int SetAbortProc(void* hdc, void* lpAbortProc)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || oDC.nDCKind != GdiDCKind.Printer) {
-				return -1 /* SP_ERROR */;
-			}
-			oDC.pAbortProc = (nint)lpAbortProc;
 			return 1;
 		}
 
