@@ -383,13 +383,10 @@ namespace VOWin32APILibrary
 			int nWidth = 2100, nHeight = 2970;
 			byte* pDevMode = (byte*)GlobalLock(lppd->hDevMode);
 			if (pDevMode != null) {
-				short nPaper = *(short*)(pDevMode + 46);
-				int[,] aPapers = aPrinterPapers;
-				for (int i = 0; i < aPapers.GetLength(0); i++) {
-					if (aPapers[i, 0] == nPaper) {
-						nWidth = aPapers[i, 3];
-						nHeight = aPapers[i, 4];
-					}
+				int nPaper = PrinterPaper(pDevMode);
+				if (nPaper >= 0) {
+					nWidth = aPrinterPapers[nPaper, 3];
+					nHeight = aPrinterPapers[nPaper, 4];
 				}
 				if (*(short*)(pDevMode + 44) == 2 /* DMORIENT_LANDSCAPE */) {
 					(nWidth, nHeight) = (nHeight, nWidth);

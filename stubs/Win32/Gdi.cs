@@ -808,8 +808,8 @@ namespace VOWin32APILibrary
 		}
 
 		/// <summary>
-		/// The screen: 1024x768, 32 bits, 96 dpi (270x203 mm); printer DCs answer from
-		/// PrinterDeviceCaps (Printing.cs).
+		/// The screen: 1024x768, 32 bits, 96 dpi; printer DCs answer from PrinterDeviceCaps
+		/// (Printing.cs); 0 for the indexes the library does not ask.
 		/// </summary>
 		public static int GetDeviceCaps(void* hdc, int nIndex)
 		{
@@ -823,35 +823,11 @@ namespace VOWin32APILibrary
 				return PrinterDeviceCaps(oDC, nIndex);
 			}
 			switch (nIndex) {
-				case 0 /* DRIVERVERSION */: return 0x4000;
-				case 2 /* TECHNOLOGY */: return 1 /* DT_RASDISPLAY */;
-				case 4 /* HORZSIZE */: return 271;
-				case 6 /* VERTSIZE */: return 203;
 				case 8 /* HORZRES */: return 1024;
 				case 10 /* VERTRES */: return 768;
 				case 12 /* BITSPIXEL */: return 32;
-				case 14 /* PLANES */: return 1;
-				case 16 /* NUMBRUSHES */: return -1;
-				case 18 /* NUMPENS */: return -1;
-				case 22 /* NUMFONTS */: return 0;
-				case 24 /* NUMCOLORS */: return -1;
-				case 28 /* CURVECAPS */: return 0xFF;
-				case 30 /* LINECAPS */: return 0xFE;
-				case 32 /* POLYGONALCAPS */: return 0xFF;
-				case 34 /* TEXTCAPS */: return 0x7807;
-				case 36 /* CLIPCAPS */: return 1;
-				case 38 /* RASTERCAPS */: return 0x7E99;
-				case 40 /* ASPECTX */: return 36;
-				case 42 /* ASPECTY */: return 36;
-				case 44 /* ASPECTXY */: return 51;
 				case 88 /* LOGPIXELSX */: return 96;
 				case 90 /* LOGPIXELSY */: return 96;
-				case 104 /* SIZEPALETTE */: return 0;
-				case 106 /* NUMRESERVED */: return 20;
-				case 108 /* COLORRES */: return 24;
-				case 116 /* VREFRESH */: return 60;
-				case 117 /* DESKTOPVERTRES */: return 768;
-				case 118 /* DESKTOPHORZRES */: return 1024;
 			}
 			return 0;
 		}

@@ -58,12 +58,23 @@ namespace VOWin32APILibrary
 		internal const string PrinterName = "Stand-in Printer";
 
 		/// <summary>Paper sizes known to the DEVMODE: DMPAPER id, pixels at 600 dpi, 0.1 mm.</summary>
-		private static int[,] aPrinterPapers => new int[,] {
+		private static readonly int[,] aPrinterPapers = {
 			{ 9 /* DMPAPER_A4 */, 4960, 7016, 2100, 2970 },
 			{ 1 /* DMPAPER_LETTER */, 5100, 6600, 2159, 2794 },
 			{ 5 /* DMPAPER_LEGAL */, 5100, 8400, 2159, 3556 },
 			{ 8 /* DMPAPER_A3 */, 7016, 9920, 2970, 4200 },
 			{ 11 /* DMPAPER_A5 */, 3496, 4960, 1480, 2100 } };
+
+		/// <summary>The row of aPrinterPapers of the DEVMODE's dmPaperSize, -1 for another paper.</summary>
+		private static int PrinterPaper(byte* pDevMode)
+		{
+			for (int i = 0; i < aPrinterPapers.GetLength(0); i++) {
+				if (aPrinterPapers[i, 0] == *(short*)(pDevMode + 46)) {
+					return i;
+				}
+			}
+			return -1;
+		}
 
 		/// <summary>
 		/// An information context (it answers GetDeviceCaps and is not drawn into): lpszDriver
@@ -91,58 +102,31 @@ namespace VOWin32APILibrary
 				if ((nFields & 1 /* DM_ORIENTATION */) != 0) {
 					oDC.lLandscape = *(short*)(pDevMode + 44) == 2 /* DMORIENT_LANDSCAPE */;
 				}
-				if ((nFields & 2 /* DM_PAPERSIZE */) != 0) {
-					short nPaper = *(short*)(pDevMode + 46);
-					int[,] aPapers = aPrinterPapers;
-					for (int i = 0; i < aPapers.GetLength(0); i++) {
-						if (aPapers[i, 0] == nPaper) {
-							oDC.nPaperWidth = aPapers[i, 1];
-							oDC.nPaperHeight = aPapers[i, 2];
-						}
-					}
+				int nPaper = PrinterPaper(pDevMode);
+				if ((nFields & 2 /* DM_PAPERSIZE */) != 0 && nPaper >= 0) {
+					oDC.nPaperWidth = aPrinterPapers[nPaper, 1];
+					oDC.nPaperHeight = aPrinterPapers[nPaper, 2];
 				}
 			}
 			return GdiAdd(oDC);
 		}
 
 		/// <summary>
-		/// 600 dpi; PHYSICALWIDTH/HEIGHT the paper (A4 4960x7016), PHYSICALOFFSETX/Y 150 (0.25 inch),
-		/// HORZRES/VERTRES the printable area (A4: 4660x6716), HORZSIZE/VERTSIZE in mm (197x284).
+		/// 600 dpi; PHYSICALWIDTH/HEIGHT the paper (A4 4960x7016), HORZRES/VERTRES the printable
+		/// area inside margins of 150 pixels (0.25 inch; A4: 4660x6716).
 		/// </summary>
 		internal static int PrinterDeviceCaps(GdiDC oDC, int nIndex)
 		{
 			int nPhysX = oDC.lLandscape ? oDC.nPaperHeight : oDC.nPaperWidth;
 			int nPhysY = oDC.lLandscape ? oDC.nPaperWidth : oDC.nPaperHeight;
-			const int nDpi = 600;
-			const int nOffset = 150;
 			switch (nIndex) {
-				case 0 /* DRIVERVERSION */: return 0x400;
-				case 2 /* TECHNOLOGY */: return 2 /* DT_RASPRINTER */;
-				case 4 /* HORZSIZE */: return (int)Math.Round((nPhysX - 2 * nOffset) * 25.4 / nDpi);
-				case 6 /* VERTSIZE */: return (int)Math.Round((nPhysY - 2 * nOffset) * 25.4 / nDpi);
-				case 8 /* HORZRES */: return nPhysX - 2 * nOffset;
-				case 10 /* VERTRES */: return nPhysY - 2 * nOffset;
+				case 8 /* HORZRES */: return nPhysX - 300;
+				case 10 /* VERTRES */: return nPhysY - 300;
 				case 12 /* BITSPIXEL */: return 24;
-				case 14 /* PLANES */: return 1;
-				case 16 /* NUMBRUSHES */: return -1;
-				case 18 /* NUMPENS */: return -1;
-				case 24 /* NUMCOLORS */: return -1;
-				case 28 /* CURVECAPS */: return 0xFF;
-				case 30 /* LINECAPS */: return 0xFE;
-				case 32 /* POLYGONALCAPS */: return 0xFF;
-				case 34 /* TEXTCAPS */: return 0x7807;
-				case 36 /* CLIPCAPS */: return 1;
-				case 38 /* RASTERCAPS */: return 0x2E9B;
-				case 40 /* ASPECTX */: return nDpi;
-				case 42 /* ASPECTY */: return nDpi;
-				case 44 /* ASPECTXY */: return 849;
-				case 88 /* LOGPIXELSX */: return nDpi;
-				case 90 /* LOGPIXELSY */: return nDpi;
-				case 108 /* COLORRES */: return 24;
+				case 88 /* LOGPIXELSX */: return 600;
+				case 90 /* LOGPIXELSY */: return 600;
 				case 110 /* PHYSICALWIDTH */: return nPhysX;
 				case 111 /* PHYSICALHEIGHT */: return nPhysY;
-				case 112 /* PHYSICALOFFSETX */: return nOffset;
-				case 113 /* PHYSICALOFFSETY */: return nOffset;
 			}
 			return 0;
 		}
