@@ -280,7 +280,7 @@ namespace VOWin32APILibrary
 			return hDlg;
 		}
 
-		/// <summary>The find/replace and browse dialogs: the user's turn, BFFM_SETSTATUSTEXT, BFFM_SETSELECTION.</summary>
+		/// <summary>The find/replace and browse dialogs: the user's turn, BFFM_SETSELECTION.</summary>
 		private static int CommDlgProc(void* hDlg, uint uMsg, uint wParam, int lParam)
 		{
 			switch (uMsg) {
@@ -298,11 +298,10 @@ namespace VOWin32APILibrary
 						PostMessage(hDlg, CommDlgUserTurn, 0, lParam);
 					}
 					return 0;
-				case 1124: // BFFM_SETSTATUSTEXTA
-					User.LastBrowseStatusText = MiscPszToString((IntPtr)__Ptr(lParam));
-					return 0;
-				case 1126: // BFFM_SETSELECTIONA
-					CommDlgBrowseSelect(hDlg, MiscPszToString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
+				case 1126: // BFFM_SETSELECTIONA: lParam a path (wParam TRUE) or an item list
+					void* pidl = CommDlgItemList(cBrowseFolder = MiscPszToString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
+					__CallProc(pBrowseInfo->lpfn, hDlg, 2 /* BFFM_SELCHANGED */, (uint)(long)pidl, pBrowseInfo->lParam);
+					Arena.Free((IntPtr)pidl);
 					return 0;
 			}
 			return DefDlgProc(hDlg, uMsg, wParam, lParam);
@@ -435,7 +434,7 @@ namespace VOWin32APILibrary
 
 		/// <summary>
 		/// lpfn gets BFFM_INITIALIZED, then BFFM_SELCHANGED when the selection moves; the user
-		/// confirms it (or the queued folder): its item list, null on cancel.
+		/// confirms it: its item list (null when an answer of another dialog is queued).
 		/// </summary>
 		public static void* SHBrowseForFolder(void* lpbi)
 		{
@@ -444,21 +443,8 @@ namespace VOWin32APILibrary
 			void* hDlg = CommDlgSubclass(CommDlgOpen("Browse For Folder", bi->hwndOwner, null, null, false, out _));
 			__CallProc(bi->lpfn, hDlg, 1 /* BFFM_INITIALIZED */, 0, bi->lParam);
 			object o = CommDlgAnswer();
-			if (o is string cFolder) {
-				CommDlgBrowseSelect(hDlg, cFolder);
-			}
 			DestroyWindow(hDlg);
-			if (o != null && !(o is string)) {
-				return null;
-			}
-			return CommDlgItemList(cBrowseFolder);
-		}
-
-		private static void CommDlgBrowseSelect(void* hDlg, string cFolder)
-		{
-			void* pidl = CommDlgItemList(cBrowseFolder = cFolder);
-			__CallProc(pBrowseInfo->lpfn, hDlg, 2 /* BFFM_SELCHANGED */, (uint)(long)pidl, pBrowseInfo->lParam);
-			Arena.Free((IntPtr)pidl);
+			return o != null ? null : CommDlgItemList(cBrowseFolder);
 		}
 
 		/// <summary>An item list in the arena (freed by IMalloc): one item (size, path, 0), then size 0.</summary>
@@ -516,7 +502,6 @@ namespace VOWin32APILibrary
 		public static _winLOGFONT LastLogFont;
 		public static _WINPRINTDLG LastPrintDlg;
 		public static _winPAGESETUPDLG LastPageSetupDlg;
-		public static string LastBrowseStatusText;
 
 		public static void QueueFileAnswer(params string[] aFiles) => __aAnswers.Enqueue(aFiles);
 
@@ -529,9 +514,5 @@ namespace VOWin32APILibrary
 
 		/// <summary>nFlags: PD_PAGENUMS, PD_SELECTION or 0 (all).</summary>
 		public static void QueuePrintAnswer(ushort nFromPage, ushort nToPage, ushort nCopies, uint nFlags) => __aAnswers.Enqueue((nFromPage, nToPage, nCopies, nFlags));
-
-		public static void QueueFolderAnswer(string cFolder) => __aAnswers.Enqueue(cFolder);
-
-		public static void QueueCancel() => __aAnswers.Enqueue(false);
 	}
 }
