@@ -228,7 +228,7 @@ namespace VOWin32APILibrary
 			string[] aStrings = { "winspool", PrinterName, "LPT1:" };
 			void* hDevNames = GlobalAlloc(0x42 /* GHND */, 64);
 			byte* p = (byte*)GlobalLock(hDevNames);
-			ushort nOffset = 4;                           // in characters, after the four words
+			ushort nOffset = 8;                           // in characters (ANSI: bytes), after the four words
 			for (int i = 0; i < aStrings.Length; i++) {
 				((ushort*)p)[i] = nOffset;
 				byte[] a = Encoding.ASCII.GetBytes(aStrings[i]);
