@@ -1,6 +1,6 @@
 // Stand-in for the Windows comctl32 image lists (ImageList_*) as the VO SDK wraps them: an image
-// list is a handle (0x50000+) that keeps its image size, flags, number of images, background
-// colour and overlays, and a strip bitmap as wide as its images; drawing is checked and counted in
+// list is a handle (0x50000+) that keeps its image size, number of images and background colour,
+// and a strip bitmap as wide as its images; drawing is checked and counted in
 // GdiLog; the drag image state is readable through DragState.
 using System;
 using System.Collections.Generic;
@@ -14,8 +14,6 @@ namespace VOWin32APILibrary
 		/// <summary>Between ImageList_BeginDrag and ImageList_EndDrag.</summary>
 		public static bool Dragging { get; internal set; }
 
-		public static IntPtr ImageList { get; internal set; }
-		public static int Index { get; internal set; }
 		public static int HotSpotX { get; internal set; }
 		public static int HotSpotY { get; internal set; }
 
@@ -26,20 +24,14 @@ namespace VOWin32APILibrary
 		public static int X { get; internal set; }
 		public static int Y { get; internal set; }
 
-		/// <summary>The drag image is shown (DragEnter, DragShowNolock(TRUE)).</summary>
-		public static bool Shown { get; internal set; }
-
 		internal static void Reset()
 		{
 			Dragging = false;
-			ImageList = IntPtr.Zero;
-			Index = 0;
 			HotSpotX = 0;
 			HotSpotY = 0;
 			LockWindow = IntPtr.Zero;
 			X = 0;
 			Y = 0;
-			Shown = false;
 		}
 	}
 
@@ -49,12 +41,8 @@ namespace VOWin32APILibrary
 		{
 			public int nCx;
 			public int nCy;
-			public uint nFlags;
-			public int nGrow;
 			public int nCount;
 			public uint nBkColor = 0xFFFFFFFF /* CLR_NONE */;
-			/// <summary>Image index of each overlay 1..15 (-1: none).</summary>
-			public int[] aOverlays = { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
 			public nint hbmImage;
 			public nint hbmMask;
 		}
@@ -74,17 +62,6 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		/// <summary>The strip bitmaps follow the number of images.</summary>
-		private static void ImageListResize(ImageListObject o)
-		{
-			if (GdiGet((void*)o.hbmImage) is GdiBitmap oImage) {
-				oImage.nWidth = o.nCx * Math.Max(o.nCount, 1);
-			}
-			if (GdiGet((void*)o.hbmMask) is GdiBitmap oMask) {
-				oMask.nWidth = o.nCx * Math.Max(o.nCount, 1);
-			}
-		}
-
 		/// <summary>ILC_COLOR4/8/16/24/32 give the depth (ILC_COLOR: 4); ILC_MASK (1) adds a mask.</summary>
 		public static void* ImageList_Create(int cx, int cy, uint flags, int cInitial, int cGrow)
 		{
@@ -95,7 +72,7 @@ namespace VOWin32APILibrary
 			if (nBits == 0) {
 				nBits = 4;
 			}
-			var o = new ImageListObject { nCx = cx, nCy = cy, nFlags = flags, nGrow = cGrow };
+			var o = new ImageListObject { nCx = cx, nCy = cy };
 			o.hbmImage = (nint)GdiNewBitmap(cx, cy, nBits);
 			if ((flags & 1 /* ILC_MASK */) != 0) {
 				o.hbmMask = (nint)GdiNewBitmap(cx, cy, 1);
@@ -144,7 +121,12 @@ namespace VOWin32APILibrary
 				nFirst = o.nCount;
 				o.nCount += nImages;
 			}
-			ImageListResize(o);
+			// The strip bitmaps follow the number of images.
+			foreach (nint h in new[] { o.hbmImage, o.hbmMask }) {
+				if (GdiGet((void*)h) is GdiBitmap oBitmap) {
+					oBitmap.nWidth = o.nCx * Math.Max(o.nCount, 1);
+				}
+			}
 			return nFirst;
 		}
 
@@ -190,14 +172,13 @@ namespace VOWin32APILibrary
 			return o == null ? 0xFFFFFFFF /* CLR_NONE */ : o.nBkColor;
 		}
 
-		/// <summary>Makes image iImage the overlay mask iOverlay (1..15).</summary>
+		/// <summary>Checks image iImage and overlay mask iOverlay (1..15); overlays are not drawn, so not kept.</summary>
 		public static bool ImageList_SetOverlayImage(void* himl, int iImage, int iOverlay)
 		{
 			ImageListObject o = ImageListGet(himl);
 			if (o == null || iOverlay < 1 || iOverlay > 15 || iImage < -1 || iImage >= o.nCount) {
 				return false;
 			}
-			o.aOverlays[iOverlay] = iImage;
 			return true;
 		}
 
@@ -237,14 +218,12 @@ namespace VOWin32APILibrary
 			}
 			DragState.Reset();
 			DragState.Dragging = true;
-			DragState.ImageList = (IntPtr)himlTrack;
-			DragState.Index = iTrack;
 			DragState.HotSpotX = dxHotspot;
 			DragState.HotSpotY = dyHotspot;
 			return true;
 		}
 
-		/// <summary>Locks the window (null: the desktop) and shows the drag image at (x, y).</summary>
+		/// <summary>Locks the window (null: the desktop); the drag image is at (x, y).</summary>
 		public static bool ImageList_DragEnter(void* hwndLock, int x, int Y)
 		{
 			if (!DragState.Dragging || (hwndLock != null && !IsWindow(hwndLock))) {
@@ -253,7 +232,6 @@ namespace VOWin32APILibrary
 			DragState.LockWindow = (IntPtr)hwndLock;
 			DragState.X = x;
 			DragState.Y = Y;
-			DragState.Shown = true;
 			return true;
 		}
 
@@ -269,20 +247,15 @@ namespace VOWin32APILibrary
 
 		public static bool ImageList_DragShowNolock(bool fShow)
 		{
-			if (!DragState.Dragging) {
-				return false;
-			}
-			DragState.Shown = fShow;
-			return true;
+			return DragState.Dragging;
 		}
 
-		/// <summary>Hides the drag image and unlocks the window.</summary>
+		/// <summary>Unlocks the window.</summary>
 		public static bool ImageList_DragLeave(void* hwndLock)
 		{
 			if (!DragState.Dragging) {
 				return false;
 			}
-			DragState.Shown = false;
 			DragState.LockWindow = IntPtr.Zero;
 			return true;
 		}
