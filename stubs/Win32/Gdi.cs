@@ -397,48 +397,17 @@ namespace VOWin32APILibrary
 			return GdiAdd(o);
 		}
 
-		/// <summary>RGN_AND 1, RGN_OR 2, RGN_XOR 3, RGN_DIFF 4, RGN_COPY 5; returns the region type.</summary>
+		/// <summary>RGN_DIFF (4), the mode the library uses, only; returns the region type, ERROR (0) otherwise.</summary>
 		public static int CombineRgn(void* hrgnDest, void* hrgnSrc1, void* hrgnSrc2, int fnCombineMode)
 		{
 			var oDest = GdiGet(hrgnDest) as GdiRegion;
 			var oSrc1 = GdiGet(hrgnSrc1) as GdiRegion;
 			var oSrc2 = GdiGet(hrgnSrc2) as GdiRegion;
-			if (oDest == null || oSrc1 == null || (oSrc2 == null && fnCombineMode != 5)) {
+			if (oDest == null || oSrc1 == null || oSrc2 == null || fnCombineMode != 4 /* RGN_DIFF */) {
 				return 0 /* ERROR */;
 			}
-			List<_winRECT> a1 = oSrc1.aRects;
-			List<_winRECT> a2 = oSrc2?.aRects;
-			List<_winRECT> aResult;
-			switch (fnCombineMode) {
-				case 1 /* RGN_AND */:
-					aResult = new List<_winRECT>();
-					foreach (_winRECT r1 in a1) {
-						foreach (_winRECT r2 in a2) {
-							if (GdiIntersect(r1, r2, out _winRECT r)) {
-								aResult.Add(r);
-							}
-						}
-					}
-					break;
-				case 2 /* RGN_OR */:
-					aResult = new List<_winRECT>(a1);
-					aResult.AddRange(GdiSubtract(a2, a1));
-					break;
-				case 3 /* RGN_XOR */:
-					aResult = GdiSubtract(a1, a2);
-					aResult.AddRange(GdiSubtract(a2, a1));
-					break;
-				case 4 /* RGN_DIFF */:
-					aResult = GdiSubtract(a1, a2);
-					break;
-				case 5 /* RGN_COPY */:
-					aResult = new List<_winRECT>(a1);
-					break;
-				default:
-					return 0 /* ERROR */;
-			}
-			oDest.aRects = aResult;
-			return GdiRegionType(aResult);
+			oDest.aRects = GdiSubtract(oSrc1.aRects, oSrc2.aRects);
+			return GdiRegionType(oDest.aRects);
 		}
 
 		private static int GdiRegionType(List<_winRECT> a)
