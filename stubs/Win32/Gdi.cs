@@ -893,12 +893,7 @@ namespace VOWin32APILibrary
 
 		public static bool BitBlt(void* hdcDest, int nXDest, int nYDest, int nWidth, int nHeight, void* hdcSrc, int nXSrc, int nYSrc, uint dwRop)
 		{
-			GdiDC oDC = GdiDrawDC(hdcDest);
-			if (oDC == null || (GdiRopUsesSource(dwRop) && GdiGetDC(hdcSrc) == null)) {
-				return false;
-			}
-			GdiRecord(oDC, "BitBlt", nXDest, nYDest, nXDest + nWidth, nYDest + nHeight);
-			return true;
+			return (!GdiRopUsesSource(dwRop) || GdiGetDC(hdcSrc) != null) && GdiDraw(hdcDest, "BitBlt", nXDest, nYDest, nXDest + nWidth, nYDest + nHeight);
 		}
 
 		/// <summary>
@@ -918,39 +913,30 @@ namespace VOWin32APILibrary
 
 		public static bool FillRgn(void* hdc, void* hrgn, void* hbr)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			var oRegion = GdiGet(hrgn) as GdiRegion;
-			if (oDC == null || oRegion == null || !(GdiGet(hbr) is GdiBrush)) {
+			if (oRegion == null || !(GdiGet(hbr) is GdiBrush)) {
 				return false;
 			}
 			_winRECT s = GdiBounds(oRegion.aRects);
-			GdiRecord(oDC, "FillRgn", s.left, s.top, s.right, s.bottom);
-			return true;
+			return GdiDraw(hdc, "FillRgn", s.left, s.top, s.right, s.bottom);
 		}
 
 		public static bool DrawIcon(void* hdc, int x, int y, void* hIcon)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			IconObject oIcon = IconGet(hIcon);
-			if (oDC == null || oIcon == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawIcon", x, y, x + oIcon.nWidth, y + oIcon.nHeight);
-			return true;
+			return oIcon != null && GdiDraw(hdc, "DrawIcon", x, y, x + oIcon.nWidth, y + oIcon.nHeight);
 		}
 
 		/// <summary>Zero width or height means the icon's own size (without DI_DEFAULTSIZE).</summary>
 		public static bool DrawIconEx(void* hdc, int xLeft, int yTop, void* hIcon, int cxWidth, int cyWidth, uint istepIfAniCur, void* hbrFlickerFreeDraw, uint nFlags)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			IconObject oIcon = IconGet(hIcon);
-			if (oDC == null || oIcon == null) {
+			if (oIcon == null) {
 				return false;
 			}
 			int nWidth = cxWidth != 0 ? cxWidth : (nFlags & 8 /* DI_DEFAULTSIZE */) != 0 ? 32 : oIcon.nWidth;
 			int nHeight = cyWidth != 0 ? cyWidth : (nFlags & 8 /* DI_DEFAULTSIZE */) != 0 ? 32 : oIcon.nHeight;
-			GdiRecord(oDC, "DrawIconEx", xLeft, yTop, xLeft + nWidth, yTop + nHeight);
-			return true;
+			return GdiDraw(hdc, "DrawIconEx", xLeft, yTop, xLeft + nWidth, yTop + nHeight);
 		}
 
 		public static bool TextOut(void* hdc, int nXStart, int nYStart, IntPtr lpString, int cbString)

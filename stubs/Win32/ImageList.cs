@@ -185,12 +185,7 @@ namespace VOWin32APILibrary
 		public static bool ImageList_Draw(void* himl, int i, void* hdcDst, int x, int y, uint fStyle)
 		{
 			ImageListObject o = ImageListGet(himl);
-			GdiDC oDC = GdiDrawDC(hdcDst);
-			if (o == null || oDC == null || i < 0 || i >= o.nCount) {
-				return false;
-			}
-			GdiRecord(oDC, "ImageList_Draw", x, y, x + o.nCx, y + o.nCy);
-			return true;
+			return o != null && i >= 0 && i < o.nCount && GdiDraw(hdcDst, "ImageList_Draw", x, y, x + o.nCx, y + o.nCy);
 		}
 
 		/// <summary>The strip bitmaps and the image's rectangle in them.</summary>
