@@ -125,12 +125,6 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* LoadCursor(void* hInstance, IntPtr lpCursorName)
 		{
-			if (hInstance == null && __IsAtom(lpCursorName)) {
-				void* hStock = IconStockCursor((int)lpCursorName);
-				if (hStock != null) {
-					return hStock;
-				}
-			}
 			return LoadImage(hInstance, lpCursorName, 2 /* IMAGE_CURSOR */, 0, 0, 0x40 /* LR_DEFAULTSIZE */ | 0x8000 /* LR_SHARED */);
 		}
 

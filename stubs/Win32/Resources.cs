@@ -5,7 +5,7 @@
 // loaded assemblies, read from their files with System.Reflection.PortableExecutable. Each loaded
 // assembly with resources is a module (handle 0x30000+n); an instance handle of null, -1 (what
 // Marshal.GetHINSTANCE gives on Linux) or any other unknown value means "all loaded modules".
-// The only native library is the CAPaint stand-in (CAPaint.cs): LoadLibrary("CAPaint.dll").
+// The only library is the CAPaint stand-in (CAPaint.cs, module 0x3FFFF): LoadLibrary("CAPaint.dll").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,16 +21,13 @@ namespace VOWin32APILibrary
 	{
 		#region Modules and their resource tables
 
-		/// <summary>A module: a loaded assembly with Win32 resources, an icon source file, or the CAPaint library.</summary>
+		/// <summary>A module: a loaded assembly with Win32 resources, or an icon source file.</summary>
 		internal sealed class ResModule
 		{
 			public nint hModule;
-			public string cName;
-			public string cPath;
 			/// <summary>Resources in directory order (type, then name; the first language of each).</summary>
 			public List<ResEntry> aEntries = new List<ResEntry>();
 			public Dictionary<string, ResEntry> aIndex = new Dictionary<string, ResEntry>();
-			public bool lCAPaint;
 		}
 
 		/// <summary>One resource; keys are "#id" or the upper-case name.</summary>
@@ -45,8 +42,8 @@ namespace VOWin32APILibrary
 			public IntPtr pLocked;
 		}
 
-		/// <summary>The name LoadLibrary knows the CAPaint stand-in by (with or without ".dll").</summary>
-		internal const string ResCAPaintName = "CAPaint";
+		/// <summary>The module handle of the CAPaint stand-in (LoadLibrary).</summary>
+		private const int ResCAPaintModule = 0x3FFFF;
 
 		/// <summary>The module and resource tables, in a class of their own so that they are ready whichever part of Functions runs first.</summary>
 		private static class ResState
@@ -120,7 +117,7 @@ namespace VOWin32APILibrary
 						}
 						return a;
 					}
-					var oModule = new ResModule { cPath = cPath };
+					var oModule = new ResModule();
 					foreach (var sType in Entries(0)) {
 						if ((sType.nOffset & 0x80000000) == 0) {
 							continue;
@@ -171,7 +168,6 @@ namespace VOWin32APILibrary
 					if (oModule == null) {
 						continue;
 					}
-					oModule.cName = oAssembly.GetName().Name;
 					oModule.hModule = ResState.nNextModule++;
 					ResState.aModules.Add(oModule);
 				}
@@ -390,12 +386,6 @@ namespace VOWin32APILibrary
 		/// <summary>hInstance null: the stock icons IDI_APPLICATION .. IDI_SHIELD; else an icon resource at 32x32.</summary>
 		public static void* LoadIcon(void* hInstance, IntPtr lpIconName)
 		{
-			if (hInstance == null && __IsAtom(lpIconName)) {
-				void* hStock = IconStockIcon((int)lpIconName);
-				if (hStock != null) {
-					return hStock;
-				}
-			}
 			return LoadImage(hInstance, lpIconName, 1 /* IMAGE_ICON */, 0, 0, 0x40 /* LR_DEFAULTSIZE */ | 0x8000 /* LR_SHARED */);
 		}
 
@@ -564,7 +554,7 @@ namespace VOWin32APILibrary
 				ResModule oModule;
 				lock (ResState.oLock) {
 					if (!ResState.aFiles.TryGetValue(cFile, out oModule)) {
-						oModule = ResReadFile(cFile) ?? new ResModule { cPath = cFile };
+						oModule = ResReadFile(cFile) ?? new ResModule();
 						ResState.aFiles[cFile] = oModule;
 					}
 				}
@@ -589,50 +579,18 @@ namespace VOWin32APILibrary
 
 		#region Libraries
 
-		private static string ResLibraryName(IntPtr lpName)
-		{
-			string c = Path.GetFileName(MiscPszToString(lpName).Replace('\\', '/'));
-			if (c.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || c.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) {
-				c = c.Substring(0, c.Length - 4);
-			}
-			return c;
-		}
-
-		/// <summary>
-		/// "CAPaint.dll" (CAPaint.cs) loads the CAPaint stand-in; the name of a loaded assembly with
-		/// resources gives its module; anything else null.
-		/// </summary>
+		/// <summary>"CAPaint.dll" (or a path to it, or "CAPaint") loads the CAPaint stand-in (CAPaint.cs); anything else null.</summary>
 		public static void* LoadLibrary(IntPtr lpLibFileName)
 		{
-			string cName = ResLibraryName(lpLibFileName);
-			if (cName.Length == 0) {
-				return null;
-			}
-			ResRefresh();
-			lock (ResState.oLock) {
-				if (string.Equals(cName, ResCAPaintName, StringComparison.OrdinalIgnoreCase)) {
-					ResModule oCAPaint = ResState.aModules.Find(o => o.lCAPaint);
-					if (oCAPaint == null) {
-						oCAPaint = new ResModule { cName = ResCAPaintName, lCAPaint = true, hModule = ResState.nNextModule++ };
-						ResState.aModules.Add(oCAPaint);
-					}
-					return (void*)oCAPaint.hModule;
-				}
-				ResModule oModule = ResState.aModules.Find(o => !o.lCAPaint && string.Equals(o.cName, cName, StringComparison.OrdinalIgnoreCase));
-				return oModule == null ? null : (void*)oModule.hModule;
-			}
+			string c = Path.GetFileName(MiscPszToString(lpLibFileName).Replace('\\', '/'));
+			bool lCAPaint = string.Equals(c, "CAPaint.dll", StringComparison.OrdinalIgnoreCase) || string.Equals(c, "CAPaint", StringComparison.OrdinalIgnoreCase);
+			return lCAPaint ? (void*)ResCAPaintModule : null;
 		}
 
-		/// <summary>The exports of the loaded CAPaint library by name; null otherwise (and for ordinals).</summary>
+		/// <summary>The exports of the CAPaint library by name; null otherwise (and for ordinals).</summary>
 		public static void* GetProcAddress(void* hModule, IntPtr lpProcName)
 		{
-			lock (ResState.oLock) {
-				ResModule oModule = ResState.aModules.Find(o => o.hModule == (nint)hModule);
-				if (oModule == null || !oModule.lCAPaint || __IsAtom(lpProcName)) {
-					return null;
-				}
-			}
-			return CAPaint.Export(MiscPszToString(lpProcName));
+			return (nint)hModule != ResCAPaintModule || __IsAtom(lpProcName) ? null : CAPaint.Export(MiscPszToString(lpProcName));
 		}
 
 		#endregion
