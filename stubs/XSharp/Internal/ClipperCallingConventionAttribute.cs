@@ -5,16 +5,13 @@ using System;
 namespace XSharp.Internal
 {
 	/// <summary>
-	/// Marks a Clipper calling convention member and keeps its declared parameter names.
+	/// Marks a Clipper calling convention member (the names are not kept: nothing reads them).
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method)]
 	public sealed class ClipperCallingConventionAttribute : Attribute
 	{
-		private readonly string[] aParameterNames;
-
 		public ClipperCallingConventionAttribute(string[] parameterNames)
 		{
-			this.aParameterNames = parameterNames;
 		}
 	}
 }

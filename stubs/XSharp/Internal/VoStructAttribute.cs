@@ -1,5 +1,5 @@
 // Stand-in for the X# runtime's XSharp.Internal.VoStructAttribute: marks a VO STRUCTURE with its
-// VO size and largest member size (informational only here).
+// VO size and largest member size (not kept).
 using System;
 
 namespace XSharp.Internal
@@ -10,13 +10,8 @@ namespace XSharp.Internal
 	[AttributeUsage(AttributeTargets.Struct)]
 	public sealed class VoStructAttribute : Attribute
 	{
-		private readonly int nSize;
-		private readonly int nLargestMemberSize;
-
 		public VoStructAttribute(int size, int largestMemberSize)
 		{
-			this.nSize = size;
-			this.nLargestMemberSize = largestMemberSize;
 		}
 	}
 }
