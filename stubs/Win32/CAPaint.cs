@@ -43,7 +43,7 @@ namespace VOWin32APILibrary
 		private static void* DIBCreateFromFile(void* pszFileName)
 		{
 			try {
-				string cFile = Functions.MiscPszToString((IntPtr)pszFileName);
+				string cFile = Functions.__ReadString((IntPtr)pszFileName);
 				if (cFile.Length == 0 || !File.Exists(cFile)) {
 					nLastError = 1;
 					return null;
@@ -108,7 +108,7 @@ namespace VOWin32APILibrary
 				BitConverter.TryWriteBytes(new Span<byte>(a, 2, 4), (uint)a.Length);
 				BitConverter.TryWriteBytes(new Span<byte>(a, 10, 4), nOffBits);
 				Marshal.Copy((IntPtr)pDIB, a, 14, (int)(sSizes.nHeader + sSizes.nColors + sSizes.nBits));
-				File.WriteAllBytes(Functions.MiscPszToString((IntPtr)pszFileName), a);
+				File.WriteAllBytes(Functions.__ReadString((IntPtr)pszFileName), a);
 				nLastError = 0;
 			}
 			catch (Exception) {
@@ -142,10 +142,7 @@ namespace VOWin32APILibrary
 			lock (oLock) {
 				int n = nLastError;
 				if (aMessagePsz[n] == IntPtr.Zero) {
-					byte[] a = Functions.MiscAnsiBytes(aMessages[n]);
-					IntPtr p = Arena.Alloc((uint)a.Length + 1);
-					Marshal.Copy(a, 0, p, a.Length);
-					aMessagePsz[n] = p;
+					aMessagePsz[n] = Functions.__ArenaString(aMessages[n]);
 				}
 				return aMessagePsz[n];
 			}

@@ -48,15 +48,12 @@ namespace VOWin32APILibrary
 			return User.__aAnswers.Count > 0 ? User.__aAnswers.Dequeue() : null;
 		}
 
+		/// <summary>__WriteString, but a null string leaves the buffer as it is.</summary>
 		private static void CommDlgCopy(void* p, int nMax, string c)
 		{
-			if (p == null || c == null || nMax <= 0) {
-				return;
+			if (c != null) {
+				__WriteString((IntPtr)p, c, nMax);
 			}
-			byte[] a = MiscAnsiBytes(c);
-			int n = Math.Min(a.Length, nMax - 1);
-			Marshal.Copy(a, 0, (IntPtr)p, n);
-			((byte*)p)[n] = 0;
 		}
 
 		#region File dialogs
@@ -94,7 +91,7 @@ namespace VOWin32APILibrary
 			bool lOk = false;
 			for (bool lFirst = true; ; lFirst = false) {
 				object o = CommDlgAnswer();
-				string[] aFiles = o as string[] ?? (o == null && lFirst ? new[] { MiscPszToString(lpofn->lpstrFile) } : null);
+				string[] aFiles = o as string[] ?? (o == null && lFirst ? new[] { __ReadString(lpofn->lpstrFile) } : null);
 				if (aFiles == null || aFiles[0].Length == 0 || !CommDlgSetFiles(lpofn, aFiles)) {
 					break;
 				}
@@ -125,14 +122,14 @@ namespace VOWin32APILibrary
 				nDot = 0;
 			}
 			else {
-				if (nDot < nName && MiscPszToString(lpofn->lpstrDefExt).Length > 0) {
-					cFile += "." + MiscPszToString(lpofn->lpstrDefExt);
+				if (nDot < nName && __ReadString(lpofn->lpstrDefExt).Length > 0) {
+					cFile += "." + __ReadString(lpofn->lpstrDefExt);
 					nDot = cFile.LastIndexOf('.');
 				}
 				nDot = nDot < nName ? cFile.Length : nDot == cFile.Length - 1 ? 0 : nDot + 1;
 				CommDlgCopy((void*)(IntPtr)lpofn->lpstrFileTitle, (int)lpofn->nMaxFileTitle, cFile.Substring(nName));
 			}
-			byte[] aFile = MiscAnsiBytes(cFile + "\0\0");
+			byte[] aFile = __Bytes(cFile + "\0\0");
 			if (aFile.Length > lpofn->nMaxFile) {
 				return CommDlgFail(0x3003 /* FNERR_BUFFERTOOSMALL */);
 			}
@@ -299,7 +296,7 @@ namespace VOWin32APILibrary
 					}
 					return 0;
 				case 1126: // BFFM_SETSELECTIONA: lParam a path (wParam TRUE) or an item list
-					void* pidl = CommDlgItemList(cBrowseFolder = MiscPszToString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
+					void* pidl = CommDlgItemList(cBrowseFolder = __ReadString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
 					__CallProc(pBrowseInfo->lpfn, hDlg, 2 /* BFFM_SELCHANGED */, (uint)(long)pidl, pBrowseInfo->lParam);
 					Arena.Free((IntPtr)pidl);
 					return 0;
@@ -450,7 +447,7 @@ namespace VOWin32APILibrary
 		/// <summary>An item list in the arena (freed by IMalloc): one item (size, path, 0), then size 0.</summary>
 		private static void* CommDlgItemList(string cPath)
 		{
-			byte[] a = MiscAnsiBytes(cPath);
+			byte[] a = __Bytes(cPath);
 			byte* p = (byte*)Arena.Alloc((uint)a.Length + 5);
 			*(ushort*)p = (ushort)(a.Length + 3);
 			Marshal.Copy(a, 0, (IntPtr)(p + 2), a.Length);
@@ -462,7 +459,7 @@ namespace VOWin32APILibrary
 			if (pidl == null) {
 				return false;
 			}
-			CommDlgCopy((void*)pszPath, 260, MiscPszToString((IntPtr)((byte*)pidl + 2)));
+			CommDlgCopy((void*)pszPath, 260, __ReadString((IntPtr)((byte*)pidl + 2)));
 			return true;
 		}
 

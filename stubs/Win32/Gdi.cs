@@ -945,7 +945,7 @@ namespace VOWin32APILibrary
 			if (oDC == null || cbString < 0) {
 				return false;
 			}
-			string cText = MiscPszToString(lpString, cbString);
+			string cText = XSharp.RT.Functions.Mem2String(lpString, (uint)cbString);
 			_WINTEXTMETRIC sTM = GdiTextMetrics(oDC);
 			GdiRecord(oDC, "TextOut", nXStart, nYStart, nXStart + cText.Length * sTM.tmAveCharWidth, nYStart + sTM.tmHeight, cText);
 			return true;

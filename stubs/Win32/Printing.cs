@@ -5,7 +5,6 @@
 // unprintable margins. Nothing is printed; PrinterLog counts documents and pages.
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 using VO;
 using XSharp;
 using XSharp.Internal;
@@ -84,7 +83,7 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* CreateIC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
 		{
-			return PrinterCreateDC(MiscPszToString(lpszDriver), MiscPszToString(lpszDevice), lpInitData, GdiDCKind.Info);
+			return PrinterCreateDC(__ReadString(lpszDriver), __ReadString(lpszDevice), lpInitData, GdiDCKind.Info);
 		}
 
 		internal static void* PrinterCreateDC(string cDriver, string cDevice, void* lpInitData, GdiDCKind nDCKind)
@@ -204,8 +203,7 @@ namespace VOWin32APILibrary
 		{
 			void* hDevMode = GlobalAlloc(0x42 /* GHND */, 156);
 			byte* p = (byte*)GlobalLock(hDevMode);
-			byte[] aName = Encoding.ASCII.GetBytes(PrinterName);
-			Marshal.Copy(aName, 0, (IntPtr)p, aName.Length);
+			__WriteString((IntPtr)p, PrinterName, 32);
 			*(ushort*)(p + 32) = 0x0401;                  // dmSpecVersion
 			*(ushort*)(p + 36) = 156;                     // dmSize
 			*(uint*)(p + 40) = 0x1 | 0x2 | 0x100 | 0x400 | 0x2000;   // orientation, paper, copies, quality, y resolution
@@ -231,9 +229,7 @@ namespace VOWin32APILibrary
 			ushort nOffset = 8;                           // in characters (ANSI: bytes), after the four words
 			for (int i = 0; i < aStrings.Length; i++) {
 				((ushort*)p)[i] = nOffset;
-				byte[] a = Encoding.ASCII.GetBytes(aStrings[i]);
-				Marshal.Copy(a, 0, (IntPtr)(p + nOffset), a.Length);
-				nOffset += (ushort)(a.Length + 1);
+				nOffset += (ushort)(__WriteString((IntPtr)(p + nOffset), aStrings[i], 64 - nOffset) + 1);
 			}
 			((ushort*)p)[3] = 1 /* DN_DEFAULTPRN */;
 			GlobalUnlock(hDevNames);

@@ -194,7 +194,7 @@ namespace VOWin32APILibrary
 			if (__IsAtom(p)) {
 				return "#" + ((long)p & 0xFFFF);
 			}
-			string c = MiscPszToString(p);
+			string c = __ReadString(p);
 			if (c.StartsWith("#") && uint.TryParse(c.Substring(1), out uint nId)) {
 				return "#" + (nId & 0xFFFF);
 			}
@@ -284,9 +284,6 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static int LoadString(void* hInstance, uint uID, IntPtr lpBuffer, int nBufferMax)
 		{
-			if (lpBuffer == IntPtr.Zero || nBufferMax <= 0) {
-				return 0;
-			}
 			string cText = null;
 			foreach (ResModule oModule in ResModulesFor(hInstance)) {
 				if (oModule.aIndex.TryGetValue("#6\n#" + (uID / 16 + 1), out ResEntry oEntry)) {
@@ -296,15 +293,7 @@ namespace VOWin32APILibrary
 					}
 				}
 			}
-			if (cText == null) {
-				*(byte*)lpBuffer = 0;
-				return 0;
-			}
-			byte[] a = MiscAnsiBytes(cText);
-			int n = Math.Min(a.Length, nBufferMax - 1);
-			Marshal.Copy(a, 0, lpBuffer, n);
-			((byte*)lpBuffer)[n] = 0;
-			return n;
+			return __WriteString(lpBuffer, cText ?? "", nBufferMax);
 		}
 
 		private static string ResStringOfBlock(byte[] aData, int nIndex)
@@ -338,7 +327,7 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			if ((fuLoad & 0x10 /* LR_LOADFROMFILE */) != 0) {
-				return ResLoadImageFile(MiscPszToString(lpszName), uType, cxDesired, cydesired, fuLoad);
+				return ResLoadImageFile(__ReadString(lpszName), uType, cxDesired, cydesired, fuLoad);
 			}
 			if (hinst == null && __IsAtom(lpszName) && uType != 0) {
 				void* hStock = uType == 1 ? IconStockIcon((int)lpszName) : IconStockCursor((int)lpszName);
@@ -538,7 +527,7 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* ExtractIcon(void* hInst, IntPtr lpszExeFileName, uint nIconIndex)
 		{
-			string cFile = MiscPszToString(lpszExeFileName);
+			string cFile = __ReadString(lpszExeFileName);
 			byte[] aHead = new byte[6];
 			try {
 				using (var oStream = new FileStream(cFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
@@ -582,7 +571,7 @@ namespace VOWin32APILibrary
 		/// <summary>"CAPaint.dll" (or a path to it, or "CAPaint") loads the CAPaint stand-in (CAPaint.cs); anything else null.</summary>
 		public static void* LoadLibrary(IntPtr lpLibFileName)
 		{
-			string c = Path.GetFileName(MiscPszToString(lpLibFileName).Replace('\\', '/'));
+			string c = Path.GetFileName(__ReadString(lpLibFileName).Replace('\\', '/'));
 			bool lCAPaint = string.Equals(c, "CAPaint.dll", StringComparison.OrdinalIgnoreCase) || string.Equals(c, "CAPaint", StringComparison.OrdinalIgnoreCase);
 			return lCAPaint ? (void*)ResCAPaintModule : null;
 		}
@@ -590,7 +579,7 @@ namespace VOWin32APILibrary
 		/// <summary>The exports of the CAPaint library by name; null otherwise (and for ordinals).</summary>
 		public static void* GetProcAddress(void* hModule, IntPtr lpProcName)
 		{
-			return (nint)hModule != ResCAPaintModule || __IsAtom(lpProcName) ? null : CAPaint.Export(MiscPszToString(lpProcName));
+			return (nint)hModule != ResCAPaintModule || __IsAtom(lpProcName) ? null : CAPaint.Export(__ReadString(lpProcName));
 		}
 
 		#endregion
