@@ -35,10 +35,8 @@ namespace VOWin32APILibrary
 		{
 			public ResModule oModule;
 			public string cType;
-			public string cName;
 			public byte[] aData;
 			public nint hInfo;
-			public nint hData;
 			public IntPtr pLocked;
 		}
 
@@ -53,11 +51,9 @@ namespace VOWin32APILibrary
 			public static readonly HashSet<Assembly> aSeen = new HashSet<Assembly>();
 			public static readonly Dictionary<string, ResModule> aFiles = new Dictionary<string, ResModule>();
 			public static readonly Dictionary<nint, ResEntry> aByInfo = new Dictionary<nint, ResEntry>();
-			public static readonly Dictionary<nint, ResEntry> aByData = new Dictionary<nint, ResEntry>();
 			public static readonly Dictionary<string, nint> aShared = new Dictionary<string, nint>();
 			public static nint nNextModule = 0x30000;
 			public static nint nNextInfo = 0x70000;
-			public static nint nNextData = 0x78000;
 		}
 
 		/// <summary>
@@ -136,9 +132,9 @@ namespace VOWin32APILibrary
 							if (aData == null) {
 								continue;
 							}
-							var oEntry = new ResEntry { oModule = oModule, cType = Key(sType.nName), cName = Key(sName.nName), aData = aData };
+							var oEntry = new ResEntry { oModule = oModule, cType = Key(sType.nName), aData = aData };
 							oModule.aEntries.Add(oEntry);
-							oModule.aIndex[oEntry.cType + "\n" + oEntry.cName] = oEntry;
+							oModule.aIndex[oEntry.cType + "\n" + Key(sName.nName)] = oEntry;
 						}
 					}
 					return oModule;
@@ -238,28 +234,20 @@ namespace VOWin32APILibrary
 			}
 		}
 
+		/// <summary>The HGLOBAL of a resource is its HRSRC + 0x8000.</summary>
 		public static void* LoadResource(void* hModule, void* hResInfo)
 		{
-			ResEntry oEntry = ResByInfo(hResInfo);
-			if (oEntry == null) {
-				return null;
-			}
-			lock (ResState.oLock) {
-				if (oEntry.hData == 0) {
-					oEntry.hData = ResState.nNextData++;
-					ResState.aByData[oEntry.hData] = oEntry;
-				}
-				return (void*)oEntry.hData;
-			}
+			return ResByInfo(hResInfo) == null ? null : (byte*)hResInfo + 0x8000;
 		}
 
 		/// <summary>The resource's bytes, copied into the arena once (so a 32-bit narrowing keeps the address).</summary>
 		public static void* LockResource(void* hResData)
 		{
+			ResEntry oEntry = ResByInfo((byte*)hResData - 0x8000);
+			if (oEntry == null) {
+				return null;
+			}
 			lock (ResState.oLock) {
-				if (!ResState.aByData.TryGetValue((nint)hResData, out ResEntry oEntry)) {
-					return null;
-				}
 				if (oEntry.pLocked == IntPtr.Zero) {
 					oEntry.pLocked = Arena.Alloc((uint)Math.Max(oEntry.aData.Length, 1));
 					Marshal.Copy(oEntry.aData, 0, oEntry.pLocked, oEntry.aData.Length);
@@ -401,7 +389,7 @@ namespace VOWin32APILibrary
 				nBits = BitConverter.ToUInt16(a, nOffset + 10);
 				return true;
 			}
-			if (nSize >= 40 && nOffset + 16 <= a.Length) {
+			if (nSize >= 40) {
 				nWidth = BitConverter.ToInt32(a, nOffset + 4);
 				nHeight = Math.Abs(BitConverter.ToInt32(a, nOffset + 8));
 				nBits = BitConverter.ToUInt16(a, nOffset + 14);
