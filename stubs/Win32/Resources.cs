@@ -49,7 +49,6 @@ namespace VOWin32APILibrary
 			public static readonly object oLock = new object();
 			public static readonly List<ResModule> aModules = new List<ResModule>();
 			public static readonly HashSet<Assembly> aSeen = new HashSet<Assembly>();
-			public static readonly Dictionary<string, ResModule> aFiles = new Dictionary<string, ResModule>();
 			public static readonly Dictionary<nint, ResEntry> aByInfo = new Dictionary<nint, ResEntry>();
 			public static readonly Dictionary<string, nint> aShared = new Dictionary<string, nint>();
 			public static nint nNextModule = 0x30000;
@@ -516,40 +515,23 @@ namespace VOWin32APILibrary
 		public static void* ExtractIcon(void* hInst, IntPtr lpszExeFileName, uint nIconIndex)
 		{
 			string cFile = __ReadString(lpszExeFileName);
-			byte[] aHead = new byte[6];
+			byte[] a;
 			try {
-				using (var oStream = new FileStream(cFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-					if (oStream.Read(aHead, 0, 6) < 2) {
-						return nIconIndex == 0xFFFFFFFF ? null : (void*)1;
-					}
-				}
+				a = File.ReadAllBytes(cFile);
 			}
 			catch (Exception) {
 				return null;
 			}
-			if (aHead[0] == (byte)'M' && aHead[1] == (byte)'Z') {
-				ResModule oModule;
-				lock (ResState.oLock) {
-					if (!ResState.aFiles.TryGetValue(cFile, out oModule)) {
-						oModule = ResReadFile(cFile) ?? new ResModule();
-						ResState.aFiles[cFile] = oModule;
-					}
-				}
-				List<ResEntry> aGroups = oModule.aEntries.FindAll(o => o.cType == "#14" /* RT_GROUP_ICON */);
-				if (nIconIndex == 0xFFFFFFFF) {
-					return (void*)(nint)aGroups.Count;
-				}
-				return nIconIndex < (uint)aGroups.Count ? ResIconOfGroup(aGroups[(int)nIconIndex], false, 32, 32, 0) : null;
+			bool lCount = nIconIndex == 0xFFFFFFFF;
+			if (a.Length >= 2 && a[0] == (byte)'M' && a[1] == (byte)'Z') {
+				List<ResEntry> aGroups = ResReadFile(cFile)?.aEntries.FindAll(o => o.cType == "#14" /* RT_GROUP_ICON */) ?? new List<ResEntry>();
+				return lCount ? (void*)(nint)aGroups.Count : nIconIndex < (uint)aGroups.Count ? ResIconOfGroup(aGroups[(int)nIconIndex], false, 32, 32, 0) : null;
 			}
-			if (aHead[0] == 0 && aHead[1] == 0 && aHead[2] == 1 && aHead[3] == 0) {
-				byte[] a = File.ReadAllBytes(cFile);
+			if (a.Length >= 6 && a[0] == 0 && a[1] == 0 && a[2] == 1 && a[3] == 0) {
 				int nCount = BitConverter.ToUInt16(a, 4);
-				if (nIconIndex == 0xFFFFFFFF) {
-					return (void*)(nint)nCount;
-				}
-				return nIconIndex < (uint)nCount ? ResIconOfFile(a, (int)nIconIndex, false, 32, 32, 0) : null;
+				return lCount ? (void*)(nint)nCount : nIconIndex < (uint)nCount ? ResIconOfFile(a, (int)nIconIndex, false, 32, 32, 0) : null;
 			}
-			return nIconIndex == 0xFFFFFFFF ? null : (void*)1;
+			return lCount ? null : (void*)1;
 		}
 
 		#endregion
