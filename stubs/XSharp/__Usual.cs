@@ -76,7 +76,6 @@ namespace XSharp
 		internal static __Usual FromDate(__Date d) => new __Usual(eType.Date, d.nDay, 0, null);
 
 		internal eType Type => nType;
-		internal long LongValue => nLong;
 		internal object RefValue => oRef;
 		internal bool IsNumeric => nType == eType.Long || nType == eType.Float;
 
@@ -265,8 +264,8 @@ namespace XSharp
 			}
 		}
 
-		/// <summary>X# ordering of two values of comparable kinds (numbers, strings, dates, logics, pointers).</summary>
-		internal static int Compare(__Usual a, __Usual b)
+		/// <summary>X# ordering of two values of comparable kinds (numbers, strings, dates, logics, pointers); null for other kinds.</summary>
+		internal static int? Order(__Usual a, __Usual b)
 		{
 			if (a.nType == eType.Long && b.nType == eType.Long)
 				return a.nLong.CompareTo(b.nLong);
@@ -276,7 +275,12 @@ namespace XSharp
 				return string.CompareOrdinal((string)a, (string)b);
 			if (a.nType == b.nType && (a.nType == eType.Date || a.nType == eType.Logic || a.nType == eType.Ptr || a.nType == eType.Nil))
 				return a.nLong.CompareTo(b.nLong);
-			throw new InvalidOperationException("Argument error: cannot compare " + a.nType + " with " + b.nType + ".");
+			return null;
+		}
+
+		private static int Compare(__Usual a, __Usual b)
+		{
+			return Order(a, b) ?? throw new InvalidOperationException("Argument error: cannot compare " + a.nType + " with " + b.nType + ".");
 		}
 	}
 }

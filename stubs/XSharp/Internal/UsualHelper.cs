@@ -166,15 +166,6 @@ namespace XSharp.Internal
 			Array.Copy(aTemp, nLow, a, nLow, nHigh - nLow);
 		}
 
-		/// <summary>The ASort default order: comparable values by value, otherwise by kind.</summary>
-		internal static int SortOrder(__Usual a, __Usual b)
-		{
-			bool lComparable = (a.IsNumeric && b.IsNumeric)
-				|| ((a.Type == __Usual.eType.String || a.Type == __Usual.eType.Symbol) && (b.Type == __Usual.eType.String || b.Type == __Usual.eType.Symbol))
-				|| (a.Type == b.Type && (a.Type == __Usual.eType.Date || a.Type == __Usual.eType.Logic || a.Type == __Usual.eType.Ptr || a.Type == __Usual.eType.Nil));
-			return lComparable ? __Usual.Compare(a, b) : ((int)a.Type).CompareTo((int)b.Type);
-		}
-
 		private static bool IsParamArray(MethodInfo m)
 		{
 			ParameterInfo[] aParams = m.GetParameters();

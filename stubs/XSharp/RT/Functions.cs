@@ -116,7 +116,7 @@ namespace XSharp.RT
 			if (cbOrder.Type == __Usual.eType.CodeBlock)
 				fBefore = (x, y) => (bool)Eval(cbOrder, x, y);
 			else
-				fBefore = (x, y) => UsualHelper.SortOrder(x, y) <= 0;
+				fBefore = (x, y) => (__Usual.Order(x, y) ?? ((int)x.Type).CompareTo((int)y.Type)) <= 0;  // other kinds by kind
 			UsualHelper.Sort(a.aItems, nFirst - 1, nNumber, fBefore);
 			return a;
 		}
@@ -193,7 +193,7 @@ namespace XSharp.RT
 		public static __Usual Abs(__Usual n)
 		{
 			if (n.Type == __Usual.eType.Long)
-				return __Usual.FromLong(Math.Abs(n.LongValue));
+				return __Usual.FromLong(Math.Abs(n.AsLong()));
 			return __Usual.FromFloat(Math.Abs(n.AsDouble()));
 		}
 
@@ -291,7 +291,7 @@ namespace XSharp.RT
 				case __Usual.eType.Nil: c = "NIL"; break;
 				case __Usual.eType.String:
 				case __Usual.eType.Symbol: c = (string)u; break;
-				case __Usual.eType.Long: c = u.LongValue.ToString(CultureInfo.InvariantCulture); break;
+				case __Usual.eType.Long: c = u.AsLong().ToString(CultureInfo.InvariantCulture); break;
 				case __Usual.eType.Float: c = u.AsDouble().ToString(CultureInfo.InvariantCulture); break;
 				case __Usual.eType.Logic: c = (bool)u ? "T" : "F"; break;
 				default: c = Convert.ToString(__Usual.ToObject(u), CultureInfo.InvariantCulture) ?? ""; break;
