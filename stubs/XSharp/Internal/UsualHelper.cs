@@ -68,17 +68,7 @@ namespace XSharp.Internal
 			object[] aArgs = new object[aParams.Length - nSkip];
 			for (int i = 0; i < aArgs.Length; i++)
 				aArgs[i] = ToType(Arg(args, i), aParams[i + nSkip].ParameterType);
-			object oResult;
-			try
-			{
-				oResult = oBlock.DynamicInvoke(aArgs);
-			}
-			catch (TargetInvocationException e) when (e.InnerException != null)
-			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
-			}
-			return oBlock.Method.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
+			return Call(oBlock.Method, () => oBlock.DynamicInvoke(aArgs));
 		}
 
 		/// <summary>Calls the public instance method cMethod (case-insensitive) of o with args converted to its parameters.</summary>
@@ -124,17 +114,23 @@ namespace XSharp.Internal
 				else
 					aArgs[i] = ToType(__Usual._NIL, t);
 			}
+			return Call(oMethod, () => oMethod.Invoke(o, aArgs));
+		}
+
+		/// <summary>The result of a reflection call of m as a usual (void: NIL); the called code's exception is rethrown as it is.</summary>
+		private static __Usual Call(MethodInfo m, Func<object> fCall)
+		{
 			object oResult;
 			try
 			{
-				oResult = oMethod.Invoke(o, aArgs);
+				oResult = fCall();
 			}
 			catch (TargetInvocationException e) when (e.InnerException != null)
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				throw;
 			}
-			return oMethod.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
+			return m.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
 		}
 
 		/// <summary>Stable merge sort of aItems[nStart .. nStart + nCount - 1]; fBefore(a, b) is true when a may come before b.</summary>
