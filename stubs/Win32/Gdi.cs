@@ -2,8 +2,7 @@
 // enhanced metafiles) and the user32 drawing and rectangle helpers, as the VO SDK wraps them.
 // Objects are small integer handles (0x10000+, stock objects 0x10000 + id) that keep what they were
 // created with; drawing calls check their handles, are counted in GdiLog and render nothing.
-// Text metrics follow one plain model (see GdiTextMetrics): a cell of height h has an internal
-// leading of h*3/16 and an average character width of h*7/16 (16 pixels -> leading 3, width 7).
+// Text metrics follow one plain model (GdiTextMetrics).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

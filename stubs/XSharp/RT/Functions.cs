@@ -1,10 +1,7 @@
 // Stand-in for the X# runtime's XSharp.RT.Functions (the VO-compatible runtime functions): arrays,
 // usual type tests, late-bound calls, dates, strings, rounding, native memory in the low arena and
 // the file functions on the handles of XSharp.Core.Functions.FOpen2.
-// Code blocks: a code block is a __Usual holding a Delegate, made with new __Usual((object)d).
-// Eval calls Func<__Usual[], __Usual> with the argument array, Func<__Usual>, Func<__Usual, __Usual>
-// and Func<__Usual, __Usual, __Usual> directly, and any other delegate (e.g. Func<string, bool>) with
-// the arguments converted to its parameter types.
+// A code block is a __Usual holding a Delegate, made with new __Usual((object)d) (see UsualHelper.Eval).
 using System;
 using System.Globalization;
 using System.IO;
