@@ -240,7 +240,7 @@ namespace VOWin32APILibrary
 
 		#region Global memory
 
-		// A global block is an arena block: a 16-byte header (mark, size, lock count) and the data.
+		// A global block is an arena block: a 16-byte header (mark, lock count at 12) and the data.
 		// A moveable block's handle is the header, a fixed block's handle the data itself.
 		private const ulong GlobalMarkMoveable = 0x474D454D4D4F5645;
 		private const ulong GlobalMarkFixed = 0x474D454D46495844;
@@ -270,8 +270,6 @@ namespace VOWin32APILibrary
 			}
 			bool lMoveable = (uFlags & 2 /* GMEM_MOVEABLE */) != 0;
 			*(ulong*)p = (ulong)p ^ (lMoveable ? GlobalMarkMoveable : GlobalMarkFixed);
-			*(uint*)(p + 8) = dwBytes;
-			*(int*)(p + 12) = 0;
 			return lMoveable ? p : p + 16;
 		}
 
