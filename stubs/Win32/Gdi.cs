@@ -68,7 +68,7 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		/// <summary>Number of calls of that name into one DC (null name: all calls).</summary>
+		/// <summary>Number of calls of that name into one DC.</summary>
 		public static int Count(void* hDC, string cName)
 		{
 			return Functions.GdiCountCalls(hDC, cName);
@@ -200,7 +200,6 @@ namespace VOWin32APILibrary
 		}
 
 		private const int GdiStockBase = 0x10000;
-		private const int GdiSysColorBrushBase = 0x10040;
 
 		private static Dictionary<nint, GdiObject> GdiCreateStockObjects()
 		{
@@ -241,9 +240,6 @@ namespace VOWin32APILibrary
 			Pen(19 /* DC_PEN */, 0, 0x000000);
 			// The 1x1 monochrome bitmap every memory DC starts with.
 			a[GdiStockBase + 21] = new GdiBitmap { lStock = true, nWidth = 1, nHeight = 1, nPlanes = 1, nBitsPixel = 1 };
-			for (int i = 0; i < GdiState.aSysColors.Length; i++) {
-				a[GdiSysColorBrushBase + i] = new GdiBrush { lStock = true, nStyle = 0, nColor = GdiState.aSysColors[i] };
-			}
 			return a;
 		}
 
@@ -344,7 +340,7 @@ namespace VOWin32APILibrary
 			lock (GdiState.oLock) {
 				int n = 0;
 				foreach (GdiCall oCall in oDC.aCalls) {
-					if (cName == null || oCall.cName == cName) {
+					if (oCall.cName == cName) {
 						n++;
 					}
 				}
