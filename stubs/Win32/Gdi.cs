@@ -529,7 +529,7 @@ namespace VOWin32APILibrary
 			return GdiGetDC(hdc) == null ? 0 : 2;
 		}
 
-		/// <summary>Deletes a DC made by CreateDC/CreateIC/CreateCompatibleDC (not one from GetDC).</summary>
+		/// <summary>Deletes a DC made by CreateIC/CreateCompatibleDC/PrintDlg (not one from GetDC).</summary>
 		public static bool DeleteDC(void* hdc)
 		{
 			GdiDC oDC = GdiGetDC(hdc);

@@ -89,7 +89,7 @@ namespace VOWin32APILibrary
 		internal static void* PrinterCreateDC(string cDriver, string cDevice, void* lpInitData, GdiDCKind nDCKind)
 		{
 			if (string.Equals(cDriver, "DISPLAY", StringComparison.OrdinalIgnoreCase)) {
-				return GdiAdd(GdiNewDC(nDCKind == GdiDCKind.Info ? GdiDCKind.Info : GdiDCKind.Screen, false));
+				return GdiAdd(GdiNewDC(nDCKind, false));
 			}
 			if (cDriver.Length == 0 && cDevice.Length == 0) {
 				return null;
