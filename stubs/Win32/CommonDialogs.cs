@@ -22,7 +22,14 @@ namespace VOWin32APILibrary
 			return nCommDlgError;
 		}
 
-		/// <summary>Sets the error (CDERR_STRUCTSIZE 1, CDERR_INITIALIZATION 2, PDERR_RETDEFFAILURE 0x1009, ...) and answers FALSE.</summary>
+		/// <summary>Clears the error; a missing structure, or one whose lStructSize (its first field) is not nSize, fails with CDERR_STRUCTSIZE.</summary>
+		private static bool CommDlgStart(void* p, int nSize)
+		{
+			nCommDlgError = p == null || *(uint*)p != (uint)nSize ? 1u /* CDERR_STRUCTSIZE */ : 0u;
+			return nCommDlgError == 0;
+		}
+
+		/// <summary>Sets the error (CDERR_INITIALIZATION 2, PDERR_RETDEFFAILURE 0x1009, ...) and answers FALSE.</summary>
 		private static bool CommDlgFail(uint nError)
 		{
 			nCommDlgError = nError;
@@ -75,9 +82,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		private static bool CommDlgFile(_WINOPENFILENAME* lpofn, bool lSave)
 		{
-			nCommDlgError = 0;
-			if (lpofn == null || lpofn->lStructSize != (uint)sizeof(_WINOPENFILENAME)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpofn, sizeof(_WINOPENFILENAME))) {
+				return false;
 			}
 			if ((IntPtr)lpofn->lpstrFile == IntPtr.Zero || lpofn->nMaxFile == 0) {
 				return CommDlgFail(2 /* CDERR_INITIALIZATION */);
@@ -158,9 +164,8 @@ namespace VOWin32APILibrary
 		/// <summary>The user confirms the colour shown: rgbResult with CC_RGBINIT, else black.</summary>
 		public static bool ChooseColor(_winCHOOSECOLOR* lpcc)
 		{
-			nCommDlgError = 0;
-			if (lpcc == null || lpcc->lStructSize != (uint)sizeof(_winCHOOSECOLOR)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpcc, sizeof(_winCHOOSECOLOR))) {
+				return false;
 			}
 			User.LastChooseColor = *lpcc;
 			DestroyWindow(CommDlgOpen("Color", lpcc->hwndOwner, (lpcc->Flags & 0x10 /* CC_ENABLEHOOK */) != 0 ? lpcc->lpfnHook : null, lpcc, false, out _));
@@ -184,9 +189,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool ChooseFont(_winCHOOSEFONT* lpcf)
 		{
-			nCommDlgError = 0;
-			if (lpcf == null || lpcf->lStructSize != (uint)sizeof(_winCHOOSEFONT)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpcf, sizeof(_winCHOOSEFONT))) {
+				return false;
 			}
 			if (lpcf->lpLogFont == null) {
 				return CommDlgFail(2 /* CDERR_INITIALIZATION */);
@@ -244,9 +248,7 @@ namespace VOWin32APILibrary
 		/// </summary>
 		private static void* CommDlgFindReplace(_winFINDREPLACE* lpfr, bool lReplace)
 		{
-			nCommDlgError = 0;
-			if (lpfr == null || lpfr->lStructSize != (uint)sizeof(_winFINDREPLACE)) {
-				CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpfr, sizeof(_winFINDREPLACE))) {
 				return null;
 			}
 			if ((IntPtr)lpfr->lpstrFindWhat == IntPtr.Zero || lpfr->wFindWhatLen == 0
@@ -315,9 +317,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool PrintDlg(_WINPRINTDLG* lppd)
 		{
-			nCommDlgError = 0;
-			if (lppd == null || lppd->lStructSize != (uint)sizeof(_WINPRINTDLG)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lppd, sizeof(_WINPRINTDLG))) {
+				return false;
 			}
 			if ((lppd->Flags & 0x400 /* PD_RETURNDEFAULT */) != 0 && (lppd->hDevMode != null || lppd->hDevNames != null)) {
 				return CommDlgFail(0x1009 /* PDERR_RETDEFFAILURE */);
@@ -355,9 +356,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool PageSetupDlg(_winPAGESETUPDLG* lppd)
 		{
-			nCommDlgError = 0;
-			if (lppd == null || lppd->lStructSize != (uint)sizeof(_winPAGESETUPDLG)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lppd, sizeof(_winPAGESETUPDLG))) {
+				return false;
 			}
 			bool lDefault = (lppd->Flags & 0x400 /* PSD_RETURNDEFAULT */) != 0;
 			if (lDefault && (lppd->hDevMode != null || lppd->hDevNames != null)) {
