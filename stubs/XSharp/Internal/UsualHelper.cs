@@ -2,6 +2,7 @@
 // argument conversion and the array sort), used by XSharp.RT.Functions.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -78,10 +79,8 @@ namespace XSharp.Internal
 				throw new ArgumentNullException(nameof(o), "Send to a NULL_OBJECT.");
 			args = args ?? new __Usual[0];
 			MethodInfo oMethod = null;
-			foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			foreach (MethodInfo m in Methods(o, cMethod))
 			{
-				if (m.IsSpecialName || !string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase))
-					continue;
 				int nCount = m.GetParameters().Length;
 				// An exact parameter count wins; otherwise the first method that takes them all.
 				if (nCount == args.Length)
@@ -116,6 +115,10 @@ namespace XSharp.Internal
 			}
 			return Call(oMethod, () => oMethod.Invoke(o, aArgs));
 		}
+
+		/// <summary>The public instance methods of o named cMethod (case-insensitive).</summary>
+		internal static IEnumerable<MethodInfo> Methods(object o, string cMethod) =>
+			o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => !m.IsSpecialName && string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase));
 
 		/// <summary>The result of a reflection call of m as a usual (void: NIL); the called code's exception is rethrown as it is.</summary>
 		private static __Usual Call(MethodInfo m, Func<object> fCall)

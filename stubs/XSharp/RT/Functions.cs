@@ -5,7 +5,7 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using XSharp.Internal;
@@ -158,14 +158,7 @@ namespace XSharp.RT
 		/// <summary>True when o has a public instance method named cMethod (case-insensitive).</summary>
 		public static bool IsMethod(object o, string cMethod)
 		{
-			if (o == null || string.IsNullOrEmpty(cMethod))
-				return false;
-			foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
-			{
-				if (!m.IsSpecialName && string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase))
-					return true;
-			}
-			return false;
+			return o != null && !string.IsNullOrEmpty(cMethod) && UsualHelper.Methods(o, cMethod).Any();
 		}
 
 		/// <summary>Calls the method named sym (a symbol or string) of the object in o with args.</summary>
