@@ -54,10 +54,10 @@ namespace XSharp
 				case double d: this = FromFloat(d); break;
 				case float f: this = FromFloat(f); break;
 				case decimal m: this = FromFloat((double)m); break;
-				case __Float f: this = FromFloat(f.nValue); break;
-				case bool l: this = new __Usual(eType.Logic, l ? 1 : 0, 0, null); break;
-				case string c: this = new __Usual(eType.String, 0, 0, c); break;
-				case __Symbol s: this = new __Usual(eType.Symbol, s.nId, 0, null); break;
+				case __Float f: this = f; break;
+				case bool l: this = l; break;
+				case string c: this = c; break;
+				case __Symbol s: this = s; break;
 				case __Date d: this = FromDate(d); break;
 				case DateTime dt: this = FromDate(__Date.FromDateTime(dt)); break;
 				case IntPtr p: this = FromPtr((long)p); break;
