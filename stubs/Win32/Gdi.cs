@@ -104,7 +104,7 @@ namespace VOWin32APILibrary
 	{
 		#region GDI object table
 
-		internal enum GdiDCKind { Screen, Window, Memory, Printer, Info, MetaFile }
+		internal enum GdiDCKind { Screen /* or a window of it: hWnd */, Memory, Printer, Info, MetaFile }
 
 		internal class GdiObject
 		{
@@ -754,7 +754,7 @@ namespace VOWin32APILibrary
 			if (hwnd != null && !IsWindow(hwnd)) {
 				return null;
 			}
-			GdiDC oDC = GdiNewDC(hwnd == null ? GdiDCKind.Screen : GdiDCKind.Window, false);
+			GdiDC oDC = GdiNewDC(GdiDCKind.Screen, false);
 			oDC.hWnd = (nint)hwnd;
 			oDC.lReleasable = true;
 			return GdiAdd(oDC);
