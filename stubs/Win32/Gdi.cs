@@ -735,22 +735,6 @@ namespace VOWin32APILibrary
 		/// <summary>GetDC(null) is a DC of the screen; otherwise one of the window's client area.</summary>
 		public static void* GetDC(void* hwnd)
 		{
-			return GdiWindowDC(hwnd);
-		}
-
-		public static void* GetWindowDC(void* hwnd)
-		{
-			return GdiWindowDC(hwnd);
-		}
-
-		/// <summary>The DC BeginPaint hands out; ReleaseDC(hWnd, hDC) frees it.</summary>
-		public static void* __CreateWindowDC(void* hWnd)
-		{
-			return GdiWindowDC(hWnd);
-		}
-
-		private static void* GdiWindowDC(void* hwnd)
-		{
 			if (hwnd != null && !IsWindow(hwnd)) {
 				return null;
 			}
@@ -759,6 +743,11 @@ namespace VOWin32APILibrary
 			oDC.lReleasable = true;
 			return GdiAdd(oDC);
 		}
+
+		public static void* GetWindowDC(void* hwnd) => GetDC(hwnd);
+
+		/// <summary>The DC BeginPaint hands out; ReleaseDC(hWnd, hDC) frees it.</summary>
+		public static void* __CreateWindowDC(void* hWnd) => GetDC(hWnd);
 
 		/// <summary>1 when hdc came from GetDC/GetWindowDC/BeginPaint for that window, else 0.</summary>
 		public static int ReleaseDC(void* hwnd, void* hdc)
