@@ -468,12 +468,11 @@ namespace VOWin32APILibrary
 
 		public static void* CreateCompatibleDC(void* hDc)
 		{
-			GdiDC oDC = GdiNewDCOf(GdiDCKind.Memory, hDc);
-			return oDC == null ? null : GdiAdd(oDC);
+			return GdiAddDCOf(GdiDCKind.Memory, hDc);
 		}
 
 		/// <summary>A new DC for the device of hDCRef (null: the screen); null when hDCRef is no DC.</summary>
-		private static GdiDC GdiNewDCOf(GdiDCKind nDCKind, void* hDCRef)
+		private static void* GdiAddDCOf(GdiDCKind nDCKind, void* hDCRef)
 		{
 			GdiDC oRef = GdiGetDC(hDCRef);
 			if (hDCRef != null && oRef == null) {
@@ -485,7 +484,7 @@ namespace VOWin32APILibrary
 				oDC.nPaperWidth = oRef.nPaperWidth;
 				oDC.nPaperHeight = oRef.nPaperHeight;
 			}
-			return oDC;
+			return GdiAdd(oDC);
 		}
 
 		public static void* CreateBitmap(int nWidth, int nHeight, uint cPlanes, uint cBitsPerPel, void* lpvBits)
@@ -987,8 +986,7 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* CreateEnhMetaFile(void* hdcRef, IntPtr lpFilename, _winRECT* lpRect, IntPtr lpDescription)
 		{
-			GdiDC oDC = GdiNewDCOf(GdiDCKind.MetaFile, hdcRef);
-			return oDC == null ? null : GdiAdd(oDC);
+			return GdiAddDCOf(GdiDCKind.MetaFile, hdcRef);
 		}
 
 		/// <summary>Ends the recording: the DC is deleted and a metafile handle (0x60000+) returned.</summary>
