@@ -135,9 +135,7 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			lock (IconState.oLock) {
-				nint hOld = IconState.hCurrent;
-				IconState.hCurrent = (nint)hCursor;
-				return (void*)hOld;
+				return (void*)GdiSwap(ref IconState.hCurrent, (nint)hCursor);
 			}
 		}
 

@@ -787,34 +787,27 @@ namespace VOWin32APILibrary
 		public static uint SetBkColor(void* hdc, uint crColor)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null) {
-				return 0xFFFFFFFF /* CLR_INVALID */;
-			}
-			uint nOld = oDC.nBkColor;
-			oDC.nBkColor = crColor;
-			return nOld;
+			return oDC == null ? 0xFFFFFFFF /* CLR_INVALID */ : GdiSwap(ref oDC.nBkColor, crColor);
+		}
+
+		/// <summary>Sets x to v and returns what x was.</summary>
+		internal static T GdiSwap<T>(ref T x, T v)
+		{
+			T o = x;
+			x = v;
+			return o;
 		}
 
 		public static uint SetTextColor(void* hdc, uint crColor)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null) {
-				return 0xFFFFFFFF /* CLR_INVALID */;
-			}
-			uint nOld = oDC.nTextColor;
-			oDC.nTextColor = crColor;
-			return nOld;
+			return oDC == null ? 0xFFFFFFFF /* CLR_INVALID */ : GdiSwap(ref oDC.nTextColor, crColor);
 		}
 
 		public static int SetStretchBltMode(void* hdc, int iStretchMode)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || iStretchMode < 1 || iStretchMode > 4) {
-				return 0;
-			}
-			int nOld = oDC.nStretchMode;
-			oDC.nStretchMode = iStretchMode;
-			return nOld;
+			return oDC == null || iStretchMode < 1 || iStretchMode > 4 ? 0 : GdiSwap(ref oDC.nStretchMode, iStretchMode);
 		}
 
 		#endregion

@@ -158,12 +158,7 @@ namespace VOWin32APILibrary
 		public static uint ImageList_SetBkColor(void* himl, uint clrBK)
 		{
 			ImageListObject o = ImageListGet(himl);
-			if (o == null) {
-				return 0xFFFFFFFF /* CLR_NONE */;
-			}
-			uint nOld = o.nBkColor;
-			o.nBkColor = clrBK;
-			return nOld;
+			return o == null ? 0xFFFFFFFF /* CLR_NONE */ : GdiSwap(ref o.nBkColor, clrBK);
 		}
 
 		public static uint ImageList_GetBkColor(void* himl)
