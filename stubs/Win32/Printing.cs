@@ -170,19 +170,11 @@ namespace VOWin32APILibrary
 			return 1;
 		}
 
-		public static int EndDoc(void* hdc)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || !oDC.lInDoc) {
-				return -1 /* SP_ERROR */;
-			}
-			oDC.lInDoc = false;
-			oDC.lInPage = false;
-			PrinterLog.Completed++;
-			return 1;
-		}
+		public static int EndDoc(void* hdc) => PrinterEndDoc(hdc, false);
 
-		public static int AbortDoc(void* hdc)
+		public static int AbortDoc(void* hdc) => PrinterEndDoc(hdc, true);
+
+		private static int PrinterEndDoc(void* hdc, bool lAbort)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
 			if (oDC == null || !oDC.lInDoc) {
@@ -190,7 +182,12 @@ namespace VOWin32APILibrary
 			}
 			oDC.lInDoc = false;
 			oDC.lInPage = false;
-			PrinterLog.Aborted++;
+			if (lAbort) {
+				PrinterLog.Aborted++;
+			}
+			else {
+				PrinterLog.Completed++;
+			}
 			return 1;
 		}
 
