@@ -415,11 +415,7 @@ namespace XSharp.RT
 				}
 				return (uint)nTotal;
 			}
-			catch (IOException)
-			{
-				return 0;
-			}
-			catch (NotSupportedException)
+			catch (Exception e) when (e is IOException || e is NotSupportedException)
 			{
 				return 0;
 			}
@@ -437,11 +433,7 @@ namespace XSharp.RT
 				oStream.Flush();
 				return n;
 			}
-			catch (IOException)
-			{
-				return 0;
-			}
-			catch (NotSupportedException)
+			catch (Exception e) when (e is IOException || e is NotSupportedException)
 			{
 				return 0;
 			}
