@@ -17,7 +17,6 @@ namespace XSharp
 		}
 
 		public static implicit operator __Float(double v) => new __Float(v);
-		public static implicit operator __Float(int v) => new __Float(v);
 
 		/// <summary>Truncates towards zero.</summary>
 		public static explicit operator int(__Float f) => (int)f.nValue;

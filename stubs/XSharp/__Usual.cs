@@ -131,7 +131,6 @@ namespace XSharp
 		public static implicit operator __Usual(uint v) => FromLong(v);
 		public static implicit operator __Usual(ushort v) => FromLong(v);
 		public static implicit operator __Usual(double v) => FromFloat(v);
-		public static implicit operator __Usual(float v) => FromFloat(v);
 		public static implicit operator __Usual(bool v) => new __Usual(eType.Logic, v ? 1 : 0, 0, null);
 		public static implicit operator __Usual(string v) => new __Usual(eType.String, 0, 0, v);
 		public static implicit operator __Usual(IntPtr v) => FromPtr((long)v);
