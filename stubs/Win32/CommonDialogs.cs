@@ -22,7 +22,14 @@ namespace VOWin32APILibrary
 			return nCommDlgError;
 		}
 
-		/// <summary>Sets the error (CDERR_STRUCTSIZE 1, CDERR_INITIALIZATION 2, PDERR_RETDEFFAILURE 0x1009, ...) and answers FALSE.</summary>
+		/// <summary>Clears the error; a missing structure, or one whose lStructSize (its first field) is not nSize, fails with CDERR_STRUCTSIZE.</summary>
+		private static bool CommDlgStart(void* p, int nSize)
+		{
+			nCommDlgError = p == null || *(uint*)p != (uint)nSize ? 1u /* CDERR_STRUCTSIZE */ : 0u;
+			return nCommDlgError == 0;
+		}
+
+		/// <summary>Sets the error (CDERR_INITIALIZATION 2, PDERR_RETDEFFAILURE 0x1009, ...) and answers FALSE.</summary>
 		private static bool CommDlgFail(uint nError)
 		{
 			nCommDlgError = nError;
@@ -48,15 +55,12 @@ namespace VOWin32APILibrary
 			return User.__aAnswers.Count > 0 ? User.__aAnswers.Dequeue() : null;
 		}
 
+		/// <summary>__WriteString, but a null string leaves the buffer as it is.</summary>
 		private static void CommDlgCopy(void* p, int nMax, string c)
 		{
-			if (p == null || c == null || nMax <= 0) {
-				return;
+			if (c != null) {
+				__WriteString((IntPtr)p, c, nMax);
 			}
-			byte[] a = MiscAnsiBytes(c);
-			int n = Math.Min(a.Length, nMax - 1);
-			Marshal.Copy(a, 0, (IntPtr)p, n);
-			((byte*)p)[n] = 0;
 		}
 
 		#region File dialogs
@@ -78,9 +82,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		private static bool CommDlgFile(_WINOPENFILENAME* lpofn, bool lSave)
 		{
-			nCommDlgError = 0;
-			if (lpofn == null || lpofn->lStructSize != (uint)sizeof(_WINOPENFILENAME)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpofn, sizeof(_WINOPENFILENAME))) {
+				return false;
 			}
 			if ((IntPtr)lpofn->lpstrFile == IntPtr.Zero || lpofn->nMaxFile == 0) {
 				return CommDlgFail(2 /* CDERR_INITIALIZATION */);
@@ -94,7 +97,7 @@ namespace VOWin32APILibrary
 			bool lOk = false;
 			for (bool lFirst = true; ; lFirst = false) {
 				object o = CommDlgAnswer();
-				string[] aFiles = o as string[] ?? (o == null && lFirst ? new[] { MiscPszToString(lpofn->lpstrFile) } : null);
+				string[] aFiles = o as string[] ?? (o == null && lFirst ? new[] { __ReadString(lpofn->lpstrFile) } : null);
 				if (aFiles == null || aFiles[0].Length == 0 || !CommDlgSetFiles(lpofn, aFiles)) {
 					break;
 				}
@@ -125,14 +128,14 @@ namespace VOWin32APILibrary
 				nDot = 0;
 			}
 			else {
-				if (nDot < nName && MiscPszToString(lpofn->lpstrDefExt).Length > 0) {
-					cFile += "." + MiscPszToString(lpofn->lpstrDefExt);
+				if (nDot < nName && __ReadString(lpofn->lpstrDefExt).Length > 0) {
+					cFile += "." + __ReadString(lpofn->lpstrDefExt);
 					nDot = cFile.LastIndexOf('.');
 				}
 				nDot = nDot < nName ? cFile.Length : nDot == cFile.Length - 1 ? 0 : nDot + 1;
 				CommDlgCopy((void*)(IntPtr)lpofn->lpstrFileTitle, (int)lpofn->nMaxFileTitle, cFile.Substring(nName));
 			}
-			byte[] aFile = MiscAnsiBytes(cFile + "\0\0");
+			byte[] aFile = __Bytes(cFile + "\0\0");
 			if (aFile.Length > lpofn->nMaxFile) {
 				return CommDlgFail(0x3003 /* FNERR_BUFFERTOOSMALL */);
 			}
@@ -161,9 +164,8 @@ namespace VOWin32APILibrary
 		/// <summary>The user confirms the colour shown: rgbResult with CC_RGBINIT, else black.</summary>
 		public static bool ChooseColor(_winCHOOSECOLOR* lpcc)
 		{
-			nCommDlgError = 0;
-			if (lpcc == null || lpcc->lStructSize != (uint)sizeof(_winCHOOSECOLOR)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpcc, sizeof(_winCHOOSECOLOR))) {
+				return false;
 			}
 			User.LastChooseColor = *lpcc;
 			DestroyWindow(CommDlgOpen("Color", lpcc->hwndOwner, (lpcc->Flags & 0x10 /* CC_ENABLEHOOK */) != 0 ? lpcc->lpfnHook : null, lpcc, false, out _));
@@ -187,9 +189,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool ChooseFont(_winCHOOSEFONT* lpcf)
 		{
-			nCommDlgError = 0;
-			if (lpcf == null || lpcf->lStructSize != (uint)sizeof(_winCHOOSEFONT)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpcf, sizeof(_winCHOOSEFONT))) {
+				return false;
 			}
 			if (lpcf->lpLogFont == null) {
 				return CommDlgFail(2 /* CDERR_INITIALIZATION */);
@@ -247,9 +248,7 @@ namespace VOWin32APILibrary
 		/// </summary>
 		private static void* CommDlgFindReplace(_winFINDREPLACE* lpfr, bool lReplace)
 		{
-			nCommDlgError = 0;
-			if (lpfr == null || lpfr->lStructSize != (uint)sizeof(_winFINDREPLACE)) {
-				CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lpfr, sizeof(_winFINDREPLACE))) {
 				return null;
 			}
 			if ((IntPtr)lpfr->lpstrFindWhat == IntPtr.Zero || lpfr->wFindWhatLen == 0
@@ -280,7 +279,7 @@ namespace VOWin32APILibrary
 			return hDlg;
 		}
 
-		/// <summary>The find/replace and browse dialogs: the user's turn, BFFM_SETSTATUSTEXT, BFFM_SETSELECTION.</summary>
+		/// <summary>The find/replace and browse dialogs: the user's turn, BFFM_SETSELECTION.</summary>
 		private static int CommDlgProc(void* hDlg, uint uMsg, uint wParam, int lParam)
 		{
 			switch (uMsg) {
@@ -298,11 +297,10 @@ namespace VOWin32APILibrary
 						PostMessage(hDlg, CommDlgUserTurn, 0, lParam);
 					}
 					return 0;
-				case 1124: // BFFM_SETSTATUSTEXTA
-					User.LastBrowseStatusText = MiscPszToString((IntPtr)__Ptr(lParam));
-					return 0;
-				case 1126: // BFFM_SETSELECTIONA
-					CommDlgBrowseSelect(hDlg, MiscPszToString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
+				case 1126: // BFFM_SETSELECTIONA: lParam a path (wParam TRUE) or an item list
+					void* pidl = CommDlgItemList(cBrowseFolder = __ReadString((IntPtr)((byte*)__Ptr(lParam) + (wParam != 0 ? 0 : 2))));
+					__CallProc(pBrowseInfo->lpfn, hDlg, 2 /* BFFM_SELCHANGED */, (uint)(long)pidl, pBrowseInfo->lParam);
+					Arena.Free((IntPtr)pidl);
 					return 0;
 			}
 			return DefDlgProc(hDlg, uMsg, wParam, lParam);
@@ -319,9 +317,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool PrintDlg(_WINPRINTDLG* lppd)
 		{
-			nCommDlgError = 0;
-			if (lppd == null || lppd->lStructSize != (uint)sizeof(_WINPRINTDLG)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lppd, sizeof(_WINPRINTDLG))) {
+				return false;
 			}
 			if ((lppd->Flags & 0x400 /* PD_RETURNDEFAULT */) != 0 && (lppd->hDevMode != null || lppd->hDevNames != null)) {
 				return CommDlgFail(0x1009 /* PDERR_RETDEFFAILURE */);
@@ -345,7 +342,7 @@ namespace VOWin32APILibrary
 			CommDlgDevice(ref lppd->hDevMode, ref lppd->hDevNames);
 			if ((lppd->Flags & 0x300 /* PD_RETURNDC | PD_RETURNIC */) != 0) {
 				void* pDevMode = GlobalLock(lppd->hDevMode);
-				lppd->hDC = PrinterCreateDC("winspool", PrinterName, null, pDevMode, (lppd->Flags & 0x100) != 0 ? GdiDCKind.Printer : GdiDCKind.Info);
+				lppd->hDC = PrinterCreateDC("winspool", PrinterName, pDevMode, (lppd->Flags & 0x100) != 0 ? GdiDCKind.Printer : GdiDCKind.Info);
 				GlobalUnlock(lppd->hDevMode);
 			}
 			return true;
@@ -359,9 +356,8 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static bool PageSetupDlg(_winPAGESETUPDLG* lppd)
 		{
-			nCommDlgError = 0;
-			if (lppd == null || lppd->lStructSize != (uint)sizeof(_winPAGESETUPDLG)) {
-				return CommDlgFail(1 /* CDERR_STRUCTSIZE */);
+			if (!CommDlgStart(lppd, sizeof(_winPAGESETUPDLG))) {
+				return false;
 			}
 			bool lDefault = (lppd->Flags & 0x400 /* PSD_RETURNDEFAULT */) != 0;
 			if (lDefault && (lppd->hDevMode != null || lppd->hDevNames != null)) {
@@ -383,13 +379,10 @@ namespace VOWin32APILibrary
 			int nWidth = 2100, nHeight = 2970;
 			byte* pDevMode = (byte*)GlobalLock(lppd->hDevMode);
 			if (pDevMode != null) {
-				short nPaper = *(short*)(pDevMode + 46);
-				int[,] aPapers = aPrinterPapers;
-				for (int i = 0; i < aPapers.GetLength(0); i++) {
-					if (aPapers[i, 0] == nPaper) {
-						nWidth = aPapers[i, 3];
-						nHeight = aPapers[i, 4];
-					}
+				int nPaper = PrinterPaper(pDevMode);
+				if (nPaper >= 0) {
+					nWidth = aPrinterPapers[nPaper, 3];
+					nHeight = aPrinterPapers[nPaper, 4];
 				}
 				if (*(short*)(pDevMode + 44) == 2 /* DMORIENT_LANDSCAPE */) {
 					(nWidth, nHeight) = (nHeight, nWidth);
@@ -438,7 +431,7 @@ namespace VOWin32APILibrary
 
 		/// <summary>
 		/// lpfn gets BFFM_INITIALIZED, then BFFM_SELCHANGED when the selection moves; the user
-		/// confirms it (or the queued folder): its item list, null on cancel.
+		/// confirms it: its item list (null when an answer of another dialog is queued).
 		/// </summary>
 		public static void* SHBrowseForFolder(void* lpbi)
 		{
@@ -447,27 +440,14 @@ namespace VOWin32APILibrary
 			void* hDlg = CommDlgSubclass(CommDlgOpen("Browse For Folder", bi->hwndOwner, null, null, false, out _));
 			__CallProc(bi->lpfn, hDlg, 1 /* BFFM_INITIALIZED */, 0, bi->lParam);
 			object o = CommDlgAnswer();
-			if (o is string cFolder) {
-				CommDlgBrowseSelect(hDlg, cFolder);
-			}
 			DestroyWindow(hDlg);
-			if (o != null && !(o is string)) {
-				return null;
-			}
-			return CommDlgItemList(cBrowseFolder);
-		}
-
-		private static void CommDlgBrowseSelect(void* hDlg, string cFolder)
-		{
-			void* pidl = CommDlgItemList(cBrowseFolder = cFolder);
-			__CallProc(pBrowseInfo->lpfn, hDlg, 2 /* BFFM_SELCHANGED */, (uint)(long)pidl, pBrowseInfo->lParam);
-			Arena.Free((IntPtr)pidl);
+			return o != null ? null : CommDlgItemList(cBrowseFolder);
 		}
 
 		/// <summary>An item list in the arena (freed by IMalloc): one item (size, path, 0), then size 0.</summary>
 		private static void* CommDlgItemList(string cPath)
 		{
-			byte[] a = MiscAnsiBytes(cPath);
+			byte[] a = __Bytes(cPath);
 			byte* p = (byte*)Arena.Alloc((uint)a.Length + 5);
 			*(ushort*)p = (ushort)(a.Length + 3);
 			Marshal.Copy(a, 0, (IntPtr)(p + 2), a.Length);
@@ -479,7 +459,7 @@ namespace VOWin32APILibrary
 			if (pidl == null) {
 				return false;
 			}
-			CommDlgCopy((void*)pszPath, 260, MiscPszToString((IntPtr)((byte*)pidl + 2)));
+			CommDlgCopy((void*)pszPath, 260, __ReadString((IntPtr)((byte*)pidl + 2)));
 			return true;
 		}
 
@@ -519,7 +499,6 @@ namespace VOWin32APILibrary
 		public static _winLOGFONT LastLogFont;
 		public static _WINPRINTDLG LastPrintDlg;
 		public static _winPAGESETUPDLG LastPageSetupDlg;
-		public static string LastBrowseStatusText;
 
 		public static void QueueFileAnswer(params string[] aFiles) => __aAnswers.Enqueue(aFiles);
 
@@ -532,9 +511,5 @@ namespace VOWin32APILibrary
 
 		/// <summary>nFlags: PD_PAGENUMS, PD_SELECTION or 0 (all).</summary>
 		public static void QueuePrintAnswer(ushort nFromPage, ushort nToPage, ushort nCopies, uint nFlags) => __aAnswers.Enqueue((nFromPage, nToPage, nCopies, nFlags));
-
-		public static void QueueFolderAnswer(string cFolder) => __aAnswers.Enqueue(cFolder);
-
-		public static void QueueCancel() => __aAnswers.Enqueue(false);
 	}
 }

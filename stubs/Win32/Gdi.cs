@@ -2,8 +2,7 @@
 // enhanced metafiles) and the user32 drawing and rectangle helpers, as the VO SDK wraps them.
 // Objects are small integer handles (0x10000+, stock objects 0x10000 + id) that keep what they were
 // created with; drawing calls check their handles, are counted in GdiLog and render nothing.
-// Text metrics follow one plain model (see GdiTextMetrics): a cell of height h has an internal
-// leading of h*3/16 and an average character width of h*7/16 (16 pixels -> leading 3, width 7).
+// Text metrics follow one plain model (GdiTextMetrics).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -55,7 +54,7 @@ namespace VOWin32APILibrary
 		/// <summary>Rectangle of the last drawing call, in the DC's logical units.</summary>
 		public static VO._winRECT LastRect { get; private set; }
 
-		/// <summary>Text of the last text call (DrawText, TextOut, ExtTextOut).</summary>
+		/// <summary>Text of the last TextOut.</summary>
 		public static string LastText { get; private set; }
 
 		/// <summary>The colours of the pens created since the last Clear.</summary>
@@ -69,7 +68,7 @@ namespace VOWin32APILibrary
 			}
 		}
 
-		/// <summary>Number of calls of that name into one DC (null name: all calls).</summary>
+		/// <summary>Number of calls of that name into one DC.</summary>
 		public static int Count(void* hDC, string cName)
 		{
 			return Functions.GdiCountCalls(hDC, cName);
@@ -105,13 +104,10 @@ namespace VOWin32APILibrary
 	{
 		#region GDI object table
 
-		internal enum GdiKind { Pen = 1, Brush = 2, DC = 3, Palette = 5, Font = 6, Bitmap = 7, Region = 8 }
-
-		internal enum GdiDCKind { Screen, Window, Memory, Printer, Info, MetaFile }
+		internal enum GdiDCKind { Screen /* or a window of it: hWnd */, Memory, Printer, Info, MetaFile }
 
 		internal class GdiObject
 		{
-			public GdiKind nKind;
 			public bool lStock;
 			/// <summary>Number of DCs that have this object selected.</summary>
 			public int nSelected;
@@ -173,37 +169,18 @@ namespace VOWin32APILibrary
 			/// <summary>Printer paper in device pixels, portrait (A4 at 600 dpi by default).</summary>
 			public int nPaperWidth = 4960;
 			public int nPaperHeight = 7016;
-			public string cDevice;
-			public string cOutput;
 			public nint hWnd;
 			/// <summary>Obtained by GetDC/GetWindowDC/BeginPaint: ReleaseDC frees it.</summary>
 			public bool lReleasable;
 			public nint hPen, hBrush, hFont, hBitmap, hPalette;
-			public List<_winRECT> aClip;
 			public uint nBkColor = 0xFFFFFF;
 			public uint nTextColor = 0;
-			public int nBkMode = 2 /* OPAQUE */;
 			public int nStretchMode = 1 /* BLACKONWHITE */;
-			public int nMapMode = 1 /* MM_TEXT */;
-			public int nROP2 = 13 /* R2_COPYPEN */;
 			public int nX, nY;
 			public List<GdiCall> aCalls = new List<GdiCall>();
-			// enhanced metafile recording
-			public bool lHasFrame;
-			public _winRECT sFrame;
 			// printing
 			public bool lInDoc;
 			public bool lInPage;
-			public nint pAbortProc;
-			public string cDocName;
-		}
-
-		internal sealed class GdiMetaFile
-		{
-			public List<GdiCall> aRecords;
-			/// <summary>Picture frame in 0.01 mm.</summary>
-			public _winRECT sFrame;
-			public bool lPrinter;
 		}
 
 		/// <summary>The GDI tables, in a class of their own so that they are ready whichever part of Functions runs first.</summary>
@@ -217,22 +194,21 @@ namespace VOWin32APILibrary
 				0xE1FFFF, 0x000000, 0xCC6600, 0xEAD1B9, 0xF2E4D7, 0xFF9933, 0xF0F0F0 };
 			public static readonly object oLock = new object();
 			public static readonly Dictionary<nint, GdiObject> aObjects = GdiCreateStockObjects();
-			public static readonly Dictionary<nint, GdiMetaFile> aMetaFiles = new Dictionary<nint, GdiMetaFile>();
+			public static readonly Dictionary<nint, List<GdiCall>> aMetaFiles = new Dictionary<nint, List<GdiCall>>();
 			public static nint nNext = 0x10100;
 			public static nint nNextMetaFile = 0x60000;
 		}
 
 		private const int GdiStockBase = 0x10000;
-		private const int GdiSysColorBrushBase = 0x10040;
 
 		private static Dictionary<nint, GdiObject> GdiCreateStockObjects()
 		{
 			var a = new Dictionary<nint, GdiObject>();
-			void Brush(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiBrush { nKind = GdiKind.Brush, lStock = true, nStyle = nStyle, nColor = nColor };
-			void Pen(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiPen { nKind = GdiKind.Pen, lStock = true, nStyle = nStyle, nWidth = 1, nColor = nColor };
+			void Brush(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiBrush { lStock = true, nStyle = nStyle, nColor = nColor };
+			void Pen(int nId, int nStyle, uint nColor) => a[GdiStockBase + nId] = new GdiPen { lStock = true, nStyle = nStyle, nWidth = 1, nColor = nColor };
 			void Font(int nId, int nHeight, int nWidth, int nWeight, byte nCharSet, byte nPitch, string cFace)
 			{
-				var o = new GdiFont { nKind = GdiKind.Font, lStock = true };
+				var o = new GdiFont { lStock = true };
 				o.sLogFont.lfHeight = nHeight;
 				o.sLogFont.lfWidth = nWidth;
 				o.sLogFont.lfWeight = nWeight;
@@ -257,16 +233,13 @@ namespace VOWin32APILibrary
 			Font(12 /* ANSI_VAR_FONT */, 12, 9, 400, 0, 0x22, "MS Sans Serif");
 			Font(13 /* SYSTEM_FONT */, 16, 7, 700, 0, 0x22, "System");
 			Font(14 /* DEVICE_DEFAULT_FONT */, 16, 7, 700, 0, 0x22, "System");
-			a[GdiStockBase + 15 /* DEFAULT_PALETTE */] = new GdiPalette { nKind = GdiKind.Palette, lStock = true, nEntries = 20 };
+			a[GdiStockBase + 15 /* DEFAULT_PALETTE */] = new GdiPalette { lStock = true, nEntries = 20 };
 			Font(16 /* SYSTEM_FIXED_FONT */, 15, 8, 400, 0, 0x31, "Fixedsys");
 			Font(17 /* DEFAULT_GUI_FONT */, -11, 0, 400, 0, 0, "MS Shell Dlg");
 			Brush(18 /* DC_BRUSH */, 0, 0xFFFFFF);
 			Pen(19 /* DC_PEN */, 0, 0x000000);
 			// The 1x1 monochrome bitmap every memory DC starts with.
-			a[GdiStockBase + 21] = new GdiBitmap { nKind = GdiKind.Bitmap, lStock = true, nWidth = 1, nHeight = 1, nPlanes = 1, nBitsPixel = 1 };
-			for (int i = 0; i < GdiState.aSysColors.Length; i++) {
-				a[GdiSysColorBrushBase + i] = new GdiBrush { nKind = GdiKind.Brush, lStock = true, nStyle = 0, nColor = GdiState.aSysColors[i] };
-			}
+			a[GdiStockBase + 21] = new GdiBitmap { lStock = true, nWidth = 1, nHeight = 1, nPlanes = 1, nBitsPixel = 1 };
 			return a;
 		}
 
@@ -306,7 +279,7 @@ namespace VOWin32APILibrary
 		/// <summary>A new DC with the default objects selected.</summary>
 		internal static GdiDC GdiNewDC(GdiDCKind nDCKind, bool lPrinter)
 		{
-			var o = new GdiDC { nKind = GdiKind.DC, nDCKind = nDCKind, lPrinter = lPrinter };
+			var o = new GdiDC { nDCKind = nDCKind, lPrinter = lPrinter };
 			GdiSelect(o, ref o.hPen, GdiStockBase + 7 /* BLACK_PEN */);
 			GdiSelect(o, ref o.hBrush, GdiStockBase + 0 /* WHITE_BRUSH */);
 			GdiSelect(o, ref o.hFont, GdiStockBase + 13 /* SYSTEM_FONT */);
@@ -367,22 +340,11 @@ namespace VOWin32APILibrary
 			lock (GdiState.oLock) {
 				int n = 0;
 				foreach (GdiCall oCall in oDC.aCalls) {
-					if (cName == null || oCall.cName == cName) {
+					if (oCall.cName == cName) {
 						n++;
 					}
 				}
 				return n;
-			}
-		}
-
-		internal static string GdiLastCallOf(void* hDC)
-		{
-			GdiDC oDC = GdiGetDC(hDC);
-			if (oDC == null) {
-				return null;
-			}
-			lock (GdiState.oLock) {
-				return oDC.aCalls.Count == 0 ? null : oDC.aCalls[oDC.aCalls.Count - 1].cName;
 			}
 		}
 
@@ -396,12 +358,12 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			GdiLog.PenColors.Add(clrref);
-			return GdiAdd(new GdiPen { nKind = GdiKind.Pen, nStyle = fnPenStyle, nWidth = nWidth, nColor = clrref });
+			return GdiAdd(new GdiPen { nStyle = fnPenStyle, nWidth = nWidth, nColor = clrref });
 		}
 
 		public static void* CreateSolidBrush(uint crColor)
 		{
-			return GdiAdd(new GdiBrush { nKind = GdiKind.Brush, nStyle = 0 /* BS_SOLID */, nColor = crColor });
+			return GdiAdd(new GdiBrush { nStyle = 0 /* BS_SOLID */, nColor = crColor });
 		}
 
 		public static void* CreateHatchBrush(int fnStyle, uint clref)
@@ -409,7 +371,7 @@ namespace VOWin32APILibrary
 			if (fnStyle < 0 || fnStyle > 5 /* HS_DIAGCROSS */) {
 				return null;
 			}
-			return GdiAdd(new GdiBrush { nKind = GdiKind.Brush, nStyle = 2 /* BS_HATCHED */, nColor = clref, nHatch = fnStyle });
+			return GdiAdd(new GdiBrush { nStyle = 2 /* BS_HATCHED */, nColor = clref, nHatch = fnStyle });
 		}
 
 		public static void* CreateFontIndirect(_winLOGFONT* lplf)
@@ -417,12 +379,12 @@ namespace VOWin32APILibrary
 			if (lplf == null) {
 				return null;
 			}
-			return GdiAdd(new GdiFont { nKind = GdiKind.Font, sLogFont = *lplf });
+			return GdiAdd(new GdiFont { sLogFont = *lplf });
 		}
 
 		public static void* CreateRectRgn(int X1, int X2, int X3, int X4)
 		{
-			var o = new GdiRegion { nKind = GdiKind.Region };
+			var o = new GdiRegion();
 			var sRect = new _winRECT { left = Math.Min(X1, X3), top = Math.Min(X2, X4), right = Math.Max(X1, X3), bottom = Math.Max(X2, X4) };
 			if (sRect.right > sRect.left && sRect.bottom > sRect.top) {
 				o.aRects.Add(sRect);
@@ -430,48 +392,17 @@ namespace VOWin32APILibrary
 			return GdiAdd(o);
 		}
 
-		/// <summary>RGN_AND 1, RGN_OR 2, RGN_XOR 3, RGN_DIFF 4, RGN_COPY 5; returns the region type.</summary>
+		/// <summary>RGN_DIFF (4), the mode the library uses, only; returns the region type, ERROR (0) otherwise.</summary>
 		public static int CombineRgn(void* hrgnDest, void* hrgnSrc1, void* hrgnSrc2, int fnCombineMode)
 		{
 			var oDest = GdiGet(hrgnDest) as GdiRegion;
 			var oSrc1 = GdiGet(hrgnSrc1) as GdiRegion;
 			var oSrc2 = GdiGet(hrgnSrc2) as GdiRegion;
-			if (oDest == null || oSrc1 == null || (oSrc2 == null && fnCombineMode != 5)) {
+			if (oDest == null || oSrc1 == null || oSrc2 == null || fnCombineMode != 4 /* RGN_DIFF */) {
 				return 0 /* ERROR */;
 			}
-			List<_winRECT> a1 = oSrc1.aRects;
-			List<_winRECT> a2 = oSrc2?.aRects;
-			List<_winRECT> aResult;
-			switch (fnCombineMode) {
-				case 1 /* RGN_AND */:
-					aResult = new List<_winRECT>();
-					foreach (_winRECT r1 in a1) {
-						foreach (_winRECT r2 in a2) {
-							if (GdiIntersect(r1, r2, out _winRECT r)) {
-								aResult.Add(r);
-							}
-						}
-					}
-					break;
-				case 2 /* RGN_OR */:
-					aResult = new List<_winRECT>(a1);
-					aResult.AddRange(GdiSubtract(a2, a1));
-					break;
-				case 3 /* RGN_XOR */:
-					aResult = GdiSubtract(a1, a2);
-					aResult.AddRange(GdiSubtract(a2, a1));
-					break;
-				case 4 /* RGN_DIFF */:
-					aResult = GdiSubtract(a1, a2);
-					break;
-				case 5 /* RGN_COPY */:
-					aResult = new List<_winRECT>(a1);
-					break;
-				default:
-					return 0 /* ERROR */;
-			}
-			oDest.aRects = aResult;
-			return GdiRegionType(aResult);
+			oDest.aRects = GdiSubtract(oSrc1.aRects, oSrc2.aRects);
+			return GdiRegionType(oDest.aRects);
 		}
 
 		private static int GdiRegionType(List<_winRECT> a)
@@ -527,23 +458,28 @@ namespace VOWin32APILibrary
 			if (GdiGetDC(hdc) == null) {
 				return null;
 			}
-			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = 256 });
+			return GdiAdd(new GdiPalette { nEntries = 256 });
 		}
 
 		public static void* CreatePalette(_winLOGPALETTE* lplgpl)
 		{
-			return GdiAdd(new GdiPalette { nKind = GdiKind.Palette, nEntries = lplgpl->palNumEntries });
+			return GdiAdd(new GdiPalette { nEntries = lplgpl->palNumEntries });
 		}
 
 		public static void* CreateCompatibleDC(void* hDc)
 		{
-			GdiDC oDC = GdiNewDC(GdiDCKind.Memory, false);
-			if (hDc != null) {
-				GdiDC oRef = GdiGetDC(hDc);
-				if (oRef == null) {
-					return null;
-				}
-				oDC.lPrinter = oRef.lPrinter;
+			return GdiAddDCOf(GdiDCKind.Memory, hDc);
+		}
+
+		/// <summary>A new DC for the device of hDCRef (null: the screen); null when hDCRef is no DC.</summary>
+		private static void* GdiAddDCOf(GdiDCKind nDCKind, void* hDCRef)
+		{
+			GdiDC oRef = GdiGetDC(hDCRef);
+			if (hDCRef != null && oRef == null) {
+				return null;
+			}
+			GdiDC oDC = GdiNewDC(nDCKind, oRef != null && oRef.lPrinter);
+			if (oRef != null) {
 				oDC.lLandscape = oRef.lLandscape;
 				oDC.nPaperWidth = oRef.nPaperWidth;
 				oDC.nPaperHeight = oRef.nPaperHeight;
@@ -556,13 +492,13 @@ namespace VOWin32APILibrary
 			if (nWidth < 0 || nHeight < 0) {
 				return null;
 			}
-			return GdiAdd(new GdiBitmap { nKind = GdiKind.Bitmap, nWidth = nWidth, nHeight = nHeight, nPlanes = (int)cPlanes, nBitsPixel = (int)(cPlanes * cBitsPerPel) });
+			return GdiAdd(new GdiBitmap { nWidth = nWidth, nHeight = nHeight, nPlanes = (int)cPlanes, nBitsPixel = (int)(cPlanes * cBitsPerPel) });
 		}
 
 		/// <summary>A bitmap object for the stand-in's own loaders (LoadImage, image lists).</summary>
 		internal static void* GdiNewBitmap(int nWidth, int nHeight, int nBitsPixel)
 		{
-			return GdiAdd(new GdiBitmap { nKind = GdiKind.Bitmap, nWidth = nWidth, nHeight = nHeight, nPlanes = 1, nBitsPixel = nBitsPixel });
+			return GdiAdd(new GdiBitmap { nWidth = nWidth, nHeight = nHeight, nPlanes = 1, nBitsPixel = nBitsPixel });
 		}
 
 		/// <summary>WHITE_BRUSH 0 .. DC_PEN 19; the handle of a stock object is 0x10000 + its id.</summary>
@@ -592,7 +528,7 @@ namespace VOWin32APILibrary
 			return GdiGetDC(hdc) == null ? 0 : 2;
 		}
 
-		/// <summary>Deletes a DC made by CreateDC/CreateIC/CreateCompatibleDC (not one from GetDC).</summary>
+		/// <summary>Deletes a DC made by CreateIC/CreateCompatibleDC/PrintDlg (not one from GetDC).</summary>
 		public static bool DeleteDC(void* hdc)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
@@ -605,7 +541,7 @@ namespace VOWin32APILibrary
 
 		/// <summary>
 		/// Returns the previously selected object of that kind. A bitmap goes only into a memory DC
-		/// and into one DC at a time; a region becomes the clipping region (a copy) and the region
+		/// and into one DC at a time; for a region (the clip, not kept) the region
 		/// type is returned, as in Windows; palettes need SelectPalette.
 		/// </summary>
 		public static void* SelectObject(void* hdc, void* hgdiobj)
@@ -633,8 +569,7 @@ namespace VOWin32APILibrary
 					oBitmap.hDC = (nint)hdc;
 					return hOld;
 				case GdiRegion oRegion:
-					oDC.aClip = new List<_winRECT>(oRegion.aRects);
-					return (void*)(nint)GdiRegionType(oDC.aClip);
+					return (void*)(nint)GdiRegionType(oRegion.aRects);
 			}
 			return null;
 		}
@@ -792,14 +727,6 @@ namespace VOWin32APILibrary
 			return true;
 		}
 
-		/// <summary>Width and height of one line of text: average width per character, the cell height.</summary>
-		private static void GdiTextSize(GdiDC oDC, string cText, out int nWidth, out int nHeight)
-		{
-			_WINTEXTMETRIC sTM = GdiTextMetrics(oDC);
-			nWidth = cText.Length * sTM.tmAveCharWidth;
-			nHeight = sTM.tmHeight;
-		}
-
 		#endregion
 
 		#region Device contexts
@@ -807,30 +734,19 @@ namespace VOWin32APILibrary
 		/// <summary>GetDC(null) is a DC of the screen; otherwise one of the window's client area.</summary>
 		public static void* GetDC(void* hwnd)
 		{
-			return GdiWindowDC(hwnd);
-		}
-
-		public static void* GetWindowDC(void* hwnd)
-		{
-			return GdiWindowDC(hwnd);
-		}
-
-		/// <summary>The DC BeginPaint hands out; ReleaseDC(hWnd, hDC) frees it.</summary>
-		public static void* __CreateWindowDC(void* hWnd)
-		{
-			return GdiWindowDC(hWnd);
-		}
-
-		private static void* GdiWindowDC(void* hwnd)
-		{
 			if (hwnd != null && !IsWindow(hwnd)) {
 				return null;
 			}
-			GdiDC oDC = GdiNewDC(hwnd == null ? GdiDCKind.Screen : GdiDCKind.Window, false);
+			GdiDC oDC = GdiNewDC(GdiDCKind.Screen, false);
 			oDC.hWnd = (nint)hwnd;
 			oDC.lReleasable = true;
 			return GdiAdd(oDC);
 		}
+
+		public static void* GetWindowDC(void* hwnd) => GetDC(hwnd);
+
+		/// <summary>The DC BeginPaint hands out; ReleaseDC(hWnd, hDC) frees it.</summary>
+		public static void* __CreateWindowDC(void* hWnd) => GetDC(hWnd);
 
 		/// <summary>1 when hdc came from GetDC/GetWindowDC/BeginPaint for that window, else 0.</summary>
 		public static int ReleaseDC(void* hwnd, void* hdc)
@@ -844,8 +760,8 @@ namespace VOWin32APILibrary
 		}
 
 		/// <summary>
-		/// The screen: 1024x768, 32 bits, 96 dpi (270x203 mm); printer DCs answer from
-		/// PrinterDeviceCaps (Printing.cs).
+		/// The screen: 1024x768, 32 bits, 96 dpi; printer DCs answer from PrinterDeviceCaps
+		/// (Printing.cs); 0 for the indexes the library does not ask.
 		/// </summary>
 		public static int GetDeviceCaps(void* hdc, int nIndex)
 		{
@@ -859,35 +775,11 @@ namespace VOWin32APILibrary
 				return PrinterDeviceCaps(oDC, nIndex);
 			}
 			switch (nIndex) {
-				case 0 /* DRIVERVERSION */: return 0x4000;
-				case 2 /* TECHNOLOGY */: return 1 /* DT_RASDISPLAY */;
-				case 4 /* HORZSIZE */: return 271;
-				case 6 /* VERTSIZE */: return 203;
 				case 8 /* HORZRES */: return 1024;
 				case 10 /* VERTRES */: return 768;
 				case 12 /* BITSPIXEL */: return 32;
-				case 14 /* PLANES */: return 1;
-				case 16 /* NUMBRUSHES */: return -1;
-				case 18 /* NUMPENS */: return -1;
-				case 22 /* NUMFONTS */: return 0;
-				case 24 /* NUMCOLORS */: return -1;
-				case 28 /* CURVECAPS */: return 0xFF;
-				case 30 /* LINECAPS */: return 0xFE;
-				case 32 /* POLYGONALCAPS */: return 0xFF;
-				case 34 /* TEXTCAPS */: return 0x7807;
-				case 36 /* CLIPCAPS */: return 1;
-				case 38 /* RASTERCAPS */: return 0x7E99;
-				case 40 /* ASPECTX */: return 36;
-				case 42 /* ASPECTY */: return 36;
-				case 44 /* ASPECTXY */: return 51;
 				case 88 /* LOGPIXELSX */: return 96;
 				case 90 /* LOGPIXELSY */: return 96;
-				case 104 /* SIZEPALETTE */: return 0;
-				case 106 /* NUMRESERVED */: return 20;
-				case 108 /* COLORRES */: return 24;
-				case 116 /* VREFRESH */: return 60;
-				case 117 /* DESKTOPVERTRES */: return 768;
-				case 118 /* DESKTOPHORZRES */: return 1024;
 			}
 			return 0;
 		}
@@ -895,34 +787,27 @@ namespace VOWin32APILibrary
 		public static uint SetBkColor(void* hdc, uint crColor)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null) {
-				return 0xFFFFFFFF /* CLR_INVALID */;
-			}
-			uint nOld = oDC.nBkColor;
-			oDC.nBkColor = crColor;
-			return nOld;
+			return oDC == null ? 0xFFFFFFFF /* CLR_INVALID */ : GdiSwap(ref oDC.nBkColor, crColor);
+		}
+
+		/// <summary>Sets x to v and returns what x was.</summary>
+		internal static T GdiSwap<T>(ref T x, T v)
+		{
+			T o = x;
+			x = v;
+			return o;
 		}
 
 		public static uint SetTextColor(void* hdc, uint crColor)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null) {
-				return 0xFFFFFFFF /* CLR_INVALID */;
-			}
-			uint nOld = oDC.nTextColor;
-			oDC.nTextColor = crColor;
-			return nOld;
+			return oDC == null ? 0xFFFFFFFF /* CLR_INVALID */ : GdiSwap(ref oDC.nTextColor, crColor);
 		}
 
 		public static int SetStretchBltMode(void* hdc, int iStretchMode)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || iStretchMode < 1 || iStretchMode > 4) {
-				return 0;
-			}
-			int nOld = oDC.nStretchMode;
-			oDC.nStretchMode = iStretchMode;
-			return nOld;
+			return oDC == null || iStretchMode < 1 || iStretchMode > 4 ? 0 : GdiSwap(ref oDC.nStretchMode, iStretchMode);
 		}
 
 		#endregion
@@ -961,11 +846,6 @@ namespace VOWin32APILibrary
 			return GdiDraw(hdc, "Rectangle", X1, Y1, X2, Y2);
 		}
 
-		public static bool Ellipse(void* hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect)
-		{
-			return GdiDraw(hdc, "Ellipse", nLeftRect, nTopRect, nRightRect, nBottomRect);
-		}
-
 		public static bool PatBlt(void* hdc, int nXLeft, int nYLeft, int nWidth, int nHeight, uint Rop)
 		{
 			return GdiDraw(hdc, "PatBlt", nXLeft, nYLeft, nXLeft + nWidth, nYLeft + nHeight);
@@ -989,22 +869,7 @@ namespace VOWin32APILibrary
 
 		public static bool BitBlt(void* hdcDest, int nXDest, int nYDest, int nWidth, int nHeight, void* hdcSrc, int nXSrc, int nYSrc, uint dwRop)
 		{
-			GdiDC oDC = GdiDrawDC(hdcDest);
-			if (oDC == null || (GdiRopUsesSource(dwRop) && GdiGetDC(hdcSrc) == null)) {
-				return false;
-			}
-			GdiRecord(oDC, "BitBlt", nXDest, nYDest, nXDest + nWidth, nYDest + nHeight);
-			return true;
-		}
-
-		public static bool StretchBlt(void* hdcDest, int nXOriginDest, int nYOriginDest, int nWidthDest, int nHeightDest, void* hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc, int nHeightSrc, uint dwRop)
-		{
-			GdiDC oDC = GdiDrawDC(hdcDest);
-			if (oDC == null || (GdiRopUsesSource(dwRop) && GdiGetDC(hdcSrc) == null)) {
-				return false;
-			}
-			GdiRecord(oDC, "StretchBlt", nXOriginDest, nYOriginDest, nXOriginDest + nWidthDest, nYOriginDest + nHeightDest);
-			return true;
+			return (!GdiRopUsesSource(dwRop) || GdiGetDC(hdcSrc) != null) && GdiDraw(hdcDest, "BitBlt", nXDest, nYDest, nXDest + nWidth, nYDest + nHeight);
 		}
 
 		/// <summary>
@@ -1022,108 +887,32 @@ namespace VOWin32APILibrary
 			return Math.Abs(nSrcHeight);
 		}
 
-		/// <summary>hbr: a brush or a system colour index + 1.</summary>
-		private static bool GdiIsBrush(void* hbr)
-		{
-			return GdiGet(hbr) is GdiBrush || ((nint)hbr >= 1 && (nint)hbr <= GdiState.aSysColors.Length);
-		}
-
-		public static int FillRect(void* hDC, _winRECT* lprc, void* hbr)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null || !GdiIsBrush(hbr)) {
-				return 0;
-			}
-			GdiRecord(oDC, "FillRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return 1;
-		}
-
-		public static int FrameRect(void* hDC, _winRECT* lprc, void* hbr)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null || !GdiIsBrush(hbr)) {
-				return 0;
-			}
-			GdiRecord(oDC, "FrameRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return 1;
-		}
-
-		public static bool InvertRect(void* hDC, _winRECT* lprc)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "InvertRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return true;
-		}
-
-		public static bool DrawFocusRect(void* hDC, _winRECT* lprc)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lprc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawFocusRect", lprc->left, lprc->top, lprc->right, lprc->bottom);
-			return true;
-		}
-
 		public static bool FillRgn(void* hdc, void* hrgn, void* hbr)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			var oRegion = GdiGet(hrgn) as GdiRegion;
-			if (oDC == null || oRegion == null || !(GdiGet(hbr) is GdiBrush)) {
+			if (oRegion == null || !(GdiGet(hbr) is GdiBrush)) {
 				return false;
 			}
 			_winRECT s = GdiBounds(oRegion.aRects);
-			GdiRecord(oDC, "FillRgn", s.left, s.top, s.right, s.bottom);
-			return true;
-		}
-
-		/// <summary>
-		/// Edge width: 1 for each of the outer (BDR_RAISEDOUTER/SUNKENOUTER) and inner parts;
-		/// BF_ADJUST shrinks the rectangle by it on the sides drawn.
-		/// </summary>
-		public static bool DrawEdge(void* hdc, _winRECT* qrc, uint edge, uint grfFlags)
-		{
-			GdiDC oDC = GdiDrawDC(hdc);
-			if (oDC == null || qrc == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawEdge", qrc->left, qrc->top, qrc->right, qrc->bottom);
-			if ((grfFlags & 0x2000 /* BF_ADJUST */) != 0) {
-				int n = ((edge & 0x3) != 0 ? 1 : 0) + ((edge & 0xC) != 0 ? 1 : 0);
-				if ((grfFlags & 1 /* BF_LEFT */) != 0) qrc->left += n;
-				if ((grfFlags & 2 /* BF_TOP */) != 0) qrc->top += n;
-				if ((grfFlags & 4 /* BF_RIGHT */) != 0) qrc->right -= n;
-				if ((grfFlags & 8 /* BF_BOTTOM */) != 0) qrc->bottom -= n;
-			}
-			return true;
+			return GdiDraw(hdc, "FillRgn", s.left, s.top, s.right, s.bottom);
 		}
 
 		public static bool DrawIcon(void* hdc, int x, int y, void* hIcon)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			IconObject oIcon = IconGet(hIcon);
-			if (oDC == null || oIcon == null) {
-				return false;
-			}
-			GdiRecord(oDC, "DrawIcon", x, y, x + oIcon.nWidth, y + oIcon.nHeight);
-			return true;
+			return oIcon != null && GdiDraw(hdc, "DrawIcon", x, y, x + oIcon.nWidth, y + oIcon.nHeight);
 		}
 
 		/// <summary>Zero width or height means the icon's own size (without DI_DEFAULTSIZE).</summary>
 		public static bool DrawIconEx(void* hdc, int xLeft, int yTop, void* hIcon, int cxWidth, int cyWidth, uint istepIfAniCur, void* hbrFlickerFreeDraw, uint nFlags)
 		{
-			GdiDC oDC = GdiDrawDC(hdc);
 			IconObject oIcon = IconGet(hIcon);
-			if (oDC == null || oIcon == null) {
+			if (oIcon == null) {
 				return false;
 			}
 			int nWidth = cxWidth != 0 ? cxWidth : (nFlags & 8 /* DI_DEFAULTSIZE */) != 0 ? 32 : oIcon.nWidth;
 			int nHeight = cyWidth != 0 ? cyWidth : (nFlags & 8 /* DI_DEFAULTSIZE */) != 0 ? 32 : oIcon.nHeight;
-			GdiRecord(oDC, "DrawIconEx", xLeft, yTop, xLeft + nWidth, yTop + nHeight);
-			return true;
+			return GdiDraw(hdc, "DrawIconEx", xLeft, yTop, xLeft + nWidth, yTop + nHeight);
 		}
 
 		public static bool TextOut(void* hdc, int nXStart, int nYStart, IntPtr lpString, int cbString)
@@ -1132,77 +921,10 @@ namespace VOWin32APILibrary
 			if (oDC == null || cbString < 0) {
 				return false;
 			}
-			string cText = MiscPszToString(lpString, cbString);
-			GdiTextSize(oDC, cText, out int nWidth, out int nHeight);
-			GdiRecord(oDC, "TextOut", nXStart, nYStart, nXStart + nWidth, nYStart + nHeight, cText);
-			return true;
-		}
-
-		public static bool ExtTextOut(void* hdc, int X, int Y, uint fuOptions, _winRECT* lprc, IntPtr lpString, uint cbCount, int* lpDx)
-		{
-			GdiDC oDC = GdiDrawDC(hdc);
-			if (oDC == null) {
-				return false;
-			}
-			string cText = MiscPszToString(lpString, (int)cbCount);
-			GdiTextSize(oDC, cText, out int nWidth, out int nHeight);
-			GdiRecord(oDC, "ExtTextOut", X, Y, X + nWidth, Y + nHeight, cText);
-			return true;
-		}
-
-		/// <summary>
-		/// Lays the text out with the plain font model (lines split at CR/LF unless DT_SINGLELINE,
-		/// words wrapped at the rectangle width with DT_WORDBREAK, '&amp;' prefixes removed unless
-		/// DT_NOPREFIX); DT_CALCRECT sets the rectangle to the text and draws nothing. Returns the
-		/// text height.
-		/// </summary>
-		public static int DrawText(void* hDC, IntPtr lpString, int nCount, _winRECT* lpRect, uint uFormat)
-		{
-			GdiDC oDC = GdiDrawDC(hDC);
-			if (oDC == null || lpRect == null) {
-				return 0;
-			}
-			string cText = MiscPszToString(lpString, nCount);
-			if ((uFormat & 0x800 /* DT_NOPREFIX */) == 0) {
-				cText = cText.Replace("&&", "\u0001").Replace("&", "").Replace("\u0001", "&");
-			}
+			string cText = XSharp.RT.Functions.Mem2String(lpString, (uint)cbString);
 			_WINTEXTMETRIC sTM = GdiTextMetrics(oDC);
-			int nCharWidth = Math.Max(sTM.tmAveCharWidth, 1);
-			var aLines = new List<string>();
-			if ((uFormat & 0x20 /* DT_SINGLELINE */) != 0) {
-				aLines.Add(cText.Replace("\r", "").Replace("\n", ""));
-			}
-			else {
-				int nMaxChars = Math.Max((lpRect->right - lpRect->left) / nCharWidth, 1);
-				foreach (string cLine in cText.Replace("\r\n", "\n").Split('\n')) {
-					if ((uFormat & 0x10 /* DT_WORDBREAK */) == 0 || cLine.Length <= nMaxChars) {
-						aLines.Add(cLine);
-						continue;
-					}
-					string cRest = cLine;
-					while (cRest.Length > nMaxChars) {
-						int nBreak = cRest.LastIndexOf(' ', nMaxChars);
-						if (nBreak <= 0) {
-							nBreak = nMaxChars;
-						}
-						aLines.Add(cRest.Substring(0, nBreak).TrimEnd());
-						cRest = cRest.Substring(nBreak).TrimStart();
-					}
-					aLines.Add(cRest);
-				}
-			}
-			int nWidth = 0;
-			foreach (string cLine in aLines) {
-				nWidth = Math.Max(nWidth, cLine.Length * nCharWidth);
-			}
-			int nHeight = aLines.Count * sTM.tmHeight;
-			if ((uFormat & 0x400 /* DT_CALCRECT */) != 0) {
-				lpRect->right = lpRect->left + nWidth;
-				lpRect->bottom = lpRect->top + nHeight;
-				return nHeight;
-			}
-			GdiRecord(oDC, "DrawText", lpRect->left, lpRect->top, lpRect->right, lpRect->bottom, cText);
-			return nHeight;
+			GdiRecord(oDC, "TextOut", nXStart, nYStart, nXStart + cText.Length * sTM.tmAveCharWidth, nYStart + sTM.tmHeight, cText);
+			return true;
 		}
 
 		#endregion
@@ -1252,33 +974,12 @@ namespace VOWin32APILibrary
 		#region Enhanced metafiles
 
 		/// <summary>
-		/// A recording DC: what is drawn into it is kept (call names and rectangles); the file name
-		/// is not written. lpRect is the picture frame in 0.01 mm (null: the bounds of what is drawn).
+		/// A recording DC: what is drawn into it is kept (call names and rectangles); the file name,
+		/// frame and description are not kept.
 		/// </summary>
 		public static void* CreateEnhMetaFile(void* hdcRef, IntPtr lpFilename, _winRECT* lpRect, IntPtr lpDescription)
 		{
-			bool lPrinter = false;
-			bool lLandscape = false;
-			int nPaperWidth = 4960, nPaperHeight = 7016;
-			if (hdcRef != null) {
-				GdiDC oRef = GdiGetDC(hdcRef);
-				if (oRef == null) {
-					return null;
-				}
-				lPrinter = oRef.lPrinter;
-				lLandscape = oRef.lLandscape;
-				nPaperWidth = oRef.nPaperWidth;
-				nPaperHeight = oRef.nPaperHeight;
-			}
-			GdiDC oDC = GdiNewDC(GdiDCKind.MetaFile, lPrinter);
-			oDC.lLandscape = lLandscape;
-			oDC.nPaperWidth = nPaperWidth;
-			oDC.nPaperHeight = nPaperHeight;
-			if (lpRect != null) {
-				oDC.lHasFrame = true;
-				oDC.sFrame = *lpRect;
-			}
-			return GdiAdd(oDC);
+			return GdiAddDCOf(GdiDCKind.MetaFile, hdcRef);
 		}
 
 		/// <summary>Ends the recording: the DC is deleted and a metafile handle (0x60000+) returned.</summary>
@@ -1288,24 +989,10 @@ namespace VOWin32APILibrary
 			if (oDC == null || oDC.nDCKind != GdiDCKind.MetaFile) {
 				return null;
 			}
-			var oMeta = new GdiMetaFile { aRecords = new List<GdiCall>(oDC.aCalls), lPrinter = oDC.lPrinter };
-			if (oDC.lHasFrame) {
-				oMeta.sFrame = oDC.sFrame;
-			}
-			else {
-				var aRects = new List<_winRECT>();
-				foreach (GdiCall oCall in oDC.aCalls) {
-					aRects.Add(oCall.sRect);
-				}
-				_winRECT s = GdiBounds(aRects);
-				int nDpiX = GdiDeviceCaps(oDC, 88 /* LOGPIXELSX */);
-				int nDpiY = GdiDeviceCaps(oDC, 90 /* LOGPIXELSY */);
-				oMeta.sFrame = new _winRECT { left = s.left * 2540 / nDpiX, top = s.top * 2540 / nDpiY, right = s.right * 2540 / nDpiX, bottom = s.bottom * 2540 / nDpiY };
-			}
 			GdiFreeDC(hdc, oDC);
 			lock (GdiState.oLock) {
 				nint h = GdiState.nNextMetaFile++;
-				GdiState.aMetaFiles[h] = oMeta;
+				GdiState.aMetaFiles[h] = oDC.aCalls;
 				return (void*)h;
 			}
 		}
@@ -1314,15 +1001,15 @@ namespace VOWin32APILibrary
 		public static bool PlayEnhMetaFile(void* hdc, void* hemf, _winRECT* lpRect)
 		{
 			GdiDC oDC = GdiDrawDC(hdc);
-			GdiMetaFile oMeta;
+			List<GdiCall> aRecords;
 			lock (GdiState.oLock) {
-				GdiState.aMetaFiles.TryGetValue((nint)hemf, out oMeta);
+				GdiState.aMetaFiles.TryGetValue((nint)hemf, out aRecords);
 			}
-			if (oDC == null || oMeta == null || lpRect == null) {
+			if (oDC == null || aRecords == null || lpRect == null) {
 				return false;
 			}
 			GdiRecord(oDC, "PlayEnhMetaFile", lpRect->left, lpRect->top, lpRect->right, lpRect->bottom);
-			foreach (GdiCall oCall in oMeta.aRecords) {
+			foreach (GdiCall oCall in aRecords) {
 				GdiRecord(oDC, oCall.cName, oCall.sRect.left, oCall.sRect.top, oCall.sRect.right, oCall.sRect.bottom, oCall.cText);
 			}
 			return true;

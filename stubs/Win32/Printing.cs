@@ -1,11 +1,10 @@
-// Stand-in for Windows printing (gdi32 printer DCs and print jobs: CreateDC/CreateIC, StartDoc,
-// StartPage, EndPage, EndDoc, AbortDoc, SetAbortProc) and kernel32 global memory (GlobalAlloc and
+// Stand-in for Windows printing (gdi32 printer DCs and print jobs: CreateIC, StartDoc,
+// StartPage, EndPage, EndDoc, AbortDoc) and kernel32 global memory (GlobalAlloc and
 // friends, over the X# arena), as the VO SDK wraps them. Any printer name gives one plain printer:
 // 600 dpi, A4 (4960x7016 pixels) unless a DEVMODE asks for another paper or landscape, 0.25 inch
 // unprintable margins. Nothing is printed; PrinterLog counts documents and pages.
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 using VO;
 using XSharp;
 using XSharp.Internal;
@@ -35,38 +34,18 @@ namespace VOWin32APILibrary
 		/// <summary>Documents ended by EndDoc.</summary>
 		public static int Completed { get; internal set; }
 
-		/// <summary>Pages ended (EndPage), all documents.</summary>
-		public static int Pages { get; internal set; }
-
 		/// <summary>Pages ended in the last document started.</summary>
 		public static int LastDocumentPages { get; internal set; }
 
-		/// <summary>Documents aborted (AbortDoc, or the abort procedure answered FALSE).</summary>
+		/// <summary>Documents aborted (AbortDoc).</summary>
 		public static int Aborted { get; internal set; }
-
-		/// <summary>Calls of the abort procedure.</summary>
-		public static int AbortProcCalls { get; internal set; }
-
-		/// <summary>lpszDocName of the last StartDoc.</summary>
-		public static string LastDocumentName { get; internal set; }
-
-		/// <summary>lpszOutput of the last StartDoc (null: the printer).</summary>
-		public static string LastOutput { get; internal set; }
-
-		/// <summary>Device name of the last printer DC created.</summary>
-		public static string LastDevice { get; internal set; }
 
 		public static void Clear()
 		{
 			Documents = 0;
 			Completed = 0;
-			Pages = 0;
 			LastDocumentPages = 0;
 			Aborted = 0;
-			AbortProcCalls = 0;
-			LastDocumentName = null;
-			LastOutput = null;
-			LastDevice = null;
 		}
 	}
 
@@ -78,104 +57,75 @@ namespace VOWin32APILibrary
 		internal const string PrinterName = "Stand-in Printer";
 
 		/// <summary>Paper sizes known to the DEVMODE: DMPAPER id, pixels at 600 dpi, 0.1 mm.</summary>
-		private static int[,] aPrinterPapers => new int[,] {
+		private static readonly int[,] aPrinterPapers = {
 			{ 9 /* DMPAPER_A4 */, 4960, 7016, 2100, 2970 },
 			{ 1 /* DMPAPER_LETTER */, 5100, 6600, 2159, 2794 },
 			{ 5 /* DMPAPER_LEGAL */, 5100, 8400, 2159, 3556 },
 			{ 8 /* DMPAPER_A3 */, 7016, 9920, 2970, 4200 },
 			{ 11 /* DMPAPER_A5 */, 3496, 4960, 1480, 2100 } };
 
-		/// <summary>
-		/// lpszDriver "DISPLAY" gives a screen DC; any other driver or device name a printer DC.
-		/// lpInitData is an ANSI DEVMODE: dmOrientation (DMORIENT_LANDSCAPE 2) and dmPaperSize
-		/// (A4, Letter, Legal, A3, A5) are honoured when dmFields says so.
-		/// </summary>
-		public static void* CreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
+		/// <summary>The row of aPrinterPapers of the DEVMODE's dmPaperSize, -1 for another paper.</summary>
+		private static int PrinterPaper(byte* pDevMode)
 		{
-			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Printer);
+			for (int i = 0; i < aPrinterPapers.GetLength(0); i++) {
+				if (aPrinterPapers[i, 0] == *(short*)(pDevMode + 46)) {
+					return i;
+				}
+			}
+			return -1;
 		}
 
-		/// <summary>As CreateDC, but an information context: it answers GetDeviceCaps and is not drawn into.</summary>
+		/// <summary>
+		/// An information context (it answers GetDeviceCaps and is not drawn into): lpszDriver
+		/// "DISPLAY" of the screen, any other driver or device name of the printer. lpInitData is an
+		/// ANSI DEVMODE: dmOrientation (DMORIENT_LANDSCAPE 2) and dmPaperSize (A4, Letter, Legal, A3,
+		/// A5) are honoured when dmFields says so.
+		/// </summary>
 		public static void* CreateIC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData)
 		{
-			return PrinterCreateDC(lpszDriver, lpszDevice, lpszOutput, lpInitData, GdiDCKind.Info);
+			return PrinterCreateDC(__ReadString(lpszDriver), __ReadString(lpszDevice), lpInitData, GdiDCKind.Info);
 		}
 
-		private static void* PrinterCreateDC(IntPtr lpszDriver, IntPtr lpszDevice, IntPtr lpszOutput, void* lpInitData, GdiDCKind nDCKind)
-		{
-			return PrinterCreateDC(MiscPszToString(lpszDriver), MiscPszToString(lpszDevice), lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpszOutput), lpInitData, nDCKind);
-		}
-
-		internal static void* PrinterCreateDC(string cDriver, string cDevice, string cOutput, void* lpInitData, GdiDCKind nDCKind)
+		internal static void* PrinterCreateDC(string cDriver, string cDevice, void* lpInitData, GdiDCKind nDCKind)
 		{
 			if (string.Equals(cDriver, "DISPLAY", StringComparison.OrdinalIgnoreCase)) {
-				return GdiAdd(GdiNewDC(nDCKind == GdiDCKind.Info ? GdiDCKind.Info : GdiDCKind.Screen, false));
+				return GdiAdd(GdiNewDC(nDCKind, false));
 			}
 			if (cDriver.Length == 0 && cDevice.Length == 0) {
 				return null;
 			}
 			GdiDC oDC = GdiNewDC(nDCKind, true);
-			oDC.cDevice = cDevice.Length > 0 ? cDevice : cDriver;
-			oDC.cOutput = cOutput;
 			if (lpInitData != null) {
 				byte* pDevMode = (byte*)lpInitData;
 				uint nFields = *(uint*)(pDevMode + 40);
 				if ((nFields & 1 /* DM_ORIENTATION */) != 0) {
 					oDC.lLandscape = *(short*)(pDevMode + 44) == 2 /* DMORIENT_LANDSCAPE */;
 				}
-				if ((nFields & 2 /* DM_PAPERSIZE */) != 0) {
-					short nPaper = *(short*)(pDevMode + 46);
-					int[,] aPapers = aPrinterPapers;
-					for (int i = 0; i < aPapers.GetLength(0); i++) {
-						if (aPapers[i, 0] == nPaper) {
-							oDC.nPaperWidth = aPapers[i, 1];
-							oDC.nPaperHeight = aPapers[i, 2];
-						}
-					}
+				int nPaper = PrinterPaper(pDevMode);
+				if ((nFields & 2 /* DM_PAPERSIZE */) != 0 && nPaper >= 0) {
+					oDC.nPaperWidth = aPrinterPapers[nPaper, 1];
+					oDC.nPaperHeight = aPrinterPapers[nPaper, 2];
 				}
 			}
-			PrinterLog.LastDevice = oDC.cDevice;
 			return GdiAdd(oDC);
 		}
 
 		/// <summary>
-		/// 600 dpi; PHYSICALWIDTH/HEIGHT the paper (A4 4960x7016), PHYSICALOFFSETX/Y 150 (0.25 inch),
-		/// HORZRES/VERTRES the printable area (A4: 4660x6716), HORZSIZE/VERTSIZE in mm (197x284).
+		/// 600 dpi; PHYSICALWIDTH/HEIGHT the paper (A4 4960x7016), HORZRES/VERTRES the printable
+		/// area inside margins of 150 pixels (0.25 inch; A4: 4660x6716).
 		/// </summary>
 		internal static int PrinterDeviceCaps(GdiDC oDC, int nIndex)
 		{
 			int nPhysX = oDC.lLandscape ? oDC.nPaperHeight : oDC.nPaperWidth;
 			int nPhysY = oDC.lLandscape ? oDC.nPaperWidth : oDC.nPaperHeight;
-			const int nDpi = 600;
-			const int nOffset = 150;
 			switch (nIndex) {
-				case 0 /* DRIVERVERSION */: return 0x400;
-				case 2 /* TECHNOLOGY */: return 2 /* DT_RASPRINTER */;
-				case 4 /* HORZSIZE */: return (int)Math.Round((nPhysX - 2 * nOffset) * 25.4 / nDpi);
-				case 6 /* VERTSIZE */: return (int)Math.Round((nPhysY - 2 * nOffset) * 25.4 / nDpi);
-				case 8 /* HORZRES */: return nPhysX - 2 * nOffset;
-				case 10 /* VERTRES */: return nPhysY - 2 * nOffset;
+				case 8 /* HORZRES */: return nPhysX - 300;
+				case 10 /* VERTRES */: return nPhysY - 300;
 				case 12 /* BITSPIXEL */: return 24;
-				case 14 /* PLANES */: return 1;
-				case 16 /* NUMBRUSHES */: return -1;
-				case 18 /* NUMPENS */: return -1;
-				case 24 /* NUMCOLORS */: return -1;
-				case 28 /* CURVECAPS */: return 0xFF;
-				case 30 /* LINECAPS */: return 0xFE;
-				case 32 /* POLYGONALCAPS */: return 0xFF;
-				case 34 /* TEXTCAPS */: return 0x7807;
-				case 36 /* CLIPCAPS */: return 1;
-				case 38 /* RASTERCAPS */: return 0x2E9B;
-				case 40 /* ASPECTX */: return nDpi;
-				case 42 /* ASPECTY */: return nDpi;
-				case 44 /* ASPECTXY */: return 849;
-				case 88 /* LOGPIXELSX */: return nDpi;
-				case 90 /* LOGPIXELSY */: return nDpi;
-				case 108 /* COLORRES */: return 24;
+				case 88 /* LOGPIXELSX */: return 600;
+				case 90 /* LOGPIXELSY */: return 600;
 				case 110 /* PHYSICALWIDTH */: return nPhysX;
 				case 111 /* PHYSICALHEIGHT */: return nPhysY;
-				case 112 /* PHYSICALOFFSETX */: return nOffset;
-				case 113 /* PHYSICALOFFSETY */: return nOffset;
 			}
 			return 0;
 		}
@@ -193,11 +143,8 @@ namespace VOWin32APILibrary
 			}
 			oDC.lInDoc = true;
 			oDC.lInPage = false;
-			oDC.cDocName = MiscPszToString(lpdi->lpszDocName);
 			PrinterLog.Documents++;
 			PrinterLog.LastDocumentPages = 0;
-			PrinterLog.LastDocumentName = oDC.cDocName;
-			PrinterLog.LastOutput = (IntPtr)lpdi->lpszOutput == IntPtr.Zero ? null : MiscPszToString(lpdi->lpszOutput);
 			return PrinterLog.Documents;
 		}
 
@@ -211,10 +158,7 @@ namespace VOWin32APILibrary
 			return 1;
 		}
 
-		/// <summary>
-		/// Ends the page (counted), then calls the abort procedure with (hdc, 0): a FALSE answer
-		/// aborts the document and EndPage returns SP_APPABORT (-2).
-		/// </summary>
+		/// <summary>Ends the page (counted).</summary>
 		public static int EndPage(void* hdc)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
@@ -222,20 +166,15 @@ namespace VOWin32APILibrary
 				return -1 /* SP_ERROR */;
 			}
 			oDC.lInPage = false;
-			PrinterLog.Pages++;
 			PrinterLog.LastDocumentPages++;
-			if (oDC.pAbortProc != 0) {
-				PrinterLog.AbortProcCalls++;
-				if (((delegate* unmanaged<void*, int, int>)oDC.pAbortProc)(hdc, 0) == 0) {
-					oDC.lInDoc = false;
-					PrinterLog.Aborted++;
-					return -2 /* SP_APPABORT */;
-				}
-			}
 			return 1;
 		}
 
-		public static int EndDoc(void* hdc)
+		public static int EndDoc(void* hdc) => PrinterEndDoc(hdc, false);
+
+		public static int AbortDoc(void* hdc) => PrinterEndDoc(hdc, true);
+
+		private static int PrinterEndDoc(void* hdc, bool lAbort)
 		{
 			GdiDC oDC = GdiGetDC(hdc);
 			if (oDC == null || !oDC.lInDoc) {
@@ -243,30 +182,12 @@ namespace VOWin32APILibrary
 			}
 			oDC.lInDoc = false;
 			oDC.lInPage = false;
-			PrinterLog.Completed++;
-			return 1;
-		}
-
-		public static int AbortDoc(void* hdc)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || !oDC.lInDoc) {
-				return -1 /* SP_ERROR */;
+			if (lAbort) {
+				PrinterLog.Aborted++;
 			}
-			oDC.lInDoc = false;
-			oDC.lInPage = false;
-			PrinterLog.Aborted++;
-			return 1;
-		}
-
-		/// <summary>Keeps the procedure (BOOL CALLBACK AbortProc(HDC, int)); EndPage calls it.</summary>
-		public static int SetAbortProc(void* hdc, void* lpAbortProc)
-		{
-			GdiDC oDC = GdiGetDC(hdc);
-			if (oDC == null || oDC.nDCKind != GdiDCKind.Printer) {
-				return -1 /* SP_ERROR */;
+			else {
+				PrinterLog.Completed++;
 			}
-			oDC.pAbortProc = (nint)lpAbortProc;
 			return 1;
 		}
 
@@ -279,8 +200,7 @@ namespace VOWin32APILibrary
 		{
 			void* hDevMode = GlobalAlloc(0x42 /* GHND */, 156);
 			byte* p = (byte*)GlobalLock(hDevMode);
-			byte[] aName = Encoding.ASCII.GetBytes(PrinterName);
-			Marshal.Copy(aName, 0, (IntPtr)p, aName.Length);
+			__WriteString((IntPtr)p, PrinterName, 32);
 			*(ushort*)(p + 32) = 0x0401;                  // dmSpecVersion
 			*(ushort*)(p + 36) = 156;                     // dmSize
 			*(uint*)(p + 40) = 0x1 | 0x2 | 0x100 | 0x400 | 0x2000;   // orientation, paper, copies, quality, y resolution
@@ -303,12 +223,10 @@ namespace VOWin32APILibrary
 			string[] aStrings = { "winspool", PrinterName, "LPT1:" };
 			void* hDevNames = GlobalAlloc(0x42 /* GHND */, 64);
 			byte* p = (byte*)GlobalLock(hDevNames);
-			ushort nOffset = 4;                           // in characters, after the four words
+			ushort nOffset = 8;                           // in characters (ANSI: bytes), after the four words
 			for (int i = 0; i < aStrings.Length; i++) {
 				((ushort*)p)[i] = nOffset;
-				byte[] a = Encoding.ASCII.GetBytes(aStrings[i]);
-				Marshal.Copy(a, 0, (IntPtr)(p + nOffset), a.Length);
-				nOffset += (ushort)(a.Length + 1);
+				nOffset += (ushort)(__WriteString((IntPtr)(p + nOffset), aStrings[i], 64 - nOffset) + 1);
 			}
 			((ushort*)p)[3] = 1 /* DN_DEFAULTPRN */;
 			GlobalUnlock(hDevNames);
@@ -319,7 +237,7 @@ namespace VOWin32APILibrary
 
 		#region Global memory
 
-		// A global block is an arena block: a 16-byte header (mark, size, lock count) and the data.
+		// A global block is an arena block: a 16-byte header (mark, lock count at 12) and the data.
 		// A moveable block's handle is the header, a fixed block's handle the data itself.
 		private const ulong GlobalMarkMoveable = 0x474D454D4D4F5645;
 		private const ulong GlobalMarkFixed = 0x474D454D46495844;
@@ -349,8 +267,6 @@ namespace VOWin32APILibrary
 			}
 			bool lMoveable = (uFlags & 2 /* GMEM_MOVEABLE */) != 0;
 			*(ulong*)p = (ulong)p ^ (lMoveable ? GlobalMarkMoveable : GlobalMarkFixed);
-			*(uint*)(p + 8) = dwBytes;
-			*(int*)(p + 12) = 0;
 			return lMoveable ? p : p + 16;
 		}
 

@@ -5,7 +5,7 @@
 // loaded assemblies, read from their files with System.Reflection.PortableExecutable. Each loaded
 // assembly with resources is a module (handle 0x30000+n); an instance handle of null, -1 (what
 // Marshal.GetHINSTANCE gives on Linux) or any other unknown value means "all loaded modules".
-// The only native library is the CAPaint stand-in (CAPaint.cs): LoadLibrary("CAPaint.dll").
+// The only library is the CAPaint stand-in (CAPaint.cs, module 0x3FFFF): LoadLibrary("CAPaint.dll").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,16 +21,13 @@ namespace VOWin32APILibrary
 	{
 		#region Modules and their resource tables
 
-		/// <summary>A module: a loaded assembly with Win32 resources, an icon source file, or the CAPaint library.</summary>
+		/// <summary>A module: a loaded assembly with Win32 resources, or an icon source file.</summary>
 		internal sealed class ResModule
 		{
 			public nint hModule;
-			public string cName;
-			public string cPath;
 			/// <summary>Resources in directory order (type, then name; the first language of each).</summary>
 			public List<ResEntry> aEntries = new List<ResEntry>();
 			public Dictionary<string, ResEntry> aIndex = new Dictionary<string, ResEntry>();
-			public bool lCAPaint;
 		}
 
 		/// <summary>One resource; keys are "#id" or the upper-case name.</summary>
@@ -38,15 +35,13 @@ namespace VOWin32APILibrary
 		{
 			public ResModule oModule;
 			public string cType;
-			public string cName;
 			public byte[] aData;
 			public nint hInfo;
-			public nint hData;
 			public IntPtr pLocked;
 		}
 
-		/// <summary>The name LoadLibrary knows the CAPaint stand-in by (with or without ".dll").</summary>
-		internal const string ResCAPaintName = "CAPaint";
+		/// <summary>The module handle of the CAPaint stand-in (LoadLibrary).</summary>
+		private const int ResCAPaintModule = 0x3FFFF;
 
 		/// <summary>The module and resource tables, in a class of their own so that they are ready whichever part of Functions runs first.</summary>
 		private static class ResState
@@ -54,13 +49,10 @@ namespace VOWin32APILibrary
 			public static readonly object oLock = new object();
 			public static readonly List<ResModule> aModules = new List<ResModule>();
 			public static readonly HashSet<Assembly> aSeen = new HashSet<Assembly>();
-			public static readonly Dictionary<string, ResModule> aFiles = new Dictionary<string, ResModule>();
 			public static readonly Dictionary<nint, ResEntry> aByInfo = new Dictionary<nint, ResEntry>();
-			public static readonly Dictionary<nint, ResEntry> aByData = new Dictionary<nint, ResEntry>();
 			public static readonly Dictionary<string, nint> aShared = new Dictionary<string, nint>();
 			public static nint nNextModule = 0x30000;
 			public static nint nNextInfo = 0x70000;
-			public static nint nNextData = 0x78000;
 		}
 
 		/// <summary>
@@ -120,7 +112,7 @@ namespace VOWin32APILibrary
 						}
 						return a;
 					}
-					var oModule = new ResModule { cPath = cPath };
+					var oModule = new ResModule();
 					foreach (var sType in Entries(0)) {
 						if ((sType.nOffset & 0x80000000) == 0) {
 							continue;
@@ -139,9 +131,9 @@ namespace VOWin32APILibrary
 							if (aData == null) {
 								continue;
 							}
-							var oEntry = new ResEntry { oModule = oModule, cType = Key(sType.nName), cName = Key(sName.nName), aData = aData };
+							var oEntry = new ResEntry { oModule = oModule, cType = Key(sType.nName), aData = aData };
 							oModule.aEntries.Add(oEntry);
-							oModule.aIndex[oEntry.cType + "\n" + oEntry.cName] = oEntry;
+							oModule.aIndex[oEntry.cType + "\n" + Key(sName.nName)] = oEntry;
 						}
 					}
 					return oModule;
@@ -171,7 +163,6 @@ namespace VOWin32APILibrary
 					if (oModule == null) {
 						continue;
 					}
-					oModule.cName = oAssembly.GetName().Name;
 					oModule.hModule = ResState.nNextModule++;
 					ResState.aModules.Add(oModule);
 				}
@@ -198,7 +189,7 @@ namespace VOWin32APILibrary
 			if (__IsAtom(p)) {
 				return "#" + ((long)p & 0xFFFF);
 			}
-			string c = MiscPszToString(p);
+			string c = __ReadString(p);
 			if (c.StartsWith("#") && uint.TryParse(c.Substring(1), out uint nId)) {
 				return "#" + (nId & 0xFFFF);
 			}
@@ -242,28 +233,20 @@ namespace VOWin32APILibrary
 			}
 		}
 
+		/// <summary>The HGLOBAL of a resource is its HRSRC + 0x8000.</summary>
 		public static void* LoadResource(void* hModule, void* hResInfo)
 		{
-			ResEntry oEntry = ResByInfo(hResInfo);
-			if (oEntry == null) {
-				return null;
-			}
-			lock (ResState.oLock) {
-				if (oEntry.hData == 0) {
-					oEntry.hData = ResState.nNextData++;
-					ResState.aByData[oEntry.hData] = oEntry;
-				}
-				return (void*)oEntry.hData;
-			}
+			return ResByInfo(hResInfo) == null ? null : (byte*)hResInfo + 0x8000;
 		}
 
 		/// <summary>The resource's bytes, copied into the arena once (so a 32-bit narrowing keeps the address).</summary>
 		public static void* LockResource(void* hResData)
 		{
+			ResEntry oEntry = ResByInfo((byte*)hResData - 0x8000);
+			if (oEntry == null) {
+				return null;
+			}
 			lock (ResState.oLock) {
-				if (!ResState.aByData.TryGetValue((nint)hResData, out ResEntry oEntry)) {
-					return null;
-				}
 				if (oEntry.pLocked == IntPtr.Zero) {
 					oEntry.pLocked = Arena.Alloc((uint)Math.Max(oEntry.aData.Length, 1));
 					Marshal.Copy(oEntry.aData, 0, oEntry.pLocked, oEntry.aData.Length);
@@ -288,9 +271,6 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static int LoadString(void* hInstance, uint uID, IntPtr lpBuffer, int nBufferMax)
 		{
-			if (lpBuffer == IntPtr.Zero || nBufferMax <= 0) {
-				return 0;
-			}
 			string cText = null;
 			foreach (ResModule oModule in ResModulesFor(hInstance)) {
 				if (oModule.aIndex.TryGetValue("#6\n#" + (uID / 16 + 1), out ResEntry oEntry)) {
@@ -300,15 +280,7 @@ namespace VOWin32APILibrary
 					}
 				}
 			}
-			if (cText == null) {
-				*(byte*)lpBuffer = 0;
-				return 0;
-			}
-			byte[] a = MiscAnsiBytes(cText);
-			int n = Math.Min(a.Length, nBufferMax - 1);
-			Marshal.Copy(a, 0, lpBuffer, n);
-			((byte*)lpBuffer)[n] = 0;
-			return n;
+			return __WriteString(lpBuffer, cText ?? "", nBufferMax);
 		}
 
 		private static string ResStringOfBlock(byte[] aData, int nIndex)
@@ -342,7 +314,7 @@ namespace VOWin32APILibrary
 				return null;
 			}
 			if ((fuLoad & 0x10 /* LR_LOADFROMFILE */) != 0) {
-				return ResLoadImageFile(MiscPszToString(lpszName), uType, cxDesired, cydesired, fuLoad);
+				return ResLoadImageFile(__ReadString(lpszName), uType, cxDesired, cydesired, fuLoad);
 			}
 			if (hinst == null && __IsAtom(lpszName) && uType != 0) {
 				void* hStock = uType == 1 ? IconStockIcon((int)lpszName) : IconStockCursor((int)lpszName);
@@ -390,12 +362,6 @@ namespace VOWin32APILibrary
 		/// <summary>hInstance null: the stock icons IDI_APPLICATION .. IDI_SHIELD; else an icon resource at 32x32.</summary>
 		public static void* LoadIcon(void* hInstance, IntPtr lpIconName)
 		{
-			if (hInstance == null && __IsAtom(lpIconName)) {
-				void* hStock = IconStockIcon((int)lpIconName);
-				if (hStock != null) {
-					return hStock;
-				}
-			}
 			return LoadImage(hInstance, lpIconName, 1 /* IMAGE_ICON */, 0, 0, 0x40 /* LR_DEFAULTSIZE */ | 0x8000 /* LR_SHARED */);
 		}
 
@@ -422,7 +388,7 @@ namespace VOWin32APILibrary
 				nBits = BitConverter.ToUInt16(a, nOffset + 10);
 				return true;
 			}
-			if (nSize >= 40 && nOffset + 16 <= a.Length) {
+			if (nSize >= 40) {
 				nWidth = BitConverter.ToInt32(a, nOffset + 4);
 				nHeight = Math.Abs(BitConverter.ToInt32(a, nOffset + 8));
 				nBits = BitConverter.ToUInt16(a, nOffset + 14);
@@ -548,91 +514,42 @@ namespace VOWin32APILibrary
 		/// </summary>
 		public static void* ExtractIcon(void* hInst, IntPtr lpszExeFileName, uint nIconIndex)
 		{
-			string cFile = MiscPszToString(lpszExeFileName);
-			byte[] aHead = new byte[6];
+			string cFile = __ReadString(lpszExeFileName);
+			byte[] a;
 			try {
-				using (var oStream = new FileStream(cFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-					if (oStream.Read(aHead, 0, 6) < 2) {
-						return nIconIndex == 0xFFFFFFFF ? null : (void*)1;
-					}
-				}
+				a = File.ReadAllBytes(cFile);
 			}
 			catch (Exception) {
 				return null;
 			}
-			if (aHead[0] == (byte)'M' && aHead[1] == (byte)'Z') {
-				ResModule oModule;
-				lock (ResState.oLock) {
-					if (!ResState.aFiles.TryGetValue(cFile, out oModule)) {
-						oModule = ResReadFile(cFile) ?? new ResModule { cPath = cFile };
-						ResState.aFiles[cFile] = oModule;
-					}
-				}
-				List<ResEntry> aGroups = oModule.aEntries.FindAll(o => o.cType == "#14" /* RT_GROUP_ICON */);
-				if (nIconIndex == 0xFFFFFFFF) {
-					return (void*)(nint)aGroups.Count;
-				}
-				return nIconIndex < (uint)aGroups.Count ? ResIconOfGroup(aGroups[(int)nIconIndex], false, 32, 32, 0) : null;
+			bool lCount = nIconIndex == 0xFFFFFFFF;
+			if (a.Length >= 2 && a[0] == (byte)'M' && a[1] == (byte)'Z') {
+				List<ResEntry> aGroups = ResReadFile(cFile)?.aEntries.FindAll(o => o.cType == "#14" /* RT_GROUP_ICON */) ?? new List<ResEntry>();
+				return lCount ? (void*)(nint)aGroups.Count : nIconIndex < (uint)aGroups.Count ? ResIconOfGroup(aGroups[(int)nIconIndex], false, 32, 32, 0) : null;
 			}
-			if (aHead[0] == 0 && aHead[1] == 0 && aHead[2] == 1 && aHead[3] == 0) {
-				byte[] a = File.ReadAllBytes(cFile);
+			if (a.Length >= 6 && a[0] == 0 && a[1] == 0 && a[2] == 1 && a[3] == 0) {
 				int nCount = BitConverter.ToUInt16(a, 4);
-				if (nIconIndex == 0xFFFFFFFF) {
-					return (void*)(nint)nCount;
-				}
-				return nIconIndex < (uint)nCount ? ResIconOfFile(a, (int)nIconIndex, false, 32, 32, 0) : null;
+				return lCount ? (void*)(nint)nCount : nIconIndex < (uint)nCount ? ResIconOfFile(a, (int)nIconIndex, false, 32, 32, 0) : null;
 			}
-			return nIconIndex == 0xFFFFFFFF ? null : (void*)1;
+			return lCount ? null : (void*)1;
 		}
 
 		#endregion
 
 		#region Libraries
 
-		private static string ResLibraryName(IntPtr lpName)
-		{
-			string c = Path.GetFileName(MiscPszToString(lpName).Replace('\\', '/'));
-			if (c.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || c.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) {
-				c = c.Substring(0, c.Length - 4);
-			}
-			return c;
-		}
-
-		/// <summary>
-		/// "CAPaint.dll" (CAPaint.cs) loads the CAPaint stand-in; the name of a loaded assembly with
-		/// resources gives its module; anything else null.
-		/// </summary>
+		/// <summary>"CAPaint.dll" (or a path to it, or "CAPaint") loads the CAPaint stand-in (CAPaint.cs); anything else null.</summary>
 		public static void* LoadLibrary(IntPtr lpLibFileName)
 		{
-			string cName = ResLibraryName(lpLibFileName);
-			if (cName.Length == 0) {
-				return null;
-			}
-			ResRefresh();
-			lock (ResState.oLock) {
-				if (string.Equals(cName, ResCAPaintName, StringComparison.OrdinalIgnoreCase)) {
-					ResModule oCAPaint = ResState.aModules.Find(o => o.lCAPaint);
-					if (oCAPaint == null) {
-						oCAPaint = new ResModule { cName = ResCAPaintName, lCAPaint = true, hModule = ResState.nNextModule++ };
-						ResState.aModules.Add(oCAPaint);
-					}
-					return (void*)oCAPaint.hModule;
-				}
-				ResModule oModule = ResState.aModules.Find(o => !o.lCAPaint && string.Equals(o.cName, cName, StringComparison.OrdinalIgnoreCase));
-				return oModule == null ? null : (void*)oModule.hModule;
-			}
+			string c = Path.GetFileName(__ReadString(lpLibFileName).Replace('\\', '/'));
+			bool lCAPaint = string.Equals(c, "CAPaint.dll", StringComparison.OrdinalIgnoreCase) || string.Equals(c, "CAPaint", StringComparison.OrdinalIgnoreCase);
+			return lCAPaint ? (void*)ResCAPaintModule : null;
 		}
 
-		/// <summary>The exports of the loaded CAPaint library by name; null otherwise (and for ordinals).</summary>
+		/// <summary>The exports of the CAPaint library by name; null otherwise (and for ordinals).</summary>
 		public static void* GetProcAddress(void* hModule, IntPtr lpProcName)
 		{
-			lock (ResState.oLock) {
-				ResModule oModule = ResState.aModules.Find(o => o.hModule == (nint)hModule);
-				if (oModule == null || !oModule.lCAPaint || __IsAtom(lpProcName)) {
-					return null;
-				}
-			}
-			return CAPaint.Export(MiscPszToString(lpProcName));
+			return (nint)hModule != ResCAPaintModule || __IsAtom(lpProcName) ? null : CAPaint.Export(__ReadString(lpProcName));
 		}
 
 		#endregion

@@ -54,10 +54,10 @@ namespace XSharp
 				case double d: this = FromFloat(d); break;
 				case float f: this = FromFloat(f); break;
 				case decimal m: this = FromFloat((double)m); break;
-				case __Float f: this = FromFloat(f.nValue); break;
-				case bool l: this = new __Usual(eType.Logic, l ? 1 : 0, 0, null); break;
-				case string c: this = new __Usual(eType.String, 0, 0, c); break;
-				case __Symbol s: this = new __Usual(eType.Symbol, s.nId, 0, null); break;
+				case __Float f: this = f; break;
+				case bool l: this = l; break;
+				case string c: this = c; break;
+				case __Symbol s: this = s; break;
 				case __Date d: this = FromDate(d); break;
 				case DateTime dt: this = FromDate(__Date.FromDateTime(dt)); break;
 				case IntPtr p: this = FromPtr((long)p); break;
@@ -76,7 +76,6 @@ namespace XSharp
 		internal static __Usual FromDate(__Date d) => new __Usual(eType.Date, d.nDay, 0, null);
 
 		internal eType Type => nType;
-		internal long LongValue => nLong;
 		internal object RefValue => oRef;
 		internal bool IsNumeric => nType == eType.Long || nType == eType.Float;
 
@@ -132,7 +131,6 @@ namespace XSharp
 		public static implicit operator __Usual(uint v) => FromLong(v);
 		public static implicit operator __Usual(ushort v) => FromLong(v);
 		public static implicit operator __Usual(double v) => FromFloat(v);
-		public static implicit operator __Usual(float v) => FromFloat(v);
 		public static implicit operator __Usual(bool v) => new __Usual(eType.Logic, v ? 1 : 0, 0, null);
 		public static implicit operator __Usual(string v) => new __Usual(eType.String, 0, 0, v);
 		public static implicit operator __Usual(IntPtr v) => FromPtr((long)v);
@@ -265,8 +263,8 @@ namespace XSharp
 			}
 		}
 
-		/// <summary>X# ordering of two values of comparable kinds (numbers, strings, dates, logics, pointers).</summary>
-		internal static int Compare(__Usual a, __Usual b)
+		/// <summary>X# ordering of two values of comparable kinds (numbers, strings, dates, logics, pointers); null for other kinds.</summary>
+		internal static int? Order(__Usual a, __Usual b)
 		{
 			if (a.nType == eType.Long && b.nType == eType.Long)
 				return a.nLong.CompareTo(b.nLong);
@@ -276,7 +274,12 @@ namespace XSharp
 				return string.CompareOrdinal((string)a, (string)b);
 			if (a.nType == b.nType && (a.nType == eType.Date || a.nType == eType.Logic || a.nType == eType.Ptr || a.nType == eType.Nil))
 				return a.nLong.CompareTo(b.nLong);
-			throw new InvalidOperationException("Argument error: cannot compare " + a.nType + " with " + b.nType + ".");
+			return null;
+		}
+
+		private static int Compare(__Usual a, __Usual b)
+		{
+			return Order(a, b) ?? throw new InvalidOperationException("Argument error: cannot compare " + a.nType + " with " + b.nType + ".");
 		}
 	}
 }

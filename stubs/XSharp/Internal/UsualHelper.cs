@@ -2,6 +2,7 @@
 // argument conversion and the array sort), used by XSharp.RT.Functions.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -68,17 +69,7 @@ namespace XSharp.Internal
 			object[] aArgs = new object[aParams.Length - nSkip];
 			for (int i = 0; i < aArgs.Length; i++)
 				aArgs[i] = ToType(Arg(args, i), aParams[i + nSkip].ParameterType);
-			object oResult;
-			try
-			{
-				oResult = oBlock.DynamicInvoke(aArgs);
-			}
-			catch (TargetInvocationException e) when (e.InnerException != null)
-			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
-			}
-			return oBlock.Method.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
+			return Call(oBlock.Method, () => oBlock.DynamicInvoke(aArgs));
 		}
 
 		/// <summary>Calls the public instance method cMethod (case-insensitive) of o with args converted to its parameters.</summary>
@@ -88,10 +79,8 @@ namespace XSharp.Internal
 				throw new ArgumentNullException(nameof(o), "Send to a NULL_OBJECT.");
 			args = args ?? new __Usual[0];
 			MethodInfo oMethod = null;
-			foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			foreach (MethodInfo m in Methods(o, cMethod))
 			{
-				if (m.IsSpecialName || !string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase))
-					continue;
 				int nCount = m.GetParameters().Length;
 				// An exact parameter count wins; otherwise the first method that takes them all.
 				if (nCount == args.Length)
@@ -124,17 +113,27 @@ namespace XSharp.Internal
 				else
 					aArgs[i] = ToType(__Usual._NIL, t);
 			}
+			return Call(oMethod, () => oMethod.Invoke(o, aArgs));
+		}
+
+		/// <summary>The public instance methods of o named cMethod (case-insensitive).</summary>
+		internal static IEnumerable<MethodInfo> Methods(object o, string cMethod) =>
+			o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => !m.IsSpecialName && string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase));
+
+		/// <summary>The result of a reflection call of m as a usual (void: NIL); the called code's exception is rethrown as it is.</summary>
+		private static __Usual Call(MethodInfo m, Func<object> fCall)
+		{
 			object oResult;
 			try
 			{
-				oResult = oMethod.Invoke(o, aArgs);
+				oResult = fCall();
 			}
 			catch (TargetInvocationException e) when (e.InnerException != null)
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				throw;
 			}
-			return oMethod.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
+			return m.ReturnType == typeof(void) ? __Usual._NIL : new __Usual(oResult);
 		}
 
 		/// <summary>Stable merge sort of aItems[nStart .. nStart + nCount - 1]; fBefore(a, b) is true when a may come before b.</summary>
@@ -164,15 +163,6 @@ namespace XSharp.Internal
 			while (j < nHigh)
 				aTemp[k++] = a[j++];
 			Array.Copy(aTemp, nLow, a, nLow, nHigh - nLow);
-		}
-
-		/// <summary>The ASort default order: comparable values by value, otherwise by kind.</summary>
-		internal static int SortOrder(__Usual a, __Usual b)
-		{
-			bool lComparable = (a.IsNumeric && b.IsNumeric)
-				|| ((a.Type == __Usual.eType.String || a.Type == __Usual.eType.Symbol) && (b.Type == __Usual.eType.String || b.Type == __Usual.eType.Symbol))
-				|| (a.Type == b.Type && (a.Type == __Usual.eType.Date || a.Type == __Usual.eType.Logic || a.Type == __Usual.eType.Ptr || a.Type == __Usual.eType.Nil));
-			return lComparable ? __Usual.Compare(a, b) : ((int)a.Type).CompareTo((int)b.Type);
 		}
 
 		private static bool IsParamArray(MethodInfo m)

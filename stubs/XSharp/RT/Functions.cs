@@ -1,14 +1,11 @@
 // Stand-in for the X# runtime's XSharp.RT.Functions (the VO-compatible runtime functions): arrays,
 // usual type tests, late-bound calls, dates, strings, rounding, native memory in the low arena and
 // the file functions on the handles of XSharp.Core.Functions.FOpen2.
-// Code blocks: a code block is a __Usual holding a Delegate, made with new __Usual((object)d).
-// Eval calls Func<__Usual[], __Usual> with the argument array, Func<__Usual>, Func<__Usual, __Usual>
-// and Func<__Usual, __Usual, __Usual> directly, and any other delegate (e.g. Func<string, bool>) with
-// the arguments converted to its parameter types.
+// A code block is a __Usual holding a Delegate, made with new __Usual((object)d) (see UsualHelper.Eval).
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using XSharp.Internal;
@@ -116,7 +113,7 @@ namespace XSharp.RT
 			if (cbOrder.Type == __Usual.eType.CodeBlock)
 				fBefore = (x, y) => (bool)Eval(cbOrder, x, y);
 			else
-				fBefore = (x, y) => UsualHelper.SortOrder(x, y) <= 0;
+				fBefore = (x, y) => (__Usual.Order(x, y) ?? ((int)x.Type).CompareTo((int)y.Type)) <= 0;  // other kinds by kind
 			UsualHelper.Sort(a.aItems, nFirst - 1, nNumber, fBefore);
 			return a;
 		}
@@ -161,14 +158,7 @@ namespace XSharp.RT
 		/// <summary>True when o has a public instance method named cMethod (case-insensitive).</summary>
 		public static bool IsMethod(object o, string cMethod)
 		{
-			if (o == null || string.IsNullOrEmpty(cMethod))
-				return false;
-			foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
-			{
-				if (!m.IsSpecialName && string.Equals(m.Name, cMethod, StringComparison.OrdinalIgnoreCase))
-					return true;
-			}
-			return false;
+			return o != null && !string.IsNullOrEmpty(cMethod) && UsualHelper.Methods(o, cMethod).Any();
 		}
 
 		/// <summary>Calls the method named sym (a symbol or string) of the object in o with args.</summary>
@@ -193,7 +183,7 @@ namespace XSharp.RT
 		public static __Usual Abs(__Usual n)
 		{
 			if (n.Type == __Usual.eType.Long)
-				return __Usual.FromLong(Math.Abs(n.LongValue));
+				return __Usual.FromLong(Math.Abs(n.AsLong()));
 			return __Usual.FromFloat(Math.Abs(n.AsDouble()));
 		}
 
@@ -291,7 +281,7 @@ namespace XSharp.RT
 				case __Usual.eType.Nil: c = "NIL"; break;
 				case __Usual.eType.String:
 				case __Usual.eType.Symbol: c = (string)u; break;
-				case __Usual.eType.Long: c = u.LongValue.ToString(CultureInfo.InvariantCulture); break;
+				case __Usual.eType.Long: c = u.AsLong().ToString(CultureInfo.InvariantCulture); break;
 				case __Usual.eType.Float: c = u.AsDouble().ToString(CultureInfo.InvariantCulture); break;
 				case __Usual.eType.Logic: c = (bool)u ? "T" : "F"; break;
 				default: c = Convert.ToString(__Usual.ToObject(u), CultureInfo.InvariantCulture) ?? ""; break;
@@ -425,11 +415,7 @@ namespace XSharp.RT
 				}
 				return (uint)nTotal;
 			}
-			catch (IOException)
-			{
-				return 0;
-			}
-			catch (NotSupportedException)
+			catch (Exception e) when (e is IOException || e is NotSupportedException)
 			{
 				return 0;
 			}
@@ -447,11 +433,7 @@ namespace XSharp.RT
 				oStream.Flush();
 				return n;
 			}
-			catch (IOException)
-			{
-				return 0;
-			}
-			catch (NotSupportedException)
+			catch (Exception e) when (e is IOException || e is NotSupportedException)
 			{
 				return 0;
 			}
