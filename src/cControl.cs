@@ -129,19 +129,7 @@ namespace Classmate
 					// A class of this library: its procedure links the object at WM_NCCREATE.
 					return _CreateWindow(cClassName, nExStyle, cText, dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID);
 				}
-				System.Collections.Generic.List<IntPtr> aPsz = new System.Collections.Generic.List<IntPtr>();
-				try
-				{
-					hChild = Win32.CreateWindowEx(nExStyle,
-						XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz),
-						cText == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cText, aPsz),
-						dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID,
-						(void*)Marshal.GetHINSTANCE(typeof(cControl).Module), null);
-				}
-				finally
-				{
-					XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
-				}
+				hChild = GuiFunctions._CreateWindowEx(nExStyle, cClassName, cText, dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID, null);
 				if (hChild == null)
 				{
 					return false;

@@ -28,7 +28,7 @@ namespace Classmate
 			oBar.Create(this);
 			oBar.AddToolbarItems();
 			// TB_ADDBITMAP: the 75 images of the library's strip (bitmap 1000).
-			aAddBitmap[0] = System.Runtime.InteropServices.Marshal.GetHINSTANCE(typeof(cPreviewControl).Module);
+			aAddBitmap[0] = (IntPtr)Classmate_Gui.Functions.hCMGUIDLL;
 			aAddBitmap[1] = (IntPtr)1000;
 			oBar.SendMessage(0x0413, 75, aAddBitmap);
 			ToolBar = oBar;

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
 
@@ -23,19 +21,8 @@ namespace Classmate
 
 		public cToolTip(cWindow oOwner)
 		{
-			List<IntPtr> aPsz = new List<IntPtr>();
-			try
-			{
-				hWnd = Win32.CreateWindowEx(WS_EX_TOPMOST,
-					XSharp.Internal.CompilerServices.String2Psz(TOOLTIPS_CLASS, aPsz), IntPtr.Zero,
-					WS_POPUP | TTS_ALWAYSTIP, 0, 0, 0, 0,
-					oOwner == null ? null : (void*)oOwner.hWnd, null,
-					(void*)Marshal.GetHINSTANCE(typeof(cToolTip).Module), null);
-			}
-			finally
-			{
-				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
-			}
+			hWnd = Classmate_Gui.Functions._CreateWindowEx(WS_EX_TOPMOST, TOOLTIPS_CLASS, null, WS_POPUP | TTS_ALWAYSTIP, 0, 0, 0, 0,
+				oOwner == null ? null : (void*)oOwner.hWnd, null, null);
 		}
 
 		public virtual void* Handle()

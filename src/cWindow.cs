@@ -164,7 +164,7 @@ namespace Classmate
 					sClass.cbSize = (uint)sizeof(_winWNDCLASSEX);
 					sClass.style = nClassStyle;
 					sClass.lpfnWndProc = pfnWndProc;
-					sClass.hInstance = (void*)Marshal.GetHINSTANCE(typeof(cWindow).Module);
+					sClass.hInstance = GuiFunctions.hCMGUIDLL;
 					sClass.hbrBackground = (void*)(COLOR_WINDOW + 1);
 					sClass.lpszClassName = new __Psz(XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz));
 					lOk = Win32.RegisterClassEx(&sClass) != 0;
@@ -211,7 +211,6 @@ namespace Classmate
 		/// </summary>
 		protected bool _CreateWindow(string cClassName, uint nClassStyle, void* pfnWndProc, uint dwExStyle, string cCaption, uint dwStyle, int nX, int nY, int nWidth, int nHeight, void* hWndParent, void* hMenu)
 		{
-			List<IntPtr> aPsz = new List<IntPtr>();
 			IntPtr pSelf;
 			void* hNew;
 
@@ -231,11 +230,7 @@ namespace Classmate
 			}
 			try
 			{
-				hNew = Win32.CreateWindowEx(dwExStyle,
-					XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz),
-					cCaption == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz),
-					dwStyle, nX, nY, nWidth, nHeight, hWndParent, hMenu,
-					(void*)Marshal.GetHINSTANCE(typeof(cWindow).Module), (void*)pSelf);
+				hNew = GuiFunctions._CreateWindowEx(dwExStyle, cClassName, cCaption, dwStyle, nX, nY, nWidth, nHeight, hWndParent, hMenu, (void*)pSelf);
 			}
 			finally
 			{
@@ -243,7 +238,6 @@ namespace Classmate
 				{
 					aCreating.Remove(pSelf);
 				}
-				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			}
 			if (hNew == null)
 			{

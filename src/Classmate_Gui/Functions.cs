@@ -348,7 +348,7 @@ namespace Classmate_Gui
 			}
 			if (string.IsNullOrEmpty(cText))
 			{
-				cText = _LoadString((void*)Marshal.GetHINSTANCE(typeof(Functions).Module), nID);
+				cText = _LoadString(hCMGUIDLL, nID);
 			}
 			return cText ?? "";
 		}
@@ -559,7 +559,7 @@ namespace Classmate_Gui
 				nY = (int)Math.Round(nY * nScaleY);
 				nWidth = (int)Math.Round(nWidth * nScaleX);
 				nHeight = (int)Math.Round(nHeight * nScaleY);
-				if (_CreateTemplateControl(oOwner, cClass, cText, nItemStyle | WS_CHILD, nItemExStyle, nX, nY, nWidth, nHeight, nID))
+				if (_CreateWindowEx(nItemExStyle, cClass, cText, nItemStyle | WS_CHILD, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID, null) != null)
 				{
 					nCreated++;
 					nRight = Math.Max(nRight, nX + nWidth);
@@ -632,23 +632,23 @@ namespace Classmate_Gui
 			return null;
 		}
 
-		private static bool _CreateTemplateControl(cWindow oOwner, string cClass, string cText, uint nStyle, uint nExStyle, int nX, int nY, int nWidth, int nHeight, uint nID)
+		/// <summary>
+		/// CreateWindowEx in the library's module with the class name and text (null: none) as strings.
+		/// </summary>
+		public static void* _CreateWindowEx(uint nExStyle, string cClass, string cText, uint nStyle, int nX, int nY, int nWidth, int nHeight, void* hParent, void* hMenu, void* pParam)
 		{
 			List<IntPtr> aPsz = new List<IntPtr>();
-			void* hControl;
 			try
 			{
-				hControl = Win32.CreateWindowEx(nExStyle,
+				return Win32.CreateWindowEx(nExStyle,
 					XSharp.Internal.CompilerServices.String2Psz(cClass, aPsz),
 					cText == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cText, aPsz),
-					nStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID,
-					(void*)Marshal.GetHINSTANCE(typeof(Functions).Module), null);
+					nStyle, nX, nY, nWidth, nHeight, hParent, hMenu, hCMGUIDLL, pParam);
 			}
 			finally
 			{
 				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			}
-			return hControl != null;
 		}
 
 		#endregion
