@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
@@ -8,7 +7,7 @@ namespace Classmate
 {
 	/// <summary>
 	/// A control: a child window of its owner (oParent) with the id nID. A control of a Windows
-	/// class (Button, Edit ...) is subclassed: its procedure is replaced by the shared control
+	/// class (Button, Edit ...) is subclassed: its procedure is replaced by the shared window
 	/// procedure, which dispatches to the object, and _Default calls the original procedure.
 	/// Notifications the owner receives (WM_COMMAND, WM_NOTIFY, scroll messages) come back to the
 	/// control's _Process...Msg methods.
@@ -31,9 +30,6 @@ namespace Classmate
 		protected cFont oFont;
 		protected cColor oBackgroundColor;
 		protected void* hBackgroundBrush;
-
-		private static readonly _cControlProcDelegate delControlProc = new _cControlProcDelegate(_WindowProc);
-		protected static readonly void* pControlProc = (void*)Marshal.GetFunctionPointerForDelegate(delControlProc);
 
 		public cControl()
 		{
@@ -162,8 +158,7 @@ namespace Classmate
 
 		/// <summary>
 		/// Binds this object to the existing control window hChild: links it and subclasses it with
-		/// the shared control procedure (a window that already runs a procedure of this library is
-		/// only linked).
+		/// the shared window procedure (a window that already runs it is only linked).
 		/// </summary>
 		protected virtual void _BindWindow(void* hChild)
 		{
@@ -175,10 +170,10 @@ namespace Classmate
 				nID = Win32.GetWindowLong(hChild, GWL_ID);
 			}
 			pProc = Win32.GetWindowLongPtr(hChild, GWL_WNDPROC);
-			if (pProc != pControlProc && pProc != pWindowProc && pProc != cCustomControl.pCustomControlProc)
+			if (pProc != pWindowProc)
 			{
 				pOriginalProc = pProc;
-				Win32.SetWindowLongPtr(hChild, GWL_WNDPROC, pControlProc);
+				Win32.SetWindowLongPtr(hChild, GWL_WNDPROC, pWindowProc);
 			}
 		}
 

@@ -26,9 +26,6 @@ namespace Classmate
 		private const string CELL_SELECTION_CHANGE_METHOD = "OnCellSelectionChange";
 		private const uint WS_VSCROLL = 0x00200000;
 		private const uint WS_TABSTOP = 0x00010000;
-		private const uint CS_VREDRAW = 0x0001;
-		private const uint CS_HREDRAW = 0x0002;
-		private const uint CS_DBLCLKS = 0x0008;
 		private const int DLGC_WANTARROWS = 0x0001;
 		private const int SB_LINEUP = 0;
 		private const int SB_LINEDOWN = 1;
@@ -78,7 +75,7 @@ namespace Classmate
 			{
 				Array.Copy(args, aArgs, aArgs.Length);
 			}
-			_RegisterWindowClass(cCustomControl.CUSTOMCONTROLCLASS, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW, cCustomControl.pCustomControlProc);
+			_RegisterWindowClass(cCustomControl.CUSTOMCONTROLCLASS);
 			return _CreateControl(cCustomControl.CUSTOMCONTROLCLASS, WS_VSCROLL | WS_TABSTOP, aArgs);
 		}
 

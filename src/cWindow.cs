@@ -182,6 +182,14 @@ namespace Classmate
 		}
 
 		/// <summary>
+		/// Registers cClassName with the shared window procedure (CS_DBLCLKS|CS_HREDRAW|CS_VREDRAW).
+		/// </summary>
+		protected static bool _RegisterWindowClass(string cClassName)
+		{
+			return _RegisterWindowClass(cClassName, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW, pWindowProc);
+		}
+
+		/// <summary>
 		/// True when cClassName was registered by _RegisterWindowClass (its windows use a procedure
 		/// of this library and link their object at creation).
 		/// </summary>
