@@ -1,5 +1,6 @@
 using System;
 using XSharp;
+using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
 
@@ -21,6 +22,9 @@ namespace Classmate
 		private const uint GW_CHILD = 5;
 		private const uint WS_CHILD = 0x40000000;
 		private const uint WS_VISIBLE = 0x10000000;
+		private const uint CCS_BOTTOM = 0x0003;
+		private const uint SWP_NOZORDER = 0x0004;
+		private const uint SWP_NOACTIVATE = 0x0010;
 
 		public int nID;
 		/// <summary>
@@ -136,6 +140,84 @@ namespace Classmate
 			{
 				Caption = cText;
 			}
+			return true;
+		}
+
+		/// <summary>
+		/// Creates a bar (toolbar, status bar) as _CreateControl does, at 0, 0 when args give no
+		/// place, and nHeight pixels high and aligned by _AutoAlign when they give no size. A place
+		/// and size are always given, so a bar is never bound to a child of the owner with its id.
+		/// </summary>
+		protected bool _CreateBar(string cClassName, uint nClassStyle, int nHeight, __Usual[] args)
+		{
+			__Usual[] aArgs = new __Usual[Math.Max(args != null ? args.Length : 0, 4)];
+			bool lAlign;
+			args?.CopyTo(aArgs, 0);
+			if (XSharp.RT.Functions.IsNil(aArgs[2]))
+			{
+				aArgs[2] = new __Usual((object)new cPoint(0, 0));
+			}
+			lAlign = XSharp.RT.Functions.IsNil(aArgs[3]);
+			if (lAlign)
+			{
+				aArgs[3] = new __Usual((object)new cDimension(0, nHeight));
+			}
+			if (!_CreateControl(cClassName, nClassStyle, aArgs))
+			{
+				return false;
+			}
+			if (lAlign)
+			{
+				_AutoAlign(null);
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Places a bar across the top (CCS_BOTTOM: the bottom) of oCanvasArea, or of the parent's
+		/// client area when it is null, nHeight pixels high; a visible bar takes its height off
+		/// oCanvasArea.
+		/// </summary>
+		protected bool _AlignBar(cBoundingBox oCanvasArea, int nHeight)
+		{
+			_winRECT sRect;
+			int nLeft;
+			int nTop;
+			int nWidth;
+			uint nStyle;
+			bool lBottom;
+
+			if (hWnd == IntPtr.Zero)
+			{
+				return false;
+			}
+			nStyle = WindowStyle;
+			lBottom = (nStyle & CCS_BOTTOM) == CCS_BOTTOM;
+			if (oCanvasArea != null)
+			{
+				nLeft = oCanvasArea.Left;
+				nWidth = oCanvasArea.Width;
+				nTop = lBottom ? oCanvasArea.Bottom - nHeight : oCanvasArea.Top;
+				if ((nStyle & WS_VISIBLE) != 0)
+				{
+					if (lBottom)
+					{
+						oCanvasArea.Bottom -= nHeight;
+					}
+					else
+					{
+						oCanvasArea.Top += nHeight;
+					}
+				}
+			}
+			else
+			{
+				Win32.GetClientRect(Win32.GetParent((void*)hWnd), &sRect);
+				nLeft = 0;
+				nWidth = sRect.right;
+				nTop = lBottom ? sRect.bottom - nHeight : 0;
+			}
+			Win32.SetWindowPos((void*)hWnd, null, nLeft, nTop, nWidth, nHeight, SWP_NOZORDER | SWP_NOACTIVATE);
 			return true;
 		}
 

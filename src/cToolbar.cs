@@ -25,15 +25,11 @@ namespace Classmate
 		private const uint TB_GETITEMRECT = WM_USER + 29;
 		private const uint TB_BUTTONSTRUCTSIZE = WM_USER + 30;
 		private const uint CCS_TOP = 0x0001;
-		private const uint CCS_BOTTOM = 0x0003;
 		private const uint CCS_NORESIZE = 0x0004;
 		private const uint CCS_NOPARENTALIGN = 0x0008;
 		private const uint TBSTYLE_TOOLTIPS = 0x0100;
 		private const uint TBSTYLE_FLAT = 0x0800;
 		private const int TBSTYLE_SEP = 0x0001;
-		private const uint WS_VISIBLE = 0x10000000;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
 
 		private const int TOOLBAR_HEIGHT = 28;
 
@@ -73,29 +69,11 @@ namespace Classmate
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public virtual bool Create(params __Usual[] args)
 		{
-			__Usual[] aArgs;
-			bool lAlign;
 			if (hWnd != IntPtr.Zero)
 			{
 				return true;
 			}
-			// A place and size are always given, so the toolbar is created and never bound to a
-			// child of the owner that happens to have the same id.
-			aArgs = new __Usual[Math.Max(args != null ? args.Length : 0, 4)];
-			for (int i = 0; i < aArgs.Length; i++)
-			{
-				aArgs[i] = args != null && i < args.Length ? args[i] : __Usual._NIL;
-			}
-			if (XSharp.RT.Functions.IsNil(aArgs[2]))
-			{
-				aArgs[2] = new __Usual((object)new cPoint(0, 0));
-			}
-			lAlign = XSharp.RT.Functions.IsNil(aArgs[3]);
-			if (lAlign)
-			{
-				aArgs[3] = new __Usual((object)new cDimension(0, TOOLBAR_HEIGHT));
-			}
-			if (!_CreateControl(TOOLBARCLASSNAME, CCS_TOP | CCS_NORESIZE | CCS_NOPARENTALIGN | TBSTYLE_TOOLTIPS | TBSTYLE_FLAT, aArgs))
+			if (!_CreateBar(TOOLBARCLASSNAME, CCS_TOP | CCS_NORESIZE | CCS_NOPARENTALIGN | TBSTYLE_TOOLTIPS | TBSTYLE_FLAT, TOOLBAR_HEIGHT, args))
 			{
 				return false;
 			}
@@ -103,10 +81,6 @@ namespace Classmate
 			foreach (cToolBarItem oItem in aItems)
 			{
 				_AddButton(oItem);
-			}
-			if (lAlign)
-			{
-				_AutoAlign(null);
 			}
 			return true;
 		}
@@ -220,51 +194,11 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Places the toolbar across the top (CCS_BOTTOM: the bottom) of oCanvasArea, or of the
-		/// parent's client area when it is null, TOOLBAR_HEIGHT pixels high; a visible toolbar takes
-		/// its height off oCanvasArea.
+		/// Places the toolbar across the top (CCS_BOTTOM: the bottom) of oCanvasArea (see _AlignBar).
 		/// </summary>
 		public override bool _AutoAlign(cBoundingBox oCanvasArea)
 		{
-			_winRECT sRect;
-			int nLeft;
-			int nTop;
-			int nWidth;
-			uint nStyle;
-			bool lBottom;
-
-			if (hWnd == IntPtr.Zero)
-			{
-				return false;
-			}
-			nStyle = WindowStyle;
-			lBottom = (nStyle & CCS_BOTTOM) == CCS_BOTTOM;
-			if (oCanvasArea != null)
-			{
-				nLeft = oCanvasArea.Left;
-				nWidth = oCanvasArea.Width;
-				nTop = lBottom ? oCanvasArea.Bottom - TOOLBAR_HEIGHT : oCanvasArea.Top;
-				if ((nStyle & WS_VISIBLE) != 0)
-				{
-					if (lBottom)
-					{
-						oCanvasArea.Bottom -= TOOLBAR_HEIGHT;
-					}
-					else
-					{
-						oCanvasArea.Top += TOOLBAR_HEIGHT;
-					}
-				}
-			}
-			else
-			{
-				Win32.GetClientRect(Win32.GetParent((void*)hWnd), &sRect);
-				nLeft = 0;
-				nWidth = sRect.right;
-				nTop = lBottom ? sRect.bottom - TOOLBAR_HEIGHT : 0;
-			}
-			Win32.SetWindowPos((void*)hWnd, null, nLeft, nTop, nWidth, TOOLBAR_HEIGHT, SWP_NOZORDER | SWP_NOACTIVATE);
-			return true;
+			return _AlignBar(oCanvasArea, TOOLBAR_HEIGHT);
 		}
 	}
 }
