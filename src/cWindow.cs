@@ -39,7 +39,6 @@ namespace Classmate
 		private const uint WM_NCDESTROY = 0x0082;
 		private const uint WM_GETDLGCODE = 0x0087;
 		private const uint WM_KEYDOWN = 0x0100;
-		private const uint WM_KEYUP = 0x0101;
 		private const uint WM_CHAR = 0x0102;
 		private const uint WM_SYSCHAR = 0x0106;
 		private const uint WM_COMMAND = 0x0111;
@@ -346,7 +345,7 @@ namespace Classmate
 		/// _ProcessNotifyMsg (OnNotify without one), WM_HSCROLL/WM_VSCROLL the control's
 		/// _ProcessScrollMsg or, for the window's own bars, OnScrollBarChange, WM_SYSCOMMAND
 		/// OnSysCommand, WM_TIMER OnTimer, WM_ACTIVATE OnActivate, WM_SETFOCUS/WM_KILLFOCUS
-		/// OnFocusChange, WM_KEYDOWN/WM_KEYUP/WM_CHAR OnKeyDown/OnKeyUp/OnKeyChar, mouse messages
+		/// OnFocusChange, WM_KEYDOWN/WM_CHAR OnKeyDown/OnKeyChar, mouse messages
 		/// OnMouseButtonDown/Up/DoubleClick, OnMouseMove, OnMouseWheel, WM_CONTEXTMENU
 		/// OnContextMenu, WM_MENUSELECT OnMenuSelect, WM_INITMENU OnMenuInit, WM_GETDLGCODE
 		/// OnGetDlgCode, WM_SETCURSOR the Pointer, WM_CTLCOLOR* a control's BackgroundColor;
@@ -412,9 +411,6 @@ namespace Classmate
 
 				case WM_KEYDOWN:
 					return OnKeyDown(new cKeyEvent(oEvent));
-
-				case WM_KEYUP:
-					return OnKeyUp(new cKeyEvent(oEvent));
 
 				case WM_CHAR:
 					return OnKeyChar(new cKeyEvent(oEvent));
@@ -634,11 +630,6 @@ namespace Classmate
 		}
 
 		public virtual int OnKeyDown(cKeyEvent oEvent)
-		{
-			return _Default(oEvent);
-		}
-
-		public virtual int OnKeyUp(cKeyEvent oEvent)
 		{
 			return _Default(oEvent);
 		}
