@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -9,15 +10,6 @@ namespace Classmate
 	/// </summary>
 	public class cCheckBox : cTextControl
 	{
-		private const uint BS_AUTOCHECKBOX = 0x0003;
-		private const uint WS_TABSTOP = 0x00010000;
-		private const uint BM_GETCHECK = 0x00F0;
-		private const uint BM_SETCHECK = 0x00F1;
-		private const int BST_CHECKED = 1;
-		private const uint BN_CLICKED = 0;
-		private const uint BN_DOUBLECLICKED = 5;
-		private const uint BN_SETFOCUS = 6;
-		private const uint BN_KILLFOCUS = 7;
 
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public cCheckBox(params __Usual[] args) : base("Button", BS_AUTOCHECKBOX | WS_TABSTOP, args)

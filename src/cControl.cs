@@ -3,6 +3,7 @@ using XSharp;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -16,15 +17,7 @@ namespace Classmate
 	public unsafe class cControl : cWindow
 	{
 		private const uint WM_SETFONT = 0x0030;
-		private const int GWL_WNDPROC = -4;
-		private const int GWL_ID = -12;
-		private const uint GW_HWNDNEXT = 2;
-		private const uint GW_CHILD = 5;
-		private const uint WS_CHILD = 0x40000000;
-		private const uint WS_VISIBLE = 0x10000000;
 		private const uint CCS_BOTTOM = 0x0003;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
 
 		public int nID;
 		/// <summary>

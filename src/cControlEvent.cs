@@ -1,5 +1,6 @@
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cControlEvent : cEvent
 	{
-		private const uint WM_NOTIFY = 0x004E;
 
 		public cControlEvent(cEvent oEvent) : base(oEvent)
 		{

@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,10 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cControlFocusChangeEvent : cControlEvent
 	{
-		private const uint WM_SETFOCUS = 0x0007;
-		private const uint WM_COMMAND = 0x0111;
-		private const uint BN_SETFOCUS = 6;
-		private const uint EN_SETFOCUS = 0x0100;
 
 		protected bool lGotFocus;
 

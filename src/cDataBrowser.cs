@@ -3,6 +3,7 @@ using XSharp;
 using XSharp.Internal;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -24,21 +25,6 @@ namespace Classmate
 		/// </summary>
 		private const int CELL_SELECTION_CHANGE = 0;
 		private const string CELL_SELECTION_CHANGE_METHOD = "OnCellSelectionChange";
-		private const uint WS_VSCROLL = 0x00200000;
-		private const uint WS_TABSTOP = 0x00010000;
-		private const int DLGC_WANTARROWS = 0x0001;
-		private const int SB_LINEUP = 0;
-		private const int SB_LINEDOWN = 1;
-		private const int SB_PAGEUP = 2;
-		private const int SB_PAGEDOWN = 3;
-		private const int SB_TOP = 6;
-		private const int SB_BOTTOM = 7;
-		private const uint VK_PRIOR = 0x21;
-		private const uint VK_NEXT = 0x22;
-		private const uint VK_END = 0x23;
-		private const uint VK_HOME = 0x24;
-		private const uint VK_UP = 0x26;
-		private const uint VK_DOWN = 0x28;
 
 		public cDataServer oServer;
 		/// <summary>

@@ -1,3 +1,5 @@
+using static VOWin32APILibrary.Functions;
+
 namespace Classmate
 {
 	/// <summary>
@@ -5,7 +7,6 @@ namespace Classmate
 	/// </summary>
 	public class cFocusChangeEvent : cEvent
 	{
-		private const uint WM_SETFOCUS = 0x0007;
 
 		public cFocusChangeEvent(cEvent oEvent) : base(oEvent)
 		{

@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cHorizontalScrollBar : cScrollBar
 	{
-		private const int SB_HORZ = 0;
 
 		protected bool lWindowBar;
 

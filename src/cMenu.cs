@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -14,9 +15,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cMenu
 	{
-		private const uint WM_COMMAND = 0x0111;
-		private const uint MF_POPUP = 0x0010;
-		private const uint MF_SEPARATOR = 0x0800;
 
 		public void* hMenu;
 		/// <summary>

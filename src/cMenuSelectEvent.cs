@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cMenuSelectEvent : cEvent
 	{
-		private const uint MF_POPUP = 0x0010;
 
 		protected cMenu oMenu;
 

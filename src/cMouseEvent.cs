@@ -1,3 +1,5 @@
+using static VOWin32APILibrary.Functions;
+
 namespace Classmate
 {
 	/// <summary>
@@ -7,16 +9,8 @@ namespace Classmate
 	/// </summary>
 	public class cMouseEvent : cEvent
 	{
-		private const uint WM_LBUTTONDOWN = 0x0201;
-		private const uint WM_LBUTTONUP = 0x0202;
-		private const uint WM_LBUTTONDBLCLK = 0x0203;
-		private const uint WM_RBUTTONDOWN = 0x0204;
-		private const uint WM_RBUTTONUP = 0x0205;
 		private const uint WM_RBUTTONDBLCLK = 0x0206;
-		private const uint WM_MBUTTONDOWN = 0x0207;
-		private const uint WM_MBUTTONUP = 0x0208;
 		private const uint WM_MBUTTONDBLCLK = 0x0209;
-		private const uint MK_LBUTTON = 0x0001;
 		private const uint MK_RBUTTON = 0x0002;
 
 		public cMouseEvent(cEvent oEvent) : base(oEvent)

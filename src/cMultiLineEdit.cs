@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using VO;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -13,7 +14,6 @@ namespace Classmate
 	public unsafe class cMultiLineEdit : cSingleLineEdit
 	{
 		private const uint EM_LINEFROMCHAR = 0x00C9;
-		private const uint EM_STREAMOUT = 0x0400 + 74;
 
 		/// <summary>
 		/// Files being written by Save2File, by the cookie the stream callback receives (a small

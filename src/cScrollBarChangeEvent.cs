@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -12,21 +13,7 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cScrollBarChangeEvent : cEvent
 	{
-		private const uint WM_VSCROLL = 0x0115;
-		private const int SB_HORZ = 0;
-		private const int SB_VERT = 1;
-		private const int SB_CTL = 2;
-		private const int SB_LINEUP = 0;
-		private const int SB_LINEDOWN = 1;
-		private const int SB_PAGEUP = 2;
-		private const int SB_PAGEDOWN = 3;
 		private const int SB_THUMBPOSITION = 4;
-		private const int SB_THUMBTRACK = 5;
-		private const int SB_TOP = 6;
-		private const int SB_BOTTOM = 7;
-		private const uint SIF_RANGE = 1;
-		private const uint SIF_PAGE = 2;
-		private const uint SIF_POS = 4;
 
 		/// <summary>
 		/// The window that owns the scroll bar (hWnd, or the control for SB_CTL) and the bar type,

@@ -3,6 +3,7 @@ using XSharp;
 using XSharp.Internal;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -16,7 +17,6 @@ namespace Classmate
 	public unsafe class cStatusBar : cControl
 	{
 		private const string STATUSCLASSNAME = "msctls_statusbar32";
-		private const uint WM_USER = 0x0400;
 		private const uint SB_SETTEXT = WM_USER + 1;
 		private const uint CCS_BOTTOM = 0x0003;
 		private const uint CCS_NORESIZE = 0x0004;

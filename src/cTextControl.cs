@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -9,7 +10,6 @@ namespace Classmate
 	/// </summary>
 	public class cTextControl : cControl
 	{
-		private const uint WM_GETTEXTLENGTH = 0x000E;
 
 		/// <summary>
 		/// (oOwner, xID, oPoint, oDimension, cText, nStyle, nExStyle) as cControl._CreateControl

@@ -1,6 +1,7 @@
 using System;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -11,9 +12,7 @@ namespace Classmate
 	public unsafe class cToolTip
 	{
 		private const string TOOLTIPS_CLASS = "tooltips_class32";
-		private const uint WM_USER = 0x0400;
 		private const uint TTM_RELAYEVENT = WM_USER + 7;
-		private const uint WS_POPUP = 0x80000000;
 		private const uint TTS_ALWAYSTIP = 0x01;
 		private const uint WS_EX_TOPMOST = 0x00000008;
 

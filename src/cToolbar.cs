@@ -4,6 +4,7 @@ using XSharp;
 using XSharp.Internal;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -19,7 +20,6 @@ namespace Classmate
 	public unsafe class cToolbar : cControl
 	{
 		private const string TOOLBARCLASSNAME = "ToolbarWindow32";
-		private const uint WM_USER = 0x0400;
 		private const uint TB_ADDBUTTONS = WM_USER + 20;
 		private const uint TB_BUTTONCOUNT = WM_USER + 24;
 		private const uint TB_GETITEMRECT = WM_USER + 29;

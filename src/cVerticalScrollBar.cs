@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,8 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cVerticalScrollBar : cScrollBar
 	{
-		private const int SB_VERT = 1;
-		private const uint SBS_VERT = 1;
 
 		protected bool lWindowBar;
 

@@ -5,6 +5,7 @@ using XSharp;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -19,33 +20,7 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cWindow : cBaseWindow
 	{
-		private const uint WM_CREATE = 0x0001;
-		private const uint WM_DESTROY = 0x0002;
-		private const uint WM_SIZE = 0x0005;
-		private const uint WM_ACTIVATE = 0x0006;
-		private const uint WM_SETFOCUS = 0x0007;
-		private const uint WM_KILLFOCUS = 0x0008;
-		private const uint WM_SETTEXT = 0x000C;
-		private const uint WM_GETTEXT = 0x000D;
-		private const uint WM_GETTEXTLENGTH = 0x000E;
-		private const uint WM_PAINT = 0x000F;
-		private const uint WM_CLOSE = 0x0010;
-		private const uint WM_ERASEBKGND = 0x0014;
 		private const uint WM_SETCURSOR = 0x0020;
-		private const uint WM_NOTIFY = 0x004E;
-		private const uint WM_CONTEXTMENU = 0x007B;
-		private const uint WM_SETICON = 0x0080;
-		private const uint WM_NCCREATE = 0x0081;
-		private const uint WM_NCDESTROY = 0x0082;
-		private const uint WM_GETDLGCODE = 0x0087;
-		private const uint WM_KEYDOWN = 0x0100;
-		private const uint WM_CHAR = 0x0102;
-		private const uint WM_SYSCHAR = 0x0106;
-		private const uint WM_COMMAND = 0x0111;
-		private const uint WM_SYSCOMMAND = 0x0112;
-		private const uint WM_TIMER = 0x0113;
-		private const uint WM_HSCROLL = 0x0114;
-		private const uint WM_VSCROLL = 0x0115;
 		private const uint WM_INITMENU = 0x0116;
 		private const uint WM_MENUSELECT = 0x011F;
 		private const uint WM_CTLCOLOREDIT = 0x0133;
@@ -53,34 +28,9 @@ namespace Classmate
 		private const uint WM_CTLCOLORBTN = 0x0135;
 		private const uint WM_CTLCOLORSCROLLBAR = 0x0137;
 		private const uint WM_CTLCOLORSTATIC = 0x0138;
-		private const uint WM_MOUSEMOVE = 0x0200;
-		private const uint WM_LBUTTONDOWN = 0x0201;
-		private const uint WM_LBUTTONUP = 0x0202;
-		private const uint WM_LBUTTONDBLCLK = 0x0203;
-		private const uint WM_RBUTTONDOWN = 0x0204;
-		private const uint WM_RBUTTONUP = 0x0205;
 		private const uint WM_RBUTTONDBLCLK = 0x0206;
-		private const uint WM_MBUTTONDOWN = 0x0207;
-		private const uint WM_MBUTTONUP = 0x0208;
 		private const uint WM_MBUTTONDBLCLK = 0x0209;
-		private const uint WM_MOUSEWHEEL = 0x020A;
-		private const int GWL_STYLE = -16;
-		private const uint GW_HWNDNEXT = 2;
-		private const uint GW_CHILD = 5;
-		private const int SW_HIDE = 0;
-		private const int SB_HORZ = 0;
-		private const int SB_VERT = 1;
-		private const uint SIF_POS = 4;
-		private const uint WS_CHILD = 0x40000000;
-		private const uint SWP_NOSIZE = 0x0001;
-		private const uint SWP_NOMOVE = 0x0002;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
-		private const uint CS_VREDRAW = 0x0001;
-		private const uint CS_HREDRAW = 0x0002;
-		private const uint CS_DBLCLKS = 0x0008;
 		private const uint TPM_RIGHTBUTTON = 0x0002;
-		private const uint TPM_RETURNCMD = 0x0100;
 		private const int MF_SYSMENU = 0x2000;
 		private const uint HTCLIENT = 1;
 		private const int COLOR_WINDOW = 5;

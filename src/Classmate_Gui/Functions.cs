@@ -5,6 +5,7 @@ using Classmate;
 using VO;
 using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate_Gui
 {
@@ -16,18 +17,8 @@ namespace Classmate_Gui
 	{
 		private const int RT_DIALOG = 5;
 		private const int LOGPIXELSX = 88;
-		private const int LOGPIXELSY = 90;
-		private const int GWL_STYLE = -16;
-		private const int SM_CXSCREEN = 0;
-		private const int SM_CYSCREEN = 1;
-		private const uint WS_CHILD = 0x40000000;
 		private const uint DS_SETFONT = 0x00000040;
-		private const uint SWP_NOSIZE = 0x0001;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
 		private const int E_NOTIMPL = unchecked((int)0x80004001);
-		private const uint WM_DESTROY = 0x0002;
-		private const uint WM_INITDIALOG = 0x0110;
 		private const uint BFFM_INITIALIZED = 1;
 		private const uint FR_DIALOGTERM = 0x0040;
 
