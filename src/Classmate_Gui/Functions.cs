@@ -18,7 +18,6 @@ namespace Classmate_Gui
 		private const int RT_DIALOG = 5;
 		private const int LOGPIXELSX = 88;
 		private const uint DS_SETFONT = 0x00000040;
-		private const int E_NOTIMPL = unchecked((int)0x80004001);
 		private const uint BFFM_INITIALIZED = 1;
 		private const uint FR_DIALOGTERM = 0x0040;
 
@@ -285,10 +284,7 @@ namespace Classmate_Gui
 		/// </summary>
 		public static int CalcHPixelsPerInch()
 		{
-			void* hDC = Win32.GetDC(null);
-			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSX);
-			Win32.ReleaseDC(null, hDC);
-			return n;
+			return _ScreenCaps(LOGPIXELSX);
 		}
 
 		/// <summary>
@@ -296,8 +292,13 @@ namespace Classmate_Gui
 		/// </summary>
 		public static int CalcVPixelsPerInch()
 		{
+			return _ScreenCaps(LOGPIXELSY);
+		}
+
+		private static int _ScreenCaps(int nIndex)
+		{
 			void* hDC = Win32.GetDC(null);
-			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSY);
+			int n = Win32.GetDeviceCaps(hDC, nIndex);
 			Win32.ReleaseDC(null, hDC);
 			return n;
 		}
