@@ -10,7 +10,6 @@ namespace Classmate
 	/// </summary>
 	public class cCheckBox : cTextControl
 	{
-
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public cCheckBox(params __Usual[] args) : base("Button", BS_AUTOCHECKBOX | WS_TABSTOP, args)
 		{

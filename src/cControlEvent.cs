@@ -11,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cControlEvent : cEvent
 	{
-
 		public cControlEvent(cEvent oEvent) : base(oEvent)
 		{
 		}

@@ -11,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cControlFocusChangeEvent : cControlEvent
 	{
-
 		protected bool lGotFocus;
 
 		public cControlFocusChangeEvent(cEvent oEvent, bool lGotFocus) : base(oEvent)

@@ -7,7 +7,6 @@ namespace Classmate
 	/// </summary>
 	public class cFocusChangeEvent : cEvent
 	{
-
 		public cFocusChangeEvent(cEvent oEvent) : base(oEvent)
 		{
 		}

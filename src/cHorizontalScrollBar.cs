@@ -11,9 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cHorizontalScrollBar : cScrollBar
 	{
-
-		protected bool lWindowBar;
-
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public cHorizontalScrollBar(params __Usual[] args) : base(args)
 		{
@@ -22,9 +19,8 @@ namespace Classmate
 		/// <summary>
 		/// The horizontal bar of oOwner's window itself.
 		/// </summary>
-		internal cHorizontalScrollBar(cWindow oOwner, bool lWindowBar)
+		internal cHorizontalScrollBar(cWindow oOwner)
 		{
-			this.lWindowBar = lWindowBar;
 			oParent = oOwner;
 			hWnd = oOwner.hWnd;
 			nType = SB_HORZ;
@@ -35,7 +31,7 @@ namespace Classmate
 		/// </summary>
 		public override bool Destroy()
 		{
-			if (lWindowBar)
+			if (nType != SB_CTL)
 			{
 				hWnd = System.IntPtr.Zero;
 				return true;

@@ -15,7 +15,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cMenu
 	{
-
 		public void* hMenu;
 		/// <summary>
 		/// The popup where an MDI shell lists its children (WM_MDISETMENU); null when the menu has

@@ -11,7 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cMenuSelectEvent : cEvent
 	{
-
 		protected cMenu oMenu;
 
 		/// <summary>

@@ -10,7 +10,6 @@ namespace Classmate
 	/// </summary>
 	public class cTextControl : cControl
 	{
-
 		/// <summary>
 		/// (oOwner, xID, oPoint, oDimension, cText, nStyle, nExStyle) as cControl._CreateControl
 		/// takes them; no arguments: an object without a window.

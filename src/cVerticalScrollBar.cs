@@ -11,9 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cVerticalScrollBar : cScrollBar
 	{
-
-		protected bool lWindowBar;
-
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public cVerticalScrollBar(params __Usual[] args) : base(_WithVertStyle(args))
 		{
@@ -22,9 +19,8 @@ namespace Classmate
 		/// <summary>
 		/// The vertical bar of oOwner's window itself.
 		/// </summary>
-		internal cVerticalScrollBar(cWindow oOwner, bool lWindowBar)
+		internal cVerticalScrollBar(cWindow oOwner)
 		{
-			this.lWindowBar = lWindowBar;
 			oParent = oOwner;
 			hWnd = oOwner.hWnd;
 			nType = SB_VERT;
@@ -59,7 +55,7 @@ namespace Classmate
 		/// </summary>
 		public override bool Destroy()
 		{
-			if (lWindowBar)
+			if (nType != SB_CTL)
 			{
 				hWnd = System.IntPtr.Zero;
 				return true;

@@ -1174,7 +1174,7 @@ namespace Classmate
 			{
 				if (oWinHorScrollBar == null)
 				{
-					oWinHorScrollBar = new cHorizontalScrollBar(this, true);
+					oWinHorScrollBar = new cHorizontalScrollBar(this);
 				}
 			}
 			else
@@ -1197,7 +1197,7 @@ namespace Classmate
 			{
 				if (oWinVerScrollBar == null)
 				{
-					oWinVerScrollBar = new cVerticalScrollBar(this, true);
+					oWinVerScrollBar = new cVerticalScrollBar(this);
 				}
 			}
 			else
