@@ -24,11 +24,6 @@ namespace Classmate
 				oOwner == null ? null : (void*)oOwner.hWnd, null, null);
 		}
 
-		public virtual void* Handle()
-		{
-			return hWnd;
-		}
-
 		/// <summary>
 		/// Passes a mouse message of the owner to the tool tip (TTM_RELAYEVENT).
 		/// </summary>

@@ -38,10 +38,7 @@ namespace Classmate
 				return args;
 			}
 			aNew = new __Usual[System.Math.Max(args.Length, 6)];
-			for (int i = 0; i < aNew.Length; i++)
-			{
-				aNew[i] = i < args.Length ? args[i] : __Usual._NIL;
-			}
+			args.CopyTo(aNew, 0);
 			if (XSharp.RT.Functions.IsNumeric(aNew[5]))
 			{
 				nStyle = (uint)aNew[5];
