@@ -63,15 +63,10 @@ namespace Classmate
 
 			oParent = oShell;
 			_RegisterWindowClass("cMDIChild", 11u, (void*)Marshal.GetFunctionPointerForDelegate(delMDIChildProc));
-			if (!gch.IsAllocated)
-			{
-				gch = GCHandle.Alloc(this);
-				lOwnGCHandle = true;
-			}
-			sSelfPtr.pSelf = GCHandle.ToIntPtr(gch);
+			sSelfPtr.pSelf = _SelfHandle();
 			sMCS.szClass = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz("cMDIChild", aPsz));
 			sMCS.szTitle = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz));
-			sMCS.hOwner = (void*)Marshal.GetHINSTANCE(typeof(cWindow).Module);
+			sMCS.hOwner = GuiFunctions.hCMGUIDLL;
 			sMCS.x = sMCS.y = sMCS.cx = sMCS.cy = Win32.CW_USEDEFAULT;
 			sMCS.style = 0x10CF0000u;		// WS_VISIBLE | WS_OVERLAPPEDWINDOW
 			sMCS.lParam = (int)&sSelfPtr;

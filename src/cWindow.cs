@@ -175,12 +175,7 @@ namespace Classmate
 			{
 				return false;
 			}
-			if (!gch.IsAllocated)
-			{
-				gch = GCHandle.Alloc(this);
-				lOwnGCHandle = true;
-			}
-			pSelf = GCHandle.ToIntPtr(gch);
+			pSelf = _SelfHandle();
 			lock (aCreating)
 			{
 				aCreating.Add(pSelf);
@@ -220,13 +215,21 @@ namespace Classmate
 		public virtual void _LinkWindow(void* hWnd)
 		{
 			this.hWnd = (IntPtr)hWnd;
+			Win32.SetProp(hWnd, (IntPtr)GuiFunctions.nWindowObjectProp, (void*)_SelfHandle());
+			lLinked = true;
+		}
+
+		/// <summary>
+		/// gch as a pointer; allocated here (and then freed by _UnlinkWindow) when it is not yet.
+		/// </summary>
+		protected IntPtr _SelfHandle()
+		{
 			if (!gch.IsAllocated)
 			{
 				gch = GCHandle.Alloc(this);
 				lOwnGCHandle = true;
 			}
-			Win32.SetProp(hWnd, (IntPtr)GuiFunctions.nWindowObjectProp, (void*)GCHandle.ToIntPtr(gch));
-			lLinked = true;
+			return GCHandle.ToIntPtr(gch);
 		}
 
 		/// <summary>
