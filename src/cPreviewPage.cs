@@ -40,10 +40,8 @@ public class cPreviewPage : cCustomControl
       oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(3 /* SM_CYHSCROLL */)));
       oNormalPointer = new cPointer((IntPtr)32512);   // IDC_ARROW
       oZoomPointer = new cPointer((IntPtr)32515);   // IDC_CROSS
-      void* hScreenDC = VOWin32APILibrary.Functions.GetDC(null);
-      nHPixelsPerInch = VOWin32APILibrary.Functions.GetDeviceCaps(hScreenDC, 88 /* LOGPIXELSX */);
-      nVPixelsPerInch = VOWin32APILibrary.Functions.GetDeviceCaps(hScreenDC, 90 /* LOGPIXELSY */);
-      VOWin32APILibrary.Functions.ReleaseDC(null, hScreenDC);
+      nHPixelsPerInch = Classmate_Gui.Functions.CalcHPixelsPerInch();
+      nVPixelsPerInch = Classmate_Gui.Functions.CalcVPixelsPerInch();
       CalcPageSize();
    }
 
