@@ -151,11 +151,9 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Creates this object's window: registers cClassName once with the shared window procedure
-		/// (CS_DBLCLKS|CS_HREDRAW|CS_VREDRAW) and calls CreateWindowEx with a GCHandle of this object
-		/// as lpParam, so that WM_NCCREATE links the object before any other message. Use from a
-		/// subclass constructor, e.g. _CreateWindow("MySDI", 0, "Title", WS_OVERLAPPEDWINDOW, 0, 0,
-		/// 400, 300, null, null). Returns true when the window exists.
+		/// Creates this object's window of class cClassName (registered once with the shared window
+		/// procedure) with a GCHandle of this object as lpParam, so that WM_NCCREATE links the
+		/// object before any other message. Returns true when the window exists.
 		/// </summary>
 		protected bool _CreateWindow(string cClassName, uint dwExStyle, string cCaption, uint dwStyle, int nX, int nY, int nWidth, int nHeight, void* hWndParent, void* hMenu)
 		{
@@ -292,17 +290,8 @@ namespace Classmate
 		#region Dispatch and the event handlers
 
 		/// <summary>
-		/// Calls the handler of the message: WM_CREATE OnCreate, WM_DESTROY OnDestroy (then the
-		/// object is unlinked), WM_SIZE OnSize, WM_CLOSE OnClose, WM_PAINT OnPaint, WM_ERASEBKGND
-		/// OnEraseBackground, WM_COMMAND OnCommand, WM_NOTIFY the sending control's
-		/// _ProcessNotifyMsg (OnNotify without one), WM_HSCROLL/WM_VSCROLL the control's
-		/// _ProcessScrollMsg or, for the window's own bars, OnScrollBarChange, WM_SYSCOMMAND
-		/// OnSysCommand, WM_TIMER OnTimer, WM_ACTIVATE OnActivate, WM_SETFOCUS/WM_KILLFOCUS
-		/// OnFocusChange, WM_KEYDOWN/WM_CHAR OnKeyDown/OnKeyChar, mouse messages
-		/// OnMouseButtonDown/Up/DoubleClick, OnMouseMove, OnMouseWheel, WM_CONTEXTMENU
-		/// OnContextMenu, WM_MENUSELECT OnMenuSelect, WM_INITMENU OnMenuInit, WM_GETDLGCODE
-		/// OnGetDlgCode, WM_SETCURSOR the Pointer, WM_CTLCOLOR* a control's BackgroundColor;
-		/// anything else _Default.
+		/// Calls the On... handler of the message; a control's notifications, scroll and
+		/// WM_CTLCOLOR* messages go to the control; WM_DESTROY also unlinks; anything else _Default.
 		/// </summary>
 		public virtual int Dispatch(cEvent oEvent)
 		{
