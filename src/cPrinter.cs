@@ -148,14 +148,14 @@ namespace Classmate
 			_winDOCINFO sDocInfo = default;
 			_winMSG sMsg;
 			_winRECT sRect = sFrame;
-			bool lLast;
+			bool lDoc = false;
 			int nPages = oServer.PrintStart();
-			lLast = nPages == 0 || nPages < -1;
+			bool lLast = nPages == 0 || nPages < -1;
 			if (!lPreview && !lLast)
 			{
 				sDocInfo.cbSize = sizeof(_winDOCINFO);
 				sDocInfo.lpszDocName = XSharp.RT.Functions.StringAlloc(PrintCaption);
-				lLast = Win32.StartDoc(hPrinterDC, &sDocInfo) <= 0;
+				lLast = !(lDoc = Win32.StartDoc(hPrinterDC, &sDocInfo) > 0);
 				XSharp.RT.Functions.MemFree((IntPtr)sDocInfo.lpszDocName);
 			}
 			for (int nPage = 1; !lLast && !lTerminated && (nPages < 0 || nPage <= nPages); nPage++)
@@ -189,9 +189,9 @@ namespace Classmate
 				}
 			}
 			oServer.PrintEnd();
-			if (sDocInfo.cbSize != 0 && lTerminated)
+			if (lDoc && lTerminated)
 				Win32.AbortDoc(hPrinterDC);
-			else if (sDocInfo.cbSize != 0)
+			else if (lDoc)
 				Win32.EndDoc(hPrinterDC);
 			oMsgDialog?.EndDialog(1);
 			return !lTerminated;
