@@ -64,7 +64,6 @@ namespace Classmate
 		public void* pIOleInPlaceActiveObject;
 
 		protected cAccelerator oAccelerator;
-		protected cAccelerator oOLEInplaceAccelerator;
 		protected cMenu oContextMenu;
 		/// <summary>
 		/// The context menu while it is shown (commands and menu selections then belong to it).
@@ -78,7 +77,7 @@ namespace Classmate
 		protected bool lLinked;
 		protected bool lOwnGCHandle;
 
-		// The shared procedures: the delegates stay referenced here for the life of the process.
+		// The shared procedure: the delegate stays referenced here for the life of the process.
 		private static readonly _cSDIProcDelegate delWindowProc = new _cSDIProcDelegate(_WindowProc);
 		protected static readonly void* pWindowProc = (void*)Marshal.GetFunctionPointerForDelegate(delWindowProc);
 		private static readonly HashSet<string> aRegisteredClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -836,7 +835,7 @@ namespace Classmate
 
 		public cAccelerator OLEInplaceAccelerator
 		{
-			get { return oOLEInplaceAccelerator; }
+			get { return null; }
 		}
 
 		public cWindow Parent
