@@ -113,12 +113,7 @@ namespace Classmate
 		/// </summary>
 		public virtual int _FireEvent(int nEvent, object oEvent)
 		{
-			if (nEvent != CELL_SELECTION_CHANGE || oParent == null || !XSharp.RT.Functions.IsMethod(oParent, CELL_SELECTION_CHANGE_METHOD))
-			{
-				return 0;
-			}
-			XSharp.RT.Functions.Send(new __Usual(oParent), (__Usual)CELL_SELECTION_CHANGE_METHOD, new __Usual[] { new __Usual(oEvent) });
-			return 1;
+			return nEvent == CELL_SELECTION_CHANGE && Classmate_Gui.Functions._SendIfMethod(oParent, CELL_SELECTION_CHANGE_METHOD, new __Usual(oEvent)) ? 1 : 0;
 		}
 
 		/// <summary>

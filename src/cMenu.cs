@@ -115,29 +115,12 @@ namespace Classmate
 		public virtual int _ProcessCommandMsg(cEvent oEvent)
 		{
 			cMenuItem oItem;
-			object oTarget;
-			string cMethod;
-
-			if (oEvent == null || oEvent.uMsg != WM_COMMAND)
+			if (oEvent == null || oEvent.uMsg != WM_COMMAND || (oItem = _FindItem(XSharp.Core.Functions.LoWord(oEvent.wParam))) == null)
 			{
 				return 0;
 			}
-			if ((oItem = _FindItem(XSharp.Core.Functions.LoWord(oEvent.wParam))) == null)
-			{
-				return 0;
-			}
-			cMethod = XSharp.RT.Functions.Symbol2String(oItem.symCommand);
-			if (string.IsNullOrEmpty(cMethod))
-			{
-				return 0;
-			}
-			oTarget = oItem.InvokeOn ?? Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)oEvent.hWnd);
-			if (oTarget == null || !XSharp.RT.Functions.IsMethod(oTarget, cMethod))
-			{
-				return 0;
-			}
-			XSharp.RT.Functions.Send(new __Usual(oTarget), (__Usual)oItem.symCommand, new __Usual[0]);
-			return 1;
+			return Classmate_Gui.Functions._SendIfMethod(oItem.InvokeOn ?? Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)oEvent.hWnd),
+				XSharp.RT.Functions.Symbol2String(oItem.symCommand)) ? 1 : 0;
 		}
 
 		protected virtual cMenuItem _FindItem(uint nItemID)

@@ -176,15 +176,12 @@ namespace Classmate
 		public override int _ProcessCommandMsg(cEvent oEvent)
 		{
 			int nID = XSharp.Core.Functions.LoWord(oEvent.wParam);
-			string cMethod;
 			foreach (cToolBarItem oItem in aItems)
 			{
 				if ((oItem.ButtonStyle & TBSTYLE_SEP) == 0 && oItem.MenuID == nID)
 				{
-					cMethod = XSharp.RT.Functions.Symbol2String(oItem.symCommand);
-					if (oParent != null && XSharp.RT.Functions.IsMethod(oParent, cMethod))
+					if (Classmate_Gui.Functions._SendIfMethod(oParent, XSharp.RT.Functions.Symbol2String(oItem.symCommand)))
 					{
-						XSharp.RT.Functions.Send(new __Usual(oParent), (__Usual)cMethod, new __Usual[0]);
 						return 1;
 					}
 					break;

@@ -213,6 +213,19 @@ namespace Classmate_Gui
 		#endregion
 
 		/// <summary>
+		/// Calls oTarget's method cMethod with aArgs when it has one; true when it was called.
+		/// </summary>
+		public static bool _SendIfMethod(object oTarget, string cMethod, params __Usual[] aArgs)
+		{
+			if (!XSharp.RT.Functions.IsMethod(oTarget, cMethod))
+			{
+				return false;
+			}
+			XSharp.RT.Functions.Send(new __Usual(oTarget), (__Usual)cMethod, aArgs);
+			return true;
+		}
+
+		/// <summary>
 		/// The object linked to the window (property nWindowObjectProp), or null.
 		/// </summary>
 		public static cWindow WindowObjectFromHandle(IntPtr hWnd)
