@@ -1157,22 +1157,11 @@ namespace Classmate
 		/// </summary>
 		public void EnableHorizontalScrollBar(bool lEnable)
 		{
-			if (hWnd == IntPtr.Zero)
+			if (hWnd != IntPtr.Zero)
 			{
-				return;
+				oWinHorScrollBar = lEnable ? oWinHorScrollBar ?? new cHorizontalScrollBar(this) : null;
+				Win32.ShowScrollBar((void*)hWnd, SB_HORZ, lEnable);
 			}
-			if (lEnable)
-			{
-				if (oWinHorScrollBar == null)
-				{
-					oWinHorScrollBar = new cHorizontalScrollBar(this);
-				}
-			}
-			else
-			{
-				oWinHorScrollBar = null;
-			}
-			Win32.ShowScrollBar((void*)hWnd, SB_HORZ, lEnable);
 		}
 
 		/// <summary>
@@ -1180,22 +1169,11 @@ namespace Classmate
 		/// </summary>
 		public void EnableVerticalScrollBar(bool lEnable)
 		{
-			if (hWnd == IntPtr.Zero)
+			if (hWnd != IntPtr.Zero)
 			{
-				return;
+				oWinVerScrollBar = lEnable ? oWinVerScrollBar ?? new cVerticalScrollBar(this) : null;
+				Win32.ShowScrollBar((void*)hWnd, SB_VERT, lEnable);
 			}
-			if (lEnable)
-			{
-				if (oWinVerScrollBar == null)
-				{
-					oWinVerScrollBar = new cVerticalScrollBar(this);
-				}
-			}
-			else
-			{
-				oWinVerScrollBar = null;
-			}
-			Win32.ShowScrollBar((void*)hWnd, SB_VERT, lEnable);
 		}
 
 		/// <summary>
