@@ -1,4 +1,3 @@
-using System;
 using XSharp;
 using static XSharp.RT.Functions;
 using Win32 = VOWin32APILibrary.Functions;

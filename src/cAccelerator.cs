@@ -1,4 +1,3 @@
-using System;
 using Win32 = VOWin32APILibrary.Functions;
 
 namespace Classmate

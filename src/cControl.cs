@@ -1,4 +1,3 @@
-using System;
 using XSharp;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;

@@ -1,5 +1,3 @@
-using System;
-
 namespace Classmate {
 	public partial class cFont {
 		//--------------

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using XSharp;
 using Win32 = VOWin32APILibrary.Functions;

@@ -1,4 +1,3 @@
-using System;
 using XSharp;
 using XSharp.Internal;
 using VO;

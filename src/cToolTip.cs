@@ -1,4 +1,3 @@
-using System;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using static VOWin32APILibrary.Functions;
