@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
 using static VOWin32APILibrary.Functions;
 

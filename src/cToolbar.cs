@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using XSharp;
 using XSharp.Internal;
 using VO;
-using Win32 = VOWin32APILibrary.Functions;
 using static VOWin32APILibrary.Functions;
 
 namespace Classmate
