@@ -16,7 +16,9 @@ namespace Classmate
 	public unsafe class cControl : cWindow
 	{
 		private const uint WM_SETFONT = 0x0030;
-		private const uint CCS_BOTTOM = 0x0003;
+		protected const uint CCS_BOTTOM = 0x0003;
+		private const uint CCS_NORESIZE = 0x0004;
+		private const uint CCS_NOPARENTALIGN = 0x0008;
 
 		public int nID;
 		/// <summary>
@@ -136,9 +138,9 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Creates a bar (toolbar, status bar) as _CreateControl does, at 0, 0 when args give no
-		/// place, and nHeight pixels high and aligned by _AutoAlign when they give no size. A place
-		/// and size are always given, so a bar is never bound to a child of the owner with its id.
+		/// Creates a bar (toolbar, status bar; laid out by _AlignBar, not by Windows) as
+		/// _CreateControl does, at 0, 0 when args give no place, and nHeight pixels high and aligned
+		/// when they give no size; so a bar is never bound to a child of the owner with its id.
 		/// </summary>
 		protected bool _CreateBar(string cClassName, uint nClassStyle, int nHeight, __Usual[] args)
 		{
@@ -154,7 +156,7 @@ namespace Classmate
 			{
 				aArgs[3] = new __Usual((object)new cDimension(0, nHeight));
 			}
-			if (!_CreateControl(cClassName, nClassStyle, aArgs))
+			if (!_CreateControl(cClassName, CCS_NORESIZE | CCS_NOPARENTALIGN | nClassStyle, aArgs))
 			{
 				return false;
 			}

@@ -16,9 +16,6 @@ namespace Classmate
 	{
 		private const string STATUSCLASSNAME = "msctls_statusbar32";
 		private const uint SB_SETTEXT = WM_USER + 1;
-		private const uint CCS_BOTTOM = 0x0003;
-		private const uint CCS_NORESIZE = 0x0004;
-		private const uint CCS_NOPARENTALIGN = 0x0008;
 		private const int STATUSBAR_HEIGHT = 22;
 
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
@@ -26,7 +23,7 @@ namespace Classmate
 		{
 			if (args != null && args.Length > 0)
 			{
-				_CreateBar(STATUSCLASSNAME, CCS_BOTTOM | CCS_NORESIZE | CCS_NOPARENTALIGN, STATUSBAR_HEIGHT, args);
+				_CreateBar(STATUSCLASSNAME, CCS_BOTTOM, STATUSBAR_HEIGHT, args);
 			}
 		}
 

@@ -23,8 +23,6 @@ namespace Classmate
 		private const uint TB_GETITEMRECT = WM_USER + 29;
 		private const uint TB_BUTTONSTRUCTSIZE = WM_USER + 30;
 		private const uint CCS_TOP = 0x0001;
-		private const uint CCS_NORESIZE = 0x0004;
-		private const uint CCS_NOPARENTALIGN = 0x0008;
 		private const uint TBSTYLE_TOOLTIPS = 0x0100;
 		private const uint TBSTYLE_FLAT = 0x0800;
 		private const int TBSTYLE_SEP = 0x0001;
@@ -71,7 +69,7 @@ namespace Classmate
 			{
 				return true;
 			}
-			if (!_CreateBar(TOOLBARCLASSNAME, CCS_TOP | CCS_NORESIZE | CCS_NOPARENTALIGN | TBSTYLE_TOOLTIPS | TBSTYLE_FLAT, TOOLBAR_HEIGHT, args))
+			if (!_CreateBar(TOOLBARCLASSNAME, CCS_TOP | TBSTYLE_TOOLTIPS | TBSTYLE_FLAT, TOOLBAR_HEIGHT, args))
 			{
 				return false;
 			}
