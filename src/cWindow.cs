@@ -37,10 +37,7 @@ namespace Classmate
 		private const int S_OK = 0;
 		private const int S_FALSE = 1;
 		private const uint TIMER_ID = 1;
-		/// <summary>
-		/// AlignMode EdgeAll: _AutoAlign makes the window fill the owner's canvas.
-		/// </summary>
-		public const int ALIGN_EDGEALL = 6;
+		private const int EdgeAll = 6;
 
 		public IntPtr hWnd;
 		public cWindow oParent;
@@ -1073,12 +1070,12 @@ namespace Classmate
 
 		/// <summary>
 		/// Aligns this window in its owner by AlignMode. Mode 0: no alignment (false). Mode 6
-		/// (EdgeAll, ALIGN_EDGEALL): fill oCanvasArea, or the owner's CanvasArea when it is null.
+		/// (EdgeAll): fill oCanvasArea, or the owner's CanvasArea when it is null.
 		/// Returns true when the window was placed.
 		/// </summary>
 		public virtual bool _AutoAlign(cBoundingBox oCanvasArea)
 		{
-			if (AlignMode != ALIGN_EDGEALL || hWnd == IntPtr.Zero)
+			if (AlignMode != EdgeAll || hWnd == IntPtr.Zero)
 			{
 				return false;
 			}
