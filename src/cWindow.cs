@@ -681,7 +681,7 @@ namespace Classmate
 
 		#endregion
 
-		#region OLE in-place defaults (completed by the OLE task)
+		#region OLE in-place defaults
 
 		public virtual void EnableEmbedding()
 		{

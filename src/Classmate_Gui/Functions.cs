@@ -46,7 +46,7 @@ namespace Classmate_Gui
 		public static readonly _cDialogProcDelegate delDialog = new _cDialogProcDelegate(_DialogProc);
 		public static readonly _RTFSetValueDelegate delRTFSetValue = new _RTFSetValueDelegate(_RTFSetValue);
 
-		#region Hook procedures (completed by the dialog tasks)
+		#region Hook procedures
 
 		private static cWindow _CommonDlgObject(int nSelf)
 		{
@@ -161,7 +161,7 @@ namespace Classmate_Gui
 
 		#endregion
 
-		#region Shell and OLE entry points (completed by later tasks)
+		#region Shell and OLE entry points
 
 		public static void* SHBrowseForFolder(_winBROWSEINFO* lpbi)
 		{
