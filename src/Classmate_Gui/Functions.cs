@@ -423,8 +423,6 @@ namespace Classmate_Gui
 		/// </summary>
 		public static bool CreateControlsFromResource(cWindow oOwner, cResourceID oResourceID, _winRECT* sRect)
 		{
-			void* hInstance;
-			void* hResInfo;
 			byte* pTemplate;
 			byte* pEnd;
 			byte* p;
@@ -440,46 +438,20 @@ namespace Classmate_Gui
 
 			if (sRect != null)
 			{
-				sRect->left = 0;
-				sRect->top = 0;
-				sRect->right = 0;
-				sRect->bottom = 0;
+				*sRect = default(_winRECT);
 			}
 			if (oOwner == null || oResourceID == null || oOwner.hWnd == IntPtr.Zero)
 			{
 				return false;
 			}
-			hInstance = oResourceID.HInstance;
-			hResInfo = Win32.FindResource(hInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
-			if (hResInfo == null)
-			{
-				return false;
-			}
-			pTemplate = (byte*)Win32.LockResource(Win32.LoadResource(hInstance, hResInfo));
+			pTemplate = _DialogTemplate(oResourceID, out pEnd, out p, out _);
 			if (pTemplate == null)
 			{
 				return false;
 			}
-			pEnd = pTemplate + Win32.SizeofResource(hInstance, hResInfo);
-
-			lEx = ((ushort*)pTemplate)[0] == 1 && ((ushort*)pTemplate)[1] == 0xFFFF;
-			if (lEx)
-			{
-				_winDLGTEMPLATEEXFIXED* sHeader = (_winDLGTEMPLATEEXFIXED*)pTemplate;
-				nStyle = sHeader->style;
-				nItems = sHeader->cDlgItems;
-				p = pTemplate + sizeof(_winDLGTEMPLATEEXFIXED);
-			}
-			else
-			{
-				_winDLGTEMPLATEFIXED* sHeader = (_winDLGTEMPLATEFIXED*)pTemplate;
-				nStyle = sHeader->style;
-				nItems = sHeader->cDlgItems;
-				p = pTemplate + sizeof(_winDLGTEMPLATEFIXED);
-			}
-			_ReadSzOrOrd(ref p, out _);          // menu
-			_ReadSzOrOrd(ref p, out _);          // window class
-			_ReadSzOrOrd(ref p, out _);          // title
+			lEx = *(uint*)pTemplate == 0xFFFF0001;
+			nStyle = lEx ? ((_winDLGTEMPLATEEXFIXED*)pTemplate)->style : ((_winDLGTEMPLATEFIXED*)pTemplate)->style;
+			nItems = lEx ? ((_winDLGTEMPLATEEXFIXED*)pTemplate)->cDlgItems : ((_winDLGTEMPLATEFIXED*)pTemplate)->cDlgItems;
 			if ((nStyle & DS_SETFONT) == DS_SETFONT)
 			{
 				nPointSize = *(ushort*)p;
@@ -583,16 +555,30 @@ namespace Classmate_Gui
 		/// </summary>
 		public static string DialogTemplateCaption(cResourceID oResourceID)
 		{
+			_DialogTemplate(oResourceID, out _, out _, out string cTitle);
+			return cTitle;
+		}
+
+		/// <summary>
+		/// The dialog template oResourceID (DIALOGEX or DIALOG; null when it is missing) with its end
+		/// in pEnd, its title in cTitle and p past the header's menu, class and title fields.
+		/// </summary>
+		private static byte* _DialogTemplate(cResourceID oResourceID, out byte* pEnd, out byte* p, out string cTitle)
+		{
 			void* hResInfo = Win32.FindResource(oResourceID.HInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
-			if (hResInfo == null)
+			byte* pTemplate = hResInfo == null ? null : (byte*)Win32.LockResource(Win32.LoadResource(oResourceID.HInstance, hResInfo));
+			pEnd = p = pTemplate;
+			cTitle = "";
+			if (pTemplate == null)
 			{
-				return "";
+				return null;
 			}
-			byte* p = (byte*)Win32.LockResource(Win32.LoadResource(oResourceID.HInstance, hResInfo));
+			pEnd += Win32.SizeofResource(oResourceID.HInstance, hResInfo);
 			p += *(uint*)p == 0xFFFF0001 ? sizeof(_winDLGTEMPLATEEXFIXED) : sizeof(_winDLGTEMPLATEFIXED);
 			_ReadSzOrOrd(ref p, out _);          // menu
 			_ReadSzOrOrd(ref p, out _);          // window class
-			return _ReadSzOrOrd(ref p, out _) ?? "";
+			cTitle = _ReadSzOrOrd(ref p, out _) ?? "";
+			return pTemplate;
 		}
 
 		/// <summary>
