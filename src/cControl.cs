@@ -254,10 +254,16 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Gives the control its original procedure back, then unlinks.
+		/// Gives the control its original procedure back and deletes its background brush, then
+		/// unlinks.
 		/// </summary>
 		public override void _UnlinkWindow()
 		{
+			if (hBackgroundBrush != null)
+			{
+				Win32.DeleteObject(hBackgroundBrush);
+				hBackgroundBrush = null;
+			}
 			if (lLinked && pOriginalProc != null && hWnd != IntPtr.Zero)
 			{
 				Win32.SetWindowLongPtr((void*)hWnd, GWL_WNDPROC, pOriginalProc);
@@ -389,16 +395,6 @@ namespace Classmate
 					Win32.ReleaseCapture();
 				}
 			}
-		}
-
-		public override bool Destroy()
-		{
-			if (hBackgroundBrush != null)
-			{
-				Win32.DeleteObject(hBackgroundBrush);
-				hBackgroundBrush = null;
-			}
-			return base.Destroy();
 		}
 	}
 }
