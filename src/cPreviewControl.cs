@@ -15,7 +15,6 @@ namespace Classmate
 		// The page shown (the left one in double page mode).
 		protected int nPageNo = 1;
 		protected cPreviewPage[] aPages = new cPreviewPage[2];
-		protected bool lSplitBarLocked;
 
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "oPrinter" })]
 		public cPreviewControl(params __Usual[] args) : base(_ControlArgs(args))
@@ -133,10 +132,9 @@ namespace Classmate
 			}
 		}
 
-		// Locks (or frees) the split between the two pages of double page mode.
+		// The pages have no split bar to lock: the button does nothing.
 		public virtual void OnToolBarSplitBarLock()
 		{
-			lSplitBarLocked = !lSplitBarLocked;
 		}
 
 		/// <summary>
