@@ -23,11 +23,7 @@ namespace Classmate_Function
 				File.Delete(cFile);
 				return true;
 			}
-			catch (IOException)
-			{
-				return false;
-			}
-			catch (UnauthorizedAccessException)
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				return false;
 			}
@@ -42,11 +38,7 @@ namespace Classmate_Function
 			{
 				return Encoding.Latin1.GetString(File.ReadAllBytes(cFile));
 			}
-			catch (IOException)
-			{
-				return "";
-			}
-			catch (UnauthorizedAccessException)
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				return "";
 			}
