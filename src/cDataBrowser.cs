@@ -222,34 +222,9 @@ namespace Classmate
 
 		public override int OnKeyDown(cKeyEvent oEvent)
 		{
-			if (oServer == null)
-			{
-				return base.OnKeyDown(oEvent);
-			}
-			switch ((uint)oEvent.KeyCode)
-			{
-				case VK_UP:
-					Skip(-1);
-					break;
-				case VK_DOWN:
-					Skip(1);
-					break;
-				case VK_PRIOR:
-					PageUp();
-					break;
-				case VK_NEXT:
-					PageDown();
-					break;
-				case VK_HOME:
-					GoTop();
-					break;
-				case VK_END:
-					GoBottom();
-					break;
-				default:
-					return base.OnKeyDown(oEvent);
-			}
-			return 0;
+			// Up, Down, PgUp, PgDn, Home, End move as the scroll codes 0 to 7.
+			int nCode = Array.IndexOf(new uint[] { VK_UP, VK_DOWN, VK_PRIOR, VK_NEXT, 0, 0, VK_HOME, VK_END }, (uint)oEvent.KeyCode);
+			return oServer != null && _Scroll(nCode) ? 0 : base.OnKeyDown(oEvent);
 		}
 
 		/// <summary>
@@ -279,11 +254,13 @@ namespace Classmate
 		/// </summary>
 		public override int OnScrollBarChange(cScrollBarChangeEvent oEvent)
 		{
-			if (oServer == null || !oEvent.IsVerticalScroll)
-			{
-				return base.OnScrollBarChange(oEvent);
-			}
-			switch (oEvent.Type)
+			return oServer != null && oEvent.IsVerticalScroll && _Scroll(oEvent.Type) ? 0 : base.OnScrollBarChange(oEvent);
+		}
+
+		// Moves the record as the scroll code nCode says; false for the codes that do not move it.
+		protected virtual bool _Scroll(int nCode)
+		{
+			switch (nCode)
 			{
 				case SB_LINEUP:
 					Skip(-1);
@@ -304,9 +281,9 @@ namespace Classmate
 					GoBottom();
 					break;
 				default:
-					return base.OnScrollBarChange(oEvent);
+					return false;
 			}
-			return 0;
+			return true;
 		}
 
 		/// <summary>
