@@ -664,19 +664,10 @@ namespace Classmate
 		/// </summary>
 		public virtual bool _PreProcessMessage(_winMSG* sMsg)
 		{
-			if (hWnd == IntPtr.Zero || Win32.GetWindow((void*)hWnd, GW_CHILD) == null)
-			{
-				return false;
-			}
-			if (sMsg->message < WM_KEYDOWN || sMsg->message > WM_SYSCHAR)
-			{
-				return false;
-			}
-			if ((IntPtr)sMsg->hwnd != hWnd && !Win32.IsChild((void*)hWnd, sMsg->hwnd))
-			{
-				return false;
-			}
-			return Win32.IsDialogMessage((void*)hWnd, sMsg);
+			return hWnd != IntPtr.Zero && Win32.GetWindow((void*)hWnd, GW_CHILD) != null
+				&& sMsg->message >= WM_KEYDOWN && sMsg->message <= WM_SYSCHAR
+				&& ((IntPtr)sMsg->hwnd == hWnd || Win32.IsChild((void*)hWnd, sMsg->hwnd))
+				&& Win32.IsDialogMessage((void*)hWnd, sMsg);
 		}
 
 		#endregion
