@@ -882,16 +882,10 @@ namespace Classmate
 			}
 			set
 			{
-				cBoundingBox oBox = value;
-				_winPOINT sPoint;
-				if (hWnd == IntPtr.Zero || oBox == null)
+				if (value != null)
 				{
-					return;
+					_SetPos(value.Left, value.Top, value.Width, value.Height, 0);
 				}
-				sPoint.x = oBox.Left;
-				sPoint.y = oBox.Top;
-				_ToParentClient(&sPoint);
-				Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, oBox.Width, oBox.Height, SWP_NOZORDER | SWP_NOACTIVATE);
 			}
 		}
 
@@ -919,16 +913,10 @@ namespace Classmate
 			}
 			set
 			{
-				cPoint oPoint = value;
-				_winPOINT sPoint;
-				if (hWnd == IntPtr.Zero || oPoint == null)
+				if (value != null)
 				{
-					return;
+					_SetPos(value.X, value.Y, 0, 0, SWP_NOSIZE);
 				}
-				sPoint.x = oPoint.X;
-				sPoint.y = oPoint.Y;
-				_ToParentClient(&sPoint);
-				Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, 0, 0, SWP_NOSIZE | SWP_NOZORDER | SWP_NOACTIVATE);
 			}
 		}
 
@@ -949,10 +937,9 @@ namespace Classmate
 			}
 			set
 			{
-				cDimension oSize = value;
-				if (hWnd != IntPtr.Zero && oSize != null)
+				if (value != null)
 				{
-					Win32.SetWindowPos((void*)hWnd, null, 0, 0, oSize.Width, oSize.Height, SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE);
+					_SetPos(0, 0, value.Width, value.Height, SWP_NOMOVE);
 				}
 			}
 		}
@@ -975,16 +962,25 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Converts a point from _RelativeTo client coordinates to those SetWindowPos takes (the
-		/// parent's client area for a child window, the screen otherwise).
+		/// SetWindowPos with nX, nY in _RelativeTo client coordinates (made the parent's client
+		/// coordinates for a child window, the screen's otherwise).
 		/// </summary>
-		protected virtual void _ToParentClient(_winPOINT* sPoint)
+		protected void _SetPos(int nX, int nY, int nWidth, int nHeight, uint nFlags)
 		{
-			void* hRelative = _RelativeTo();
+			_winPOINT sPoint;
+			void* hRelative;
+			if (hWnd == IntPtr.Zero)
+			{
+				return;
+			}
+			sPoint.x = nX;
+			sPoint.y = nY;
+			hRelative = _RelativeTo();
 			if ((WindowStyle & WS_CHILD) != WS_CHILD && hRelative != null)
 			{
-				Win32.MapWindowPoints(hRelative, null, sPoint, 1u);
+				Win32.MapWindowPoints(hRelative, null, &sPoint, 1u);
 			}
+			Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, nWidth, nHeight, nFlags | SWP_NOZORDER | SWP_NOACTIVATE);
 		}
 
 		protected virtual string _GetText()
