@@ -175,43 +175,31 @@ namespace Classmate
 		protected bool _AlignBar(cBoundingBox oCanvasArea, int nHeight)
 		{
 			_winRECT sRect;
-			int nLeft;
-			int nTop;
-			int nWidth;
-			uint nStyle;
 			bool lBottom;
 
 			if (hWnd == IntPtr.Zero)
 			{
 				return false;
 			}
-			nStyle = WindowStyle;
-			lBottom = (nStyle & CCS_BOTTOM) == CCS_BOTTOM;
-			if (oCanvasArea != null)
-			{
-				nLeft = oCanvasArea.Left;
-				nWidth = oCanvasArea.Width;
-				nTop = lBottom ? oCanvasArea.Bottom - nHeight : oCanvasArea.Top;
-				if ((nStyle & WS_VISIBLE) != 0)
-				{
-					if (lBottom)
-					{
-						oCanvasArea.Bottom -= nHeight;
-					}
-					else
-					{
-						oCanvasArea.Top += nHeight;
-					}
-				}
-			}
-			else
+			if (oCanvasArea == null)
 			{
 				Win32.GetClientRect(Win32.GetParent((void*)hWnd), &sRect);
-				nLeft = 0;
-				nWidth = sRect.right;
-				nTop = lBottom ? sRect.bottom - nHeight : 0;
+				oCanvasArea = new cBoundingBox();
+				oCanvasArea.GetRect(&sRect);
 			}
-			Win32.SetWindowPos((void*)hWnd, null, nLeft, nTop, nWidth, nHeight, SWP_NOZORDER | SWP_NOACTIVATE);
+			lBottom = (WindowStyle & CCS_BOTTOM) == CCS_BOTTOM;
+			Win32.SetWindowPos((void*)hWnd, null, oCanvasArea.Left, lBottom ? oCanvasArea.Bottom - nHeight : oCanvasArea.Top, oCanvasArea.Width, nHeight, SWP_NOZORDER | SWP_NOACTIVATE);
+			if ((WindowStyle & WS_VISIBLE) != 0)
+			{
+				if (lBottom)
+				{
+					oCanvasArea.Bottom -= nHeight;
+				}
+				else
+				{
+					oCanvasArea.Top += nHeight;
+				}
+			}
 			return true;
 		}
 
