@@ -45,34 +45,5 @@ namespace Classmate
 				oObject = null;
 			}
 		}
-
-		/// <summary>
-		/// IOleInPlaceUIWindow::SetActiveObject for the frame and document windows: the window keeps
-		/// a reference to the new active object (null: none) and drops the previous one.
-		/// </summary>
-		internal static int _SetActiveObject(cWindow oOwner, IntPtr pActiveObject)
-		{
-			if ((IntPtr)oOwner.pIOleInPlaceActiveObject == pActiveObject)
-			{
-				return 0;
-			}
-			if (oOwner.objIOleInPlaceActiveObject != null)
-			{
-				oOwner.objIOleInPlaceActiveObject.Release();
-				oOwner.objIOleInPlaceActiveObject = null;
-			}
-			if ((IntPtr)oOwner.pIOleInPlaceActiveObject != IntPtr.Zero)
-			{
-				Marshal.Release((IntPtr)oOwner.pIOleInPlaceActiveObject);
-				oOwner.pIOleInPlaceActiveObject = null;
-			}
-			if (pActiveObject != IntPtr.Zero)
-			{
-				Marshal.AddRef(pActiveObject);
-				oOwner.pIOleInPlaceActiveObject = (void*)pActiveObject;
-				oOwner.objIOleInPlaceActiveObject = new cIOleInPlaceActiveObject((void*)pActiveObject);
-			}
-			return 0;
-		}
 	}
 }

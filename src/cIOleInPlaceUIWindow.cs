@@ -47,7 +47,27 @@ namespace Classmate
 
 		public virtual int SetActiveObject(IntPtr pActiveObject, string pszObjName)
 		{
-			return cIOleInPlaceActiveObject._SetActiveObject(oOwner, pActiveObject);
+			if ((IntPtr)oOwner.pIOleInPlaceActiveObject == pActiveObject)
+			{
+				return 0;
+			}
+			if (oOwner.objIOleInPlaceActiveObject != null)
+			{
+				oOwner.objIOleInPlaceActiveObject.Release();
+				oOwner.objIOleInPlaceActiveObject = null;
+			}
+			if ((IntPtr)oOwner.pIOleInPlaceActiveObject != IntPtr.Zero)
+			{
+				Marshal.Release((IntPtr)oOwner.pIOleInPlaceActiveObject);
+				oOwner.pIOleInPlaceActiveObject = null;
+			}
+			if (pActiveObject != IntPtr.Zero)
+			{
+				Marshal.AddRef(pActiveObject);
+				oOwner.pIOleInPlaceActiveObject = (void*)pActiveObject;
+				oOwner.objIOleInPlaceActiveObject = new cIOleInPlaceActiveObject((void*)pActiveObject);
+			}
+			return 0;
 		}
 	}
 }
