@@ -5,10 +5,6 @@ namespace Classmate
 	/// </summary>
 	public class cHeaderControlItem
 	{
-		public cHeaderControlItem()
-		{
-		}
-
 		/// <summary>
 		/// Shallow copy: reference fields are shared with the original.
 		/// </summary>

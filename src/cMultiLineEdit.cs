@@ -22,10 +22,6 @@ namespace Classmate
 		private static uint nLastCookie;
 		private static readonly _RTFSaveCallBackDelegate delSave2File = new _RTFSaveCallBackDelegate(_Save2FileCallBack);
 
-		public cMultiLineEdit()
-		{
-		}
-
 		/// <summary>
 		/// The zero-based line that holds the character at nCharPos.
 		/// </summary>

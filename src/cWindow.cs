@@ -79,10 +79,6 @@ namespace Classmate
 		private static readonly HashSet<string> aRegisteredClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		private static readonly HashSet<IntPtr> aCreating = new HashSet<IntPtr>();
 
-		public cWindow()
-		{
-		}
-
 		#region Creation and the object link
 
 		/// <summary>
