@@ -13,12 +13,8 @@ namespace Classmate
 		private const string ANIMATE_CLASS = "SysAnimate32";
 
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
-		public cAnimationControl(params __Usual[] args)
+		public cAnimationControl(params __Usual[] args) : base(ANIMATE_CLASS, 0u, args)
 		{
-			if (args != null && args.Length > 0)
-			{
-				_CreateControl(ANIMATE_CLASS, 0u, args);
-			}
 		}
 	}
 }
