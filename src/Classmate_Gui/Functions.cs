@@ -54,22 +54,18 @@ namespace Classmate_Gui
 		}
 
 		/// <summary>
-		/// Every common dialog hook: WM_INITDIALOG links the object (nSelf: the structure's
-		/// lCustData, sSelf) to the window; each message goes to its Dispatch.
+		/// Every dialog and common dialog hook: WM_INITDIALOG links the object (nSelf: a SelfPtr,
+		/// the structure's lCustData or the init parameter) to the window; each message goes to
+		/// its Dispatch (0 before the link: not handled).
 		/// </summary>
 		private static int _CommonDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam, int nSelf)
 		{
-			cWindow oDialog;
-
-			if (uMsg == WM_INITDIALOG)
+			cWindow oDialog = WindowObjectFromHandle((IntPtr)hWnd);
+			if (oDialog == null && uMsg == WM_INITDIALOG)
 			{
 				(oDialog = _CommonDlgObject(nSelf))._LinkWindow(hWnd);
 			}
-			else if ((oDialog = WindowObjectFromHandle((IntPtr)hWnd)) == null)
-			{
-				return 0;
-			}
-			return oDialog.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
+			return oDialog == null ? 0 : oDialog.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
 		}
 
 		public static int _CommonColorDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
@@ -113,18 +109,11 @@ namespace Classmate_Gui
 		}
 
 		/// <summary>
-		/// The dialog procedure of cModalDialog (DialogBoxParam): WM_INITDIALOG links the object
-		/// whose GCHandle the init parameter (a SelfPtr) holds; then every message goes to its
-		/// Dispatch (0: not handled, the dialog manager's default runs).
+		/// The dialog procedure of cModalDialog (DialogBoxParam; the init parameter is its sSelf).
 		/// </summary>
 		public static int _DialogProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			cWindow oWindow = WindowObjectFromHandle((IntPtr)hWnd);
-			if (oWindow == null && uMsg == WM_INITDIALOG)
-			{
-				(oWindow = (cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(lParam))->pSelf).Target)._LinkWindow(hWnd);
-			}
-			return oWindow == null ? 0 : oWindow.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? lParam : 0);
 		}
 
 		/// <summary>
