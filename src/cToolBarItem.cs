@@ -22,5 +22,10 @@ namespace Classmate
 			Caption = "";
 			ToolTip = "";
 		}
+
+		internal cToolBarItem _Copy()
+		{
+			return (cToolBarItem)MemberwiseClone();
+		}
 	}
 }

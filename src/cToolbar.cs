@@ -107,15 +107,7 @@ namespace Classmate
 			{
 				return false;
 			}
-			oCopy = new cToolBarItem();
-			oCopy.MenuID = oItem.MenuID;
-			oCopy.ImageIndex = oItem.ImageIndex;
-			oCopy.ButtonState = oItem.ButtonState;
-			oCopy.ButtonStyle = oItem.ButtonStyle;
-			oCopy.Caption = oItem.Caption ?? "";
-			oCopy.ToolTip = oItem.ToolTip ?? "";
-			oCopy.symCommand = oItem.symCommand;
-			aItems.Add(oCopy);
+			aItems.Add(oCopy = oItem._Copy());
 			if (hWnd == IntPtr.Zero)
 			{
 				return true;
