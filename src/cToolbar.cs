@@ -7,13 +7,9 @@ using static VOWin32APILibrary.Functions;
 namespace Classmate
 {
 	/// <summary>
-	/// A toolbar (common control ToolbarWindow32) of an owner window. Build it with
-	/// cToolbar(oOwner [, xID, oPoint, oDimension, cText, nStyle, nExStyle]) or, for a toolbar made
-	/// with cToolbar() (a subclass), with Create(oOwner ...) later; add buttons with AddItem and
-	/// hand it to the owner (oOwner.ToolBar = oToolbar). A click reaches the owner as WM_COMMAND
-	/// with the item's MenuID and the toolbar as lParam; the owner passes it to _ProcessCommandMsg,
-	/// which calls the owner method named by the item's symCommand. The toolbar lays itself out
-	/// at the top of the owner's client area, 28 pixels high (at the bottom with CCS_BOTTOM).
+	/// A toolbar (common control ToolbarWindow32) of an owner window, 28 pixels high at the top of
+	/// its client area (the bottom with CCS_BOTTOM): made with the control arguments, or by Create
+	/// later; AddItem adds buttons, whose clicks call the owner methods named by their symCommand.
 	/// </summary>
 	public unsafe class cToolbar : cControl
 	{
