@@ -7,14 +7,10 @@ using static VOWin32APILibrary.Functions;
 namespace Classmate
 {
 	/// <summary>
-	/// A browser over the records of a cDataServer, one record a row of ROW_HEIGHT pixels, the
-	/// current record on row nCurrentRow (zero-based) of the rows that fit the client area. Build
-	/// it with cDataBrowser(oOwner, xID, oPoint, oDimension) or, for a browser made with
-	/// cDataBrowser() (a subclass), with Create(oOwner, xID, oPoint, oDimension) later; hand it the
-	/// server with Use(oServer). Keys (Up, Down, PgUp, PgDn, Home, End), clicks on a row and the
-	/// vertical scroll bar move the record. Each move raises the cell selection change event: the
-	/// owner's method OnCellSelectionChange(oEvent) is called with a
-	/// cDataBrowserCellSelectionChangeEvent when the owner has such a method (_FireEvent).
+	/// A browser over the records of a cDataServer (Use), one record a row of ROW_HEIGHT pixels,
+	/// the current record on row nCurrentRow (zero-based) of the rows that fit the client area.
+	/// Keys, clicks on a row and the vertical scroll bar move the record; each move calls the
+	/// owner's OnCellSelectionChange, if it has one (_FireEvent).
 	/// </summary>
 	public unsafe class cDataBrowser : cControl
 	{
