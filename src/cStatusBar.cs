@@ -1,6 +1,5 @@
 using XSharp;
 using XSharp.Internal;
-using Win32 = VOWin32APILibrary.Functions;
 using static VOWin32APILibrary.Functions;
 
 namespace Classmate
