@@ -359,7 +359,7 @@ namespace Classmate
 
 				case WM_HSCROLL:
 				case WM_VSCROLL:
-					if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+					if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 					{
 						return oControl._ProcessScrollMsg(oEvent);
 					}
@@ -383,7 +383,7 @@ namespace Classmate
 				case WM_CTLCOLORBTN:
 				case WM_CTLCOLORSCROLLBAR:
 				case WM_CTLCOLORSTATIC:
-					if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+					if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 					{
 						void* hBrush = oControl._BackgroundBrush((void*)(long)oEvent.wParam);
 						if (hBrush != null)
@@ -458,7 +458,7 @@ namespace Classmate
 		public virtual int OnCommand(cEvent oEvent)
 		{
 			cControl oControl;
-			if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+			if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 			{
 				return oControl._ProcessCommandMsg(oEvent);
 			}
