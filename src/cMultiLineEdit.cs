@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using VO;
@@ -15,11 +14,10 @@ namespace Classmate
 		private const uint EM_LINEFROMCHAR = 0x00C9;
 
 		/// <summary>
-		/// Files being written by Save2File, by the cookie the stream callback receives (a small
-		/// number, since the cookie is 32 bits).
+		/// The file Save2File writes; the stream callback finds the control by its window handle,
+		/// the cookie (as cRichEdit.SetText's callback does).
 		/// </summary>
-		private static readonly Dictionary<uint, FileStream> aStreams = new Dictionary<uint, FileStream>();
-		private static uint nLastCookie;
+		protected FileStream oSaveStream;
 		private static readonly _RTFSaveCallBackDelegate delSave2File = new _RTFSaveCallBackDelegate(_Save2FileCallBack);
 
 		/// <summary>
@@ -36,24 +34,17 @@ namespace Classmate
 		/// </summary>
 		public virtual bool Save2File(string cFile, uint nFormat)
 		{
-			FileStream oStream;
 			_wineditstream sEditStream;
-			uint nCookie;
 
 			try
 			{
-				oStream = new FileStream(cFile, FileMode.Create, FileAccess.Write);
+				oSaveStream = new FileStream(cFile, FileMode.Create, FileAccess.Write);
 			}
 			catch (Exception)
 			{
 				return false;
 			}
-			lock (aStreams)
-			{
-				nCookie = ++nLastCookie;
-				aStreams[nCookie] = oStream;
-			}
-			sEditStream.dwCookie = nCookie;
+			sEditStream.dwCookie = (uint)(int)hWnd;
 			sEditStream.dwError = 0;
 			sEditStream.pfnCallback = (void*)Marshal.GetFunctionPointerForDelegate(delSave2File);
 			try
@@ -62,11 +53,8 @@ namespace Classmate
 			}
 			finally
 			{
-				lock (aStreams)
-				{
-					aStreams.Remove(nCookie);
-				}
-				oStream.Close();
+				oSaveStream.Close();
+				oSaveStream = null;
 			}
 			return sEditStream.dwError == 0;
 		}
@@ -77,14 +65,11 @@ namespace Classmate
 		/// </summary>
 		private static uint _Save2FileCallBack(uint dwCookie, byte* pbBuff, int cb, int* pcb)
 		{
-			FileStream oStream;
+			FileStream oStream = (Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)dwCookie) as cMultiLineEdit)?.oSaveStream;
 			*pcb = 0;
-			lock (aStreams)
+			if (oStream == null)
 			{
-				if (!aStreams.TryGetValue(dwCookie, out oStream))
-				{
-					return 1;
-				}
+				return 1;
 			}
 			try
 			{
