@@ -1,14 +1,14 @@
-using System;
-using System.Runtime.InteropServices;
 using XSharp;
+using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
 	/// <summary>
 	/// A control: a child window of its owner (oParent) with the id nID. A control of a Windows
-	/// class (Button, Edit ...) is subclassed: its procedure is replaced by the shared control
+	/// class (Button, Edit ...) is subclassed: its procedure is replaced by the shared window
 	/// procedure, which dispatches to the object, and _Default calls the original procedure.
 	/// Notifications the owner receives (WM_COMMAND, WM_NOTIFY, scroll messages) come back to the
 	/// control's _Process...Msg methods.
@@ -16,12 +16,9 @@ namespace Classmate
 	public unsafe class cControl : cWindow
 	{
 		private const uint WM_SETFONT = 0x0030;
-		private const int GWL_WNDPROC = -4;
-		private const int GWL_ID = -12;
-		private const uint GW_HWNDNEXT = 2;
-		private const uint GW_CHILD = 5;
-		private const uint WS_CHILD = 0x40000000;
-		private const uint WS_VISIBLE = 0x10000000;
+		protected const uint CCS_BOTTOM = 0x0003;
+		private const uint CCS_NORESIZE = 0x0004;
+		private const uint CCS_NOPARENTALIGN = 0x0008;
 
 		public int nID;
 		/// <summary>
@@ -31,9 +28,6 @@ namespace Classmate
 		protected cFont oFont;
 		protected cColor oBackgroundColor;
 		protected void* hBackgroundBrush;
-
-		private static readonly _cControlProcDelegate delControlProc = new _cControlProcDelegate(_WindowProc);
-		protected static readonly void* pControlProc = (void*)Marshal.GetFunctionPointerForDelegate(delControlProc);
 
 		public cControl()
 		{
@@ -129,19 +123,7 @@ namespace Classmate
 					// A class of this library: its procedure links the object at WM_NCCREATE.
 					return _CreateWindow(cClassName, nExStyle, cText, dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID);
 				}
-				System.Collections.Generic.List<IntPtr> aPsz = new System.Collections.Generic.List<IntPtr>();
-				try
-				{
-					hChild = Win32.CreateWindowEx(nExStyle,
-						XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz),
-						cText == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cText, aPsz),
-						dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID,
-						(void*)Marshal.GetHINSTANCE(typeof(cControl).Module), null);
-				}
-				finally
-				{
-					XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
-				}
+				hChild = GuiFunctions._CreateWindowEx(nExStyle, cClassName, cText, dwStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID, null);
 				if (hChild == null)
 				{
 					return false;
@@ -151,6 +133,72 @@ namespace Classmate
 			if (lBound && cText != null)
 			{
 				Caption = cText;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Creates a bar (toolbar, status bar; laid out by _AlignBar, not by Windows) as
+		/// _CreateControl does, at 0, 0 when args give no place, and nHeight pixels high and aligned
+		/// when they give no size; so a bar is never bound to a child of the owner with its id.
+		/// </summary>
+		protected bool _CreateBar(string cClassName, uint nClassStyle, int nHeight, __Usual[] args)
+		{
+			__Usual[] aArgs = new __Usual[Math.Max(args != null ? args.Length : 0, 4)];
+			bool lAlign;
+			args?.CopyTo(aArgs, 0);
+			if (XSharp.RT.Functions.IsNil(aArgs[2]))
+			{
+				aArgs[2] = new __Usual((object)new cPoint(0, 0));
+			}
+			lAlign = XSharp.RT.Functions.IsNil(aArgs[3]);
+			if (lAlign)
+			{
+				aArgs[3] = new __Usual((object)new cDimension(0, nHeight));
+			}
+			if (!_CreateControl(cClassName, CCS_NORESIZE | CCS_NOPARENTALIGN | nClassStyle, aArgs))
+			{
+				return false;
+			}
+			if (lAlign)
+			{
+				_AutoAlign(null);
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Places a bar across the top (CCS_BOTTOM: the bottom) of oCanvasArea, or of the parent's
+		/// client area when it is null, nHeight pixels high; a visible bar takes its height off
+		/// oCanvasArea.
+		/// </summary>
+		protected bool _AlignBar(cBoundingBox oCanvasArea, int nHeight)
+		{
+			_winRECT sRect;
+			bool lBottom;
+
+			if (hWnd == IntPtr.Zero)
+			{
+				return false;
+			}
+			if (oCanvasArea == null)
+			{
+				Win32.GetClientRect(Win32.GetParent((void*)hWnd), &sRect);
+				oCanvasArea = new cBoundingBox();
+				oCanvasArea.GetRect(&sRect);
+			}
+			lBottom = (WindowStyle & CCS_BOTTOM) == CCS_BOTTOM;
+			Win32.SetWindowPos((void*)hWnd, null, oCanvasArea.Left, lBottom ? oCanvasArea.Bottom - nHeight : oCanvasArea.Top, oCanvasArea.Width, nHeight, SWP_NOZORDER | SWP_NOACTIVATE);
+			if ((WindowStyle & WS_VISIBLE) != 0)
+			{
+				if (lBottom)
+				{
+					oCanvasArea.Bottom -= nHeight;
+				}
+				else
+				{
+					oCanvasArea.Top += nHeight;
+				}
 			}
 			return true;
 		}
@@ -174,8 +222,7 @@ namespace Classmate
 
 		/// <summary>
 		/// Binds this object to the existing control window hChild: links it and subclasses it with
-		/// the shared control procedure (a window that already runs a procedure of this library is
-		/// only linked).
+		/// the shared window procedure (a window that already runs it is only linked).
 		/// </summary>
 		protected virtual void _BindWindow(void* hChild)
 		{
@@ -187,18 +234,24 @@ namespace Classmate
 				nID = Win32.GetWindowLong(hChild, GWL_ID);
 			}
 			pProc = Win32.GetWindowLongPtr(hChild, GWL_WNDPROC);
-			if (pProc != pControlProc && pProc != pWindowProc && pProc != cCustomControl.pCustomControlProc)
+			if (pProc != pWindowProc)
 			{
 				pOriginalProc = pProc;
-				Win32.SetWindowLongPtr(hChild, GWL_WNDPROC, pControlProc);
+				Win32.SetWindowLongPtr(hChild, GWL_WNDPROC, pWindowProc);
 			}
 		}
 
 		/// <summary>
-		/// Gives the control its original procedure back, then unlinks.
+		/// Gives the control its original procedure back and deletes its background brush, then
+		/// unlinks.
 		/// </summary>
 		public override void _UnlinkWindow()
 		{
+			if (hBackgroundBrush != null)
+			{
+				Win32.DeleteObject(hBackgroundBrush);
+				hBackgroundBrush = null;
+			}
 			if (lLinked && pOriginalProc != null && hWnd != IntPtr.Zero)
 			{
 				Win32.SetWindowLongPtr((void*)hWnd, GWL_WNDPROC, pOriginalProc);
@@ -330,16 +383,6 @@ namespace Classmate
 					Win32.ReleaseCapture();
 				}
 			}
-		}
-
-		public override bool Destroy()
-		{
-			if (hBackgroundBrush != null)
-			{
-				Win32.DeleteObject(hBackgroundBrush);
-				hBackgroundBrush = null;
-			}
-			return base.Destroy();
 		}
 	}
 }

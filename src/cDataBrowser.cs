@@ -1,20 +1,16 @@
-using System;
 using XSharp;
 using XSharp.Internal;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
 	/// <summary>
-	/// A browser over the records of a cDataServer, one record a row of ROW_HEIGHT pixels, the
-	/// current record on row nCurrentRow (zero-based) of the rows that fit the client area. Build
-	/// it with cDataBrowser(oOwner, xID, oPoint, oDimension) or, for a browser made with
-	/// cDataBrowser() (a subclass), with Create(oOwner, xID, oPoint, oDimension) later; hand it the
-	/// server with Use(oServer). Keys (Up, Down, PgUp, PgDn, Home, End), clicks on a row and the
-	/// vertical scroll bar move the record. Each move raises the cell selection change event: the
-	/// owner's method OnCellSelectionChange(oEvent) is called with a
-	/// cDataBrowserCellSelectionChangeEvent when the owner has such a method (_FireEvent).
+	/// A browser over the records of a cDataServer (Use), one record a row of ROW_HEIGHT pixels,
+	/// the current record on row nCurrentRow (zero-based) of the rows that fit the client area.
+	/// Keys, clicks on a row and the vertical scroll bar move the record; each move calls the
+	/// owner's OnCellSelectionChange, if it has one (_FireEvent).
 	/// </summary>
 	public unsafe class cDataBrowser : cControl
 	{
@@ -24,24 +20,6 @@ namespace Classmate
 		/// </summary>
 		private const int CELL_SELECTION_CHANGE = 0;
 		private const string CELL_SELECTION_CHANGE_METHOD = "OnCellSelectionChange";
-		private const uint WS_VSCROLL = 0x00200000;
-		private const uint WS_TABSTOP = 0x00010000;
-		private const uint CS_VREDRAW = 0x0001;
-		private const uint CS_HREDRAW = 0x0002;
-		private const uint CS_DBLCLKS = 0x0008;
-		private const int DLGC_WANTARROWS = 0x0001;
-		private const int SB_LINEUP = 0;
-		private const int SB_LINEDOWN = 1;
-		private const int SB_PAGEUP = 2;
-		private const int SB_PAGEDOWN = 3;
-		private const int SB_TOP = 6;
-		private const int SB_BOTTOM = 7;
-		private const uint VK_PRIOR = 0x21;
-		private const uint VK_NEXT = 0x22;
-		private const uint VK_END = 0x23;
-		private const uint VK_HOME = 0x24;
-		private const uint VK_UP = 0x26;
-		private const uint VK_DOWN = 0x28;
 
 		public cDataServer oServer;
 		/// <summary>
@@ -78,7 +56,7 @@ namespace Classmate
 			{
 				Array.Copy(args, aArgs, aArgs.Length);
 			}
-			_RegisterWindowClass(cCustomControl.CUSTOMCONTROLCLASS, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW, cCustomControl.pCustomControlProc);
+			_RegisterWindowClass(cCustomControl.CUSTOMCONTROLCLASS);
 			return _CreateControl(cCustomControl.CUSTOMCONTROLCLASS, WS_VSCROLL | WS_TABSTOP, aArgs);
 		}
 
@@ -130,12 +108,7 @@ namespace Classmate
 		/// </summary>
 		public virtual int _FireEvent(int nEvent, object oEvent)
 		{
-			if (nEvent != CELL_SELECTION_CHANGE || oParent == null || !XSharp.RT.Functions.IsMethod(oParent, CELL_SELECTION_CHANGE_METHOD))
-			{
-				return 0;
-			}
-			XSharp.RT.Functions.Send(new __Usual(oParent), (__Usual)CELL_SELECTION_CHANGE_METHOD, new __Usual[] { new __Usual(oEvent) });
-			return 1;
+			return nEvent == CELL_SELECTION_CHANGE && Classmate_Gui.Functions._SendIfMethod(oParent, CELL_SELECTION_CHANGE_METHOD, new __Usual(oEvent)) ? 1 : 0;
 		}
 
 		/// <summary>
@@ -245,34 +218,9 @@ namespace Classmate
 
 		public override int OnKeyDown(cKeyEvent oEvent)
 		{
-			if (oServer == null)
-			{
-				return base.OnKeyDown(oEvent);
-			}
-			switch ((uint)oEvent.KeyCode)
-			{
-				case VK_UP:
-					Skip(-1);
-					break;
-				case VK_DOWN:
-					Skip(1);
-					break;
-				case VK_PRIOR:
-					PageUp();
-					break;
-				case VK_NEXT:
-					PageDown();
-					break;
-				case VK_HOME:
-					GoTop();
-					break;
-				case VK_END:
-					GoBottom();
-					break;
-				default:
-					return base.OnKeyDown(oEvent);
-			}
-			return 0;
+			// Up, Down, PgUp, PgDn, Home, End move as the scroll codes 0 to 7.
+			int nCode = Array.IndexOf(new uint[] { VK_UP, VK_DOWN, VK_PRIOR, VK_NEXT, 0, 0, VK_HOME, VK_END }, (uint)oEvent.KeyCode);
+			return oServer != null && _Scroll(nCode) ? 0 : base.OnKeyDown(oEvent);
 		}
 
 		/// <summary>
@@ -302,11 +250,13 @@ namespace Classmate
 		/// </summary>
 		public override int OnScrollBarChange(cScrollBarChangeEvent oEvent)
 		{
-			if (oServer == null || !oEvent.IsVerticalScroll)
-			{
-				return base.OnScrollBarChange(oEvent);
-			}
-			switch (oEvent.Type)
+			return oServer != null && oEvent.IsVerticalScroll && _Scroll(oEvent.Type) ? 0 : base.OnScrollBarChange(oEvent);
+		}
+
+		// Moves the record as the scroll code nCode says; false for the codes that do not move it.
+		protected virtual bool _Scroll(int nCode)
+		{
+			switch (nCode)
 			{
 				case SB_LINEUP:
 					Skip(-1);
@@ -327,9 +277,9 @@ namespace Classmate
 					GoBottom();
 					break;
 				default:
-					return base.OnScrollBarChange(oEvent);
+					return false;
 			}
-			return 0;
+			return true;
 		}
 
 		/// <summary>

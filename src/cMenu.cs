@@ -1,7 +1,6 @@
-using System;
 using System.Collections.Generic;
-using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -14,10 +13,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cMenu
 	{
-		private const uint WM_COMMAND = 0x0111;
-		private const uint MF_POPUP = 0x0010;
-		private const uint MF_SEPARATOR = 0x0800;
-
 		public void* hMenu;
 		/// <summary>
 		/// The popup where an MDI shell lists its children (WM_MDISETMENU); null when the menu has
@@ -118,29 +113,12 @@ namespace Classmate
 		public virtual int _ProcessCommandMsg(cEvent oEvent)
 		{
 			cMenuItem oItem;
-			object oTarget;
-			string cMethod;
-
-			if (oEvent == null || oEvent.uMsg != WM_COMMAND)
+			if (oEvent == null || oEvent.uMsg != WM_COMMAND || (oItem = _FindItem(XSharp.Core.Functions.LoWord(oEvent.wParam))) == null)
 			{
 				return 0;
 			}
-			if ((oItem = _FindItem(XSharp.Core.Functions.LoWord(oEvent.wParam))) == null)
-			{
-				return 0;
-			}
-			cMethod = XSharp.RT.Functions.Symbol2String(oItem.symCommand);
-			if (string.IsNullOrEmpty(cMethod))
-			{
-				return 0;
-			}
-			oTarget = oItem.InvokeOn ?? Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)oEvent.hWnd);
-			if (oTarget == null || !XSharp.RT.Functions.IsMethod(oTarget, cMethod))
-			{
-				return 0;
-			}
-			XSharp.RT.Functions.Send(new __Usual(oTarget), (__Usual)oItem.symCommand, new __Usual[0]);
-			return 1;
+			return Classmate_Gui.Functions._SendIfMethod(oItem.InvokeOn ?? Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)oEvent.hWnd),
+				XSharp.RT.Functions.Symbol2String(oItem.symCommand)) ? 1 : 0;
 		}
 
 		protected virtual cMenuItem _FindItem(uint nItemID)

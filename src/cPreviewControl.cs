@@ -1,4 +1,3 @@
-using System;
 using XSharp;
 using XSharp.Internal;
 
@@ -16,7 +15,6 @@ namespace Classmate
 		// The page shown (the left one in double page mode).
 		protected int nPageNo = 1;
 		protected cPreviewPage[] aPages = new cPreviewPage[2];
-		protected bool lSplitBarLocked;
 
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "oPrinter" })]
 		public cPreviewControl(params __Usual[] args) : base(_ControlArgs(args))
@@ -28,7 +26,7 @@ namespace Classmate
 			oBar.Create(this);
 			oBar.AddToolbarItems();
 			// TB_ADDBITMAP: the 75 images of the library's strip (bitmap 1000).
-			aAddBitmap[0] = System.Runtime.InteropServices.Marshal.GetHINSTANCE(typeof(cPreviewControl).Module);
+			aAddBitmap[0] = (IntPtr)Classmate_Gui.Functions.hCMGUIDLL;
 			aAddBitmap[1] = (IntPtr)1000;
 			oBar.SendMessage(0x0413, 75, aAddBitmap);
 			ToolBar = oBar;
@@ -134,10 +132,9 @@ namespace Classmate
 			}
 		}
 
-		// Locks (or frees) the split between the two pages of double page mode.
+		// The pages have no split bar to lock: the button does nothing.
 		public virtual void OnToolBarSplitBarLock()
 		{
-			lSplitBarLocked = !lSplitBarLocked;
 		}
 
 		/// <summary>

@@ -1,8 +1,6 @@
-using System;
-using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -13,9 +11,7 @@ namespace Classmate
 	public unsafe class cToolTip
 	{
 		private const string TOOLTIPS_CLASS = "tooltips_class32";
-		private const uint WM_USER = 0x0400;
 		private const uint TTM_RELAYEVENT = WM_USER + 7;
-		private const uint WS_POPUP = 0x80000000;
 		private const uint TTS_ALWAYSTIP = 0x01;
 		private const uint WS_EX_TOPMOST = 0x00000008;
 
@@ -23,24 +19,8 @@ namespace Classmate
 
 		public cToolTip(cWindow oOwner)
 		{
-			List<IntPtr> aPsz = new List<IntPtr>();
-			try
-			{
-				hWnd = Win32.CreateWindowEx(WS_EX_TOPMOST,
-					XSharp.Internal.CompilerServices.String2Psz(TOOLTIPS_CLASS, aPsz), IntPtr.Zero,
-					WS_POPUP | TTS_ALWAYSTIP, 0, 0, 0, 0,
-					oOwner == null ? null : (void*)oOwner.hWnd, null,
-					(void*)Marshal.GetHINSTANCE(typeof(cToolTip).Module), null);
-			}
-			finally
-			{
-				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
-			}
-		}
-
-		public virtual void* Handle()
-		{
-			return hWnd;
+			hWnd = Classmate_Gui.Functions._CreateWindowEx(WS_EX_TOPMOST, TOOLTIPS_CLASS, null, WS_POPUP | TTS_ALWAYSTIP, 0, 0, 0, 0,
+				oOwner == null ? null : (void*)oOwner.hWnd, null, null);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using XSharp;
 using XSharp.Internal;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -10,11 +11,6 @@ namespace Classmate
 	/// </summary>
 	public class cVerticalScrollBar : cScrollBar
 	{
-		private const int SB_VERT = 1;
-		private const uint SBS_VERT = 1;
-
-		protected bool lWindowBar;
-
 		[ClipperCallingConvention(new string[] { "oOwner", "xID", "oPoint", "oDimension", "cText", "nStyle", "nExStyle" })]
 		public cVerticalScrollBar(params __Usual[] args) : base(_WithVertStyle(args))
 		{
@@ -23,9 +19,8 @@ namespace Classmate
 		/// <summary>
 		/// The vertical bar of oOwner's window itself.
 		/// </summary>
-		internal cVerticalScrollBar(cWindow oOwner, bool lWindowBar)
+		internal cVerticalScrollBar(cWindow oOwner)
 		{
-			this.lWindowBar = lWindowBar;
 			oParent = oOwner;
 			hWnd = oOwner.hWnd;
 			nType = SB_VERT;
@@ -43,10 +38,7 @@ namespace Classmate
 				return args;
 			}
 			aNew = new __Usual[System.Math.Max(args.Length, 6)];
-			for (int i = 0; i < aNew.Length; i++)
-			{
-				aNew[i] = i < args.Length ? args[i] : __Usual._NIL;
-			}
+			args.CopyTo(aNew, 0);
 			if (XSharp.RT.Functions.IsNumeric(aNew[5]))
 			{
 				nStyle = (uint)aNew[5];
@@ -60,7 +52,7 @@ namespace Classmate
 		/// </summary>
 		public override bool Destroy()
 		{
-			if (lWindowBar)
+			if (nType != SB_CTL)
 			{
 				hWnd = System.IntPtr.Zero;
 				return true;

@@ -1,10 +1,10 @@
-using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using XSharp;
 using VO;
 using Win32 = VOWin32APILibrary.Functions;
 using GuiFunctions = Classmate_Gui.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate
 {
@@ -19,34 +19,7 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cWindow : cBaseWindow
 	{
-		private const uint WM_CREATE = 0x0001;
-		private const uint WM_DESTROY = 0x0002;
-		private const uint WM_SIZE = 0x0005;
-		private const uint WM_ACTIVATE = 0x0006;
-		private const uint WM_SETFOCUS = 0x0007;
-		private const uint WM_KILLFOCUS = 0x0008;
-		private const uint WM_SETTEXT = 0x000C;
-		private const uint WM_GETTEXT = 0x000D;
-		private const uint WM_GETTEXTLENGTH = 0x000E;
-		private const uint WM_PAINT = 0x000F;
-		private const uint WM_CLOSE = 0x0010;
-		private const uint WM_ERASEBKGND = 0x0014;
 		private const uint WM_SETCURSOR = 0x0020;
-		private const uint WM_NOTIFY = 0x004E;
-		private const uint WM_CONTEXTMENU = 0x007B;
-		private const uint WM_SETICON = 0x0080;
-		private const uint WM_NCCREATE = 0x0081;
-		private const uint WM_NCDESTROY = 0x0082;
-		private const uint WM_GETDLGCODE = 0x0087;
-		private const uint WM_KEYDOWN = 0x0100;
-		private const uint WM_KEYUP = 0x0101;
-		private const uint WM_CHAR = 0x0102;
-		private const uint WM_SYSCHAR = 0x0106;
-		private const uint WM_COMMAND = 0x0111;
-		private const uint WM_SYSCOMMAND = 0x0112;
-		private const uint WM_TIMER = 0x0113;
-		private const uint WM_HSCROLL = 0x0114;
-		private const uint WM_VSCROLL = 0x0115;
 		private const uint WM_INITMENU = 0x0116;
 		private const uint WM_MENUSELECT = 0x011F;
 		private const uint WM_CTLCOLOREDIT = 0x0133;
@@ -54,34 +27,9 @@ namespace Classmate
 		private const uint WM_CTLCOLORBTN = 0x0135;
 		private const uint WM_CTLCOLORSCROLLBAR = 0x0137;
 		private const uint WM_CTLCOLORSTATIC = 0x0138;
-		private const uint WM_MOUSEMOVE = 0x0200;
-		private const uint WM_LBUTTONDOWN = 0x0201;
-		private const uint WM_LBUTTONUP = 0x0202;
-		private const uint WM_LBUTTONDBLCLK = 0x0203;
-		private const uint WM_RBUTTONDOWN = 0x0204;
-		private const uint WM_RBUTTONUP = 0x0205;
 		private const uint WM_RBUTTONDBLCLK = 0x0206;
-		private const uint WM_MBUTTONDOWN = 0x0207;
-		private const uint WM_MBUTTONUP = 0x0208;
 		private const uint WM_MBUTTONDBLCLK = 0x0209;
-		private const uint WM_MOUSEWHEEL = 0x020A;
-		private const int GWL_STYLE = -16;
-		private const uint GW_HWNDNEXT = 2;
-		private const uint GW_CHILD = 5;
-		private const int SW_HIDE = 0;
-		private const int SB_HORZ = 0;
-		private const int SB_VERT = 1;
-		private const uint SIF_POS = 4;
-		private const uint WS_CHILD = 0x40000000;
-		private const uint SWP_NOSIZE = 0x0001;
-		private const uint SWP_NOMOVE = 0x0002;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
-		private const uint CS_VREDRAW = 0x0001;
-		private const uint CS_HREDRAW = 0x0002;
-		private const uint CS_DBLCLKS = 0x0008;
 		private const uint TPM_RIGHTBUTTON = 0x0002;
-		private const uint TPM_RETURNCMD = 0x0100;
 		private const int MF_SYSMENU = 0x2000;
 		private const uint HTCLIENT = 1;
 		private const int COLOR_WINDOW = 5;
@@ -89,10 +37,7 @@ namespace Classmate
 		private const int S_OK = 0;
 		private const int S_FALSE = 1;
 		private const uint TIMER_ID = 1;
-		/// <summary>
-		/// AlignMode EdgeAll: _AutoAlign makes the window fill the owner's canvas.
-		/// </summary>
-		public const int ALIGN_EDGEALL = 6;
+		private const int EdgeAll = 6;
 
 		public IntPtr hWnd;
 		public cWindow oParent;
@@ -115,7 +60,6 @@ namespace Classmate
 		public void* pIOleInPlaceActiveObject;
 
 		protected cAccelerator oAccelerator;
-		protected cAccelerator oOLEInplaceAccelerator;
 		protected cMenu oContextMenu;
 		/// <summary>
 		/// The context menu while it is shown (commands and menu selections then belong to it).
@@ -129,15 +73,11 @@ namespace Classmate
 		protected bool lLinked;
 		protected bool lOwnGCHandle;
 
-		// The shared procedures: the delegates stay referenced here for the life of the process.
+		// The shared procedure: the delegate stays referenced here for the life of the process.
 		private static readonly _cSDIProcDelegate delWindowProc = new _cSDIProcDelegate(_WindowProc);
 		protected static readonly void* pWindowProc = (void*)Marshal.GetFunctionPointerForDelegate(delWindowProc);
 		private static readonly HashSet<string> aRegisteredClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		private static readonly HashSet<IntPtr> aCreating = new HashSet<IntPtr>();
-
-		public cWindow()
-		{
-		}
 
 		#region Creation and the object link
 
@@ -164,7 +104,7 @@ namespace Classmate
 					sClass.cbSize = (uint)sizeof(_winWNDCLASSEX);
 					sClass.style = nClassStyle;
 					sClass.lpfnWndProc = pfnWndProc;
-					sClass.hInstance = (void*)Marshal.GetHINSTANCE(typeof(cWindow).Module);
+					sClass.hInstance = GuiFunctions.hCMGUIDLL;
 					sClass.hbrBackground = (void*)(COLOR_WINDOW + 1);
 					sClass.lpszClassName = new __Psz(XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz));
 					lOk = Win32.RegisterClassEx(&sClass) != 0;
@@ -182,6 +122,14 @@ namespace Classmate
 		}
 
 		/// <summary>
+		/// Registers cClassName with the shared window procedure (CS_DBLCLKS|CS_HREDRAW|CS_VREDRAW).
+		/// </summary>
+		protected static bool _RegisterWindowClass(string cClassName)
+		{
+			return _RegisterWindowClass(cClassName, CS_DBLCLKS | CS_HREDRAW | CS_VREDRAW, pWindowProc);
+		}
+
+		/// <summary>
 		/// True when cClassName was registered by _RegisterWindowClass (its windows use a procedure
 		/// of this library and link their object at creation).
 		/// </summary>
@@ -194,11 +142,9 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Creates this object's window: registers cClassName once with the shared window procedure
-		/// (CS_DBLCLKS|CS_HREDRAW|CS_VREDRAW) and calls CreateWindowEx with a GCHandle of this object
-		/// as lpParam, so that WM_NCCREATE links the object before any other message. Use from a
-		/// subclass constructor, e.g. _CreateWindow("MySDI", 0, "Title", WS_OVERLAPPEDWINDOW, 0, 0,
-		/// 400, 300, null, null). Returns true when the window exists.
+		/// Creates this object's window of class cClassName (registered once with the shared window
+		/// procedure) with a GCHandle of this object as lpParam, so that WM_NCCREATE links the
+		/// object before any other message. Returns true when the window exists.
 		/// </summary>
 		protected bool _CreateWindow(string cClassName, uint dwExStyle, string cCaption, uint dwStyle, int nX, int nY, int nWidth, int nHeight, void* hWndParent, void* hMenu)
 		{
@@ -211,7 +157,6 @@ namespace Classmate
 		/// </summary>
 		protected bool _CreateWindow(string cClassName, uint nClassStyle, void* pfnWndProc, uint dwExStyle, string cCaption, uint dwStyle, int nX, int nY, int nWidth, int nHeight, void* hWndParent, void* hMenu)
 		{
-			List<IntPtr> aPsz = new List<IntPtr>();
 			IntPtr pSelf;
 			void* hNew;
 
@@ -219,23 +164,14 @@ namespace Classmate
 			{
 				return false;
 			}
-			if (!gch.IsAllocated)
-			{
-				gch = GCHandle.Alloc(this);
-				lOwnGCHandle = true;
-			}
-			pSelf = GCHandle.ToIntPtr(gch);
+			pSelf = _SelfHandle();
 			lock (aCreating)
 			{
 				aCreating.Add(pSelf);
 			}
 			try
 			{
-				hNew = Win32.CreateWindowEx(dwExStyle,
-					XSharp.Internal.CompilerServices.String2Psz(cClassName, aPsz),
-					cCaption == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz),
-					dwStyle, nX, nY, nWidth, nHeight, hWndParent, hMenu,
-					(void*)Marshal.GetHINSTANCE(typeof(cWindow).Module), (void*)pSelf);
+				hNew = GuiFunctions._CreateWindowEx(dwExStyle, cClassName, cCaption, dwStyle, nX, nY, nWidth, nHeight, hWndParent, hMenu, (void*)pSelf);
 			}
 			finally
 			{
@@ -243,7 +179,6 @@ namespace Classmate
 				{
 					aCreating.Remove(pSelf);
 				}
-				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			}
 			if (hNew == null)
 			{
@@ -269,13 +204,21 @@ namespace Classmate
 		public virtual void _LinkWindow(void* hWnd)
 		{
 			this.hWnd = (IntPtr)hWnd;
+			Win32.SetProp(hWnd, (IntPtr)GuiFunctions.nWindowObjectProp, (void*)_SelfHandle());
+			lLinked = true;
+		}
+
+		/// <summary>
+		/// gch as a pointer; allocated here (and then freed by _UnlinkWindow) when it is not yet.
+		/// </summary>
+		protected IntPtr _SelfHandle()
+		{
 			if (!gch.IsAllocated)
 			{
 				gch = GCHandle.Alloc(this);
 				lOwnGCHandle = true;
 			}
-			Win32.SetProp(hWnd, (IntPtr)GuiFunctions.nWindowObjectProp, (void*)GCHandle.ToIntPtr(gch));
-			lLinked = true;
+			return GCHandle.ToIntPtr(gch);
 		}
 
 		/// <summary>
@@ -338,17 +281,8 @@ namespace Classmate
 		#region Dispatch and the event handlers
 
 		/// <summary>
-		/// Calls the handler of the message: WM_CREATE OnCreate, WM_DESTROY OnDestroy (then the
-		/// object is unlinked), WM_SIZE OnSize, WM_CLOSE OnClose, WM_PAINT OnPaint, WM_ERASEBKGND
-		/// OnEraseBackground, WM_COMMAND OnCommand, WM_NOTIFY the sending control's
-		/// _ProcessNotifyMsg (OnNotify without one), WM_HSCROLL/WM_VSCROLL the control's
-		/// _ProcessScrollMsg or, for the window's own bars, OnScrollBarChange, WM_SYSCOMMAND
-		/// OnSysCommand, WM_TIMER OnTimer, WM_ACTIVATE OnActivate, WM_SETFOCUS/WM_KILLFOCUS
-		/// OnFocusChange, WM_KEYDOWN/WM_KEYUP/WM_CHAR OnKeyDown/OnKeyUp/OnKeyChar, mouse messages
-		/// OnMouseButtonDown/Up/DoubleClick, OnMouseMove, OnMouseWheel, WM_CONTEXTMENU
-		/// OnContextMenu, WM_MENUSELECT OnMenuSelect, WM_INITMENU OnMenuInit, WM_GETDLGCODE
-		/// OnGetDlgCode, WM_SETCURSOR the Pointer, WM_CTLCOLOR* a control's BackgroundColor;
-		/// anything else _Default.
+		/// Calls the On... handler of the message; a control's notifications, scroll and
+		/// WM_CTLCOLOR* messages go to the control; WM_DESTROY also unlinks; anything else _Default.
 		/// </summary>
 		public virtual int Dispatch(cEvent oEvent)
 		{
@@ -411,9 +345,6 @@ namespace Classmate
 				case WM_KEYDOWN:
 					return OnKeyDown(new cKeyEvent(oEvent));
 
-				case WM_KEYUP:
-					return OnKeyUp(new cKeyEvent(oEvent));
-
 				case WM_CHAR:
 					return OnKeyChar(new cKeyEvent(oEvent));
 
@@ -428,7 +359,7 @@ namespace Classmate
 
 				case WM_HSCROLL:
 				case WM_VSCROLL:
-					if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+					if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 					{
 						return oControl._ProcessScrollMsg(oEvent);
 					}
@@ -452,7 +383,7 @@ namespace Classmate
 				case WM_CTLCOLORBTN:
 				case WM_CTLCOLORSCROLLBAR:
 				case WM_CTLCOLORSTATIC:
-					if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+					if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 					{
 						void* hBrush = oControl._BackgroundBrush((void*)(long)oEvent.wParam);
 						if (hBrush != null)
@@ -527,7 +458,7 @@ namespace Classmate
 		public virtual int OnCommand(cEvent oEvent)
 		{
 			cControl oControl;
-			if (oEvent.lParam != 0 && (oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
+			if ((oControl = GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam) as cControl) != null)
 			{
 				return oControl._ProcessCommandMsg(oEvent);
 			}
@@ -636,11 +567,6 @@ namespace Classmate
 			return _Default(oEvent);
 		}
 
-		public virtual int OnKeyUp(cKeyEvent oEvent)
-		{
-			return _Default(oEvent);
-		}
-
 		public virtual int OnMenuInit(cMenuInitEvent oEvent)
 		{
 			return _Default(oEvent);
@@ -734,24 +660,15 @@ namespace Classmate
 		/// </summary>
 		public virtual bool _PreProcessMessage(_winMSG* sMsg)
 		{
-			if (hWnd == IntPtr.Zero || Win32.GetWindow((void*)hWnd, GW_CHILD) == null)
-			{
-				return false;
-			}
-			if (sMsg->message < WM_KEYDOWN || sMsg->message > WM_SYSCHAR)
-			{
-				return false;
-			}
-			if ((IntPtr)sMsg->hwnd != hWnd && !Win32.IsChild((void*)hWnd, sMsg->hwnd))
-			{
-				return false;
-			}
-			return Win32.IsDialogMessage((void*)hWnd, sMsg);
+			return hWnd != IntPtr.Zero && Win32.GetWindow((void*)hWnd, GW_CHILD) != null
+				&& sMsg->message >= WM_KEYDOWN && sMsg->message <= WM_SYSCHAR
+				&& ((IntPtr)sMsg->hwnd == hWnd || Win32.IsChild((void*)hWnd, sMsg->hwnd))
+				&& Win32.IsDialogMessage((void*)hWnd, sMsg);
 		}
 
 		#endregion
 
-		#region OLE in-place defaults (completed by the OLE task)
+		#region OLE in-place defaults
 
 		public virtual void EnableEmbedding()
 		{
@@ -901,7 +818,7 @@ namespace Classmate
 
 		public cAccelerator OLEInplaceAccelerator
 		{
-			get { return oOLEInplaceAccelerator; }
+			get { return null; }
 		}
 
 		public cWindow Parent
@@ -961,16 +878,10 @@ namespace Classmate
 			}
 			set
 			{
-				cBoundingBox oBox = value;
-				_winPOINT sPoint;
-				if (hWnd == IntPtr.Zero || oBox == null)
+				if (value != null)
 				{
-					return;
+					_SetPos(value.Left, value.Top, value.Width, value.Height, 0);
 				}
-				sPoint.x = oBox.Left;
-				sPoint.y = oBox.Top;
-				_ToParentClient(&sPoint);
-				Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, oBox.Width, oBox.Height, SWP_NOZORDER | SWP_NOACTIVATE);
 			}
 		}
 
@@ -998,16 +909,10 @@ namespace Classmate
 			}
 			set
 			{
-				cPoint oPoint = value;
-				_winPOINT sPoint;
-				if (hWnd == IntPtr.Zero || oPoint == null)
+				if (value != null)
 				{
-					return;
+					_SetPos(value.X, value.Y, 0, 0, SWP_NOSIZE);
 				}
-				sPoint.x = oPoint.X;
-				sPoint.y = oPoint.Y;
-				_ToParentClient(&sPoint);
-				Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, 0, 0, SWP_NOSIZE | SWP_NOZORDER | SWP_NOACTIVATE);
 			}
 		}
 
@@ -1028,10 +933,9 @@ namespace Classmate
 			}
 			set
 			{
-				cDimension oSize = value;
-				if (hWnd != IntPtr.Zero && oSize != null)
+				if (value != null)
 				{
-					Win32.SetWindowPos((void*)hWnd, null, 0, 0, oSize.Width, oSize.Height, SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE);
+					_SetPos(0, 0, value.Width, value.Height, SWP_NOMOVE);
 				}
 			}
 		}
@@ -1054,16 +958,25 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Converts a point from _RelativeTo client coordinates to those SetWindowPos takes (the
-		/// parent's client area for a child window, the screen otherwise).
+		/// SetWindowPos with nX, nY in _RelativeTo client coordinates (made the parent's client
+		/// coordinates for a child window, the screen's otherwise).
 		/// </summary>
-		protected virtual void _ToParentClient(_winPOINT* sPoint)
+		protected void _SetPos(int nX, int nY, int nWidth, int nHeight, uint nFlags)
 		{
-			void* hRelative = _RelativeTo();
+			_winPOINT sPoint;
+			void* hRelative;
+			if (hWnd == IntPtr.Zero)
+			{
+				return;
+			}
+			sPoint.x = nX;
+			sPoint.y = nY;
+			hRelative = _RelativeTo();
 			if ((WindowStyle & WS_CHILD) != WS_CHILD && hRelative != null)
 			{
-				Win32.MapWindowPoints(hRelative, null, sPoint, 1u);
+				Win32.MapWindowPoints(hRelative, null, &sPoint, 1u);
 			}
+			Win32.SetWindowPos((void*)hWnd, null, sPoint.x, sPoint.y, nWidth, nHeight, nFlags | SWP_NOZORDER | SWP_NOACTIVATE);
 		}
 
 		protected virtual string _GetText()
@@ -1140,12 +1053,12 @@ namespace Classmate
 
 		/// <summary>
 		/// Aligns this window in its owner by AlignMode. Mode 0: no alignment (false). Mode 6
-		/// (EdgeAll, ALIGN_EDGEALL): fill oCanvasArea, or the owner's CanvasArea when it is null.
+		/// (EdgeAll): fill oCanvasArea, or the owner's CanvasArea when it is null.
 		/// Returns true when the window was placed.
 		/// </summary>
 		public virtual bool _AutoAlign(cBoundingBox oCanvasArea)
 		{
-			if (AlignMode != ALIGN_EDGEALL || hWnd == IntPtr.Zero)
+			if (AlignMode != EdgeAll || hWnd == IntPtr.Zero)
 			{
 				return false;
 			}
@@ -1223,22 +1136,11 @@ namespace Classmate
 		/// </summary>
 		public void EnableHorizontalScrollBar(bool lEnable)
 		{
-			if (hWnd == IntPtr.Zero)
+			if (hWnd != IntPtr.Zero)
 			{
-				return;
+				oWinHorScrollBar = lEnable ? oWinHorScrollBar ?? new cHorizontalScrollBar(this) : null;
+				Win32.ShowScrollBar((void*)hWnd, SB_HORZ, lEnable);
 			}
-			if (lEnable)
-			{
-				if (oWinHorScrollBar == null)
-				{
-					oWinHorScrollBar = new cHorizontalScrollBar(this, true);
-				}
-			}
-			else
-			{
-				oWinHorScrollBar = null;
-			}
-			Win32.ShowScrollBar((void*)hWnd, SB_HORZ, lEnable);
 		}
 
 		/// <summary>
@@ -1246,22 +1148,11 @@ namespace Classmate
 		/// </summary>
 		public void EnableVerticalScrollBar(bool lEnable)
 		{
-			if (hWnd == IntPtr.Zero)
+			if (hWnd != IntPtr.Zero)
 			{
-				return;
+				oWinVerScrollBar = lEnable ? oWinVerScrollBar ?? new cVerticalScrollBar(this) : null;
+				Win32.ShowScrollBar((void*)hWnd, SB_VERT, lEnable);
 			}
-			if (lEnable)
-			{
-				if (oWinVerScrollBar == null)
-				{
-					oWinVerScrollBar = new cVerticalScrollBar(this, true);
-				}
-			}
-			else
-			{
-				oWinVerScrollBar = null;
-			}
-			Win32.ShowScrollBar((void*)hWnd, SB_VERT, lEnable);
 		}
 
 		/// <summary>

@@ -1,10 +1,10 @@
-using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Classmate;
 using VO;
 using XSharp;
 using Win32 = VOWin32APILibrary.Functions;
+using static VOWin32APILibrary.Functions;
 
 namespace Classmate_Gui
 {
@@ -16,18 +16,7 @@ namespace Classmate_Gui
 	{
 		private const int RT_DIALOG = 5;
 		private const int LOGPIXELSX = 88;
-		private const int LOGPIXELSY = 90;
-		private const int GWL_STYLE = -16;
-		private const int SM_CXSCREEN = 0;
-		private const int SM_CYSCREEN = 1;
-		private const uint WS_CHILD = 0x40000000;
 		private const uint DS_SETFONT = 0x00000040;
-		private const uint SWP_NOSIZE = 0x0001;
-		private const uint SWP_NOZORDER = 0x0004;
-		private const uint SWP_NOACTIVATE = 0x0010;
-		private const int E_NOTIMPL = unchecked((int)0x80004001);
-		private const uint WM_DESTROY = 0x0002;
-		private const uint WM_INITDIALOG = 0x0110;
 		private const uint BFFM_INITIALIZED = 1;
 		private const uint FR_DIALOGTERM = 0x0040;
 
@@ -57,7 +46,7 @@ namespace Classmate_Gui
 		public static readonly _cDialogProcDelegate delDialog = new _cDialogProcDelegate(_DialogProc);
 		public static readonly _RTFSetValueDelegate delRTFSetValue = new _RTFSetValueDelegate(_RTFSetValue);
 
-		#region Hook procedures (completed by the dialog tasks)
+		#region Hook procedures
 
 		private static cWindow _CommonDlgObject(int nSelf)
 		{
@@ -65,22 +54,18 @@ namespace Classmate_Gui
 		}
 
 		/// <summary>
-		/// Every common dialog hook: WM_INITDIALOG links the object (nSelf: the structure's
-		/// lCustData, sSelf) to the window; each message goes to its Dispatch.
+		/// Every dialog and common dialog hook: WM_INITDIALOG links the object (nSelf: a SelfPtr,
+		/// the structure's lCustData or the init parameter) to the window; each message goes to
+		/// its Dispatch (0 before the link: not handled).
 		/// </summary>
 		private static int _CommonDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam, int nSelf)
 		{
-			cWindow oDialog;
-
-			if (uMsg == WM_INITDIALOG)
+			cWindow oDialog = WindowObjectFromHandle((IntPtr)hWnd);
+			if (oDialog == null && uMsg == WM_INITDIALOG)
 			{
 				(oDialog = _CommonDlgObject(nSelf))._LinkWindow(hWnd);
 			}
-			else if ((oDialog = WindowObjectFromHandle((IntPtr)hWnd)) == null)
-			{
-				return 0;
-			}
-			return oDialog.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
+			return oDialog == null ? 0 : oDialog.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
 		}
 
 		public static int _CommonColorDlgProc(void* hWnd, uint uMsg, uint wParam, int lParam)
@@ -124,18 +109,11 @@ namespace Classmate_Gui
 		}
 
 		/// <summary>
-		/// The dialog procedure of cModalDialog (DialogBoxParam): WM_INITDIALOG links the object
-		/// whose GCHandle the init parameter (a SelfPtr) holds; then every message goes to its
-		/// Dispatch (0: not handled, the dialog manager's default runs).
+		/// The dialog procedure of cModalDialog (DialogBoxParam; the init parameter is its sSelf).
 		/// </summary>
 		public static int _DialogProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			cWindow oWindow = WindowObjectFromHandle((IntPtr)hWnd);
-			if (oWindow == null && uMsg == WM_INITDIALOG)
-			{
-				(oWindow = (cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(lParam))->pSelf).Target)._LinkWindow(hWnd);
-			}
-			return oWindow == null ? 0 : oWindow.Dispatch(new cEvent(hWnd, uMsg, wParam, lParam));
+			return _CommonDlgProc(hWnd, uMsg, wParam, lParam, uMsg == WM_INITDIALOG ? lParam : 0);
 		}
 
 		/// <summary>
@@ -172,7 +150,7 @@ namespace Classmate_Gui
 
 		#endregion
 
-		#region Shell and OLE entry points (completed by later tasks)
+		#region Shell and OLE entry points
 
 		public static void* SHBrowseForFolder(_winBROWSEINFO* lpbi)
 		{
@@ -221,6 +199,19 @@ namespace Classmate_Gui
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Calls oTarget's method cMethod with aArgs when it has one; true when it was called.
+		/// </summary>
+		public static bool _SendIfMethod(object oTarget, string cMethod, params __Usual[] aArgs)
+		{
+			if (!XSharp.RT.Functions.IsMethod(oTarget, cMethod))
+			{
+				return false;
+			}
+			XSharp.RT.Functions.Send(new __Usual(oTarget), (__Usual)cMethod, aArgs);
+			return true;
+		}
 
 		/// <summary>
 		/// The object linked to the window (property nWindowObjectProp), or null.
@@ -294,10 +285,7 @@ namespace Classmate_Gui
 		/// </summary>
 		public static int CalcHPixelsPerInch()
 		{
-			void* hDC = Win32.GetDC(null);
-			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSX);
-			Win32.ReleaseDC(null, hDC);
-			return n;
+			return _ScreenCaps(LOGPIXELSX);
 		}
 
 		/// <summary>
@@ -305,8 +293,13 @@ namespace Classmate_Gui
 		/// </summary>
 		public static int CalcVPixelsPerInch()
 		{
+			return _ScreenCaps(LOGPIXELSY);
+		}
+
+		private static int _ScreenCaps(int nIndex)
+		{
 			void* hDC = Win32.GetDC(null);
-			int n = Win32.GetDeviceCaps(hDC, LOGPIXELSY);
+			int n = Win32.GetDeviceCaps(hDC, nIndex);
 			Win32.ReleaseDC(null, hDC);
 			return n;
 		}
@@ -348,7 +341,7 @@ namespace Classmate_Gui
 			}
 			if (string.IsNullOrEmpty(cText))
 			{
-				cText = _LoadString((void*)Marshal.GetHINSTANCE(typeof(Functions).Module), nID);
+				cText = _LoadString(hCMGUIDLL, nID);
 			}
 			return cText ?? "";
 		}
@@ -419,8 +412,6 @@ namespace Classmate_Gui
 		/// </summary>
 		public static bool CreateControlsFromResource(cWindow oOwner, cResourceID oResourceID, _winRECT* sRect)
 		{
-			void* hInstance;
-			void* hResInfo;
 			byte* pTemplate;
 			byte* pEnd;
 			byte* p;
@@ -436,46 +427,20 @@ namespace Classmate_Gui
 
 			if (sRect != null)
 			{
-				sRect->left = 0;
-				sRect->top = 0;
-				sRect->right = 0;
-				sRect->bottom = 0;
+				*sRect = default(_winRECT);
 			}
 			if (oOwner == null || oResourceID == null || oOwner.hWnd == IntPtr.Zero)
 			{
 				return false;
 			}
-			hInstance = oResourceID.HInstance;
-			hResInfo = Win32.FindResource(hInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
-			if (hResInfo == null)
-			{
-				return false;
-			}
-			pTemplate = (byte*)Win32.LockResource(Win32.LoadResource(hInstance, hResInfo));
+			pTemplate = _DialogTemplate(oResourceID, out pEnd, out p, out _);
 			if (pTemplate == null)
 			{
 				return false;
 			}
-			pEnd = pTemplate + Win32.SizeofResource(hInstance, hResInfo);
-
-			lEx = ((ushort*)pTemplate)[0] == 1 && ((ushort*)pTemplate)[1] == 0xFFFF;
-			if (lEx)
-			{
-				_winDLGTEMPLATEEXFIXED* sHeader = (_winDLGTEMPLATEEXFIXED*)pTemplate;
-				nStyle = sHeader->style;
-				nItems = sHeader->cDlgItems;
-				p = pTemplate + sizeof(_winDLGTEMPLATEEXFIXED);
-			}
-			else
-			{
-				_winDLGTEMPLATEFIXED* sHeader = (_winDLGTEMPLATEFIXED*)pTemplate;
-				nStyle = sHeader->style;
-				nItems = sHeader->cDlgItems;
-				p = pTemplate + sizeof(_winDLGTEMPLATEFIXED);
-			}
-			_ReadSzOrOrd(ref p, out _);          // menu
-			_ReadSzOrOrd(ref p, out _);          // window class
-			_ReadSzOrOrd(ref p, out _);          // title
+			lEx = *(uint*)pTemplate == 0xFFFF0001;
+			nStyle = lEx ? ((_winDLGTEMPLATEEXFIXED*)pTemplate)->style : ((_winDLGTEMPLATEFIXED*)pTemplate)->style;
+			nItems = lEx ? ((_winDLGTEMPLATEEXFIXED*)pTemplate)->cDlgItems : ((_winDLGTEMPLATEFIXED*)pTemplate)->cDlgItems;
 			if ((nStyle & DS_SETFONT) == DS_SETFONT)
 			{
 				nPointSize = *(ushort*)p;
@@ -559,7 +524,7 @@ namespace Classmate_Gui
 				nY = (int)Math.Round(nY * nScaleY);
 				nWidth = (int)Math.Round(nWidth * nScaleX);
 				nHeight = (int)Math.Round(nHeight * nScaleY);
-				if (_CreateTemplateControl(oOwner, cClass, cText, nItemStyle | WS_CHILD, nItemExStyle, nX, nY, nWidth, nHeight, nID))
+				if (_CreateWindowEx(nItemExStyle, cClass, cText, nItemStyle | WS_CHILD, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID, null) != null)
 				{
 					nCreated++;
 					nRight = Math.Max(nRight, nX + nWidth);
@@ -579,16 +544,30 @@ namespace Classmate_Gui
 		/// </summary>
 		public static string DialogTemplateCaption(cResourceID oResourceID)
 		{
+			_DialogTemplate(oResourceID, out _, out _, out string cTitle);
+			return cTitle;
+		}
+
+		/// <summary>
+		/// The dialog template oResourceID (DIALOGEX or DIALOG; null when it is missing) with its end
+		/// in pEnd, its title in cTitle and p past the header's menu, class and title fields.
+		/// </summary>
+		private static byte* _DialogTemplate(cResourceID oResourceID, out byte* pEnd, out byte* p, out string cTitle)
+		{
 			void* hResInfo = Win32.FindResource(oResourceID.HInstance, (IntPtr)oResourceID.Address, (IntPtr)RT_DIALOG);
-			if (hResInfo == null)
+			byte* pTemplate = hResInfo == null ? null : (byte*)Win32.LockResource(Win32.LoadResource(oResourceID.HInstance, hResInfo));
+			pEnd = p = pTemplate;
+			cTitle = "";
+			if (pTemplate == null)
 			{
-				return "";
+				return null;
 			}
-			byte* p = (byte*)Win32.LockResource(Win32.LoadResource(oResourceID.HInstance, hResInfo));
+			pEnd += Win32.SizeofResource(oResourceID.HInstance, hResInfo);
 			p += *(uint*)p == 0xFFFF0001 ? sizeof(_winDLGTEMPLATEEXFIXED) : sizeof(_winDLGTEMPLATEFIXED);
 			_ReadSzOrOrd(ref p, out _);          // menu
 			_ReadSzOrOrd(ref p, out _);          // window class
-			return _ReadSzOrOrd(ref p, out _) ?? "";
+			cTitle = _ReadSzOrOrd(ref p, out _) ?? "";
+			return pTemplate;
 		}
 
 		/// <summary>
@@ -632,23 +611,23 @@ namespace Classmate_Gui
 			return null;
 		}
 
-		private static bool _CreateTemplateControl(cWindow oOwner, string cClass, string cText, uint nStyle, uint nExStyle, int nX, int nY, int nWidth, int nHeight, uint nID)
+		/// <summary>
+		/// CreateWindowEx in the library's module with the class name and text (null: none) as strings.
+		/// </summary>
+		public static void* _CreateWindowEx(uint nExStyle, string cClass, string cText, uint nStyle, int nX, int nY, int nWidth, int nHeight, void* hParent, void* hMenu, void* pParam)
 		{
 			List<IntPtr> aPsz = new List<IntPtr>();
-			void* hControl;
 			try
 			{
-				hControl = Win32.CreateWindowEx(nExStyle,
+				return Win32.CreateWindowEx(nExStyle,
 					XSharp.Internal.CompilerServices.String2Psz(cClass, aPsz),
 					cText == null ? IntPtr.Zero : XSharp.Internal.CompilerServices.String2Psz(cText, aPsz),
-					nStyle, nX, nY, nWidth, nHeight, (void*)oOwner.hWnd, (void*)(long)nID,
-					(void*)Marshal.GetHINSTANCE(typeof(Functions).Module), null);
+					nStyle, nX, nY, nWidth, nHeight, hParent, hMenu, hCMGUIDLL, pParam);
 			}
 			finally
 			{
 				XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			}
-			return hControl != null;
 		}
 
 		#endregion
