@@ -192,6 +192,7 @@ namespace VOWin32APILibrary
 		public const int WM_SETFONT = 0x0030;
 		public const int WM_NOTIFY = 0x004E;
 		public const int WM_CONTEXTMENU = 0x007B;
+		public const int WM_SETICON = 0x0080;
 		public const int WM_NCCREATE = 0x0081;
 		public const int WM_NCDESTROY = 0x0082;
 		public const int WM_NCPAINT = 0x0085;

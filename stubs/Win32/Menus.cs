@@ -15,6 +15,7 @@ namespace VOWin32APILibrary
 		private static long __nNextAccel = 0x80000;
 
 		public const uint MF_POPUP = 0x0010;
+		public const uint MF_SEPARATOR = 0x0800;
 		public const uint TPM_RETURNCMD = 0x0100;
 
 		public static void* CreateMenu()
