@@ -189,7 +189,9 @@ namespace Classmate
             (*sSelf).pSelf = GCHandle.ToIntPtr(gch);
 
             // nError stays 0 on success. CommDlgExtendedError also gives 0 when the user cancels.
-            if (!(bool)(VOWin32APILibrary.Functions.PageSetupDlg(sPS)))
+            bool bRV;
+
+            if (!(bRV = (bool)(VOWin32APILibrary.Functions.PageSetupDlg(sPS))))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
@@ -198,7 +200,7 @@ namespace Classmate
             VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
             gch.Free();
 
-            return false;
+            return bRV;
         }
     }
 
@@ -386,7 +388,9 @@ namespace Classmate
             gch = GCHandle.Alloc(this);
             (*sSelf).pSelf = GCHandle.ToIntPtr(gch);
 
-            if (!VOWin32APILibrary.Functions.PrintDlg(sPD))
+            bool bRV;
+
+            if (!(bRV = VOWin32APILibrary.Functions.PrintDlg(sPD)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
@@ -402,7 +406,7 @@ namespace Classmate
             (*sPD).Flags = (*sPD).Flags & ~(PD_ENABLEPRINTHOOK);
 
 
-            return false;
+            return bRV;
         }
     }
     /// <summary>
@@ -429,7 +433,9 @@ namespace Classmate
             gch = GCHandle.Alloc(this);
             (*sSelf).pSelf = GCHandle.ToIntPtr(gch);
 
-            if (!VOWin32APILibrary.Functions.PrintDlg(sPD))
+            bool bRV;
+
+            if (!(bRV = VOWin32APILibrary.Functions.PrintDlg(sPD)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
@@ -442,7 +448,7 @@ namespace Classmate
             (*sPD).lpfnSetupHook = null;
             (*sPD).Flags = (*sPD).Flags & ~(PD_ENABLESETUPHOOK | PD_PRINTSETUP);
 
-            return false;
+            return bRV;
         }
     }
     /// <summary>
@@ -519,7 +525,9 @@ namespace Classmate
             (*sSelf).pSelf = GCHandle.ToIntPtr(gch);
 
             // nError stays 0 on success and is also 0 when the user cancels.
-            if (!(bool)(VOWin32APILibrary.Functions.GetSaveFileName(sOFN)))
+            bool bRV;
+
+            if (!(bRV = (bool)(VOWin32APILibrary.Functions.GetSaveFileName(sOFN))))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
@@ -527,7 +535,7 @@ namespace Classmate
             VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
             gch.Free();
 
-            return false;
+            return bRV;
         }
     }
 }

@@ -74,20 +74,22 @@ namespace Classmate
 
         public override unsafe bool Destroy()
         {
-            // sFR is dereferenced without a null check, so a second Destroy, for example from the
-            // finalizer, depends on sFR still being set.
-            if ((void*)sFR->lpstrFindWhat != null)
+            // A second Destroy, for example from the finalizer, finds sFR already freed.
+            if (sFR != null)
             {
-                RT.MemFree((IntPtr)sFR->lpstrFindWhat);
-            }
+                if ((void*)sFR->lpstrFindWhat != null)
+                {
+                    RT.MemFree((IntPtr)sFR->lpstrFindWhat);
+                }
 
-            if ((void*)sFR->lpstrReplaceWith != null)
-            {
-                RT.MemFree((IntPtr)sFR->lpstrReplaceWith);
-            }
+                if ((void*)sFR->lpstrReplaceWith != null)
+                {
+                    RT.MemFree((IntPtr)sFR->lpstrReplaceWith);
+                }
 
-            RT.MemFree((IntPtr)sFR);
-            sFR = null;
+                RT.MemFree((IntPtr)sFR);
+                sFR = null;
+            }
 
             return base.Destroy();
         }

@@ -70,10 +70,12 @@ namespace Classmate.Tests
 			User.QueueFileAnswer("C:\\Out\\bad.txt");
 			User.QueueFileAnswer("C:\\Out\\good");
 
-			oSave.Show(0);
+			Assert.True(oSave.Show(0));
 			Assert.Equal(new[] { "C:\\Out\\bad.txt", "C:\\Out\\good.txt" }, aAsked);
 			Assert.Equal("C:\\Out\\good.txt", oSave.File);
 			Assert.Equal(12, oSave.FileExtensionOffset);
+			User.QueueFileAnswer("");
+			Assert.False(oSave.Show(0));
 
 			cOpenFileDialog oOpen = new cOpenFileDialog(null, "C:\\bad.txt");
 			oOpen.CBValid = bValid;
@@ -133,6 +135,8 @@ namespace Classmate.Tests
 				DispatchMessage(&sMsg);
 			Assert.Equal(new[] { "abc|xyz|10D", "abd|xy|120", "abd|xy|140" }, oOwner.aReceived);
 			Assert.False(IsWindow(hDialog) || oDialog.gch.IsAllocated);
+			oDialog.Destroy();
+			Assert.True(oDialog.Destroy()); // as the finalizer does after the program's Destroy
 		}
 
 		[Fact]
@@ -145,26 +149,32 @@ namespace Classmate.Tests
 			oPrint.Copies = 2;
 			oPrint.Flags = 2; // PD_PAGENUMS
 			User.QueuePrintAnswer(4, 6, 3, 2);
-			oPrint.Show(0);
+			Assert.True(oPrint.Show(0));
 			_WINPRINTDLG sSeen = User.LastPrintDlg;
 			Assert.Equal(new[] { 2, 3, 2, 1, 9 }, new int[] { sSeen.nFromPage, sSeen.nToPage, sSeen.nCopies, sSeen.nMinPage, sSeen.nMaxPage });
 			Assert.Equal(PD_ENABLEPRINTHOOK | 2, sSeen.Flags);
 			Assert.Equal(new[] { 4, 6, 3 }, new int[] { oPrint.FromPage, oPrint.ToPage, oPrint.Copies });
 			Assert.True(oPrint.Flags == 2 && oPrint.hDevMode != null && oPrint.hDevNames != null);
+			User.QueueColorAnswer(0); // any other answer cancels
+			Assert.False(oPrint.Show(0));
 
 			cPrintSetupDialog oSetup = new cPrintSetupDialog(null);
-			oSetup.Show(0);
+			Assert.True(oSetup.Show(0));
 			Assert.Equal(PD_PRINTSETUP | PD_ENABLESETUPHOOK, User.LastPrintDlg.Flags);
 			Assert.Equal(0u, oSetup.Flags);
+			User.QueueColorAnswer(0);
+			Assert.False(oSetup.Show(0));
 
 			cPageSetupDialog oPage = new cPageSetupDialog(null);
 			oPage.Margins = new cBoundingBox(1000, 1100, 1200, 1300);
 			oPage.MinMargins = new cBoundingBox(500, 500, 500, 500);
-			oPage.Show(0);
+			Assert.True(oPage.Show(0));
 			Assert.Equal((uint)(PSD_ENABLEPAGESETUPHOOK | PSD_MARGINS | PSD_MINMARGINS), User.LastPageSetupDlg.Flags);
 			Assert.Equal(new[] { 1000, 1100, 1200, 1300 }, new[] { oPage.Margins.Left, oPage.Margins.Top, oPage.Margins.Right, oPage.Margins.Bottom });
 			Assert.Equal(new[] { 21000, 29700 }, new[] { oPage.PaperSize.Width, oPage.PaperSize.Height });
 			Assert.True(oPage.hDevMode != null);
+			User.QueueColorAnswer(0);
+			Assert.False(oPage.Show(0));
 		}
 	}
 }
