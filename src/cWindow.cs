@@ -730,8 +730,9 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// The client area without a visible toolbar (top, or bottom with CCS_BOTTOM) and status bar
-		/// (bottom) of this window.
+		/// The client area without a toolbar (top, or bottom with CCS_BOTTOM) and status bar (bottom)
+		/// of this window that have the WS_VISIBLE style (also while this window is hidden), and
+		/// without the border space an in-place object asked for (oBorderWidths).
 		/// </summary>
 		public virtual cBoundingBox CanvasArea
 		{
@@ -746,7 +747,7 @@ namespace Classmate
 				}
 				Win32.GetClientRect((void*)hWnd, &sRect);
 				oBox.GetRect(&sRect);
-				if ((oBar = ActiveToolbar) != null && (object)oBar != (object)this && oBar.hWnd != IntPtr.Zero && oBar.IsVisible())
+				if ((oBar = ActiveToolbar) != null && (object)oBar != (object)this && oBar.hWnd != IntPtr.Zero && (oBar.WindowStyle & WS_VISIBLE) != 0)
 				{
 					if ((oBar.WindowStyle & 3u) == 3u)
 					{
@@ -757,9 +758,13 @@ namespace Classmate
 						oBox.Top += oBar.Size.Height;
 					}
 				}
-				if (oStatusBar != null && (object)oStatusBar != (object)this && oStatusBar.hWnd != IntPtr.Zero && oStatusBar.IsVisible())
+				if (oStatusBar != null && (object)oStatusBar != (object)this && oStatusBar.hWnd != IntPtr.Zero && (oStatusBar.WindowStyle & WS_VISIBLE) != 0)
 				{
 					oBox.Bottom -= oStatusBar.Size.Height;
+				}
+				if (oBorderWidths != null)
+				{
+					oBox.Set(oBox.Left + oBorderWidths.Left, oBox.Top + oBorderWidths.Top, oBox.Right - oBorderWidths.Right, oBox.Bottom - oBorderWidths.Bottom);
 				}
 				if (oBox.Bottom < oBox.Top)
 				{

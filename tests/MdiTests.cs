@@ -48,8 +48,24 @@ namespace Classmate.Tests
 			cMDIShell oShell = new cMDIShell();
 			cMenu oShellMenu = NewMenu(230, "Shell"), oDocMenu = NewMenu(231, "Doc item");
 			oShell.Menu = oShellMenu;
+			oShell.ToolBar = NewBar(oShell);
 			oShell.StatusBar = new cStatusBar(oShell);
 			oShell.Show(SW_SHOWNORMAL);
+			string Client()
+			{
+				_winRECT r;
+				GetWindowRect(oShell.Handle(4), &r);
+				MapWindowPoints(null, oShell.Handle(), (_winPOINT*)&r, 2);
+				return $"{r.left},{r.top},{r.right},{r.bottom}";
+			}
+			cBoundingBox oCanvas = oShell.CanvasArea;
+			string cClient = $"{oCanvas.Left},{oCanvas.Top},{oCanvas.Right},{oCanvas.Bottom}";
+			Assert.Equal(cClient, Client()); // below the toolbar, above the status bar
+			_winRECT sBorder = new _winRECT { top = 30 };
+			oShell.OnIOleInPlaceUIWindow_SetBorderSpace(&sBorder); // the object's tools replace the shell's toolbar
+			Assert.Equal($"{oCanvas.Left},30,{oCanvas.Right},{oCanvas.Bottom}", Client());
+			oShell.OnIOleInPlaceUIWindow_SetBorderSpace(null);
+			Assert.Equal(cClient, Client());
 			cDoc o1 = new cDoc(oShell);
 			o1.ToolBar = NewBar(o1);
 			cDoc o2 = new cDoc(oShell);

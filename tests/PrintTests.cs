@@ -128,6 +128,7 @@ namespace Classmate.Tests
 			}
 
 			Assert.Equal("Page 1", Text(GetDlgItem(hBar, 100)));
+			Assert.Equal(oControl.CanvasArea.Top, oPage.WindowArea.Top); // below the toolbar from the start
 			Assert.Equal("Page 2", Click(10004));
 			Assert.Equal(2, oPage.PageNo);
 			oPage.UpdateWindow();
@@ -161,7 +162,9 @@ namespace Classmate.Tests
 			Assert.Same(oPreview, oShell.GetActiveMDIChild());
 			Assert.Equal("Print Preview", oPreview.Caption);
 			void* hControl = GetDlgItem(oPreview.Handle(), 1000);
-			void* hBar = ((cPreviewControl)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)hControl)).ToolBar.Handle();
+			cPreviewControl oControl = (cPreviewControl)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)hControl);
+			void* hBar = oControl.ToolBar.Handle();
+			Assert.Equal(oControl.CanvasArea.Top, Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)GetDlgItem(hControl, 1)).WindowArea.Top);
 			SendMessage(hControl, WM_COMMAND, 10005u, (int)(long)hBar);
 			Assert.Equal("Page 3", Text(GetDlgItem(hBar, 100)));
 			oPreview.EndWindow();
