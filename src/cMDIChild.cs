@@ -203,6 +203,8 @@ namespace Classmate
 					if ((object)this == (object)oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
 					{
 						oToolBar.Show(SW_SHOWNORMAL);
+						// It takes the shell's place while this child is active.
+						oMDIShell.ToolBar?.Hide();
 					}
 					else
 					{
@@ -440,9 +442,9 @@ namespace Classmate
 					Win32.SendMessage(hMDIClient, WM_MDIREFRESHMENU, 0u, 0);
 				}
 
-				// wParam names the previously active child; with none, the shell stands in, so its
-				// toolbar is the one compared and hidden.
-				if ((oWindow = GuiFunctions.WindowObjectFromHandle((IntPtr)(int)oEvent.wParam)) == null)
+				// wParam names the previously active child; with none, or one without a toolbar, the
+				// shell stands in, so its toolbar is the one compared and hidden.
+				if ((oWindow = GuiFunctions.WindowObjectFromHandle((IntPtr)(int)oEvent.wParam)) == null || oWindow.ToolBar == null)
 				{
 					oWindow = oMDIShell;		// Which has the effect of using :ToolBar for the MDIShell
 				}

@@ -68,14 +68,17 @@ namespace Classmate.Tests
 			Assert.Equal(cClient, Client());
 			cDoc o1 = new cDoc(oShell);
 			o1.ToolBar = NewBar(o1);
+			Assert.True(o1.ToolBar.IsVisible() && !oShell.ToolBar.IsVisible()); // the active child's bar alone
+			Assert.StartsWith($"{oCanvas.Left},{o1.ToolBar.WindowArea.Bottom},", Client());
 			cDoc o2 = new cDoc(oShell);
 			Assert.Same(o2, oShell.GetActiveMDIChild());
-			Assert.False(o1.ToolBar.IsVisible());
+			Assert.True(oShell.ToolBar.IsVisible() && !o1.ToolBar.IsVisible());
 			oShell.SetActiveMDIChild(o1);
 			Assert.Same(o1, oShell.GetActiveMDIChild());
 			Assert.Same(o1, __Usual.ToObject(oShell.MDIChildren[0]));
 			Assert.Equal(2u, XSharp.RT.Functions.ALen(oShell.MDIChildren));
-			Assert.True(o1.ToolBar.IsVisible());
+			Assert.True(o1.ToolBar.IsVisible() && !oShell.ToolBar.IsVisible());
+			Assert.StartsWith($"{oCanvas.Left},{o1.ToolBar.WindowArea.Bottom},", Client());
 			Assert.True(GetMenu(oShell.Handle()) == oShellMenu.Handle());
 			o1.Menu = oDocMenu;
 			Assert.True(GetMenu(oShell.Handle()) == oDocMenu.Handle());
