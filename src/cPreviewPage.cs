@@ -446,15 +446,15 @@ public class cPreviewPage : cCustomControl
       // One notch of 120 is one quarter-inch scroll step; wheel up (positive) scrolls toward the
       // top.
       nScrolled /= 120;
-      this.ScrollVertical(-nScrolled);
       this.oVScrollBar.Position -= nScrolled;
+      this.ScrollVertical(-nScrolled);
       return base.OnMouseWheel(oEvent);
    }
 
    /// <summary>
    /// Moves the view by nScrolled quarter-inch steps and repaints only if the offset changed. In
    /// mode 1 the visible height is converted to page pixels by the zoom ratio before clamping to
-   /// the page end.
+   /// the page end. Callers move the scroll bar first.
    /// </summary>
    public virtual void ScrollVertical(int nScrolled)
    {
@@ -485,10 +485,10 @@ public class cPreviewPage : cCustomControl
       if (oEvent.IsVerticalScroll)
       {
          // The step count is taken from the bar's old position, so this must run before the base
-         // handler moves the bar.
+         // handler moves the bar; ScrollVertical snaps by the new one, so it runs after.
          nScrolled = oEvent.ToPosition - this.oVScrollBar.Position;
-         this.ScrollVertical(nScrolled);
          base.OnScrollBarChange(oEvent);
+         this.ScrollVertical(nScrolled);
       }
       else
       {

@@ -33,7 +33,15 @@ namespace Classmate
 		{
 			this.oServer = oServer;
 			this.oOwner = oOwner;
-			hDC = hPrinterDC = CreatePrinterDC();
+			SetPrinterDC(CreatePrinterDC());
+		}
+
+		/// <summary>
+		/// Prints on hNewDC from now on: the DC and the paper figures of that printer.
+		/// </summary>
+		protected virtual void SetPrinterDC(void* hNewDC)
+		{
+			hDC = hPrinterDC = hNewDC;
 			int nDpiX = Win32.GetDeviceCaps(hPrinterDC, 88 /* LOGPIXELSX */);
 			int nDpiY = Win32.GetDeviceCaps(hPrinterDC, 90 /* LOGPIXELSY */);
 			// Device pixels to 0.1 mm, rounded: 4960 pixels at 600 dpi give 2100.
@@ -65,13 +73,15 @@ namespace Classmate
 		public virtual string PrintMessage2 => "Press Cancel to stop printing.";
 
 		/// <summary>
-		/// A new DC of the default printer (PrintDlg with PD_RETURNDEFAULT | PD_RETURNDC).
+		/// A new DC of the default printer (PrintDlg with nFlags PD_RETURNDEFAULT | PD_RETURNDC), or
+		/// with other nFlags of the printer the user picks in the print dialog (null on Cancel).
 		/// </summary>
-		public virtual void* CreatePrinterDC()
+		public virtual void* CreatePrinterDC(uint nFlags = 0x500)
 		{
 			_WINPRINTDLG sPD = default;
 			sPD.lStructSize = (uint)sizeof(_WINPRINTDLG);
-			sPD.Flags = 0x500;
+			sPD.hwndOwner = oOwner == null ? null : oOwner.Handle();
+			sPD.Flags = nFlags;
 			Win32.PrintDlg(&sPD);
 			Win32.GlobalFree(sPD.hDevMode);
 			Win32.GlobalFree(sPD.hDevNames);
@@ -79,11 +89,19 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// Prints: shows cPrintMsgDialog modally, whose timer runs _PrintStart. True when every
-		/// page was printed.
+		/// Prints: shows the print dialog (after the server's OnPrintDlgShow), then on the printer
+		/// chosen there cPrintMsgDialog modally, whose timer runs _PrintStart. False on Cancel;
+		/// true when every page was printed.
 		/// </summary>
 		public virtual bool Print()
 		{
+			oServer.OnPrintDlgShow();
+			// PD_RETURNDC | PD_NOPAGENUMS | PD_NOSELECTION | PD_USEDEVMODECOPIESANDCOLLATE
+			void* hNewDC = CreatePrinterDC(0x4010C);
+			if (hNewDC == null)
+				return false;
+			Win32.DeleteDC(hPrinterDC);
+			SetPrinterDC(hNewDC);
 			lTerminated = false;
 			oMsgDialog = new cPrintMsgDialog(oOwner, new __Usual((object)this));
 			oMsgDialog.Show(1);

@@ -26,6 +26,7 @@ namespace Classmate.Tests
 			public Action<int> fOnPage;
 			private int nPage;
 
+			public override void OnPrintDlgShow() { aCalls.Add("Dialog"); }
 			public override int PrintStart() { aCalls.Add("Start"); return -1; }
 			public override int PrintSetPage(int nPageNo) { aCalls.Add("Set" + (nPage = nPageNo)); fOnPage?.Invoke(nPage); return -1; }
 			public override int PrintPageHeader() { aCalls.Add("Header"); return -1; }
@@ -76,10 +77,15 @@ namespace Classmate.Tests
 		[Fact]
 		public void PrintRunsTheServerPageByPageWhileTheMessageDialogShowsThePageNumber()
 		{
-			cThreePages oServer = NewServer(out cPrinter oPrinter);
+			cSDI oOwner = new cSDI();
+			cThreePages oServer = NewServer(out cPrinter oPrinter, oOwner);
+			void* hDefaultDC = oPrinter.PrinterDeviceContext;
 
 			Assert.True(oPrinter.Print());
-			Assert.Equal("Start Set1 Header Body Footer Set2 Header Body Footer Set3 Header Body Footer End", string.Join(" ", oServer.aCalls));
+			Assert.Equal("Dialog Start Set1 Header Body Footer Set2 Header Body Footer Set3 Header Body Footer End", string.Join(" ", oServer.aCalls));
+			Assert.Equal(0x4010Cu, User.LastPrintDlg.Flags);
+			Assert.True(User.LastPrintDlg.hwndOwner == oOwner.Handle());
+			Assert.True(oPrinter.PrinterDeviceContext != hDefaultDC);
 			Assert.Equal(new[] { "1", "2", "3" }, oServer.aShown);
 			Assert.Equal(1, PrinterLog.Documents);
 			Assert.Equal(1, PrinterLog.Completed);
@@ -87,6 +93,12 @@ namespace Classmate.Tests
 			Assert.Equal(3, GdiLog.Count(oPrinter.PrinterDeviceContext, "TextOut"));
 			Assert.Equal(2100, oPrinter._PaperWidth10thMM);
 			Assert.Equal(2970, oPrinter._PaperLength10thMM);
+
+			oServer.aCalls.Clear();
+			User.QueueColorAnswer(0);
+			Assert.False(oPrinter.Print());
+			Assert.Equal(new[] { "Dialog" }, oServer.aCalls);
+			Assert.Equal(1, PrinterLog.Documents);
 		}
 
 		[Fact]
@@ -186,9 +198,17 @@ namespace Classmate.Tests
 			Assert.Equal(1u, oPage.ZoomMode);
 			void* hVBar = GetDlgItem(hPage, 1);
 			Assert.True(IsWindowVisible(hVBar));
-			int nPos = GetScrollPos(hVBar, SB_CTL);
+			// The bar's position and the vertical offset (one step is a quarter inch, 24 pixels).
+			(int, int) State() => (GetScrollPos(hVBar, SB_CTL), (int)typeof(cPreviewPage).GetField("nPixels2Top", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oPage));
+			void Key(int nKey) => SendMessage(hVBar, WM_KEYDOWN, (uint)nKey, 0);
+			Key(VK_HOME);
+			Assert.Equal((1, 0), State());
 			SendMessage(hPage, WM_MOUSEWHEEL, unchecked((uint)(-120 << 16)), nCentre);
-			Assert.Equal(nPos + 1, GetScrollPos(hVBar, SB_CTL));
+			Assert.Equal((2, 24), State());
+			Key(VK_DOWN); Key(VK_DOWN); Key(VK_DOWN);
+			Assert.Equal((5, 96), State());
+			Key(VK_HOME); Key(VK_DOWN);
+			Assert.Equal((2, 24), State());
 			SendMessage(hPage, WM_RBUTTONDOWN, 2u, nCentre);
 			Assert.Equal(0u, oPage.ZoomMode);
 
