@@ -96,8 +96,8 @@ namespace Classmate
 		public virtual bool Print()
 		{
 			oServer.OnPrintDlgShow();
-			// PD_RETURNDC | PD_NOPAGENUMS | PD_NOSELECTION | PD_USEDEVMODECOPIESANDCOLLATE
-			void* hNewDC = CreatePrinterDC(0x4010C);
+			// PD_RETURNDC | PD_NOPAGENUMS | PD_USEDEVMODECOPIESANDCOLLATE
+			void* hNewDC = CreatePrinterDC(0x40108);
 			if (hNewDC == null)
 				return false;
 			Win32.DeleteDC(hPrinterDC);

@@ -83,7 +83,7 @@ namespace Classmate.Tests
 
 			Assert.True(oPrinter.Print());
 			Assert.Equal("Dialog Start Set1 Header Body Footer Set2 Header Body Footer Set3 Header Body Footer End", string.Join(" ", oServer.aCalls));
-			Assert.Equal(0x4010Cu, User.LastPrintDlg.Flags);
+			Assert.Equal(0x40108u, User.LastPrintDlg.Flags);
 			Assert.True(User.LastPrintDlg.hwndOwner == oOwner.Handle());
 			Assert.True(oPrinter.PrinterDeviceContext != hDefaultDC);
 			Assert.Equal(new[] { "1", "2", "3" }, oServer.aShown);
