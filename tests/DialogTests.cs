@@ -77,5 +77,14 @@ namespace Classmate.Tests
 			Assert.Equal(0, oDialog.Result);
 			Assert.False(new cModalDialog(oOwner, 299).Show(SW_SHOWNORMAL));
 		}
+
+		[Fact]
+		public void ModalDialogRunsAPlainDialogTemplate()
+		{
+			// 210 is 200 as a DIALOG template: Enter clicks its button 201, which has the focus.
+			cUserModal oDialog = new cUserModal(__Usual._NIL, 210) { nMsg = WM_KEYDOWN, nParam = VK_RETURN };
+			Assert.True(oDialog.Show(SW_SHOWNORMAL));
+			Assert.Equal(5, oDialog.Result);
+		}
 	}
 }

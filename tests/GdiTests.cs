@@ -72,9 +72,9 @@ namespace Classmate.Tests
 			Assert.Equal(1200, (int)(oFont.GetPointSize(hPrinter) * 100));
 			oFont.SetPointSize(10, null);
 			Assert.Equal(-13, oFont.Height);
-			Assert.Equal(975, (int)(oFont.GetPointSize(null) * 100));
+			Assert.Equal(9.75, (double)oFont.GetPointSize(null));
 			oFont.Height = 16;
-			Assert.Equal(975, (int)(oFont.GetPointSize(null) * 100));
+			Assert.Equal(9.75, (double)oFont.GetPointSize(null));
 		}
 
 		[Fact]

@@ -190,12 +190,12 @@ namespace VOWin32APILibrary
 		}
 
 		/// <summary>
-		/// Runs the dialog of the DIALOGEX template lpTemplateName (RT_DIALOG of the loaded modules)
+		/// Runs the dialog of the DIALOGEX or DIALOG template lpTemplateName (RT_DIALOG of the loaded modules)
 		/// modally: creates it with its caption, size and controls (dialog units as pixels of an
 		/// 8 point font's base units, x 1.5 and y 1.625, scaled by the template's point size), sends
 		/// WM_INITDIALOG with dwInitParam (TRUE: focus to the first tab stop), disables the owner,
 		/// shows the dialog and takes messages (IsDialogMessage first) until EndDialog; then enables
-		/// the owner again, destroys the dialog and returns EndDialog's value. -1 without a DIALOGEX
+		/// the owner again, destroys the dialog and returns EndDialog's value. -1 without a
 		/// template. When GetMessage returns FALSE (WM_QUIT, or nothing left: the user closed the
 		/// program) the dialog ends as cancelled, IDCANCEL, and WM_QUIT is posted again for the
 		/// loops outside.
@@ -204,34 +204,36 @@ namespace VOWin32APILibrary
 		{
 			void* hRes = FindResource(hInstance, lpTemplateName, (IntPtr)5);
 			byte* t = hRes == null ? null : (byte*)LockResource(LoadResource(hInstance, hRes));
-			if (t == null || *(uint*)t != 0xFFFF0001)
+			if (t == null)
 				return -1;
-			uint nStyle = *(uint*)(t + 12);
-			short* s = (short*)(t + 18);
-			byte* p = t + 26;
+			bool lEx = *(uint*)t == 0xFFFF0001;     // DIALOGEX: dlgVer, signature, help id, ex style, style; DIALOG: style, ex style
+			uint nStyle = *(uint*)(t + (lEx ? 12 : 0));
+			short* s = (short*)(t + (lEx ? 18 : 10));
+			byte* p = t + (lEx ? 26 : 18);
 			__SzOrOrd(ref p);
 			__SzOrOrd(ref p);
 			string cCaption = __SzOrOrd(ref p);
-			double f = (nStyle & 0x40) != 0 ? *(ushort*)p / 8.0 : 1;     // DS_SETFONT: point size, weight, italic, charset, face
+			double f = (nStyle & 0x40) != 0 ? *(ushort*)p / 8.0 : 1;     // DS_SETFONT: point size, (DIALOGEX: weight, italic, charset,) face
 			__FrameWidths(nStyle, 0, false, out int l, out int u, out int r, out int b);
 			void* hDlg = __CreateDialogWindow(cCaption, nStyle & ~(uint)(WS_VISIBLE | WS_CHILD), (int)(s[0] * 1.5 * f), (int)(s[1] * 1.625 * f), (int)(s[2] * 1.5 * f) + l + r, (int)(s[3] * 1.625 * f) + u + b, hwndParent, lpDialogFunc);
 			if (hDlg == null)
 				return -1;
 			if ((nStyle & 0x40) != 0)
 			{
-				p += 6;
+				p += lEx ? 6 : 2;
 				__SzOrOrd(ref p);
 			}
-			for (int i = *(ushort*)(t + 16); i > 0; i--)
+			for (int i = *(ushort*)(t + (lEx ? 16 : 8)); i > 0; i--)
 			{
-				// DLGITEMTEMPLATEEX on a DWORD boundary: help id, ex style, style, x, y, cx, cy, id; class, text, extra data.
+				// DLGITEMTEMPLATEEX on a DWORD boundary: help id, ex style, style, x, y, cx, cy, DWORD id; class, text, extra data.
+				// DLGITEMTEMPLATE: style, ex style, x, y, cx, cy, WORD id; the same after.
 				p = t + ((p - t + 3) & ~3);
-				s = (short*)(p + 12);
+				s = (short*)(p + (lEx ? 12 : 8));
 				byte* q = p;
-				p += 24;
+				p += lEx ? 24 : 18;
 				IntPtr pClass = __ArenaString(__SzOrOrd(ref p)), pText = __ArenaString(__SzOrOrd(ref p));
 				p += 2 + *(ushort*)p;
-				CreateWindowEx(*(uint*)(q + 4), pClass, pText, *(uint*)(q + 8) | WS_CHILD, (int)(s[0] * 1.5 * f), (int)(s[1] * 1.625 * f), (int)(s[2] * 1.5 * f), (int)(s[3] * 1.625 * f), hDlg, (void*)*(uint*)(q + 20), hInstance, null);
+				CreateWindowEx(*(uint*)(q + 4), pClass, pText, *(uint*)(q + (lEx ? 8 : 0)) | WS_CHILD, (int)(s[0] * 1.5 * f), (int)(s[1] * 1.625 * f), (int)(s[2] * 1.5 * f), (int)(s[3] * 1.625 * f), hDlg, (void*)(lEx ? *(uint*)(q + 20) : *(ushort*)(q + 16)), hInstance, null);
 				XSharp.Internal.Arena.Free(pClass);
 				XSharp.Internal.Arena.Free(pText);
 			}

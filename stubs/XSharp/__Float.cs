@@ -17,6 +17,7 @@ namespace XSharp
 		}
 
 		public static implicit operator __Float(double v) => new __Float(v);
+		public static implicit operator double(__Float f) => f.nValue;
 
 		/// <summary>Truncates towards zero.</summary>
 		public static explicit operator int(__Float f) => (int)f.nValue;
