@@ -371,13 +371,13 @@ namespace Classmate
 
 			// Grab focus from windows below the dialog
 			void* hWndFocus = VOWin32APILibrary.Functions.GetFocus();
-			// The dialog takes focus before showing, then the previously focused window gets it
-			// back.
+			// The dialog takes focus before showing; a control of its own that had the focus gets
+			// it back.
 			VOWin32APILibrary.Functions.SetFocus((void*)hWnd);
 
 			base.Show(nShowState);
 
-			if (hWndFocus != null)
+			if (hWndFocus != null && VOWin32APILibrary.Functions.IsChild((void*)hWnd, hWndFocus))
 			{
 				VOWin32APILibrary.Functions.SetFocus(hWndFocus);
 			}
@@ -627,8 +627,7 @@ namespace Classmate
 
 
 			nPos = (Int32)Round(nScrolledY / (float)nCorrectY, 0);
-			// The vertical position is checked against the old range before the new range is set.
-			oRange = oWinVerScrollBar.Range;
+			oRange = new cRange(0, Round(Max(0, (float)(nMaxY - oClAr.Height)) / (float)nCorrectY, 0));
 
 			if (nPos == 0 && nScrolledY > 0)
 			{
@@ -640,7 +639,6 @@ namespace Classmate
 			}
 
 
-			oRange = new cRange(0, Round(Max(0, (float)(nMaxY - oClAr.Height)) / (float)nCorrectY, 0));
 			oWinVerScrollBar.Range = oRange;
 			oWinVerScrollBar.Position = nPos;
 

@@ -473,8 +473,10 @@ namespace Classmate
                 String cValue = (String)value;
 
                 // The copy length is the smaller of the buffer size and the text length plus
-                // terminator. For example, "abc" into an 80-char buffer copies 4 chars.
+                // terminator. For example, "abc" into an 80-char buffer copies 4 chars; the last
+                // byte of the buffer stays a terminator.
                 MemCopyString((IntPtr)(*sFR).lpstrReplaceWith, cValue + '\0', (UInt32)Min((*sFR).wReplaceWithLen, XSharp.Core.Functions.SLen(cValue) + 1));
+                ((byte*)(IntPtr)(*sFR).lpstrReplaceWith)[(*sFR).wReplaceWithLen - 1] = 0;
             }
         }
 
@@ -494,6 +496,7 @@ namespace Classmate
             if ((hWnd = (IntPtr)VOWin32APILibrary.Functions.ReplaceText(sFR)) == IntPtr.Zero)
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
+                gch.Free();
 
                 return false;
             }

@@ -135,9 +135,7 @@ public class cDesignedSDI : cSDI
         this.oWinHorScrollBar.Range = oRange;
         this.oWinHorScrollBar.Position = nPosition;
         nPosition = (int)(Round((__Float)this.nScrolledY / nVerticalInch, 0));
-        // The position check reads the old vertical range before it is replaced below, while the
-        // horizontal check uses the new range.
-        oRange = this.oWinVerScrollBar.Range;
+        oRange = new cRange(0, Round((__Float)(Max(0, (__Float)(this.nMaxY - oMinimumRgn.Height))) / nVerticalInch, 0));
         if (nPosition == 0 && this.nScrolledY > 0)
         {
             nPosition = 1;
@@ -146,7 +144,6 @@ public class cDesignedSDI : cSDI
         {
             nPosition = oRange.Max - 1;
         }
-        oRange = new cRange(0, Round((__Float)(Max(0, (__Float)(this.nMaxY - oMinimumRgn.Height))) / nVerticalInch, 0));
         this.oWinVerScrollBar.Range = oRange;
         this.oWinVerScrollBar.Position = nPosition;
         return ;
@@ -178,7 +175,7 @@ public class cDesignedSDI : cSDI
                 if (UpperTrim(cClass) == "BUTTON")
                 {
                     var dwStyle = GetWindowLong(hChild, GWL_STYLE);
-                    if ((dwStyle & BS_DEFPUSHBUTTON) == BS_DEFPUSHBUTTON)
+                    if ((dwStyle & BS_TYPEMASK) == BS_DEFPUSHBUTTON)
                     {
                         nResult = ((DC_HASDEFID << 16) + GetWindowLong(hChild, GWL_ID));
                         break;

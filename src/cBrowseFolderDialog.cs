@@ -198,8 +198,8 @@ namespace Classmate
             void* pIDL;
 
             _CommonBrowseFolderDlgProcDelegate oHookProc = new _CommonBrowseFolderDlgProcDelegate(Classmate_Gui.Functions._CommonBrowseFolderDlgProc);
-            // oHookProc is a local, so only this call frame keeps the delegate alive while
-            // SHBrowseForFolder runs.
+            // oHookProc is a local: GC.KeepAlive below keeps the delegate alive until
+            // SHBrowseForFolder has returned.
             sBI->lpfn = (void*)Marshal.GetFunctionPointerForDelegate(oHookProc);
             sBI->lParam = (int)sSelf;
 
@@ -227,6 +227,7 @@ namespace Classmate
             }
 
             gch.Free();
+            GC.KeepAlive(oHookProc);
             // Show destroys the native structures, so an instance can be shown only once.
             Destroy();
 

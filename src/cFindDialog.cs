@@ -47,8 +47,9 @@ namespace Classmate
             set
             {
                 // The copy is capped at the buffer length wFindWhatLen, including the terminator;
-                // longer text is cut off.
+                // longer text is cut off, and the last byte of the buffer stays a terminator.
                 RT.MemCopyString((IntPtr)sFR->lpstrFindWhat, value + "\0", (uint)RT.Min((__Usual)sFR->wFindWhatLen, (__Usual)(XSharp.Core.Functions.SLen(value) + 1u)));
+                ((byte*)(IntPtr)sFR->lpstrFindWhat)[sFR->wFindWhatLen - 1] = 0;
             }
         }
 
@@ -125,6 +126,7 @@ namespace Classmate
             if (hWnd == IntPtr.Zero)
             {
                 nError = Win32.CommDlgExtendedError();
+                gch.Free();
 
                 return false;
             }

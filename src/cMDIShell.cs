@@ -91,22 +91,22 @@ namespace Classmate
 			cMDIChild oMDIChild;
 
 			// System keys for MDI children such as Ctrl+F4 and Ctrl+F6 come first; then an active
-			// child gets all remaining handling, so the shell's own accelerators apply only when
-			// no child is active.
+			// child; what it leaves goes through the shell's own accelerators, and the shell's
+			// dialog keys apply only when no child is active.
 			if (Win32.TranslateMDISysAccel(hWndClient, sMsg))
 			{
 				return true;
 			}
 
-			if ((oMDIChild = GetActiveMDIChild()) != null)
+			if ((oMDIChild = GetActiveMDIChild()) != null && oMDIChild._PreProcessMessage(sMsg))
 			{
-				return oMDIChild._PreProcessMessage(sMsg);
+				return true;
 			}
 			if (Accelerator != null && Win32.TranslateAccelerator((void*)hWnd, Accelerator.Handle(), sMsg) != 0)
 			{
 				return true;
 			}
-			return Win32.IsDialogMessage((void*)hWnd, sMsg);
+			return oMDIChild == null && Win32.IsDialogMessage((void*)hWnd, sMsg);
 		}
 
 		public override unsafe void AlignControls()

@@ -51,8 +51,16 @@ namespace Classmate
 				{
 					// The incoming array is cloned and sorted so that callers can pass record
 					// numbers in any order without breaking the binary search in IsSelected.
-					// Duplicates in the input are kept.
+					// Duplicates in the input are dropped.
 					aSelected = ASort(AClone(value), __Usual._NIL, __Usual._NIL, __Usual._NIL);
+					for (uint nPos = ALen(aSelected); nPos > 1; nPos--)
+					{
+						if ((int)aSelected[(int)nPos - 1] == (int)aSelected[(int)nPos - 2])
+						{
+							ADel(aSelected, nPos);
+							ASize(aSelected, ALen(aSelected) - 1);
+						}
+					}
 					Repaint();
 					base._FireEvent(SelectionChangedEvent, new cDataBrowserCellSelectionChangeEvent(new __Usual[] { new __Usual(this) }));
 				}

@@ -123,8 +123,9 @@ namespace Classmate
                 byte bDelimiter;
 
                 // In a multi-select result the buffer holds the directory, then the names, each
-                // ending at the delimiter, with a double terminator at the end.
-                if ((Flags & OFN_ALLOWMULTISELECT) == OFN_ALLOWMULTISELECT)
+                // ending at the delimiter, with a double terminator at the end; before a pick
+                // (offset 0) the buffer is read as in single selection.
+                if ((Flags & OFN_ALLOWMULTISELECT) == OFN_ALLOWMULTISELECT && sOFN->nFileOffset != 0)
                 {
                     if ((Flags & OFN_EXPLORER) == OFN_EXPLORER)
                     {

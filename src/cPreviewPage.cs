@@ -218,10 +218,10 @@ public class cPreviewPage : cCustomControl
             oHSize = oHScrollBar.Size;
             oHScrollBar.Origin = new cPoint( 0, nMaxHeight - oHSize.Height);
             oHScrollBar.Size =new cDimension( nMaxWidth - oHSize.Height, oHSize.Height);
-            // Ranges here are not clamped to 1 as in mode 1, so a page only slightly larger than
-            // the canvas can give a range maximum below 1.
-            oHScrollBar.Range =new cRange( 1, (this.nPageWidth - nMaxWidth5) / (nHPixelsPerInch / 4));
-            oVScrollBar.Range =new cRange( 1, (this.nPageLength - nMaxHeight5) /( nVPixelsPerInch / 4));
+            // Ranges are kept at least 1 as in mode 1, so a page that fits or is only slightly
+            // larger than the canvas still gives a valid range.
+            oHScrollBar.Range =new cRange( 1, Math.Max( 1, (this.nPageWidth - nMaxWidth5) / (nHPixelsPerInch / 4)));
+            oVScrollBar.Range =new cRange( 1, Math.Max( 1, (this.nPageLength - nMaxHeight5) /( nVPixelsPerInch / 4)));
             oHScrollBar.Position = this.nPixels2Left / (nHPixelsPerInch / 4) + 1;
             oVScrollBar.Position = this.nPixels2Top / (nVPixelsPerInch / 4) + 1;
             cRange oRange = oHScrollBar.Range;

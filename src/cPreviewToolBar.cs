@@ -107,7 +107,7 @@ public class cPreviewToolBar : cToolbar
       oToolBarItem.ImageIndex = 73;
       oToolBarItem.MenuID = 10009;
       oToolBarItem.ButtonStyle =  2;
-      oToolBarItem.ButtonState = 1; 
+      oToolBarItem.ButtonState = 5; 
       oToolBarItem.ToolTip = Classmate_Gui.Functions.LanguageString( 1013);
       oToolBarItem.symCommand = "OnToolBarSplitBarLock";
       this.AddItem(oToolBarItem);

@@ -110,10 +110,8 @@ namespace Classmate
             get
             {
                 cSelection oSel = Selection;
-                ushort nLength;
-                // The length is cast to ushort, so a selection of 65536 characters or more wraps
-                // around.
-                if ((nLength = (ushort)(oSel.Finish - oSel.Start)) < 1)
+                int nLength;
+                if ((nLength = oSel.Finish - oSel.Start) < 1)
                 {
                     return ("");
                 }

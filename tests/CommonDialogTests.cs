@@ -42,6 +42,7 @@ namespace Classmate.Tests
 			oOpen.DefaultExtension = "txt";
 			oOpen.FilterIndex = 2;
 			oOpen.Flags |= 0x200; // OFN_ALLOWMULTISELECT
+			Assert.Equal("", oOpen.File); // nothing picked yet
 			User.QueueFileAnswer("C:\\Data\\a.txt", "C:\\Data\\b.log");
 
 			Assert.True(oOpen.Show(0));
@@ -137,6 +138,10 @@ namespace Classmate.Tests
 			Assert.False(IsWindow(hDialog) || oDialog.gch.IsAllocated);
 			oDialog.Destroy();
 			Assert.True(oDialog.Destroy()); // as the finalizer does after the program's Destroy
+
+			// Texts longer than the 256-byte buffers are cut, each buffer keeping its terminator.
+			oDialog = new cReplaceDialog(oOwner, new string('f', 300), new string('r', 300));
+			Assert.Equal((new string('f', 255), new string('r', 255)), (oDialog.FindText, oDialog.ReplaceText));
 		}
 
 		[Fact]

@@ -59,6 +59,12 @@ namespace Classmate.Tests
 			Assert.False(oDialog.lOwnerEnabled);
 			Assert.True(IsWindowEnabled(oOwner.Handle()));
 			Assert.Equal(5, oDialog.Result);
+
+			// A dialog shown over a window with the focus takes the keys.
+			SetFocus(GetDlgItem(oOwner.Handle(), 201));
+			cDialog oModeless = new cDialog(oOwner, 200, false);
+			oModeless.Show(SW_SHOWNORMAL);
+			Assert.True(GetFocus() == oModeless.Handle() || IsChild(oModeless.Handle(), GetFocus()));
 		}
 
 		[Fact]

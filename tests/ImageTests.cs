@@ -77,6 +77,8 @@ namespace Classmate.Tests
 		{
 			TestWindow oWindow = new TestWindow();
 			cPictureControl oPicture = new cPictureControl(new __Usual(oWindow), 950, new __Usual(new cPoint(10, 10)), new __Usual(new cDimension(100, 80)));
+			InvalidateRect((void*)oPicture.hWnd, null, false);
+			UpdateWindow((void*)oPicture.hWnd); // no image yet: nothing to draw
 			oPicture.Image = new cImage();
 			oPicture.Image.LoadFromFile(WriteBmp(5, 3, 24, 0));
 			oPicture.Stretch = true;

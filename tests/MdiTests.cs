@@ -87,9 +87,11 @@ namespace Classmate.Tests
 			Assert.Equal("Doc item", oShell.StatusBar.Caption);
 			oShell.SendMessage(WM_COMMAND, 231, 0);
 			SendMessage(o1.ToolBar.Handle(), WM_LBUTTONUP, 0, 5);
+			oShell.Accelerator = new cAccelerator(new cResourceID(240));
+			Assert.True(Key(oShell, 0x44));     // Ctrl+D: the shell's table, the child (with a menu) has none
 			o1.Accelerator = new cAccelerator(new cResourceID(240));
-			Assert.True(Key(oShell, 0x44));     // Ctrl+D
-			Assert.Equal(3, o1.nDone);
+			Assert.True(Key(oShell, 0x44));
+			Assert.Equal(4, o1.nDone);
 
 			Assert.True(Key(oShell, 0x75));     // Ctrl+F6
 			Assert.Same(o2, oShell.GetActiveMDIChild());

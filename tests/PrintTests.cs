@@ -60,6 +60,18 @@ namespace Classmate.Tests
 			SendMessage(hDialog, WM_COMMAND, 1u, (int)(long)GetDlgItem(hDialog, 1));
 		}
 
+		private static uint nCommand;
+		private static void* pControlProc;
+
+		// Notes the command that reaches the preview control, then lets it work as before.
+		[UnmanagedCallersOnly]
+		private static int _NoteCommand(void* hWnd, uint nMsg, uint wParam, int lParam)
+		{
+			if (nMsg == WM_COMMAND)
+				nCommand = wParam;
+			return CallWindowProc(pControlProc, hWnd, nMsg, wParam, lParam);
+		}
+
 		private static string Text(void* hWnd)
 		{
 			IntPtr pBuffer = XSharp.RT.Functions.MemAlloc(256);
@@ -161,6 +173,11 @@ namespace Classmate.Tests
 			SetTimer(null, 0, 10, (void*)(delegate* unmanaged<void*, uint, uint, uint, void>)&_TypePageNo);
 			Assert.Equal("Page 3", Click(10006));
 			Assert.Equal(3, oPage.PageNo);
+
+			// The split lock button (the thirteenth) is enabled: a click sends its command.
+			pControlProc = SetWindowLongPtr(hControl, GWL_WNDPROC, (void*)(delegate* unmanaged<void*, uint, uint, int, int>)&_NoteCommand);
+			SendMessage(hBar, WM_LBUTTONUP, 0, oControl.ToolBar.GetItemBoundingBox(12).Left + 1);
+			Assert.Equal(10009u, nCommand);
 		}
 
 		[Fact]
@@ -221,6 +238,16 @@ namespace Classmate.Tests
 			SendMessage(hPage, WM_LBUTTONDOWN, 1u, (sRect.right / 2) | (sRect.bottom / 2 << 16));
 			Assert.Equal(0u, oPage.ZoomMode);
 			Assert.False(IsWindowVisible(GetDlgItem(hPage, 1)));
+
+			// Full size in a canvas narrower than the page and longer: the vertical range stays valid.
+			oPreview.Size = new cDimension(600, 1300);
+			GetClientRect(hPage, &sRect);
+			nCentre = (sRect.right / 2) | (sRect.bottom / 2 << 16);
+			SendMessage(hPage, WM_LBUTTONDOWN, 1u, nCentre);
+			SendMessage(hPage, WM_LBUTTONDOWN, 1u, nCentre);
+			Assert.Equal(2u, oPage.ZoomMode);
+			Assert.Equal(1, ((cScrollBar)Classmate_Gui.Functions.WindowObjectFromHandle((IntPtr)hVBar)).Range.Max);
+			Assert.Equal((1, 0), State());
 		}
 
 		[Fact]

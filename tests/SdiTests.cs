@@ -51,6 +51,9 @@ namespace Classmate.Tests
 			oWin.Size = new cDimension(700, 600);
 			Assert.Equal(16, oTop.Origin.Y);
 			Assert.Equal(0u, oWin.WindowStyle & (uint)(WS_HSCROLL | WS_VSCROLL));
+
+			// The default button is the push button, not the check box placed before it.
+			Assert.Equal((DC_HASDEFID << 16) + 112, new cDesignedSDI(__Usual._NIL, 110).SendMessage(DM_GETDEFID, 0, 0));
 		}
 	}
 }
