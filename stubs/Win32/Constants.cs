@@ -4,7 +4,7 @@ namespace VOWin32APILibrary
 {
 	public static unsafe partial class Functions
 	{
-		// ---- constants src uses (gaps.md) ----
+		// ---- constants the library uses ----
 		public const int ANSI_CHARSET = 0;
 		public const int BM_GETCHECK = 240;
 		public const int BM_SETCHECK = 241;

@@ -623,7 +623,7 @@ namespace VOWin32APILibrary
 			return hWinPosInfo;
 		}
 
-		/// <summary>Applies the recorded positions (gaps.md gives it a pointer result: non-null on success).</summary>
+		/// <summary>Applies the recorded positions; the result is a pointer: non-null on success.</summary>
 		public static void* EndDeferWindowPos(void* hWinPosInfo)
 		{
 			List<_winWINDOWPOS> a;
