@@ -310,7 +310,7 @@ namespace Classmate
         public virtual int FindText(string cText, uint nFlags, cRange oRange)
         {
             int nReturn;
-            _WINfindtext cFindText = new _WINfindtext();
+            _WINfindtext sFindText = new _WINfindtext();
 
             // An empty search string returns -1, the same value the control gives for no match, so
             // the message is never sent.
@@ -321,20 +321,20 @@ namespace Classmate
 
             if (oRange == null)
             {
-                cFindText.chrg.cpMin = 0;
+                sFindText.chrg.cpMin = 0;
                 // cpMax of -1 searches from the start to the end of the document.
-                cFindText.chrg.cpMax = -1;
+                sFindText.chrg.cpMax = -1;
             }
             else
             {
-                cFindText.chrg.cpMin = oRange.Min;
-                cFindText.chrg.cpMax = oRange.Max;
+                sFindText.chrg.cpMin = oRange.Min;
+                sFindText.chrg.cpMax = oRange.Max;
             }
-            cFindText.lpstrText = StringAlloc(cText);
-            nReturn = SendMessage(EM_FINDTEXT, (int)nFlags, (int)(&cFindText));
+            sFindText.lpstrText = StringAlloc(cText);
+            nReturn = SendMessage(EM_FINDTEXT, (int)nFlags, (int)(&sFindText));
             // The search string is freed right after the synchronous SendMessage returns, because
             // the control does not keep the pointer.
-            MemFree((IntPtr)cFindText.lpstrText);
+            MemFree((IntPtr)sFindText.lpstrText);
             return (nReturn);
         }
 
@@ -549,8 +549,8 @@ namespace Classmate
             // Points times 20 gives twips, so 10.5 points becomes 210.
             sCharFormat.yHeight = (uint)Round(oFont.GetPointSize((void*)IntPtr.Zero) * 20, 0);
             sCharFormat.bCharSet = oFont.CharSet;
-            _winLOGFONT* cLogFont = (_winLOGFONT*)oFont.LogFont;
-            sCharFormat.bPitchAndFamily = cLogFont->lfPitchAndFamily;
+            _winLOGFONT* pLogFont = (_winLOGFONT*)oFont.LogFont;
+            sCharFormat.bPitchAndFamily = pLogFont->lfPitchAndFamily;
             // With an empty face name, the face read back above is sent unchanged.
             if (oFont.FaceName != "")
             {
