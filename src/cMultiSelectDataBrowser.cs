@@ -208,12 +208,12 @@ namespace Classmate
 		/// </summary>
 		public virtual bool IsSelected(int nTarget)
 		{
-			int nLoop = 1, nHigh = (int)ALen(aSelected);
+			int nLow = 1, nHigh = (int)ALen(aSelected);
 			int nMiddle;
 			int nVal;
-			while (nLoop <= nHigh)
+			while (nLow <= nHigh)
 			{
-				nMiddle = nLoop + (nHigh - nLoop + 1) / 2;
+				nMiddle = nLow + (nHigh - nLow + 1) / 2;
 				nVal = (int)aSelected[nMiddle - 1];
 				if (nVal == nTarget)
 				{
@@ -225,7 +225,7 @@ namespace Classmate
 				}
 				else
 				{
-					nLoop = nMiddle + 1;
+					nLow = nMiddle + 1;
 				}
 			}
 			// nTarget does not exist in the selection
