@@ -81,7 +81,7 @@ namespace Classmate
             }
             else
             {
-                pFormat = (void*)(IntPtr)StringAlloc(cFormat);
+                pFormat = (void*)StringAlloc(cFormat);
 
                 if (((IntPtr)(pFormat) == IntPtr.Zero))
                 {
@@ -124,7 +124,7 @@ namespace Classmate
             }
             else
             {
-                hFont = (void*)(IntPtr)this.oMCFont.Handle();
+                hFont = this.oMCFont.Handle();
             }
             // An lParam of 1 asks the control to redraw with the new font at once.
             SendMessage(DTM_SETMCFONT, (int)hFont, 1);
@@ -141,7 +141,7 @@ namespace Classmate
             // The buffer holds two consecutive structures, minimum then maximum, as DTM_SETRANGE
             // expects.
             lStructSize = sizeof(_WINSYSTEMTIME);
-            pTmp = (byte*)(void*)(IntPtr)MemAlloc((uint)(lStructSize * 2));
+            pTmp = (byte*)(void*)MemAlloc((uint)(lStructSize * 2));
 
             if (((IntPtr)(pTmp) == IntPtr.Zero))
             {
@@ -164,7 +164,7 @@ namespace Classmate
 
             if (((IntPtr)(sMaxTime) != IntPtr.Zero))
             {
-                wParam |= (int)2;
+                wParam |= 2;
                 iTmp = lStructSize;
                 MemCopy(new IntPtr(pTmp + iTmp), new IntPtr(sMaxTime), (uint)lStructSize);
             }
@@ -189,7 +189,7 @@ namespace Classmate
             }
             set
             {
-                __Date dDateValue = (__Date)(value);
+                __Date dDateValue = value;
                 _WINSYSTEMTIME sTime;
                 // The current value is read first so the time fields stay unchanged when only the
                 // date is replaced.
@@ -231,7 +231,7 @@ namespace Classmate
             }
             set
             {
-                string cTime = (string)(value);
+                string cTime = value;
                 _WINSYSTEMTIME sTime;
                 // The setter reads fixed positions 1, 4 and 7, so it expects a "hh?mm?ss" layout
                 // with a one-character separator; the date part stays as read.

@@ -610,7 +610,7 @@ namespace Classmate
                 sFormatRange.rcPage.right = sFormatRange.rc.right;
                 sFormatRange.rcPage.bottom = sFormatRange.rc.bottom;
                 sFormatRange.chrg.cpMin = 0;
-                sFormatRange.chrg.cpMax = (int)TextLength;
+                sFormatRange.chrg.cpMax = TextLength;
                 // The line width in twips for printer-based wrapping is the printable width.
                 lReturn = (SendMessage(EM_SETTARGETDEVICE, sFormatRange.hdcTarget, sFormatRange.rc.right) != 0);
                 SendMessage(EM_FORMATRANGE, 0, (int)(&sFormatRange));
@@ -663,7 +663,7 @@ namespace Classmate
 
         public virtual int StreamIn(uint nFormat, _wineditstream* sEditStream)
         {
-            return SendMessage(EM_STREAMIN, (int)nFormat, (int)(uint)sEditStream);
+            return SendMessage(EM_STREAMIN, (int)nFormat, (int)sEditStream);
         }
 
         public virtual int StreamOut(uint nFormat, _wineditstream* sEditStream)

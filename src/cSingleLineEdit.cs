@@ -229,7 +229,7 @@ namespace Classmate
 
         public override int OnKeyChar(cKeyEvent oEvent)
         {
-            int nChar = (int)oEvent.ASCIIChar;
+            int nChar = oEvent.ASCIIChar;
             // Control characters such as backspace and Enter, and all keys on a read-only box,
             // skip the overwrite logic.
             if (nChar < 32 || ReadOnly)
