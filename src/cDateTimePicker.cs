@@ -131,7 +131,6 @@ namespace Classmate
         }
         public virtual unsafe bool SetRange(_WINSYSTEMTIME* sMinTime, _WINSYSTEMTIME* sMaxTime)
         {
-            int iTmp;
             byte* pTmp;
             int lStructSize;
             int lReturn;
@@ -165,8 +164,7 @@ namespace Classmate
             if (((IntPtr)(sMaxTime) != IntPtr.Zero))
             {
                 wParam |= 2;
-                iTmp = lStructSize;
-                MemCopy(new IntPtr(pTmp + iTmp), new IntPtr(sMaxTime), (uint)lStructSize);
+                MemCopy(new IntPtr(pTmp + lStructSize), new IntPtr(sMaxTime), (uint)lStructSize);
             }
             lReturn = SendMessage(
              DTM_SETRANGE,

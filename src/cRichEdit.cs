@@ -411,7 +411,6 @@ namespace Classmate
         {
             string cReturn = "";
             string cFile = "";
-            cReturn = "";
             // The content is saved to a temporary file and read back; if no temp name can be made,
             // an empty string is returned.
             if ((cFile = cmGetTempFileName("", "")) == "")
@@ -441,8 +440,7 @@ namespace Classmate
             sCharFormat.cbSize = (uint)Marshal.SizeOf(sCharFormat);
             sCharFormat.dwMask = CFM_COLOR;
             this.GetCharFormat(lSelected, &sCharFormat);
-            cColor oColor = new cColor(sCharFormat.crTextColor);
-            return (oColor);
+            return new cColor(sCharFormat.crTextColor);
         }
 
         public virtual void HideSelection(bool lHide, bool lChangeStyle)
