@@ -18,7 +18,7 @@ namespace Classmate
         private const int GDT_NONE = 1;
 
         public cDateTimePicker() : base() { }
-        public cDateTimePicker(params __Usual[] args) : base("SysDateTimePick32", 0x00010000u /* WS_TABSTOP */, args) { }
+        public cDateTimePicker(params __Usual[] args) : base("SysDateTimePick32", VOWin32APILibrary.Functions.WS_TABSTOP, args) { }
         public bool Modified;
         protected cFont oMCFont;
 
@@ -46,7 +46,7 @@ namespace Classmate
         {
             // DTM_GETSYSTEMTIME returns GDT_VALID (0) when the control holds a date, so true means
             // sSysTime was filled.
-            return SendMessage(DTM_GETSYSTEMTIME, 0, (int)sSysTime) == 0;
+            return SendMessage(DTM_GETSYSTEMTIME, 0, (int)sSysTime) == GDT_VALID;
         }
         public virtual cColor GetMonthControlColor(int nArea)
         {
