@@ -18,7 +18,7 @@ namespace Classmate
         private const int GDT_NONE = 1;
 
         public cDateTimePicker() : base() { }
-        public cDateTimePicker(params __Usual[] args) : base("SysDateTimePick32", 0x00010000u /* WS_TABSTOP */, args) { }
+        public cDateTimePicker(params __Usual[] args) : base("SysDateTimePick32", VOWin32APILibrary.Functions.WS_TABSTOP, args) { }
         public bool Modified;
         protected cFont oMCFont;
 
@@ -46,7 +46,7 @@ namespace Classmate
         {
             // DTM_GETSYSTEMTIME returns GDT_VALID (0) when the control holds a date, so true means
             // sSysTime was filled.
-            return SendMessage(DTM_GETSYSTEMTIME, 0, (int)sSysTime) == 0;
+            return SendMessage(DTM_GETSYSTEMTIME, 0, (int)sSysTime) == GDT_VALID;
         }
         public virtual cColor GetMonthControlColor(int nArea)
         {
@@ -81,7 +81,7 @@ namespace Classmate
             }
             else
             {
-                pFormat = (void*)(IntPtr)StringAlloc(cFormat);
+                pFormat = (void*)StringAlloc(cFormat);
 
                 if (((IntPtr)(pFormat) == IntPtr.Zero))
                 {
@@ -124,14 +124,13 @@ namespace Classmate
             }
             else
             {
-                hFont = (void*)(IntPtr)this.oMCFont.Handle();
+                hFont = this.oMCFont.Handle();
             }
             // An lParam of 1 asks the control to redraw with the new font at once.
             SendMessage(DTM_SETMCFONT, (int)hFont, 1);
         }
         public virtual unsafe bool SetRange(_WINSYSTEMTIME* sMinTime, _WINSYSTEMTIME* sMaxTime)
         {
-            int iTmp;
             byte* pTmp;
             int lStructSize;
             int lReturn;
@@ -141,7 +140,7 @@ namespace Classmate
             // The buffer holds two consecutive structures, minimum then maximum, as DTM_SETRANGE
             // expects.
             lStructSize = sizeof(_WINSYSTEMTIME);
-            pTmp = (byte*)(void*)(IntPtr)MemAlloc((uint)(lStructSize * 2));
+            pTmp = (byte*)(void*)MemAlloc((uint)(lStructSize * 2));
 
             if (((IntPtr)(pTmp) == IntPtr.Zero))
             {
@@ -164,9 +163,8 @@ namespace Classmate
 
             if (((IntPtr)(sMaxTime) != IntPtr.Zero))
             {
-                wParam |= (int)2;
-                iTmp = lStructSize;
-                MemCopy(new IntPtr(pTmp + iTmp), new IntPtr(sMaxTime), (uint)lStructSize);
+                wParam |= 2;
+                MemCopy(new IntPtr(pTmp + lStructSize), new IntPtr(sMaxTime), (uint)lStructSize);
             }
             lReturn = SendMessage(
              DTM_SETRANGE,
@@ -189,7 +187,7 @@ namespace Classmate
             }
             set
             {
-                __Date dDateValue = (__Date)(value);
+                __Date dDateValue = value;
                 _WINSYSTEMTIME sTime;
                 // The current value is read first so the time fields stay unchanged when only the
                 // date is replaced.
@@ -231,7 +229,7 @@ namespace Classmate
             }
             set
             {
-                string cTime = (string)(value);
+                string cTime = value;
                 _WINSYSTEMTIME sTime;
                 // The setter reads fixed positions 1, 4 and 7, so it expects a "hh?mm?ss" layout
                 // with a one-character separator; the date part stays as read.

@@ -310,7 +310,7 @@ namespace Classmate
         public virtual int FindText(string cText, uint nFlags, cRange oRange)
         {
             int nReturn;
-            _WINfindtext cFindText = new _WINfindtext();
+            _WINfindtext sFindText = new _WINfindtext();
 
             // An empty search string returns -1, the same value the control gives for no match, so
             // the message is never sent.
@@ -321,20 +321,20 @@ namespace Classmate
 
             if (oRange == null)
             {
-                cFindText.chrg.cpMin = 0;
+                sFindText.chrg.cpMin = 0;
                 // cpMax of -1 searches from the start to the end of the document.
-                cFindText.chrg.cpMax = -1;
+                sFindText.chrg.cpMax = -1;
             }
             else
             {
-                cFindText.chrg.cpMin = oRange.Min;
-                cFindText.chrg.cpMax = oRange.Max;
+                sFindText.chrg.cpMin = oRange.Min;
+                sFindText.chrg.cpMax = oRange.Max;
             }
-            cFindText.lpstrText = StringAlloc(cText);
-            nReturn = SendMessage(EM_FINDTEXT, (int)nFlags, (int)(&cFindText));
+            sFindText.lpstrText = StringAlloc(cText);
+            nReturn = SendMessage(EM_FINDTEXT, (int)nFlags, (int)(&sFindText));
             // The search string is freed right after the synchronous SendMessage returns, because
             // the control does not keep the pointer.
-            MemFree((IntPtr)cFindText.lpstrText);
+            MemFree((IntPtr)sFindText.lpstrText);
             return (nReturn);
         }
 
@@ -411,7 +411,6 @@ namespace Classmate
         {
             string cReturn = "";
             string cFile = "";
-            cReturn = "";
             // The content is saved to a temporary file and read back; if no temp name can be made,
             // an empty string is returned.
             if ((cFile = cmGetTempFileName("", "")) == "")
@@ -441,8 +440,7 @@ namespace Classmate
             sCharFormat.cbSize = (uint)Marshal.SizeOf(sCharFormat);
             sCharFormat.dwMask = CFM_COLOR;
             this.GetCharFormat(lSelected, &sCharFormat);
-            cColor oColor = new cColor(sCharFormat.crTextColor);
-            return (oColor);
+            return new cColor(sCharFormat.crTextColor);
         }
 
         public virtual void HideSelection(bool lHide, bool lChangeStyle)
@@ -549,8 +547,8 @@ namespace Classmate
             // Points times 20 gives twips, so 10.5 points becomes 210.
             sCharFormat.yHeight = (uint)Round(oFont.GetPointSize((void*)IntPtr.Zero) * 20, 0);
             sCharFormat.bCharSet = oFont.CharSet;
-            _winLOGFONT* cLogFont = (_winLOGFONT*)oFont.LogFont;
-            sCharFormat.bPitchAndFamily = cLogFont->lfPitchAndFamily;
+            _winLOGFONT* pLogFont = (_winLOGFONT*)oFont.LogFont;
+            sCharFormat.bPitchAndFamily = pLogFont->lfPitchAndFamily;
             // With an empty face name, the face read back above is sent unchanged.
             if (oFont.FaceName != "")
             {
@@ -610,7 +608,7 @@ namespace Classmate
                 sFormatRange.rcPage.right = sFormatRange.rc.right;
                 sFormatRange.rcPage.bottom = sFormatRange.rc.bottom;
                 sFormatRange.chrg.cpMin = 0;
-                sFormatRange.chrg.cpMax = (int)TextLength;
+                sFormatRange.chrg.cpMax = TextLength;
                 // The line width in twips for printer-based wrapping is the printable width.
                 lReturn = (SendMessage(EM_SETTARGETDEVICE, sFormatRange.hdcTarget, sFormatRange.rc.right) != 0);
                 SendMessage(EM_FORMATRANGE, 0, (int)(&sFormatRange));
@@ -663,7 +661,7 @@ namespace Classmate
 
         public virtual int StreamIn(uint nFormat, _wineditstream* sEditStream)
         {
-            return SendMessage(EM_STREAMIN, (int)nFormat, (int)(uint)sEditStream);
+            return SendMessage(EM_STREAMIN, (int)nFormat, (int)sEditStream);
         }
 
         public virtual int StreamOut(uint nFormat, _wineditstream* sEditStream)
