@@ -42,9 +42,7 @@ namespace Classmate
             }
             set
             {
-                UInt32 uiValue = (UInt32)value;
-
-                (*sPS).Flags = uiValue;
+                (*sPS).Flags = value;
             }
         }
 
@@ -56,9 +54,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPS).hDevMode = vpValue;
+                (*sPS).hDevMode = value;
             }
         }
 
@@ -70,9 +66,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPS).hDevNames = vpValue;
+                (*sPS).hDevNames = value;
             }
         }
 
@@ -237,9 +231,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 iValue = (UInt16)value;
-
-                (*sPD).nCopies = iValue;
+                (*sPD).nCopies = value;
             }
         }
 
@@ -251,9 +243,7 @@ namespace Classmate
             }
             set
             {
-                UInt32 uiValue = (UInt32)value;
-
-                (*sPD).Flags = uiValue;
+                (*sPD).Flags = value;
             }
         }
 
@@ -265,9 +255,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 i = (UInt16)value;
-
-                (*sPD).nFromPage = i;
+                (*sPD).nFromPage = value;
             }
         }
 
@@ -279,9 +267,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPD).hDevMode = vpValue;
+                (*sPD).hDevMode = value;
             }
         }
 
@@ -293,9 +279,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPD).hDevNames = vpValue;
+                (*sPD).hDevNames = value;
             }
         }
 
@@ -307,10 +291,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nMaxPage = ui;
+                (*sPD).nMaxPage = value;
             }
         }
 
@@ -322,10 +303,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nMinPage = ui;
+                (*sPD).nMinPage = value;
             }
         }
 
@@ -337,10 +315,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nToPage = ui;
+                (*sPD).nToPage = value;
             }
         }
 
