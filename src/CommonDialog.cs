@@ -85,7 +85,7 @@ namespace Classmate
             }
             set
             {
-                cBoundingBox oBB = (cBoundingBox)value;
+                cBoundingBox oBB = value;
 
                 (*sPS).rtMargin.left = oBB.Left;
                 (*sPS).rtMargin.top = oBB.Top;
@@ -113,7 +113,7 @@ namespace Classmate
             }
             set
             {
-                cBoundingBox oBB = (cBoundingBox)value;
+                cBoundingBox oBB = value;
 
                 (*sPS).rtMinMargin.left = oBB.Left;
                 (*sPS).rtMinMargin.top = oBB.Top;
@@ -134,7 +134,7 @@ namespace Classmate
             }
             set
             {
-                cDimension oDimension = (cDimension)value;
+                cDimension oDimension = value;
 
                 (*sPS).ptPaperSize.x = oDimension.Width;
                 (*sPS).ptPaperSize.y = oDimension.Height;
@@ -445,12 +445,10 @@ namespace Classmate
             }
             set
             {
-                String cValue = (String)value;
-
                 // The copy length is the smaller of the buffer size and the text length plus
                 // terminator. For example, "abc" into an 80-char buffer copies 4 chars; the last
                 // byte of the buffer stays a terminator.
-                MemCopyString((IntPtr)(*sFR).lpstrReplaceWith, cValue + '\0', (UInt32)Min((*sFR).wReplaceWithLen, XSharp.Core.Functions.SLen(cValue) + 1));
+                MemCopyString((IntPtr)(*sFR).lpstrReplaceWith, value + '\0', (UInt32)Min((*sFR).wReplaceWithLen, XSharp.Core.Functions.SLen(value) + 1));
                 ((byte*)(IntPtr)(*sFR).lpstrReplaceWith)[(*sFR).wReplaceWithLen - 1] = 0;
             }
         }
