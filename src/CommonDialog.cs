@@ -185,7 +185,7 @@ namespace Classmate
             // nError stays 0 on success. CommDlgExtendedError also gives 0 when the user cancels.
             bool bRV;
 
-            if (!(bRV = (bool)(VOWin32APILibrary.Functions.PageSetupDlg(sPS))))
+            if (!(bRV = VOWin32APILibrary.Functions.PageSetupDlg(sPS)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
@@ -503,7 +503,7 @@ namespace Classmate
             // nError stays 0 on success and is also 0 when the user cancels.
             bool bRV;
 
-            if (!(bRV = (bool)(VOWin32APILibrary.Functions.GetSaveFileName(sOFN))))
+            if (!(bRV = VOWin32APILibrary.Functions.GetSaveFileName(sOFN)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
