@@ -43,8 +43,7 @@ public class cTextBox
         }
         else
         {
-            var __caseValue = oParent;
-            if (IsObject(__caseValue))
+            if (IsObject(oParent))
             {
                 cWindow x;
                 if ((oParent == __Usual._NIL) || (!IsInstanceOf(__Usual.ToObject(oParent), "cWindow")))
@@ -58,7 +57,7 @@ public class cTextBox
                 }
                     
             }
-            else if (IsPtr(__caseValue))
+            else if (IsPtr(oParent))
             {
                 this.hParent = (void*)oParent;
             }
