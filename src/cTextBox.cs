@@ -103,7 +103,7 @@ public class cTextBox
 
         // Blocks until the user closes the box; the return value is the id of the button that was
         // pressed.
-        nResult = VOWin32APILibrary.Functions.MessageBox(  (void *) this.hParent, vptrText, vptrCaption, this.dwType ); 
+        nResult = VOWin32APILibrary.Functions.MessageBox(this.hParent, vptrText, vptrCaption, this.dwType ); 
 
         MemFree((IntPtr)vptrCaption);
         MemFree((IntPtr)vptrText);
