@@ -45,15 +45,15 @@ public class cTextBox
         {
             if (IsObject(oParent))
             {
-                cWindow x;
+                cWindow oWindow;
                 if ((oParent == __Usual._NIL) || (!IsInstanceOf(__Usual.ToObject(oParent), "cWindow")))
                 {
                     this.hParent = GetActiveWindow();
                 }
                 else
                 {
-                    x = (cWindow)__Usual.ToObject(oParent);
-                    this.hParent = x.Handle();
+                    oWindow = (cWindow)__Usual.ToObject(oParent);
+                    this.hParent = oWindow.Handle();
                 }
                     
             }
