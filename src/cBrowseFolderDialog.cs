@@ -93,8 +93,6 @@ namespace Classmate
             string cDir = "";
             void* pTmp;
 
-            cDir = "";
-
             if (pIDL == null)
             {
                 return cDir;
