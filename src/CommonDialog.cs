@@ -191,7 +191,7 @@ namespace Classmate
             }
 
             // The window property is removed before the handle it refers to is freed.
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             return bRV;
@@ -372,7 +372,7 @@ namespace Classmate
 
             // After return, the hook pointer, custom data and hook flag are cleared so the struct
             // can be reused without a stale delegate or self pointer.
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             (*sPD).lCustData = 0;
@@ -415,7 +415,7 @@ namespace Classmate
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
 
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             (*sPD).lCustData = 0;
@@ -508,7 +508,7 @@ namespace Classmate
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
 
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             return bRV;

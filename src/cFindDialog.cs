@@ -102,7 +102,7 @@ namespace Classmate
         public override unsafe bool EndDialog(int nResult)
         {
             gch.Free();
-            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)(int)Classmate_Gui.Functions.nWindowObjectProp));
+            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)Classmate_Gui.Functions.nWindowObjectProp));
 
             this.nResult = nResult;
 

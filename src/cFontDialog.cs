@@ -159,7 +159,7 @@ namespace Classmate
                 nError = Win32.CommDlgExtendedError();
             }
 
-            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)(int)Classmate_Gui.Functions.nWindowObjectProp));
+            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)Classmate_Gui.Functions.nWindowObjectProp));
             gch.Free();
 
             if (lOwnDC)

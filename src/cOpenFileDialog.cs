@@ -357,7 +357,7 @@ namespace Classmate
 
             // The window property is removed before the handle is freed, so the native side never
             // holds a stale pointer to this object.
-            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)(int)Classmate_Gui.Functions.nWindowObjectProp));
+            Win32.RemoveProp((void*)hWnd, new __Psz((IntPtr)Classmate_Gui.Functions.nWindowObjectProp));
 
             gch.Free();
 
