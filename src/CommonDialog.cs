@@ -42,9 +42,7 @@ namespace Classmate
             }
             set
             {
-                UInt32 uiValue = (UInt32)value;
-
-                (*sPS).Flags = uiValue;
+                (*sPS).Flags = value;
             }
         }
 
@@ -56,9 +54,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPS).hDevMode = vpValue;
+                (*sPS).hDevMode = value;
             }
         }
 
@@ -70,9 +66,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPS).hDevNames = vpValue;
+                (*sPS).hDevNames = value;
             }
         }
 
@@ -91,7 +85,7 @@ namespace Classmate
             }
             set
             {
-                cBoundingBox oBB = (cBoundingBox)value;
+                cBoundingBox oBB = value;
 
                 (*sPS).rtMargin.left = oBB.Left;
                 (*sPS).rtMargin.top = oBB.Top;
@@ -119,7 +113,7 @@ namespace Classmate
             }
             set
             {
-                cBoundingBox oBB = (cBoundingBox)value;
+                cBoundingBox oBB = value;
 
                 (*sPS).rtMinMargin.left = oBB.Left;
                 (*sPS).rtMinMargin.top = oBB.Top;
@@ -140,7 +134,7 @@ namespace Classmate
             }
             set
             {
-                cDimension oDimension = (cDimension)value;
+                cDimension oDimension = value;
 
                 (*sPS).ptPaperSize.x = oDimension.Width;
                 (*sPS).ptPaperSize.y = oDimension.Height;
@@ -191,13 +185,13 @@ namespace Classmate
             // nError stays 0 on success. CommDlgExtendedError also gives 0 when the user cancels.
             bool bRV;
 
-            if (!(bRV = (bool)(VOWin32APILibrary.Functions.PageSetupDlg(sPS))))
+            if (!(bRV = VOWin32APILibrary.Functions.PageSetupDlg(sPS)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
 
             // The window property is removed before the handle it refers to is freed.
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             return bRV;
@@ -237,9 +231,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 iValue = (UInt16)value;
-
-                (*sPD).nCopies = iValue;
+                (*sPD).nCopies = value;
             }
         }
 
@@ -251,9 +243,7 @@ namespace Classmate
             }
             set
             {
-                UInt32 uiValue = (UInt32)value;
-
-                (*sPD).Flags = uiValue;
+                (*sPD).Flags = value;
             }
         }
 
@@ -265,9 +255,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 i = (UInt16)value;
-
-                (*sPD).nFromPage = i;
+                (*sPD).nFromPage = value;
             }
         }
 
@@ -279,9 +267,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPD).hDevMode = vpValue;
+                (*sPD).hDevMode = value;
             }
         }
 
@@ -293,9 +279,7 @@ namespace Classmate
             }
             set
             {
-                void* vpValue = (void*)value;
-
-                (*sPD).hDevNames = vpValue;
+                (*sPD).hDevNames = value;
             }
         }
 
@@ -307,10 +291,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nMaxPage = ui;
+                (*sPD).nMaxPage = value;
             }
         }
 
@@ -322,10 +303,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nMinPage = ui;
+                (*sPD).nMinPage = value;
             }
         }
 
@@ -337,10 +315,7 @@ namespace Classmate
             }
             set
             {
-                UInt16 ui;
-
-                ui = (UInt16)value;
-                (*sPD).nToPage = ui;
+                (*sPD).nToPage = value;
             }
         }
 
@@ -397,7 +372,7 @@ namespace Classmate
 
             // After return, the hook pointer, custom data and hook flag are cleared so the struct
             // can be reused without a stale delegate or self pointer.
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             (*sPD).lCustData = 0;
@@ -440,7 +415,7 @@ namespace Classmate
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
 
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             (*sPD).lCustData = 0;
@@ -470,12 +445,10 @@ namespace Classmate
             }
             set
             {
-                String cValue = (String)value;
-
                 // The copy length is the smaller of the buffer size and the text length plus
                 // terminator. For example, "abc" into an 80-char buffer copies 4 chars; the last
                 // byte of the buffer stays a terminator.
-                MemCopyString((IntPtr)(*sFR).lpstrReplaceWith, cValue + '\0', (UInt32)Min((*sFR).wReplaceWithLen, XSharp.Core.Functions.SLen(cValue) + 1));
+                MemCopyString((IntPtr)(*sFR).lpstrReplaceWith, value + '\0', (UInt32)Min((*sFR).wReplaceWithLen, XSharp.Core.Functions.SLen(value) + 1));
                 ((byte*)(IntPtr)(*sFR).lpstrReplaceWith)[(*sFR).wReplaceWithLen - 1] = 0;
             }
         }
@@ -530,12 +503,12 @@ namespace Classmate
             // nError stays 0 on success and is also 0 when the user cancels.
             bool bRV;
 
-            if (!(bRV = (bool)(VOWin32APILibrary.Functions.GetSaveFileName(sOFN))))
+            if (!(bRV = VOWin32APILibrary.Functions.GetSaveFileName(sOFN)))
             {
                 nError = VOWin32APILibrary.Functions.CommDlgExtendedError();
             }
 
-            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)(Int32)nWindowObjectProp));
+            VOWin32APILibrary.Functions.RemoveProp((void*)hWnd, new __Psz((IntPtr)nWindowObjectProp));
             gch.Free();
 
             return bRV;

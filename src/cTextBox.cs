@@ -43,22 +43,21 @@ public class cTextBox
         }
         else
         {
-            var __caseValue = oParent;
-            if (IsObject(__caseValue))
+            if (IsObject(oParent))
             {
-                cWindow x;
+                cWindow oWindow;
                 if ((oParent == __Usual._NIL) || (!IsInstanceOf(__Usual.ToObject(oParent), "cWindow")))
                 {
                     this.hParent = GetActiveWindow();
                 }
                 else
                 {
-                    x = (cWindow)__Usual.ToObject(oParent);
-                    this.hParent = x.Handle();
+                    oWindow = (cWindow)__Usual.ToObject(oParent);
+                    this.hParent = oWindow.Handle();
                 }
                     
             }
-            else if (IsPtr(__caseValue))
+            else if (IsPtr(oParent))
             {
                 this.hParent = (void*)oParent;
             }
@@ -104,7 +103,7 @@ public class cTextBox
 
         // Blocks until the user closes the box; the return value is the id of the button that was
         // pressed.
-        nResult = VOWin32APILibrary.Functions.MessageBox(  (void *) this.hParent, vptrText, vptrCaption, this.dwType ); 
+        nResult = VOWin32APILibrary.Functions.MessageBox(this.hParent, vptrText, vptrCaption, this.dwType ); 
 
         MemFree((IntPtr)vptrCaption);
         MemFree((IntPtr)vptrText);
