@@ -110,7 +110,7 @@ public class cPreviewPage : cCustomControl
 
    public virtual void CalcPageSize()
    {
-      int nDrawgingnWidth = 0;
+      int nDrawingWidth = 0;
       int nDrawingHeight = 0;
 
       cBoundingBox oMyCanvasArea = this.CanvasArea;
@@ -142,16 +142,16 @@ public class cPreviewPage : cCustomControl
             // Mode 0 scales the page down to fit both dimensions while keeping its aspect ratio;
             // for example a 1000x1400 page in a 600x600 area fits width to 600, gets height 840,
             // then clamps height to 600 and width to about 428.
-            nDrawgingnWidth = (int)System.Math.Min(this.nPageWidth, nMaxWidth5);
-            nDrawingHeight = (int)(this.nPageLength * ((double)nDrawgingnWidth / this.nPageWidth));
+            nDrawingWidth = (int)System.Math.Min(this.nPageWidth, nMaxWidth5);
+            nDrawingHeight = (int)(this.nPageLength * ((double)nDrawingWidth / this.nPageWidth));
             if (nDrawingHeight > nMaxHeight5)
             {
                nDrawingHeight = nMaxHeight5;
-               nDrawgingnWidth = (int)(this.nPageWidth * ((double)nDrawingHeight / this.nPageLength));
+               nDrawingWidth = (int)(this.nPageWidth * ((double)nDrawingHeight / this.nPageLength));
             }
-            this.oPgBdr.Left = (nMaxWidth5 - nDrawgingnWidth) / 2 + 5;
+            this.oPgBdr.Left = (nMaxWidth5 - nDrawingWidth) / 2 + 5;
             this.oPgBdr.Top = (nMaxHeight5 - nDrawingHeight) / 2 + 5;
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             this.nPixels2Left = 0;
             this.nPixels2Top = 0;
@@ -163,17 +163,17 @@ public class cPreviewPage : cCustomControl
          {
             oHScrollBar.Hide();
             
-            nDrawgingnWidth=nMaxWidth;
-            double dRatio = ((double)nDrawgingnWidth / this.nPageWidth);
+            nDrawingWidth=nMaxWidth;
+            double dRatio = ((double)nDrawingWidth / this.nPageWidth);
             nDrawingHeight=(int)(this.nPageLength * dRatio);
             if (nDrawingHeight > nMaxHeight) // Need vertical scroll bar?
             {
                cDimension oVSize = oVScrollBar.Size;
-               nDrawgingnWidth = nMaxWidth - oVSize.Width;
+               nDrawingWidth = nMaxWidth - oVSize.Width;
                nDrawingHeight = nMaxHeight;
                // The ratio is inverted here to page pixels per screen pixel, so nFullPageLength is
                // how many page pixels the visible height covers.
-               dRatio = ((double)this.nPageWidth / nDrawgingnWidth);
+               dRatio = ((double)this.nPageWidth / nDrawingWidth);
                int nFullPageLength = (int)Math.Round(nDrawingHeight * dRatio, 0);
                oVScrollBar.Origin =new cPoint( nMaxWidth - oVSize.Width, 0);
                oVScrollBar.Size = new cDimension( oVSize.Width, nMaxHeight);
@@ -196,19 +196,19 @@ public class cPreviewPage : cCustomControl
 
             this.oPgBdr.Left = 0;
             this.oPgBdr.Top = Math.Max(0, (nMaxHeight - nDrawingHeight) / 2);
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             this.nPixels2Left = 0;
          }
          else
          {
             cDimension oVSize = oVScrollBar.Size;
-            nDrawgingnWidth = nMaxWidth - oVSize.Width - 1;
+            nDrawingWidth = nMaxWidth - oVSize.Width - 1;
             cDimension oHSize = oHScrollBar.Size;
             nDrawingHeight = nMaxHeight - oHSize.Height;
             this.oPgBdr.Left = 0;
             this.oPgBdr.Top = 0;
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             oVSize = oVScrollBar.Size;
             oVScrollBar.Origin =new cPoint( nMaxWidth - oVSize.Width, 0);
@@ -228,7 +228,7 @@ public class cPreviewPage : cCustomControl
             if (oHScrollBar.Position == 1)
                this.nPixels2Left = 0;
             else if (oHScrollBar.Position == oRange.Max)
-               this.nPixels2Left = this.nPageWidth - nDrawgingnWidth;
+               this.nPixels2Left = this.nPageWidth - nDrawingWidth;
             oRange = oVScrollBar.Range;
             if (oVScrollBar.Position == 1)
                this.nPixels2Top = 0;
