@@ -458,21 +458,21 @@ public class cPreviewPage : cCustomControl
    /// </summary>
    public virtual void ScrollVertical(int nScrolled)
    {
-      double nZoomRatio;
+      double dZoomRatio;
       var nChk = this.nPixels2Top;
       if (this.nZoomMode == 1U)
-         nZoomRatio =(double) (this.nPageWidth) / (double)(this.oPgBdr.Width);
+         dZoomRatio =(double) (this.nPageWidth) / (double)(this.oPgBdr.Width);
       else
-         nZoomRatio = 1;
+         dZoomRatio = 1;
       this.nPixels2Top = (int)Math.Max(0, (this.nPixels2Top + (int)((((this.nVPixelsPerInch ) / 4))* nScrolled)));
-      this.nPixels2Top = (int)Math.Min( this.nPageLength - Math.Round((this.oPgBdr.Height ) * nZoomRatio, 0) , this.nPixels2Top);
+      this.nPixels2Top = (int)Math.Min( this.nPageLength - Math.Round((this.oPgBdr.Height ) * dZoomRatio, 0) , this.nPixels2Top);
       cRange oRange = this.oVScrollBar.Range;
       // The scroll bar position is checked after clamping so the first and last positions always
       // show the exact top and bottom.
       if (this.oVScrollBar.Position == 1)
          this.nPixels2Top = 0;
       else if (this.oVScrollBar.Position == oRange.Max)
-         this.nPixels2Top = (int)(this.nPageLength - Math.Round((this.oPgBdr.Height ) * nZoomRatio, 0));
+         this.nPixels2Top = (int)(this.nPageLength - Math.Round((this.oPgBdr.Height ) * dZoomRatio, 0));
       if (this.nPixels2Top != nChk)
          this.RepaintBoundingBox(this.oPgBdr);
       return ;
