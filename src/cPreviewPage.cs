@@ -301,8 +301,8 @@ public class cPreviewPage : cCustomControl
    public virtual void MouseZoom(cMouseEvent oEvent)
    {
       int nPos2Top;
-      int nTmpVar1;
-      int nTmpVar2;
+      int nPageOffset;
+      int nMouse2Top;
       double dRatio;
       cPoint oMP = oEvent.Position;
       if ((!this.lNoZoom) && ((this.oPgBdr.PointInside(oMP))))
@@ -314,12 +314,12 @@ public class cPreviewPage : cCustomControl
                // The page position under the mouse is measured before ZoomIn, which moves oPgBdr,
                // and converted back after so the same page row stays under the pointer.
                dRatio = Math.Max( 1, (((double)this.nPageWidth ) /(double)( this.oPgBdr.Width)));
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               nPos2Top = (int)Math.Round(nTmpVar2*dRatio,0);
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               nPos2Top = (int)Math.Round(nMouse2Top*dRatio,0);
                this.ZoomIn(false);
                dRatio = Math.Max( 1,(( (double)this.nPageWidth ) / this.oPgBdr.Width));
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               this.nPixels2Top = nPos2Top - (int)Math.Round(nTmpVar2*dRatio,0);
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               this.nPixels2Top = nPos2Top - (int)Math.Round(nMouse2Top*dRatio,0);
                // Clamp so the view never scrolls past the bottom or above the top of the page.
                this.nPixels2Top = (int)Math.Min( this.nPixels2Top , (this.nPageLength - (int)((this.oPgBdr.Height * dRatio))));
                this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
@@ -332,12 +332,12 @@ public class cPreviewPage : cCustomControl
                dRatio = Math.Max(1, ((double)this.nPageWidth / this.oPgBdr.Width));
                // In mode 1 the page pixel under the pointer is recorded in both axes, so after
                // zooming to full size the view is offset to put that pixel under the pointer.
-               nTmpVar1 = (int)Math.Round( (( oMP.X - this.oPgBdr.Left) * dRatio), 0);
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
+               nPageOffset = (int)Math.Round( (( oMP.X - this.oPgBdr.Left) * dRatio), 0);
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
                dRatio = Math.Max(1,((double)this.nPageWidth / this.oPgBdr.Width));
-               nPos2Top = ((Int32)System.Math.Round(nTmpVar2 * dRatio, 0)) + this.nPixels2Top;
+               nPos2Top = ((Int32)System.Math.Round(nMouse2Top * dRatio, 0)) + this.nPixels2Top;
                this.ZoomIn(false);
-               this.nPixels2Left = Math.Max(0,(nTmpVar1 - oMP.X));
+               this.nPixels2Left = Math.Max(0,(nPageOffset - oMP.X));
                this.nPixels2Top = Math.Max(0,(nPos2Top - oMP.Y));
                this.oHScrollBar.Position =(this.nPixels2Left / (this.nHPixelsPerInch / 4)) + 1;
                this.oVScrollBar.Position =(this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
@@ -349,12 +349,12 @@ public class cPreviewPage : cCustomControl
          {
             if (this.nZoomMode == 2U)
             {
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               nPos2Top = nTmpVar2 + this.nPixels2Top;
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               nPos2Top = nMouse2Top + this.nPixels2Top;
                this.ZoomOut(false);
                dRatio = Math.Max(1, ((double)this.nPageWidth / this.oPgBdr.Width));
-               nTmpVar1 = (int)Math.Round(((nTmpVar2) * dRatio), 0);
-               this.nPixels2Top = nPos2Top - nTmpVar1;
+               nPageOffset = (int)Math.Round(((nMouse2Top) * dRatio), 0);
+               this.nPixels2Top = nPos2Top - nPageOffset;
                this.nPixels2Top = (int)Math.Min(this.nPixels2Top,this.nPageLength - Math.Round((((double)this.oPgBdr.Height) * dRatio), 0));
                this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
                this.oVScrollBar.Position = (this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
