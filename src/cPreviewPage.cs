@@ -142,7 +142,7 @@ public class cPreviewPage : cCustomControl
             // Mode 0 scales the page down to fit both dimensions while keeping its aspect ratio;
             // for example a 1000x1400 page in a 600x600 area fits width to 600, gets height 840,
             // then clamps height to 600 and width to about 428.
-            nDrawingWidth = (int)System.Math.Min(this.nPageWidth, nMaxWidth5);
+            nDrawingWidth = System.Math.Min(this.nPageWidth, nMaxWidth5);
             nDrawingHeight = (int)(this.nPageLength * ((double)nDrawingWidth / this.nPageWidth));
             if (nDrawingHeight > nMaxHeight5)
             {
@@ -287,8 +287,8 @@ public class cPreviewPage : cCustomControl
          }
          // Sizes come in tenths of a millimetre; 254 tenths make one inch, so an A4 width of 2100
          // at 96 dpi becomes 793 screen pixels.
-         this.nPageWidth = (int)(sMetaPage->nWidth * this.nHPixelsPerInch / 254);
-         this.nPageLength = (int)(sMetaPage->nLength * this.nVPixelsPerInch / 254);
+         this.nPageWidth = sMetaPage->nWidth * this.nHPixelsPerInch / 254;
+         this.nPageLength = sMetaPage->nLength * this.nVPixelsPerInch / 254;
       }
       return ;
    }
@@ -313,7 +313,7 @@ public class cPreviewPage : cCustomControl
             {
                // The page position under the mouse is measured before ZoomIn, which moves oPgBdr,
                // and converted back after so the same page row stays under the pointer.
-               dRatio = Math.Max( 1, (((double)this.nPageWidth ) /(double)( this.oPgBdr.Width)));
+               dRatio = Math.Max( 1, (((double)this.nPageWidth ) /( this.oPgBdr.Width)));
                nMouse2Top = oMP.Y - this.oPgBdr.Top;
                nPos2Top = (int)Math.Round(nMouse2Top*dRatio,0);
                this.ZoomIn(false);
@@ -321,8 +321,8 @@ public class cPreviewPage : cCustomControl
                nMouse2Top = oMP.Y - this.oPgBdr.Top;
                this.nPixels2Top = nPos2Top - (int)Math.Round(nMouse2Top*dRatio,0);
                // Clamp so the view never scrolls past the bottom or above the top of the page.
-               this.nPixels2Top = (int)Math.Min( this.nPixels2Top , (this.nPageLength - (int)((this.oPgBdr.Height * dRatio))));
-               this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
+               this.nPixels2Top = Math.Min( this.nPixels2Top , (this.nPageLength - (int)((this.oPgBdr.Height * dRatio))));
+               this.nPixels2Top = Math.Max(0,this.nPixels2Top);
                this.oVScrollBar.Position =( this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
                Repaint();
                UpdateWindow();
@@ -356,7 +356,7 @@ public class cPreviewPage : cCustomControl
                nPageOffset = (int)Math.Round(((nMouse2Top) * dRatio), 0);
                this.nPixels2Top = nPos2Top - nPageOffset;
                this.nPixels2Top = (int)Math.Min(this.nPixels2Top,this.nPageLength - Math.Round((((double)this.oPgBdr.Height) * dRatio), 0));
-               this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
+               this.nPixels2Top = Math.Max(0,this.nPixels2Top);
                this.oVScrollBar.Position = (this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
                this.Repaint();
                this.UpdateWindow();
@@ -440,7 +440,7 @@ public class cPreviewPage : cCustomControl
    {
       // The high word of wParam is the wheel delta as an unsigned 16-bit value; values above 32767
       // are negative, so 65416 becomes -120.
-      int nScrolled = (int)XSharp.Core.Functions.HiWord(oEvent.wParam);
+      int nScrolled = XSharp.Core.Functions.HiWord(oEvent.wParam);
       if (nScrolled > 32767)
          nScrolled = (65536 - nScrolled) * (-1);
       // One notch of 120 is one quarter-inch scroll step; wheel up (positive) scrolls toward the
@@ -461,10 +461,10 @@ public class cPreviewPage : cCustomControl
       double dZoomRatio;
       var nChk = this.nPixels2Top;
       if (this.nZoomMode == 1U)
-         dZoomRatio =(double) (this.nPageWidth) / (double)(this.oPgBdr.Width);
+         dZoomRatio =(double) (this.nPageWidth) / (this.oPgBdr.Width);
       else
          dZoomRatio = 1;
-      this.nPixels2Top = (int)Math.Max(0, (this.nPixels2Top + (int)((((this.nVPixelsPerInch ) / 4))* nScrolled)));
+      this.nPixels2Top = Math.Max(0, (this.nPixels2Top + ((((this.nVPixelsPerInch ) / 4))* nScrolled)));
       this.nPixels2Top = (int)Math.Min( this.nPageLength - Math.Round((this.oPgBdr.Height ) * dZoomRatio, 0) , this.nPixels2Top);
       cRange oRange = this.oVScrollBar.Range;
       // The scroll bar position is checked after clamping so the first and last positions always
@@ -494,8 +494,8 @@ public class cPreviewPage : cCustomControl
       {
          nScrolled = oEvent.ToPosition - this.oHScrollBar.Position;
          nChk = this.nPixels2Left;
-         this.nPixels2Left =(int) Math.Max(0, ((this.nPixels2Left + ((this.nHPixelsPerInch / 4) * nScrolled))));
-         this.nPixels2Left = (int)Math.Min ((this.nPageWidth - this.oPgBdr.Width) , this.nPixels2Left);
+         this.nPixels2Left = Math.Max(0, ((this.nPixels2Left + ((this.nHPixelsPerInch / 4) * nScrolled))));
+         this.nPixels2Left = Math.Min ((this.nPageWidth - this.oPgBdr.Width) , this.nPixels2Left);
          base.OnScrollBarChange(oEvent);
          cRange oRange = this.oHScrollBar.Range;
          if (this.oHScrollBar.Position == 1)
