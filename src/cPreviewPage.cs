@@ -243,7 +243,6 @@ public class cPreviewPage : cCustomControl
 
    public override bool Destroy()
    {
-      bool destroyRet = default(bool);
       unsafe
       {
          // The meta page buffer and its enhanced metafile are both owned here and freed before the
@@ -255,10 +254,8 @@ public class cPreviewPage : cCustomControl
             XSharp.RT.Functions.MemFree((IntPtr)sMetaPage);
             sMetaPage = null;
          }
-         destroyRet = base.Destroy();
+         return base.Destroy();
       }
-
-      return destroyRet;
    }
 
    /// <summary>
@@ -370,7 +367,6 @@ public class cPreviewPage : cCustomControl
 
    public override int OnEraseBackground(cEvent oEvent)
    {
-      int onEraseBackgroundRet = default(int);
       unsafe
       {
          // For the erase message, wParam carries the device context.
@@ -383,7 +379,6 @@ public class cPreviewPage : cCustomControl
             hPageRgn = VOWin32APILibrary.Functions.CreateRectRgn(oMyCanvasArea.Left, oMyCanvasArea.Top, oMyCanvasArea.Right, oMyCanvasArea.Bottom);
             VOWin32APILibrary.Functions.FillRgn(hDC, hPageRgn, this.oBkGndBrush.Handle());
             VOWin32APILibrary.Functions.DeleteObject(hPageRgn);
-            onEraseBackgroundRet = 1;
       }
          else
          {
@@ -409,10 +404,9 @@ public class cPreviewPage : cCustomControl
                VOWin32APILibrary.Functions.PatBlt(hDC, oPgBdr.Left + 2, oPgBdr.Bottom + 1, oPgBdr.Right - oPgBdr.Left + 1, 2, BLACKNESS);
                VOWin32APILibrary.Functions.PatBlt(hDC, oPgBdr.Right + 1, oPgBdr.Top + 1, 2, oPgBdr.Bottom - oPgBdr.Top + 1, BLACKNESS);
             }
-            onEraseBackgroundRet = 1;
          }
       }
-      return onEraseBackgroundRet;
+      return 1;
    }
 
    public override int OnMouseButtonDoubleClick(cMouseEvent oEvent)
