@@ -36,8 +36,8 @@ public class cPreviewPage : cCustomControl
       oBkGndBrush = new cBrush(2);   // GRAY_BRUSH
       sMetaPage = (PrintMetaPage*)XSharp.RT.Functions.MemAlloc((uint)sizeof(PrintMetaPage));
       _CreateControl(CUSTOMCONTROLCLASS, 0u, new __Usual[] { oOwner, nID });
-      oVScrollBar = new cVerticalScrollBar(this, 1, new cPoint(0, 0), new cDimension(VOWin32APILibrary.Functions.GetSystemMetrics(2 /* SM_CXVSCROLL */), 1));
-      oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(3 /* SM_CYHSCROLL */)));
+      oVScrollBar = new cVerticalScrollBar(this, 1, new cPoint(0, 0), new cDimension(VOWin32APILibrary.Functions.GetSystemMetrics(VOWin32APILibrary.Functions.SM_CXVSCROLL), 1));
+      oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(VOWin32APILibrary.Functions.SM_CYHSCROLL)));
       oNormalPointer = new cPointer((IntPtr)32512);   // IDC_ARROW
       oZoomPointer = new cPointer((IntPtr)32515);   // IDC_CROSS
       nHPixelsPerInch = Classmate_Gui.Functions.CalcHPixelsPerInch();

@@ -47,7 +47,7 @@ namespace Classmate
             // The low four bits of a system command are reserved, so they are masked before
             // comparing with the close command; closing the window cancels printing instead of
             // just hiding the dialog.
-            if ((oEvent.wParam & 0xFFF0u) == 0xF060u)
+            if ((oEvent.wParam & 0xFFF0u) == VOWin32APILibrary.Functions.SC_CLOSE)
             {
                 oPrinter.Terminate();
                 return 1;

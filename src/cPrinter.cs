@@ -43,12 +43,12 @@ namespace Classmate
 		{
 			hDC = hPrinterDC = hNewDC;
 			int nDpiX = Win32.GetDeviceCaps(hPrinterDC, 88 /* LOGPIXELSX */);
-			int nDpiY = Win32.GetDeviceCaps(hPrinterDC, 90 /* LOGPIXELSY */);
+			int nDpiY = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSY);
 			// Device pixels to 0.1 mm, rounded: 4960 pixels at 600 dpi give 2100.
 			_PaperWidth10thMM = (Win32.GetDeviceCaps(hPrinterDC, 110 /* PHYSICALWIDTH */) * 254 + nDpiX / 2) / nDpiX;
 			_PaperLength10thMM = (Win32.GetDeviceCaps(hPrinterDC, 111 /* PHYSICALHEIGHT */) * 254 + nDpiY / 2) / nDpiY;
-			_PrintAreaWidth10thMM = (Win32.GetDeviceCaps(hPrinterDC, 8 /* HORZRES */) * 254 + nDpiX / 2) / nDpiX;
-			_PrintAreaLength10thMM = (Win32.GetDeviceCaps(hPrinterDC, 10 /* VERTRES */) * 254 + nDpiY / 2) / nDpiY;
+			_PrintAreaWidth10thMM = (Win32.GetDeviceCaps(hPrinterDC, Win32.HORZRES) * 254 + nDpiX / 2) / nDpiX;
+			_PrintAreaLength10thMM = (Win32.GetDeviceCaps(hPrinterDC, Win32.VERTRES) * 254 + nDpiY / 2) / nDpiY;
 			// The metafile frame is in 0.01 mm.
 			sFrame.right = _PaperWidth10thMM * 10;
 			sFrame.bottom = _PaperLength10thMM * 10;
@@ -148,7 +148,7 @@ namespace Classmate
 			sMetaPage->nWidth = _PaperWidth10thMM;
 			sMetaPage->nLength = _PaperLength10thMM;
 			sMetaPage->nDevPixelsPerInchX = sMetaPage->nLogPixelsPerInchX = Win32.GetDeviceCaps(hPrinterDC, 88 /* LOGPIXELSX */);
-			sMetaPage->nDevPixelsPerInchY = sMetaPage->nLogPixelsPerInchY = Win32.GetDeviceCaps(hPrinterDC, 90 /* LOGPIXELSY */);
+			sMetaPage->nDevPixelsPerInchY = sMetaPage->nLogPixelsPerInchY = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSY);
 			return true;
 		}
 
@@ -194,10 +194,10 @@ namespace Classmate
 				}
 				else
 					Win32.EndPage(hDC);
-				while (Win32.PeekMessage(&sMsg, null, 0, 0, 1 /* PM_REMOVE */))
+				while (Win32.PeekMessage(&sMsg, null, 0, 0, Win32.PM_REMOVE))
 				{
 					// A WM_QUIT taken here is posted again for the program's own loop.
-					if (sMsg.message == 0x0012)
+					if (sMsg.message == Win32.WM_QUIT)
 					{
 						Win32.PostQuitMessage((int)sMsg.wParam);
 						break;
