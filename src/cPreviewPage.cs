@@ -36,8 +36,8 @@ public class cPreviewPage : cCustomControl
       oBkGndBrush = new cBrush(2);   // GRAY_BRUSH
       sMetaPage = (PrintMetaPage*)XSharp.RT.Functions.MemAlloc((uint)sizeof(PrintMetaPage));
       _CreateControl(CUSTOMCONTROLCLASS, 0u, new __Usual[] { oOwner, nID });
-      oVScrollBar = new cVerticalScrollBar(this, 1, new cPoint(0, 0), new cDimension(VOWin32APILibrary.Functions.GetSystemMetrics(2 /* SM_CXVSCROLL */), 1));
-      oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(3 /* SM_CYHSCROLL */)));
+      oVScrollBar = new cVerticalScrollBar(this, 1, new cPoint(0, 0), new cDimension(VOWin32APILibrary.Functions.GetSystemMetrics(VOWin32APILibrary.Functions.SM_CXVSCROLL), 1));
+      oHScrollBar = new cHorizontalScrollBar(this, 2, new cPoint(0, 0), new cDimension(1, VOWin32APILibrary.Functions.GetSystemMetrics(VOWin32APILibrary.Functions.SM_CYHSCROLL)));
       oNormalPointer = new cPointer((IntPtr)32512);   // IDC_ARROW
       oZoomPointer = new cPointer((IntPtr)32515);   // IDC_CROSS
       nHPixelsPerInch = Classmate_Gui.Functions.CalcHPixelsPerInch();
@@ -110,7 +110,7 @@ public class cPreviewPage : cCustomControl
 
    public virtual void CalcPageSize()
    {
-      int nDrawgingnWidth = 0;
+      int nDrawingWidth = 0;
       int nDrawingHeight = 0;
 
       cBoundingBox oMyCanvasArea = this.CanvasArea;
@@ -142,16 +142,16 @@ public class cPreviewPage : cCustomControl
             // Mode 0 scales the page down to fit both dimensions while keeping its aspect ratio;
             // for example a 1000x1400 page in a 600x600 area fits width to 600, gets height 840,
             // then clamps height to 600 and width to about 428.
-            nDrawgingnWidth = (int)System.Math.Min(this.nPageWidth, nMaxWidth5);
-            nDrawingHeight = (int)(this.nPageLength * ((double)nDrawgingnWidth / this.nPageWidth));
+            nDrawingWidth = System.Math.Min(this.nPageWidth, nMaxWidth5);
+            nDrawingHeight = (int)(this.nPageLength * ((double)nDrawingWidth / this.nPageWidth));
             if (nDrawingHeight > nMaxHeight5)
             {
                nDrawingHeight = nMaxHeight5;
-               nDrawgingnWidth = (int)(this.nPageWidth * ((double)nDrawingHeight / this.nPageLength));
+               nDrawingWidth = (int)(this.nPageWidth * ((double)nDrawingHeight / this.nPageLength));
             }
-            this.oPgBdr.Left = (nMaxWidth5 - nDrawgingnWidth) / 2 + 5;
+            this.oPgBdr.Left = (nMaxWidth5 - nDrawingWidth) / 2 + 5;
             this.oPgBdr.Top = (nMaxHeight5 - nDrawingHeight) / 2 + 5;
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             this.nPixels2Left = 0;
             this.nPixels2Top = 0;
@@ -163,17 +163,17 @@ public class cPreviewPage : cCustomControl
          {
             oHScrollBar.Hide();
             
-            nDrawgingnWidth=nMaxWidth;
-            double dRatio = ((double)nDrawgingnWidth / this.nPageWidth);
+            nDrawingWidth=nMaxWidth;
+            double dRatio = ((double)nDrawingWidth / this.nPageWidth);
             nDrawingHeight=(int)(this.nPageLength * dRatio);
             if (nDrawingHeight > nMaxHeight) // Need vertical scroll bar?
             {
                cDimension oVSize = oVScrollBar.Size;
-               nDrawgingnWidth = nMaxWidth - oVSize.Width;
+               nDrawingWidth = nMaxWidth - oVSize.Width;
                nDrawingHeight = nMaxHeight;
                // The ratio is inverted here to page pixels per screen pixel, so nFullPageLength is
                // how many page pixels the visible height covers.
-               dRatio = ((double)this.nPageWidth / nDrawgingnWidth);
+               dRatio = ((double)this.nPageWidth / nDrawingWidth);
                int nFullPageLength = (int)Math.Round(nDrawingHeight * dRatio, 0);
                oVScrollBar.Origin =new cPoint( nMaxWidth - oVSize.Width, 0);
                oVScrollBar.Size = new cDimension( oVSize.Width, nMaxHeight);
@@ -196,19 +196,19 @@ public class cPreviewPage : cCustomControl
 
             this.oPgBdr.Left = 0;
             this.oPgBdr.Top = Math.Max(0, (nMaxHeight - nDrawingHeight) / 2);
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             this.nPixels2Left = 0;
          }
          else
          {
             cDimension oVSize = oVScrollBar.Size;
-            nDrawgingnWidth = nMaxWidth - oVSize.Width - 1;
+            nDrawingWidth = nMaxWidth - oVSize.Width - 1;
             cDimension oHSize = oHScrollBar.Size;
             nDrawingHeight = nMaxHeight - oHSize.Height;
             this.oPgBdr.Left = 0;
             this.oPgBdr.Top = 0;
-            this.oPgBdr.Right = this.oPgBdr.Left + nDrawgingnWidth;
+            this.oPgBdr.Right = this.oPgBdr.Left + nDrawingWidth;
             this.oPgBdr.Bottom = this.oPgBdr.Top + nDrawingHeight;
             oVSize = oVScrollBar.Size;
             oVScrollBar.Origin =new cPoint( nMaxWidth - oVSize.Width, 0);
@@ -228,7 +228,7 @@ public class cPreviewPage : cCustomControl
             if (oHScrollBar.Position == 1)
                this.nPixels2Left = 0;
             else if (oHScrollBar.Position == oRange.Max)
-               this.nPixels2Left = this.nPageWidth - nDrawgingnWidth;
+               this.nPixels2Left = this.nPageWidth - nDrawingWidth;
             oRange = oVScrollBar.Range;
             if (oVScrollBar.Position == 1)
                this.nPixels2Top = 0;
@@ -243,7 +243,6 @@ public class cPreviewPage : cCustomControl
 
    public override bool Destroy()
    {
-      bool destroyRet = default(bool);
       unsafe
       {
          // The meta page buffer and its enhanced metafile are both owned here and freed before the
@@ -255,10 +254,8 @@ public class cPreviewPage : cCustomControl
             XSharp.RT.Functions.MemFree((IntPtr)sMetaPage);
             sMetaPage = null;
          }
-         destroyRet = base.Destroy();
+         return base.Destroy();
       }
-
-      return destroyRet;
    }
 
    /// <summary>
@@ -287,8 +284,8 @@ public class cPreviewPage : cCustomControl
          }
          // Sizes come in tenths of a millimetre; 254 tenths make one inch, so an A4 width of 2100
          // at 96 dpi becomes 793 screen pixels.
-         this.nPageWidth = (int)(sMetaPage->nWidth * this.nHPixelsPerInch / 254);
-         this.nPageLength = (int)(sMetaPage->nLength * this.nVPixelsPerInch / 254);
+         this.nPageWidth = sMetaPage->nWidth * this.nHPixelsPerInch / 254;
+         this.nPageLength = sMetaPage->nLength * this.nVPixelsPerInch / 254;
       }
       return ;
    }
@@ -301,8 +298,8 @@ public class cPreviewPage : cCustomControl
    public virtual void MouseZoom(cMouseEvent oEvent)
    {
       int nPos2Top;
-      int nTmpVar1;
-      int nTmpVar2;
+      int nPageOffset;
+      int nMouse2Top;
       double dRatio;
       cPoint oMP = oEvent.Position;
       if ((!this.lNoZoom) && ((this.oPgBdr.PointInside(oMP))))
@@ -313,16 +310,16 @@ public class cPreviewPage : cCustomControl
             {
                // The page position under the mouse is measured before ZoomIn, which moves oPgBdr,
                // and converted back after so the same page row stays under the pointer.
-               dRatio = Math.Max( 1, (((double)this.nPageWidth ) /(double)( this.oPgBdr.Width)));
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               nPos2Top = (int)Math.Round(nTmpVar2*dRatio,0);
+               dRatio = Math.Max( 1, (((double)this.nPageWidth ) /( this.oPgBdr.Width)));
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               nPos2Top = (int)Math.Round(nMouse2Top*dRatio,0);
                this.ZoomIn(false);
                dRatio = Math.Max( 1,(( (double)this.nPageWidth ) / this.oPgBdr.Width));
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               this.nPixels2Top = nPos2Top - (int)Math.Round(nTmpVar2*dRatio,0);
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               this.nPixels2Top = nPos2Top - (int)Math.Round(nMouse2Top*dRatio,0);
                // Clamp so the view never scrolls past the bottom or above the top of the page.
-               this.nPixels2Top = (int)Math.Min( this.nPixels2Top , (this.nPageLength - (int)((this.oPgBdr.Height * dRatio))));
-               this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
+               this.nPixels2Top = Math.Min( this.nPixels2Top , (this.nPageLength - (int)((this.oPgBdr.Height * dRatio))));
+               this.nPixels2Top = Math.Max(0,this.nPixels2Top);
                this.oVScrollBar.Position =( this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
                Repaint();
                UpdateWindow();
@@ -332,12 +329,12 @@ public class cPreviewPage : cCustomControl
                dRatio = Math.Max(1, ((double)this.nPageWidth / this.oPgBdr.Width));
                // In mode 1 the page pixel under the pointer is recorded in both axes, so after
                // zooming to full size the view is offset to put that pixel under the pointer.
-               nTmpVar1 = (int)Math.Round( (( oMP.X - this.oPgBdr.Left) * dRatio), 0);
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
+               nPageOffset = (int)Math.Round( (( oMP.X - this.oPgBdr.Left) * dRatio), 0);
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
                dRatio = Math.Max(1,((double)this.nPageWidth / this.oPgBdr.Width));
-               nPos2Top = ((Int32)System.Math.Round(nTmpVar2 * dRatio, 0)) + this.nPixels2Top;
+               nPos2Top = ((Int32)System.Math.Round(nMouse2Top * dRatio, 0)) + this.nPixels2Top;
                this.ZoomIn(false);
-               this.nPixels2Left = Math.Max(0,(nTmpVar1 - oMP.X));
+               this.nPixels2Left = Math.Max(0,(nPageOffset - oMP.X));
                this.nPixels2Top = Math.Max(0,(nPos2Top - oMP.Y));
                this.oHScrollBar.Position =(this.nPixels2Left / (this.nHPixelsPerInch / 4)) + 1;
                this.oVScrollBar.Position =(this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
@@ -349,14 +346,14 @@ public class cPreviewPage : cCustomControl
          {
             if (this.nZoomMode == 2U)
             {
-               nTmpVar2 = oMP.Y - this.oPgBdr.Top;
-               nPos2Top = nTmpVar2 + this.nPixels2Top;
+               nMouse2Top = oMP.Y - this.oPgBdr.Top;
+               nPos2Top = nMouse2Top + this.nPixels2Top;
                this.ZoomOut(false);
                dRatio = Math.Max(1, ((double)this.nPageWidth / this.oPgBdr.Width));
-               nTmpVar1 = (int)Math.Round(((nTmpVar2) * dRatio), 0);
-               this.nPixels2Top = nPos2Top - nTmpVar1;
+               nPageOffset = (int)Math.Round(((nMouse2Top) * dRatio), 0);
+               this.nPixels2Top = nPos2Top - nPageOffset;
                this.nPixels2Top = (int)Math.Min(this.nPixels2Top,this.nPageLength - Math.Round((((double)this.oPgBdr.Height) * dRatio), 0));
-               this.nPixels2Top = (int)Math.Max(0,this.nPixels2Top);
+               this.nPixels2Top = Math.Max(0,this.nPixels2Top);
                this.oVScrollBar.Position = (this.nPixels2Top / (this.nVPixelsPerInch / 4)) + 1;
                this.Repaint();
                this.UpdateWindow();
@@ -370,7 +367,6 @@ public class cPreviewPage : cCustomControl
 
    public override int OnEraseBackground(cEvent oEvent)
    {
-      int onEraseBackgroundRet = default(int);
       unsafe
       {
          // For the erase message, wParam carries the device context.
@@ -383,7 +379,6 @@ public class cPreviewPage : cCustomControl
             hPageRgn = VOWin32APILibrary.Functions.CreateRectRgn(oMyCanvasArea.Left, oMyCanvasArea.Top, oMyCanvasArea.Right, oMyCanvasArea.Bottom);
             VOWin32APILibrary.Functions.FillRgn(hDC, hPageRgn, this.oBkGndBrush.Handle());
             VOWin32APILibrary.Functions.DeleteObject(hPageRgn);
-            onEraseBackgroundRet = 1;
       }
          else
          {
@@ -409,10 +404,9 @@ public class cPreviewPage : cCustomControl
                VOWin32APILibrary.Functions.PatBlt(hDC, oPgBdr.Left + 2, oPgBdr.Bottom + 1, oPgBdr.Right - oPgBdr.Left + 1, 2, BLACKNESS);
                VOWin32APILibrary.Functions.PatBlt(hDC, oPgBdr.Right + 1, oPgBdr.Top + 1, 2, oPgBdr.Bottom - oPgBdr.Top + 1, BLACKNESS);
             }
-            onEraseBackgroundRet = 1;
          }
       }
-      return onEraseBackgroundRet;
+      return 1;
    }
 
    public override int OnMouseButtonDoubleClick(cMouseEvent oEvent)
@@ -440,7 +434,7 @@ public class cPreviewPage : cCustomControl
    {
       // The high word of wParam is the wheel delta as an unsigned 16-bit value; values above 32767
       // are negative, so 65416 becomes -120.
-      int nScrolled = (int)XSharp.Core.Functions.HiWord(oEvent.wParam);
+      int nScrolled = XSharp.Core.Functions.HiWord(oEvent.wParam);
       if (nScrolled > 32767)
          nScrolled = (65536 - nScrolled) * (-1);
       // One notch of 120 is one quarter-inch scroll step; wheel up (positive) scrolls toward the
@@ -458,21 +452,21 @@ public class cPreviewPage : cCustomControl
    /// </summary>
    public virtual void ScrollVertical(int nScrolled)
    {
-      double nZoomRatio;
+      double dZoomRatio;
       var nChk = this.nPixels2Top;
       if (this.nZoomMode == 1U)
-         nZoomRatio =(double) (this.nPageWidth) / (double)(this.oPgBdr.Width);
+         dZoomRatio =(double) (this.nPageWidth) / (this.oPgBdr.Width);
       else
-         nZoomRatio = 1;
-      this.nPixels2Top = (int)Math.Max(0, (this.nPixels2Top + (int)((((this.nVPixelsPerInch ) / 4))* nScrolled)));
-      this.nPixels2Top = (int)Math.Min( this.nPageLength - Math.Round((this.oPgBdr.Height ) * nZoomRatio, 0) , this.nPixels2Top);
+         dZoomRatio = 1;
+      this.nPixels2Top = Math.Max(0, (this.nPixels2Top + ((((this.nVPixelsPerInch ) / 4))* nScrolled)));
+      this.nPixels2Top = (int)Math.Min( this.nPageLength - Math.Round((this.oPgBdr.Height ) * dZoomRatio, 0) , this.nPixels2Top);
       cRange oRange = this.oVScrollBar.Range;
       // The scroll bar position is checked after clamping so the first and last positions always
       // show the exact top and bottom.
       if (this.oVScrollBar.Position == 1)
          this.nPixels2Top = 0;
       else if (this.oVScrollBar.Position == oRange.Max)
-         this.nPixels2Top = (int)(this.nPageLength - Math.Round((this.oPgBdr.Height ) * nZoomRatio, 0));
+         this.nPixels2Top = (int)(this.nPageLength - Math.Round((this.oPgBdr.Height ) * dZoomRatio, 0));
       if (this.nPixels2Top != nChk)
          this.RepaintBoundingBox(this.oPgBdr);
       return ;
@@ -494,8 +488,8 @@ public class cPreviewPage : cCustomControl
       {
          nScrolled = oEvent.ToPosition - this.oHScrollBar.Position;
          nChk = this.nPixels2Left;
-         this.nPixels2Left =(int) Math.Max(0, ((this.nPixels2Left + ((this.nHPixelsPerInch / 4) * nScrolled))));
-         this.nPixels2Left = (int)Math.Min ((this.nPageWidth - this.oPgBdr.Width) , this.nPixels2Left);
+         this.nPixels2Left = Math.Max(0, ((this.nPixels2Left + ((this.nHPixelsPerInch / 4) * nScrolled))));
+         this.nPixels2Left = Math.Min ((this.nPageWidth - this.oPgBdr.Width) , this.nPixels2Left);
          base.OnScrollBarChange(oEvent);
          cRange oRange = this.oHScrollBar.Range;
          if (this.oHScrollBar.Position == 1)
