@@ -89,7 +89,7 @@ namespace VOWin32APILibrary
 				return CommDlgFail(2 /* CDERR_INITIALIZATION */);
 			}
 			User.LastOpenFileName = *lpofn;
-			void* hDlg = CommDlgOpen(lSave ? "Save As" : "Open", lpofn->hwndOwner, (lpofn->Flags & 0x20 /* OFN_ENABLEHOOK */) != 0 ? lpofn->lpfnHook : null, lpofn, true, out void* hHook);
+			void* hDlg = CommDlgOpen(lSave ? "Save As" : "Open", lpofn->hwndOwner, (lpofn->Flags & OFN_ENABLEHOOK) != 0 ? lpofn->lpfnHook : null, lpofn, true, out void* hHook);
 			_winOFNOTIFY* pNotify = (_winOFNOTIFY*)Arena.Alloc((uint)sizeof(_winOFNOTIFY));
 			pNotify->hdr.hwndFrom = hDlg;
 			pNotify->lpOFN = lpofn;
@@ -152,7 +152,7 @@ namespace VOWin32APILibrary
 				return false;
 			}
 			pNotify->hdr._code = nCode;
-			SetWindowLong(hHook, 0 /* DWL_MSGRESULT */, 0);
+			SetWindowLong(hHook, DWL_MSGRESULT, 0);
 			SendMessage(hHook, WM_NOTIFY, 0, (int)(long)pNotify);
 			return GetWindowLong(hHook, 0) != 0;
 		}
@@ -203,7 +203,7 @@ namespace VOWin32APILibrary
 			int nDpi = 96;
 			GdiDC oDC = GdiGetDC(lpcf->hDC);
 			if (oDC != null && (lpcf->Flags & 2 /* CF_PRINTERFONTS */) != 0) {
-				nDpi = GdiDeviceCaps(oDC, 90 /* LOGPIXELSY */);
+				nDpi = GdiDeviceCaps(oDC, LOGPIXELSY);
 			}
 			if (o is (string cFace, double nPoints, uint nColor)) {
 				CommDlgCopy(pFont->lfFaceName, 32, cFace);
@@ -260,7 +260,7 @@ namespace VOWin32APILibrary
 				CommDlgFail(0xFFFF /* CDERR_DIALOGFAILURE */);
 				return null;
 			}
-			void* hDlg = CommDlgSubclass(CommDlgOpen(lReplace ? "Replace" : "Find", lpfr->hwndOwner, (lpfr->Flags & 0x100 /* FR_ENABLEHOOK */) != 0 ? lpfr->lpfnHook : null, lpfr, false, out _));
+			void* hDlg = CommDlgSubclass(CommDlgOpen(lReplace ? "Replace" : "Find", lpfr->hwndOwner, (lpfr->Flags & FR_ENABLEHOOK) != 0 ? lpfr->lpfnHook : null, lpfr, false, out _));
 			if (User.__aAnswers.Count > 0) {
 				PostMessage(hDlg, CommDlgUserTurn, 0, (int)(long)lpfr);
 			}
@@ -325,8 +325,8 @@ namespace VOWin32APILibrary
 			}
 			User.LastPrintDlg = *lppd;
 			if ((lppd->Flags & 0x400) == 0) {
-				bool lSetup = (lppd->Flags & 0x40 /* PD_PRINTSETUP */) != 0;
-				void* pHook = (lppd->Flags & (lSetup ? 0x2000u /* PD_ENABLESETUPHOOK */ : 0x1000u /* PD_ENABLEPRINTHOOK */)) == 0 ? null : lSetup ? lppd->lpfnSetupHook : lppd->lpfnPrintHook;
+				bool lSetup = (lppd->Flags & PD_PRINTSETUP) != 0;
+				void* pHook = (lppd->Flags & (lSetup ? PD_ENABLESETUPHOOK : PD_ENABLEPRINTHOOK)) == 0 ? null : lSetup ? lppd->lpfnSetupHook : lppd->lpfnPrintHook;
 				DestroyWindow(CommDlgOpen(lSetup ? "Print Setup" : "Print", lppd->hwndOwner, pHook, lppd, false, out _));
 				object o = CommDlgAnswer();
 				if (o is (ushort nFrom, ushort nTo, ushort nCopies, uint nFlags)) {
@@ -365,7 +365,7 @@ namespace VOWin32APILibrary
 			}
 			User.LastPageSetupDlg = *lppd;
 			if (!lDefault) {
-				DestroyWindow(CommDlgOpen("Page Setup", lppd->hwndOwner, (lppd->Flags & 0x2000 /* PSD_ENABLEPAGESETUPHOOK */) != 0 ? lppd->lpfnPageSetupHook : null, lppd, false, out _));
+				DestroyWindow(CommDlgOpen("Page Setup", lppd->hwndOwner, (lppd->Flags & PSD_ENABLEPAGESETUPHOOK) != 0 ? lppd->lpfnPageSetupHook : null, lppd, false, out _));
 				if (CommDlgAnswer() != null) {
 					return false;
 				}
@@ -392,11 +392,11 @@ namespace VOWin32APILibrary
 			int Units(int nTenthMM) => lInches ? (int)Math.Round(nTenthMM * 100 / 25.4) : nTenthMM * 10;
 			lppd->ptPaperSize = new _winPOINT { x = Units(nWidth), y = Units(nHeight) };
 			if (!lDefault) {
-				if ((lppd->Flags & 1 /* PSD_MINMARGINS */) == 0) {
+				if ((lppd->Flags & PSD_MINMARGINS) == 0) {
 					int n = lInches ? 250 : 635;
 					lppd->rtMinMargin = new _winRECT { left = n, top = n, right = n, bottom = n };
 				}
-				if ((lppd->Flags & 2 /* PSD_MARGINS */) == 0) {
+				if ((lppd->Flags & PSD_MARGINS) == 0) {
 					int n = lInches ? 1000 : 2500;
 					lppd->rtMargin = new _winRECT { left = n, top = n, right = n, bottom = n };
 				}

@@ -692,7 +692,7 @@ namespace VOWin32APILibrary
 			}
 			int nDescent = (nHeight + 2) / 5;
 			int nAve = sFont.lfWidth > 0 ? sFont.lfWidth : (nHeight * 7 + 8) / 16;
-			int nDpi = GdiDeviceCaps(oDC, 90 /* LOGPIXELSY */);
+			int nDpi = GdiDeviceCaps(oDC, LOGPIXELSY);
 			return new _WINTEXTMETRIC {
 				tmHeight = nHeight,
 				tmAscent = nHeight - nDescent,

@@ -146,7 +146,7 @@ namespace VOWin32APILibrary
 			}
 			if (n != null)
 			{
-				SetWindowPos(n.Handle, HWND_TOP, 0, 0, 0, 0, 0x13);     // SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE
+				SetWindowPos(n.Handle, HWND_TOP, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE);
 				SendMessage(n.Handle, WM_NCACTIVATE, 1, 0);
 				SendMessage(n.Handle, WM_MDIACTIVATE, hOld, hNew);
 			}

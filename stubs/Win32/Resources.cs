@@ -313,7 +313,7 @@ namespace VOWin32APILibrary
 			if (uType > 2 || lpszName == IntPtr.Zero) {
 				return null;
 			}
-			if ((fuLoad & 0x10 /* LR_LOADFROMFILE */) != 0) {
+			if ((fuLoad & LR_LOADFROMFILE) != 0) {
 				return ResLoadImageFile(__ReadString(lpszName), uType, cxDesired, cydesired, fuLoad);
 			}
 			if (hinst == null && __IsAtom(lpszName) && uType != 0) {
