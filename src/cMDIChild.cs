@@ -68,9 +68,9 @@ namespace Classmate
 			sMCS.szTitle = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz));
 			sMCS.hOwner = GuiFunctions.hCMGUIDLL;
 			sMCS.x = sMCS.y = sMCS.cx = sMCS.cy = Win32.CW_USEDEFAULT;
-			sMCS.style = 0x10CF0000u;		// WS_VISIBLE | WS_OVERLAPPEDWINDOW
+			sMCS.style = Win32.WS_VISIBLE | Win32.WS_OVERLAPPEDWINDOW;
 			sMCS.lParam = (int)&sSelfPtr;
-			Win32.SendMessage(oShell.Handle(MDICLIENT), 0x0220u, 0u, (int)&sMCS);		// WM_MDICREATE
+			Win32.SendMessage(oShell.Handle(MDICLIENT), Win32.WM_MDICREATE, 0u, (int)&sMCS);
 			XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			return hWnd != IntPtr.Zero;
 		}
@@ -81,7 +81,7 @@ namespace Classmate
 		/// </summary>
 		private static unsafe int _MDIChildProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			if (uMsg == 0x0081u && GuiFunctions.WindowObjectFromHandle((IntPtr)hWnd) == null)		// WM_NCCREATE
+			if (uMsg == Win32.WM_NCCREATE && GuiFunctions.WindowObjectFromHandle((IntPtr)hWnd) == null)
 			{
 				VO._winMDICREATESTRUCT* sMCS = (VO._winMDICREATESTRUCT*)((VO._winCREATESTRUCT*)Win32.__Ptr(lParam))->lpCreateParams;
 				((cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(sMCS->lParam))->pSelf).Target)._LinkWindow(hWnd);

@@ -36,8 +36,7 @@ namespace Classmate
 		/// </summary>
 		public unsafe cMDIShell()
 		{
-			// WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN
-			_CreateWindow("cMDIShell", 0u, null, 0x02CF0000u, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, null, null);
+			_CreateWindow("cMDIShell", 0u, null, Win32.WS_OVERLAPPEDWINDOW | Win32.WS_CLIPCHILDREN, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, null, null);
 		}
 
 		public override cToolbar ActiveToolbar
