@@ -281,9 +281,8 @@ namespace Classmate
 				if (sMsg->wParam == VK_UP)
 				{
 					Win32.GetKeyboardState(lpKeyState);
-					// Index 16 is the Shift virtual key; faking it pressed makes the dialog
-					// manager move focus backwards.
-					lpKeyState[16] = (byte)(lpKeyState[16] | 128);		// Set shift-key on
+					// Faking Shift pressed makes the dialog manager move focus backwards.
+					lpKeyState[Win32.VK_SHIFT] = (byte)(lpKeyState[Win32.VK_SHIFT] | 128);		// Set shift-key on
 					Win32.SetKeyboardState(lpKeyState);
 					fShiftSet = true;
 				}
@@ -295,7 +294,7 @@ namespace Classmate
 				// with Shift held.
 				if (fShiftSet)
 				{
-					lpKeyState[16] = (byte)(lpKeyState[16] & 127);	// set shift-key off
+					lpKeyState[Win32.VK_SHIFT] = (byte)(lpKeyState[Win32.VK_SHIFT] & 127);	// set shift-key off
 					Win32.SetKeyboardState(lpKeyState);
 				}
 
