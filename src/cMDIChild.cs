@@ -153,10 +153,10 @@ namespace Classmate
 				cMenu oWindowMenu = value;
 				oMenu = oWindowMenu;
 
-				cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+				cMDIShell oMDIShell = (cMDIShell)oParent;
 				// Only the active child re-sends WM_MDIACTIVATE to itself so the shell swaps in
 				// the new menu now; an inactive child picks it up when next activated.
-				if ((object)this == (object)oMDIShell.GetActiveMDIChild())
+				if (this == oMDIShell.GetActiveMDIChild())
 				{
 					SendMessage(WM_MDIACTIVATE, 0, (int)hWnd);
 				}
@@ -167,7 +167,7 @@ namespace Classmate
 		{
 			get
 			{
-				return (cMDIShell)(object)oParent;
+				return (cMDIShell)oParent;
 			}
 		}
 
@@ -193,14 +193,14 @@ namespace Classmate
 					oToolBar.Hide();
 				}
 
-				cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+				cMDIShell oMDIShell = (cMDIShell)oParent;
 
 				// The toolbar is reparented to the shell, so it belongs to the frame and is shown
 				// only while this child is active and no in-place object owns the UI.
 				if ((oToolBar = oWindowsToolbar) != null)
 				{
 					Win32.SetParent(oToolBar.Handle(0u), oMDIShell.Handle(0u));
-					if ((object)this == (object)oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
+					if (this == oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
 					{
 						oToolBar.Show(SW_SHOWNORMAL);
 						// It takes the shell's place while this child is active.
@@ -413,7 +413,7 @@ namespace Classmate
 		/// </summary>
 		public virtual unsafe int OnMDIActivate(cEvent oEvent)
 		{
-			cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+			cMDIShell oMDIShell = (cMDIShell)oParent;
 			void* hMDIClient = oMDIShell.Handle(MDICLIENT);
 			cMenu oActiveMenu;
 			cWindow oWindow;
@@ -456,7 +456,7 @@ namespace Classmate
 						oShellToolbar.Show(SW_SHOWNORMAL);
 					}
 					// Turn off the last windows shell toolbar
-					if ((object)oWindow != (object)oMDIShell && (oShellToolbar = oWindow.ToolBar) != null)
+					if (oWindow != oMDIShell && (oShellToolbar = oWindow.ToolBar) != null)
 					{
 						oShellToolbar.Hide();
 					}
@@ -547,7 +547,7 @@ namespace Classmate
 				}
 				// Selections from this child's menu are passed to the shell's default frame
 				// processing, which owns the menu bar.
-				if ((object)oEventMenu == (object)oMenu)
+				if (oEventMenu == oMenu)
 				{
 					return oParent._Default(oEvent);
 				}

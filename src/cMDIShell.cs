@@ -129,7 +129,7 @@ namespace Classmate
 				cWindow oWindow;
 				if ((oWindow = GuiFunctions.WindowObjectFromHandle((IntPtr)pWindow)) != null)
 				{
-					if ((object)oWindow != (object)oToolbar && (object)oWindow != (object)oStatusBar)
+					if (oWindow != oToolbar && oWindow != oStatusBar)
 					{
 						oWindow._AutoAlign(oBox);
 					}
@@ -233,7 +233,7 @@ namespace Classmate
 		public virtual unsafe cMDIChild GetActiveMDIChild()
 		{
 			void* hWindow = (void*)Win32.SendMessage(hWndClient, WM_MDIGETACTIVE, 0u, 0);
-			cMDIChild oWindow = (cMDIChild)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
+			cMDIChild oWindow = (cMDIChild)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 			return oWindow;
 		}
 
@@ -263,9 +263,9 @@ namespace Classmate
 				// bar stay, since AlignControls places them afterwards.
 				if ((IntPtr)hWindow != (IntPtr)hWndClient)
 				{
-					oWindow = (cControl)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
+					oWindow = (cControl)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 				}
-				if ((IntPtr)hWindow == (IntPtr)hWndClient || (oWindow != null && (object)oWindow != (object)ActiveToolbar && (object)oWindow != (object)oStatusBar))
+				if ((IntPtr)hWindow == (IntPtr)hWndClient || (oWindow != null && oWindow != ActiveToolbar && oWindow != oStatusBar))
 				{
 					VO._winRECT rect;
 					Win32.GetWindowRect(hWindow, &rect);
@@ -301,7 +301,7 @@ namespace Classmate
 			{
 				for (uint nIndexChild = 1u; nIndexChild <= nTotalChildren; nIndexChild++)
 				{
-					oChildWindow = (cWindow)(object)XSharp.__Usual.ToObject(aChildren[(int)nIndexChild - 1]);
+					oChildWindow = (cWindow)XSharp.__Usual.ToObject(aChildren[(int)nIndexChild - 1]);
 					switch (oChildWindow.SendMessage(WM_CLOSE, 0, 0))
 					{
 						case 1:
@@ -322,7 +322,7 @@ namespace Classmate
 		public override int OnCommand(cEvent oEvent)
 		{
 			cControl oControl;
-			if ((oControl = (cControl)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam)) != null)
+			if ((oControl = (cControl)GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam)) != null)
 			{
 				return oControl._ProcessCommandMsg(oEvent);
 			}
