@@ -123,14 +123,13 @@ namespace Classmate
 			{
 				// Controls are shifted by the net height change, e.g. hiding a 28 pixel toolbar
 				// and showing a 32 pixel one moves them down by 4.
-				cToolbar oWindowsToolbar = value;
 				int nDeltaY = 0;
 				if (oLocalToolbar != null && oLocalToolbar.IsVisible())
 				{
 					nDeltaY -= oLocalToolbar.Size.Height;
 					oLocalToolbar.Hide();
 				}
-				oLocalToolbar = oWindowsToolbar;
+				oLocalToolbar = value;
 				if (oLocalToolbar != null)
 				{
 					// Flags 1051 are applied with a zero rectangle, so only the flag bits act, not
@@ -150,8 +149,7 @@ namespace Classmate
 		{
 			set
 			{
-				cMenu oWindowMenu = value;
-				oMenu = oWindowMenu;
+				oMenu = value;
 
 				cMDIShell oMDIShell = (cMDIShell)oParent;
 				// Only the active child re-sends WM_MDIACTIVATE to itself so the shell swaps in
@@ -187,7 +185,6 @@ namespace Classmate
 		{
 			set
 			{
-				cToolbar oWindowsToolbar = value;
 				if (oToolBar != null)
 				{
 					oToolBar.Hide();
@@ -197,7 +194,7 @@ namespace Classmate
 
 				// The toolbar is reparented to the shell, so it belongs to the frame and is shown
 				// only while this child is active and no in-place object owns the UI.
-				if ((oToolBar = oWindowsToolbar) != null)
+				if ((oToolBar = value) != null)
 				{
 					Win32.SetParent(oToolBar.Handle(0u), oMDIShell.Handle(0u));
 					if (this == oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
@@ -388,9 +385,8 @@ namespace Classmate
 				{
 					// With nothing remembered, focus goes to the first tab item, and only if it is
 					// a real child carrying WS_TABSTOP.
-					void* pWindow2 = Win32.GetNextDlgTabItem((void*)hWnd, null, false);
-					pWindow = pWindow2;
-					if ((IntPtr)pWindow2 != IntPtr.Zero && (IntPtr)pWindow != hWnd)
+					pWindow = Win32.GetNextDlgTabItem((void*)hWnd, null, false);
+					if ((IntPtr)pWindow != IntPtr.Zero && (IntPtr)pWindow != hWnd)
 					{
 						if ((Win32.GetWindowLong(pWindow, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
 						{

@@ -233,8 +233,7 @@ namespace Classmate
 		public virtual unsafe cMDIChild GetActiveMDIChild()
 		{
 			void* hWindow = (void*)Win32.SendMessage(hWndClient, WM_MDIGETACTIVE, 0u, 0);
-			cMDIChild oWindow = (cMDIChild)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
-			return oWindow;
+			return (cMDIChild)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 		}
 
 		public override unsafe void* Handle(uint nHandle)
