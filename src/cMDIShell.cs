@@ -179,22 +179,22 @@ namespace Classmate
 		{
 			cMenu oChildMenu;
 			cMDIChild oWindowMDIChild;
-			IntPtr oHandle = (IntPtr)(int)oEvent.wParam;
+			IntPtr hMenu = (IntPtr)(int)oEvent.wParam;
 
 			switch (oEvent.uMsg)
 			{
 				case WM_INITMENU:
 					// Menus are matched by handle in order: context menu, active child's menu,
 					// shell menu; unmatched menus get an event with no menu.
-					if (ActiveContextMenu != null && (IntPtr)ActiveContextMenu.Handle() == oHandle)
+					if (ActiveContextMenu != null && (IntPtr)ActiveContextMenu.Handle() == hMenu)
 					{
 						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(ActiveContextMenu) }));
 					}
-					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && (oChildMenu = oWindowMDIChild.Menu) != null && (IntPtr)oChildMenu.Handle() == oHandle)
+					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && (oChildMenu = oWindowMDIChild.Menu) != null && (IntPtr)oChildMenu.Handle() == hMenu)
 					{
 						return oWindowMDIChild.OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oChildMenu) }));
 					}
-					else if (oMenu != null && (IntPtr)oMenu.Handle() == oHandle)
+					else if (oMenu != null && (IntPtr)oMenu.Handle() == hMenu)
 					{
 						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oMenu) }));
 					}
