@@ -415,9 +415,9 @@ namespace Classmate
 			int nResult;
 			// The frame's COM pointer is taken only for this call and released straight after,
 			// balancing the reference count.
-			void* oTemp = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
-			nResult = GuiFunctions.OleSetMenuDescriptor(hOleMenu, (void*)hWnd, hwndActiveObject, oTemp, pIOleInPlaceActiveObject);
-			Marshal.Release((IntPtr)oTemp);
+			void* pFrame = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
+			nResult = GuiFunctions.OleSetMenuDescriptor(hOleMenu, (void*)hWnd, hwndActiveObject, pFrame, pIOleInPlaceActiveObject);
+			Marshal.Release((IntPtr)pFrame);
 			return nResult;
 		}
 
@@ -540,9 +540,9 @@ namespace Classmate
 			{
 				VO._winRECT sBorderWidths;
 				OnIOleInPlaceUIWindow_GetBorder(&sBorderWidths);
-				void* temp = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
-				objIOleInPlaceActiveObject.ResizeBorder((void*)(&sBorderWidths), temp, true);
-				Marshal.Release((IntPtr)temp);
+				void* pFrame = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
+				objIOleInPlaceActiveObject.ResizeBorder((void*)(&sBorderWidths), pFrame, true);
+				Marshal.Release((IntPtr)pFrame);
 			}
 			return 0;
 		}
