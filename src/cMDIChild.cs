@@ -68,9 +68,9 @@ namespace Classmate
 			sMCS.szTitle = new XSharp.__Psz(XSharp.Internal.CompilerServices.String2Psz(cCaption, aPsz));
 			sMCS.hOwner = GuiFunctions.hCMGUIDLL;
 			sMCS.x = sMCS.y = sMCS.cx = sMCS.cy = Win32.CW_USEDEFAULT;
-			sMCS.style = 0x10CF0000u;		// WS_VISIBLE | WS_OVERLAPPEDWINDOW
+			sMCS.style = Win32.WS_VISIBLE | Win32.WS_OVERLAPPEDWINDOW;
 			sMCS.lParam = (int)&sSelfPtr;
-			Win32.SendMessage(oShell.Handle(MDICLIENT), 0x0220u, 0u, (int)&sMCS);		// WM_MDICREATE
+			Win32.SendMessage(oShell.Handle(MDICLIENT), Win32.WM_MDICREATE, 0u, (int)&sMCS);
 			XSharp.Internal.CompilerServices.String2PszRelease(aPsz);
 			return hWnd != IntPtr.Zero;
 		}
@@ -81,7 +81,7 @@ namespace Classmate
 		/// </summary>
 		private static unsafe int _MDIChildProc(void* hWnd, uint uMsg, uint wParam, int lParam)
 		{
-			if (uMsg == 0x0081u && GuiFunctions.WindowObjectFromHandle((IntPtr)hWnd) == null)		// WM_NCCREATE
+			if (uMsg == Win32.WM_NCCREATE && GuiFunctions.WindowObjectFromHandle((IntPtr)hWnd) == null)
 			{
 				VO._winMDICREATESTRUCT* sMCS = (VO._winMDICREATESTRUCT*)((VO._winCREATESTRUCT*)Win32.__Ptr(lParam))->lpCreateParams;
 				((cWindow)GCHandle.FromIntPtr(((SelfPtr*)Win32.__Ptr(sMCS->lParam))->pSelf).Target)._LinkWindow(hWnd);
@@ -123,14 +123,13 @@ namespace Classmate
 			{
 				// Controls are shifted by the net height change, e.g. hiding a 28 pixel toolbar
 				// and showing a 32 pixel one moves them down by 4.
-				cToolbar oWindowsToolbar = value;
 				int nDeltaY = 0;
 				if (oLocalToolbar != null && oLocalToolbar.IsVisible())
 				{
 					nDeltaY -= oLocalToolbar.Size.Height;
 					oLocalToolbar.Hide();
 				}
-				oLocalToolbar = oWindowsToolbar;
+				oLocalToolbar = value;
 				if (oLocalToolbar != null)
 				{
 					// Flags 1051 are applied with a zero rectangle, so only the flag bits act, not
@@ -150,13 +149,12 @@ namespace Classmate
 		{
 			set
 			{
-				cMenu oWindowMenu = value;
-				oMenu = oWindowMenu;
+				oMenu = value;
 
-				cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+				cMDIShell oMDIShell = (cMDIShell)oParent;
 				// Only the active child re-sends WM_MDIACTIVATE to itself so the shell swaps in
 				// the new menu now; an inactive child picks it up when next activated.
-				if ((object)this == (object)oMDIShell.GetActiveMDIChild())
+				if (this == oMDIShell.GetActiveMDIChild())
 				{
 					SendMessage(WM_MDIACTIVATE, 0, (int)hWnd);
 				}
@@ -167,7 +165,7 @@ namespace Classmate
 		{
 			get
 			{
-				return (cMDIShell)(object)oParent;
+				return (cMDIShell)oParent;
 			}
 		}
 
@@ -187,20 +185,19 @@ namespace Classmate
 		{
 			set
 			{
-				cToolbar oWindowsToolbar = value;
 				if (oToolBar != null)
 				{
 					oToolBar.Hide();
 				}
 
-				cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+				cMDIShell oMDIShell = (cMDIShell)oParent;
 
 				// The toolbar is reparented to the shell, so it belongs to the frame and is shown
 				// only while this child is active and no in-place object owns the UI.
-				if ((oToolBar = oWindowsToolbar) != null)
+				if ((oToolBar = value) != null)
 				{
 					Win32.SetParent(oToolBar.Handle(0u), oMDIShell.Handle(0u));
-					if ((object)this == (object)oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
+					if (this == oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
 					{
 						oToolBar.Show(SW_SHOWNORMAL);
 						// It takes the shell's place while this child is active.
@@ -281,9 +278,8 @@ namespace Classmate
 				if (sMsg->wParam == VK_UP)
 				{
 					Win32.GetKeyboardState(lpKeyState);
-					// Index 16 is the Shift virtual key; faking it pressed makes the dialog
-					// manager move focus backwards.
-					lpKeyState[16] = (byte)(lpKeyState[16] | 128);		// Set shift-key on
+					// Faking Shift pressed makes the dialog manager move focus backwards.
+					lpKeyState[Win32.VK_SHIFT] = (byte)(lpKeyState[Win32.VK_SHIFT] | 128);		// Set shift-key on
 					Win32.SetKeyboardState(lpKeyState);
 					fShiftSet = true;
 				}
@@ -295,7 +291,7 @@ namespace Classmate
 				// with Shift held.
 				if (fShiftSet)
 				{
-					lpKeyState[16] = (byte)(lpKeyState[16] & 127);	// set shift-key off
+					lpKeyState[Win32.VK_SHIFT] = (byte)(lpKeyState[Win32.VK_SHIFT] & 127);	// set shift-key off
 					Win32.SetKeyboardState(lpKeyState);
 				}
 
@@ -389,9 +385,8 @@ namespace Classmate
 				{
 					// With nothing remembered, focus goes to the first tab item, and only if it is
 					// a real child carrying WS_TABSTOP.
-					void* pWindow2 = Win32.GetNextDlgTabItem((void*)hWnd, null, false);
-					pWindow = pWindow2;
-					if ((IntPtr)pWindow2 != IntPtr.Zero && (IntPtr)pWindow != hWnd)
+					pWindow = Win32.GetNextDlgTabItem((void*)hWnd, null, false);
+					if ((IntPtr)pWindow != IntPtr.Zero && (IntPtr)pWindow != hWnd)
 					{
 						if ((Win32.GetWindowLong(pWindow, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
 						{
@@ -414,7 +409,7 @@ namespace Classmate
 		/// </summary>
 		public virtual unsafe int OnMDIActivate(cEvent oEvent)
 		{
-			cMDIShell oMDIShell = (cMDIShell)(object)oParent;
+			cMDIShell oMDIShell = (cMDIShell)oParent;
 			void* hMDIClient = oMDIShell.Handle(MDICLIENT);
 			cMenu oActiveMenu;
 			cWindow oWindow;
@@ -457,7 +452,7 @@ namespace Classmate
 						oShellToolbar.Show(SW_SHOWNORMAL);
 					}
 					// Turn off the last windows shell toolbar
-					if ((object)oWindow != (object)oMDIShell && (oShellToolbar = oWindow.ToolBar) != null)
+					if (oWindow != oMDIShell && (oShellToolbar = oWindow.ToolBar) != null)
 					{
 						oShellToolbar.Hide();
 					}
@@ -548,7 +543,7 @@ namespace Classmate
 				}
 				// Selections from this child's menu are passed to the shell's default frame
 				// processing, which owns the menu bar.
-				if ((object)oEventMenu == (object)oMenu)
+				if (oEventMenu == oMenu)
 				{
 					return oParent._Default(oEvent);
 				}

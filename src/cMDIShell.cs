@@ -36,8 +36,7 @@ namespace Classmate
 		/// </summary>
 		public unsafe cMDIShell()
 		{
-			// WS_OVERLAPPEDWINDOW | WS_CLIPCHILDREN
-			_CreateWindow("cMDIShell", 0u, null, 0x02CF0000u, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, null, null);
+			_CreateWindow("cMDIShell", 0u, null, Win32.WS_OVERLAPPEDWINDOW | Win32.WS_CLIPCHILDREN, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, Win32.CW_USEDEFAULT, null, null);
 		}
 
 		public override cToolbar ActiveToolbar
@@ -130,7 +129,7 @@ namespace Classmate
 				cWindow oWindow;
 				if ((oWindow = GuiFunctions.WindowObjectFromHandle((IntPtr)pWindow)) != null)
 				{
-					if ((object)oWindow != (object)oToolbar && (object)oWindow != (object)oStatusBar)
+					if (oWindow != oToolbar && oWindow != oStatusBar)
 					{
 						oWindow._AutoAlign(oBox);
 					}
@@ -180,22 +179,22 @@ namespace Classmate
 		{
 			cMenu oChildMenu;
 			cMDIChild oWindowMDIChild;
-			IntPtr oHandle = (IntPtr)(int)oEvent.wParam;
+			IntPtr hMenu = (IntPtr)(int)oEvent.wParam;
 
 			switch (oEvent.uMsg)
 			{
 				case WM_INITMENU:
 					// Menus are matched by handle in order: context menu, active child's menu,
 					// shell menu; unmatched menus get an event with no menu.
-					if (ActiveContextMenu != null && (IntPtr)ActiveContextMenu.Handle() == oHandle)
+					if (ActiveContextMenu != null && (IntPtr)ActiveContextMenu.Handle() == hMenu)
 					{
 						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(ActiveContextMenu) }));
 					}
-					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && (oChildMenu = oWindowMDIChild.Menu) != null && (IntPtr)oChildMenu.Handle() == oHandle)
+					else if ((oWindowMDIChild = GetActiveMDIChild()) != null && (oChildMenu = oWindowMDIChild.Menu) != null && (IntPtr)oChildMenu.Handle() == hMenu)
 					{
 						return oWindowMDIChild.OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oChildMenu) }));
 					}
-					else if (oMenu != null && (IntPtr)oMenu.Handle() == oHandle)
+					else if (oMenu != null && (IntPtr)oMenu.Handle() == hMenu)
 					{
 						return OnMenuInit(new cMenuInitEvent(new XSharp.__Usual[] { new XSharp.__Usual(oEvent), new XSharp.__Usual(oMenu) }));
 					}
@@ -234,8 +233,7 @@ namespace Classmate
 		public virtual unsafe cMDIChild GetActiveMDIChild()
 		{
 			void* hWindow = (void*)Win32.SendMessage(hWndClient, WM_MDIGETACTIVE, 0u, 0);
-			cMDIChild oWindow = (cMDIChild)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
-			return oWindow;
+			return (cMDIChild)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 		}
 
 		public override unsafe void* Handle(uint nHandle)
@@ -264,9 +262,9 @@ namespace Classmate
 				// bar stay, since AlignControls places them afterwards.
 				if ((IntPtr)hWindow != (IntPtr)hWndClient)
 				{
-					oWindow = (cControl)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
+					oWindow = (cControl)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 				}
-				if ((IntPtr)hWindow == (IntPtr)hWndClient || (oWindow != null && (object)oWindow != (object)ActiveToolbar && (object)oWindow != (object)oStatusBar))
+				if ((IntPtr)hWindow == (IntPtr)hWndClient || (oWindow != null && oWindow != ActiveToolbar && oWindow != oStatusBar))
 				{
 					VO._winRECT rect;
 					Win32.GetWindowRect(hWindow, &rect);
@@ -302,7 +300,7 @@ namespace Classmate
 			{
 				for (uint nIndexChild = 1u; nIndexChild <= nTotalChildren; nIndexChild++)
 				{
-					oChildWindow = (cWindow)(object)XSharp.__Usual.ToObject(aChildren[(int)nIndexChild - 1]);
+					oChildWindow = (cWindow)XSharp.__Usual.ToObject(aChildren[(int)nIndexChild - 1]);
 					switch (oChildWindow.SendMessage(WM_CLOSE, 0, 0))
 					{
 						case 1:
@@ -323,7 +321,7 @@ namespace Classmate
 		public override int OnCommand(cEvent oEvent)
 		{
 			cControl oControl;
-			if ((oControl = (cControl)(object)GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam)) != null)
+			if ((oControl = (cControl)GuiFunctions.WindowObjectFromHandle((IntPtr)oEvent.lParam)) != null)
 			{
 				return oControl._ProcessCommandMsg(oEvent);
 			}
@@ -417,9 +415,9 @@ namespace Classmate
 			int nResult;
 			// The frame's COM pointer is taken only for this call and released straight after,
 			// balancing the reference count.
-			void* oTemp = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
-			nResult = GuiFunctions.OleSetMenuDescriptor(hOleMenu, (void*)hWnd, hwndActiveObject, oTemp, pIOleInPlaceActiveObject);
-			Marshal.Release((IntPtr)oTemp);
+			void* pFrame = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
+			nResult = GuiFunctions.OleSetMenuDescriptor(hOleMenu, (void*)hWnd, hwndActiveObject, pFrame, pIOleInPlaceActiveObject);
+			Marshal.Release((IntPtr)pFrame);
 			return nResult;
 		}
 
@@ -542,9 +540,9 @@ namespace Classmate
 			{
 				VO._winRECT sBorderWidths;
 				OnIOleInPlaceUIWindow_GetBorder(&sBorderWidths);
-				void* temp = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
-				objIOleInPlaceActiveObject.ResizeBorder((void*)(&sBorderWidths), temp, true);
-				Marshal.Release((IntPtr)temp);
+				void* pFrame = (void*)Marshal.GetIUnknownForObject(oIOleInPlaceFrame);
+				objIOleInPlaceActiveObject.ResizeBorder((void*)(&sBorderWidths), pFrame, true);
+				Marshal.Release((IntPtr)pFrame);
 			}
 			return 0;
 		}
