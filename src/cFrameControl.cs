@@ -59,12 +59,12 @@ namespace Classmate
             cDimension oDimension;
 
 
-            hDC = (void*)Win32.Functions.GetWindowDC((void*)(IntPtr)this.hWnd);
-            hLightPen = (void*)Win32.Functions.CreatePen(0, 1, Win32.Functions.GetSysColor(COLOR_BTNHIGHLIGHT));
-            hShadowPen = (void*)Win32.Functions.CreatePen(0, 1, Win32.Functions.GetSysColor(COLOR_BTNSHADOW));
+            hDC = Win32.Functions.GetWindowDC((void*)this.hWnd);
+            hLightPen = Win32.Functions.CreatePen(0, 1, Win32.Functions.GetSysColor(COLOR_BTNHIGHLIGHT));
+            hShadowPen = Win32.Functions.CreatePen(0, 1, Win32.Functions.GetSysColor(COLOR_BTNSHADOW));
             // Stock object 7 is BLACK_PEN; it is used for the extra dark line of borders wider
             // than one pixel.
-            hBKPen = (void*)Win32.Functions.GetStockObject(7);
+            hBKPen = Win32.Functions.GetStockObject(7);
             oDimension = Size;
             oBB = new cBoundingBox();
             // The right and bottom edges are the last pixel inside the window; for example, a
@@ -103,10 +103,10 @@ namespace Classmate
             }
             // The stock pen is selected before the created pens are deleted, because a pen still
             // selected into a DC should not be deleted.
-            hOldPen = (void*)Win32.Functions.SelectObject(hDC, hBKPen);
+            hOldPen = Win32.Functions.SelectObject(hDC, hBKPen);
             Win32.Functions.DeleteObject(hLightPen);
             Win32.Functions.DeleteObject(hShadowPen);
-            Win32.Functions.ReleaseDC((void*)(IntPtr)this.hWnd, hDC);
+            Win32.Functions.ReleaseDC((void*)this.hWnd, hDC);
             return (0);
         }
         /// <summary>
@@ -116,8 +116,8 @@ namespace Classmate
         public override unsafe int OnPaint(cEvent oEvent)
         {
             _winPAINTSTRUCT pPaint;
-            Win32.Functions.BeginPaint((void*)(IntPtr)hWnd, &pPaint);
-            Win32.Functions.EndPaint((void*)(IntPtr)hWnd, &pPaint);
+            Win32.Functions.BeginPaint((void*)hWnd, &pPaint);
+            Win32.Functions.EndPaint((void*)hWnd, &pPaint);
             return (0);
         }
 
