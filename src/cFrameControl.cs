@@ -139,9 +139,9 @@ namespace Classmate
             if ((lDrawBlackBDR))
             {
                 Win32.Functions.SelectObject(hDC, hBKPen);
-                Win32.Functions.MoveToEx(hDC, (int)(oBB.Left + 1), (int)oBB.Bottom, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Bottom);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Top);
+                Win32.Functions.MoveToEx(hDC, oBB.Left + 1, oBB.Bottom, null);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Bottom);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Top);
                 oBB.Right -= 1;
                 oBB.Bottom -= 1;
                 nWidth -= 1;
@@ -150,15 +150,15 @@ namespace Classmate
             while ((nWidth > 0))
             {
                 Win32.Functions.SelectObject(hDC, hLightBorderPen);
-                Win32.Functions.MoveToEx(hDC, (int)oBB.Left, (int)oBB.Bottom, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Left, (int)oBB.Top);
+                Win32.Functions.MoveToEx(hDC, oBB.Left, oBB.Bottom, null);
+                Win32.Functions.LineTo(hDC, oBB.Left, oBB.Top);
                 // Right + 1 is used because LineTo does not draw the final pixel, so the top edge
                 // reaches the right column.
-                Win32.Functions.LineTo(hDC, (int)oBB.Right + 1, (int)oBB.Top);
+                Win32.Functions.LineTo(hDC, oBB.Right + 1, oBB.Top);
                 Win32.Functions.SelectObject(hDC, hShadowBorderPen);
-                Win32.Functions.MoveToEx(hDC, (int)(oBB.Left + 1), (int)oBB.Bottom, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Bottom);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Top);
+                Win32.Functions.MoveToEx(hDC, oBB.Left + 1, oBB.Bottom, null);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Bottom);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Top);
                 oBB.Left += 1;
                 oBB.Top += 1;
                 oBB.Right -= 1;
@@ -184,14 +184,14 @@ namespace Classmate
             while ((nWidth > 0))
             {
                 Win32.Functions.SelectObject(hDC, hLightBorderPen);
-                Win32.Functions.MoveToEx(hDC, (int)oBB.Left, (int)oBB.Bottom, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Left, (int)oBB.Top);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right + 1, (int)oBB.Top);
+                Win32.Functions.MoveToEx(hDC, oBB.Left, oBB.Bottom, null);
+                Win32.Functions.LineTo(hDC, oBB.Left, oBB.Top);
+                Win32.Functions.LineTo(hDC, oBB.Right + 1, oBB.Top);
                 Win32.Functions.SelectObject(hDC, hShadowBorderPen);
-                Win32.Functions.MoveToEx(hDC, (int)oBB.Left, (int)oBB.Bottom, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Bottom);
+                Win32.Functions.MoveToEx(hDC, oBB.Left, oBB.Bottom, null);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Bottom);
                 // Top - 1 extends the right edge so its last drawn pixel meets the top edge.
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Top - 1);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Top - 1);
                 oBB.Left += 1;
                 oBB.Top += 1;
                 oBB.Right -= 1;
@@ -204,9 +204,9 @@ namespace Classmate
             if ((lDrawBlackBDR))
             {
                 Win32.Functions.SelectObject(hDC, hBKPen);
-                Win32.Functions.MoveToEx(hDC, (int)oBB.Left, (int)oBB.Bottom - 1, (_winPOINT*)(void*)(IntPtr)IntPtr.Zero);
-                Win32.Functions.LineTo(hDC, (int)oBB.Left, (int)oBB.Top);
-                Win32.Functions.LineTo(hDC, (int)oBB.Right, (int)oBB.Top);
+                Win32.Functions.MoveToEx(hDC, oBB.Left, oBB.Bottom - 1, null);
+                Win32.Functions.LineTo(hDC, oBB.Left, oBB.Top);
+                Win32.Functions.LineTo(hDC, oBB.Right, oBB.Top);
                 oBB.Left += 1;
                 oBB.Top += 1;
                 oBB.Right -= 1;
