@@ -81,14 +81,14 @@ namespace Classmate
             {
                 if (((WindowStyle & BS_CHECKBOX) != BS_CHECKBOX) && ((WindowStyle & BS_AUTOCHECKBOX) != BS_AUTOCHECKBOX))
                 {
-                    uint nSendMessage = (uint)SendMessage(BM_GETSTATE, 0, 0);
+                    uint nState = (uint)SendMessage(BM_GETSTATE, 0, 0);
                     SendMessage(BM_SETSTATE, 0, 0);
                     MouseTrap = false;
-                    if (nSendMessage != 0)
+                    if (nState != 0)
                     {
-                        nSendMessage = 0;
-                        nSendMessage = (uint)(nSendMessage + nID);
-                        oParent.SendMessage(WM_COMMAND, (int)nSendMessage, (int)hWnd);
+                        nState = 0;
+                        nState = (uint)(nState + nID);
+                        oParent.SendMessage(WM_COMMAND, (int)nState, (int)hWnd);
                     }
                 }
                 return 0;
