@@ -27,9 +27,7 @@ namespace Classmate
                         SendMessage(BM_SETCHECK, BST_CHECKED, 0);
                     }
                 }
-                uint nID = 0;
-                nID = (uint)(nID + this.nID);
-                oParent.SendMessage(WM_COMMAND, (int)nID, (int)hWnd);
+                oParent.SendMessage(WM_COMMAND, nID, (int)hWnd);
             }
             else
             {
@@ -86,9 +84,7 @@ namespace Classmate
                     MouseTrap = false;
                     if (nState != 0)
                     {
-                        nState = 0;
-                        nState = (uint)(nState + nID);
-                        oParent.SendMessage(WM_COMMAND, (int)nState, (int)hWnd);
+                        oParent.SendMessage(WM_COMMAND, nID, (int)hWnd);
                     }
                 }
                 return 0;
