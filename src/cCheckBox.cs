@@ -22,7 +22,7 @@ namespace Classmate
 		public bool Checked
 		{
 			get { return SendMessage(BM_GETCHECK, 0, 0) == BST_CHECKED; }
-			set { SendMessage(BM_SETCHECK, value ? BST_CHECKED : 0, 0); }
+			set { SendMessage(BM_SETCHECK, value ? BST_CHECKED : BST_UNCHECKED, 0); }
 		}
 
 		/// <summary>

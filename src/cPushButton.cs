@@ -18,7 +18,7 @@ namespace Classmate
 
 		protected object oImage;
 
-		public cPushButton(params __Usual[] args) : base("Button", 0x00010000u /* WS_TABSTOP|BS_PUSHBUTTON */, args) { }
+		public cPushButton(params __Usual[] args) : base("Button", VOWin32APILibrary.Functions.WS_TABSTOP | VOWin32APILibrary.Functions.BS_PUSHBUTTON, args) { }
 		public bool Modified = false;
 		public __Symbol InvokeMethod;
 

@@ -6,7 +6,7 @@ namespace Classmate
 
 	public class cRadioButton : cCheckBox
 	{
-		public cRadioButton(params __Usual[] args) : base("Button", 0x00010009u /* WS_TABSTOP|BS_AUTORADIOBUTTON */, args) { }
+		public cRadioButton(params __Usual[] args) : base("Button", VOWin32APILibrary.Functions.WS_TABSTOP | VOWin32APILibrary.Functions.BS_AUTORADIOBUTTON, args) { }
 		/// <summary>
 		/// Pressed is an alias for the inherited Checked state.
 		/// </summary>

@@ -11,7 +11,7 @@ namespace Classmate
 {
     public unsafe class cScrollBar : cControl
     {
-        public cScrollBar(params __Usual[] args) : base("ScrollBar", 0u /* SBS_HORZ */, args) { nType = SB_CTL; }
+        public cScrollBar(params __Usual[] args) : base("ScrollBar", SBS_HORZ, args) { nType = SB_CTL; }
         protected int nType;
 
         public override bool Enabled
