@@ -47,10 +47,10 @@ namespace Classmate
 		{
 			VO._winPAINTSTRUCT ps;
 
-			VOWin32APILibrary.Functions.BeginPaint((void*)(IntPtr)hWnd, &ps);
+			VOWin32APILibrary.Functions.BeginPaint((void*)hWnd, &ps);
 			// Without an image nothing is drawn, and the paint cycle still ends.
 			oImage?.Draw(ps.hdc, 2, 2, sRect.right - 4, sRect.bottom - 4, 0, 0, Stretch, RetainAspect);
-			VOWin32APILibrary.Functions.EndPaint((void*)(IntPtr)hWnd, &ps);
+			VOWin32APILibrary.Functions.EndPaint((void*)hWnd, &ps);
 			return 0;
 		}
 	}
