@@ -33,8 +33,7 @@ namespace Classmate
             }
             set
             {
-                int uiLineSize = value;
-                SendMessage(TBM_SETLINESIZE, 0, uiLineSize);
+                SendMessage(TBM_SETLINESIZE, 0, value);
             }
         }
 
@@ -46,8 +45,7 @@ namespace Classmate
             }
             set
             {
-                int uiPageSize = value;
-                SendMessage(TBM_SETPAGESIZE, 0, uiPageSize);
+                SendMessage(TBM_SETPAGESIZE, 0, value);
             }
         }
 
@@ -59,8 +57,7 @@ namespace Classmate
             }
             set
             {
-                int nPosition = value;
-                SendMessage(TBM_SETPOS, 1, nPosition);
+                SendMessage(TBM_SETPOS, 1, value);
             }
         }
 
@@ -122,8 +119,7 @@ namespace Classmate
         public virtual int TickFrequency
         {
             set {
-                int uiTickStep = value;
-                SendMessage(TBM_SETTICFREQ, uiTickStep, 0);
+                SendMessage(TBM_SETTICFREQ, value, 0);
             }
         }
 

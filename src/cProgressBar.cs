@@ -21,8 +21,7 @@ namespace Classmate
 			get { return (int)nPosition; }
 			set
 			{
-				int nTemp = value;
-				nPosition = (uint)nTemp;
+				nPosition = (uint)value;
 				// The value is clamped into the range, Max first and then Min. If Min is greater
 				// than Max, the result is Min.
 				nPosition = (uint)XSharp.RT.Functions.Min((__Usual)nPosition, (__Usual)oRange.Max);

@@ -15,8 +15,7 @@ namespace Classmate
 			get { return this.Checked; }
 			set
 			{
-				bool lTemp = value;
-				this.Checked = lTemp;
+				this.Checked = value;
 			}
 		}
 	}
