@@ -99,8 +99,8 @@ namespace Classmate
             if ((IntPtr)(GetCapture()) == hWnd)
             {
                 cDimension oSize = Size;
-                cPoint pPoint = oEvent.Position;
-                if (pPoint.X >= 0 && pPoint.X <= oSize.Width && pPoint.Y >= 0 && pPoint.Y <= oSize.Height)
+                cPoint oPoint = oEvent.Position;
+                if (oPoint.X >= 0 && oPoint.X <= oSize.Width && oPoint.Y >= 0 && oPoint.Y <= oSize.Height)
                 {
                     SendMessage(BM_SETSTATE, 1, 0);
                 }
