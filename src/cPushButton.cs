@@ -63,7 +63,7 @@ namespace Classmate
 			if (nCode == BN_CLICKED || nCode == BN_DOUBLECLICKED)
 			{
 				Modified = true;
-				if (XSharp.RT.Functions.IsMethod((object)oParent, (string)InvokeMethod))
+				if (XSharp.RT.Functions.IsMethod(oParent, (string)InvokeMethod))
 				{
 					XSharp.RT.Functions.Send(new __Usual(oParent), (__Usual)InvokeMethod, new __Usual[0]);
 					return 0;
