@@ -13,8 +13,6 @@ namespace Classmate
 	/// </summary>
 	public unsafe class cScrollBarChangeEvent : cEvent
 	{
-		private const int SB_THUMBPOSITION = 4;
-
 		/// <summary>
 		/// The window that owns the scroll bar (hWnd, or the control for SB_CTL) and the bar type,
 		/// as GetScrollInfo/SetScrollInfo take them.
