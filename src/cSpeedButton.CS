@@ -27,9 +27,7 @@ namespace Classmate
                         SendMessage(BM_SETCHECK, BST_CHECKED, 0);
                     }
                 }
-                uint nID = 0;
-                nID = (uint)(nID + this.nID);
-                oParent.SendMessage(WM_COMMAND, (int)nID, (int)hWnd);
+                oParent.SendMessage(WM_COMMAND, nID, (int)hWnd);
             }
             else
             {
@@ -81,14 +79,12 @@ namespace Classmate
             {
                 if (((WindowStyle & BS_CHECKBOX) != BS_CHECKBOX) && ((WindowStyle & BS_AUTOCHECKBOX) != BS_AUTOCHECKBOX))
                 {
-                    uint nSendMessage = (uint)SendMessage(BM_GETSTATE, 0, 0);
+                    uint nState = (uint)SendMessage(BM_GETSTATE, 0, 0);
                     SendMessage(BM_SETSTATE, 0, 0);
                     MouseTrap = false;
-                    if (nSendMessage != 0)
+                    if (nState != 0)
                     {
-                        nSendMessage = 0;
-                        nSendMessage = (uint)(nSendMessage + nID);
-                        oParent.SendMessage(WM_COMMAND, (int)nSendMessage, (int)hWnd);
+                        oParent.SendMessage(WM_COMMAND, nID, (int)hWnd);
                     }
                 }
                 return 0;
@@ -103,8 +99,8 @@ namespace Classmate
             if ((IntPtr)(GetCapture()) == hWnd)
             {
                 cDimension oSize = Size;
-                cPoint pPoint = oEvent.Position;
-                if (pPoint.X >= 0 && pPoint.X <= oSize.Width && pPoint.Y >= 0 && pPoint.Y <= oSize.Height)
+                cPoint oPoint = oEvent.Position;
+                if (oPoint.X >= 0 && oPoint.X <= oSize.Width && oPoint.Y >= 0 && oPoint.Y <= oSize.Height)
                 {
                     SendMessage(BM_SETSTATE, 1, 0);
                 }
