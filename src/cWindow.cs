@@ -329,7 +329,7 @@ namespace Classmate
 				case WM_NOTIFY:
 					{
 						cControlNotifyEvent oNotify = new cControlNotifyEvent(oEvent);
-						if ((oControl = oNotify.Control) != null && (object)oControl != (object)this)
+						if ((oControl = oNotify.Control) != null && oControl != this)
 						{
 							return oControl._ProcessNotifyMsg(oNotify);
 						}
@@ -747,7 +747,7 @@ namespace Classmate
 				}
 				Win32.GetClientRect((void*)hWnd, &sRect);
 				oBox.GetRect(&sRect);
-				if ((oBar = ActiveToolbar) != null && (object)oBar != (object)this && oBar.hWnd != IntPtr.Zero && (oBar.WindowStyle & WS_VISIBLE) != 0)
+				if ((oBar = ActiveToolbar) != null && oBar != this && oBar.hWnd != IntPtr.Zero && (oBar.WindowStyle & WS_VISIBLE) != 0)
 				{
 					if ((oBar.WindowStyle & 3u) == 3u)
 					{
@@ -758,7 +758,7 @@ namespace Classmate
 						oBox.Top += oBar.Size.Height;
 					}
 				}
-				if (oStatusBar != null && (object)oStatusBar != (object)this && oStatusBar.hWnd != IntPtr.Zero && (oStatusBar.WindowStyle & WS_VISIBLE) != 0)
+				if (oStatusBar != null && oStatusBar != this && oStatusBar.hWnd != IntPtr.Zero && (oStatusBar.WindowStyle & WS_VISIBLE) != 0)
 				{
 					oBox.Bottom -= oStatusBar.Size.Height;
 				}
@@ -1036,11 +1036,11 @@ namespace Classmate
 			{
 				return;
 			}
-			if (oBar != null && (object)oBar != (object)this && oBar.hWnd != IntPtr.Zero)
+			if (oBar != null && oBar != this && oBar.hWnd != IntPtr.Zero)
 			{
 				oBar._AutoAlign(null);
 			}
-			if (oStatusBar != null && (object)oStatusBar != (object)this && oStatusBar.hWnd != IntPtr.Zero)
+			if (oStatusBar != null && oStatusBar != this && oStatusBar.hWnd != IntPtr.Zero)
 			{
 				oStatusBar._AutoAlign(null);
 			}
@@ -1048,7 +1048,7 @@ namespace Classmate
 			hChild = Win32.GetWindow((void*)hWnd, GW_CHILD);
 			while (hChild != null)
 			{
-				if ((oChild = GuiFunctions.WindowObjectFromHandle((IntPtr)hChild)) != null && (object)oChild != (object)oBar && (object)oChild != (object)oStatusBar)
+				if ((oChild = GuiFunctions.WindowObjectFromHandle((IntPtr)hChild)) != null && oChild != oBar && oChild != oStatusBar)
 				{
 					oChild._AutoAlign(oCanvas);
 				}
