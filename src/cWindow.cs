@@ -1257,8 +1257,8 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// lParam is a pointer: it is narrowed to 32 bits as the 32-bit code did; the stand-in widens
-		/// it again.
+		/// lParam is a pointer: it is narrowed to the message's 32-bit lParam; the Windows stand-in
+		/// widens it again.
 		/// </summary>
 		public int SendMessage(uint nMsg, int wParam, void* lParam)
 		{
@@ -1279,7 +1279,7 @@ namespace Classmate
 		}
 
 		/// <summary>
-		/// The Win32 SetFocus (a subclass calling SetFocus(hChild) means it; see gaps.md).
+		/// The Win32 SetFocus (a subclass calling SetFocus(hChild) means it).
 		/// </summary>
 		public void* SetFocus(void* hWnd)
 		{
