@@ -567,11 +567,11 @@ namespace Classmate
 			else
 			{
 				// Within half a step of either end, the scroll position snaps to that end.
-				if (nCX + oClAr.Width > nMaxX - (Int32)(nCorrectX / 2))
+				if (nCX + oClAr.Width > nMaxX - nCorrectX / 2)
 				{
 					nCX = nMaxX - oClAr.Width;
 				}
-				if (nCX < (Int32)(nCorrectX / 2))
+				if (nCX < nCorrectX / 2)
 				{
 					nCX = 0;
 				}
@@ -586,11 +586,11 @@ namespace Classmate
 			}
 			else
 			{
-				if (nCY + oClAr.Height > nMaxY - (Int32)(nCorrectY / 2))
+				if (nCY + oClAr.Height > nMaxY - nCorrectY / 2)
 				{
 					nCY = nMaxY - oClAr.Height;
 				}
-				if (nCY < (Int32)(nCorrectY / 2))
+				if (nCY < nCorrectY / 2)
 				{
 					nCY = 0;
 				}
@@ -874,7 +874,7 @@ namespace Classmate
 
 							// The thumb position in quarter-inch steps becomes a pixel delta from
 							// the current offset.
-							nPixel = (Int32)(oEvent.ToPosition * (CalcVPixelsPerInch() / 4) - nScrolledY);
+							nPixel = oEvent.ToPosition * (CalcVPixelsPerInch() / 4) - nScrolledY;
 							_ScrollWindow(0, nPixel);
 
 							break;
@@ -910,7 +910,7 @@ namespace Classmate
 
 						case SB_THUMBTRACK:
 
-							nPixel = (Int32)(oEvent.ToPosition * (CalcHPixelsPerInch() / 4) - nScrolledX);
+							nPixel = oEvent.ToPosition * (CalcHPixelsPerInch() / 4) - nScrolledX;
 							_ScrollWindow(nPixel, 0);
 
 							break;
