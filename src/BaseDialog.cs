@@ -443,10 +443,9 @@ namespace Classmate
 		{
 			// sSelf is passed as the init parameter so the dialog procedure can find this object.
 			// DialogBoxParam returns -1 on failure.
-			var myDialog = Marshal.GetFunctionPointerForDelegate(delDialog);
 
 			// Create the dialog
-			nResult = VOWin32APILibrary.Functions.DialogBoxParam(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), ParenthWnd, (void*)myDialog, (Int32)sSelf);
+			nResult = VOWin32APILibrary.Functions.DialogBoxParam(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), ParenthWnd, (void*)Marshal.GetFunctionPointerForDelegate(delDialog), (Int32)sSelf);
 
 			return (nResult > -1);
 		}
