@@ -170,7 +170,7 @@ public class cDesignedSDI : cSDI
             while (hChild != null)
             {
                 // The class name buffer is 128 bytes, and longer names are cut short.
-                n = GetClassName(hChild, new __Psz((IntPtr)pClass), (int) 128);
+                n = GetClassName(hChild, new __Psz((IntPtr)pClass), 128);
                 cClass = Mem2String((IntPtr)pClass, (uint) n);
                 if (UpperTrim(cClass) == "BUTTON")
                 {
