@@ -155,7 +155,6 @@ public class cDesignedSDI : cSDI
         int nResult;
         int n;
         void* hChild;
-        void* hNextChild;
         string cClass;
         void* pClass;
 
@@ -181,8 +180,7 @@ public class cDesignedSDI : cSDI
                         break;
                     }
                 }
-                hNextChild = GetWindow(hChild, GW_HWNDNEXT);
-                hChild = hNextChild;
+                hChild = GetWindow(hChild, GW_HWNDNEXT);
             }
             MemFree((IntPtr)pClass);
             return (nResult);
