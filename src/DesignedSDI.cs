@@ -429,16 +429,14 @@ public class cSDI : cWindow
     public override unsafe int OnActivate(cEvent oEvent)
     {
         void *hFocus;
-        void *hChild;
         // A low word of 0 means the window is being deactivated, which is the moment to record the
         // focused child.
         if (LoWord(oEvent.wParam) == 0)
         {
             hFocus = GetFocus();
-            hChild = hFocus;
-            if ((hFocus != null) && (IsChild((void*)this.hWnd, hChild)))
+            if ((hFocus != null) && (IsChild((void*)this.hWnd, hFocus)))
             {
-                this.hLastFocusedControl = hChild;
+                this.hLastFocusedControl = hFocus;
             }
         }
         return base.OnActivate(oEvent);
