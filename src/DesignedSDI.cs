@@ -454,7 +454,6 @@ public class cSDI : cWindow
     public override unsafe int OnFocusChange(cFocusChangeEvent oEvent)
     {
         void *hChild;
-        void *hChild2;
         if (oEvent.GotFocus)
         {
             // An in-place active OLE object receives focus first; if it has no window, the
@@ -473,12 +472,11 @@ public class cSDI : cWindow
                 // The first time the window gets focus, focus goes to the first tab stop, and the
                 // message is treated as handled even when that control is not a tab stop.
                 hChild = GetNextDlgTabItem((void*)this.hWnd, null, false);
-                hChild2 = hChild;
-                if ((hChild != null) && ((IntPtr)hChild2 != this.hWnd))
+                if ((hChild != null) && ((IntPtr)hChild != this.hWnd))
                 {
-                    if ((GetWindowLong(hChild2, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
+                    if ((GetWindowLong(hChild, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
                     {
-                        SetFocus(hChild2);
+                        SetFocus(hChild);
                     }
                     return 0;
                 }
