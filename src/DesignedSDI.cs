@@ -153,7 +153,7 @@ public class cDesignedSDI : cSDI
     public override unsafe int Dispatch(cEvent oEvent)
     {
         int nResult;
-        int n;
+        int nLength;
         void* hChild;
         string cClass;
         void* pClass;
@@ -169,8 +169,8 @@ public class cDesignedSDI : cSDI
             while (hChild != null)
             {
                 // The class name buffer is 128 bytes, and longer names are cut short.
-                n = GetClassName(hChild, new __Psz((IntPtr)pClass), 128);
-                cClass = Mem2String((IntPtr)pClass, (uint) n);
+                nLength = GetClassName(hChild, new __Psz((IntPtr)pClass), 128);
+                cClass = Mem2String((IntPtr)pClass, (uint) nLength);
                 if (UpperTrim(cClass) == "BUTTON")
                 {
                     var dwStyle = GetWindowLong(hChild, GWL_STYLE);
