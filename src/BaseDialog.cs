@@ -647,7 +647,7 @@ namespace Classmate
 		{
 			Int32 nRetCode = 0;
 			IntPtr pMemAlloc;
-			void* hWnd;
+			void* hChild;
 
 			switch (oEvent.uMsg)
 			{
@@ -674,26 +674,26 @@ namespace Classmate
 							pMemAlloc = MemAlloc(128);
 
 							// get first (topmost) window in Z-order
-							hWnd = VOWin32APILibrary.Functions.GetWindow((void*)this.hWnd, GW_CHILD);
-							while (hWnd != null)
+							hChild = VOWin32APILibrary.Functions.GetWindow((void*)this.hWnd, GW_CHILD);
+							while (hChild != null)
 							{
 								// Class names are read into the 128-byte buffer.
-								Int32 nLength = VOWin32APILibrary.Functions.GetClassName(hWnd, new __Psz(pMemAlloc), 128);
+								Int32 nLength = VOWin32APILibrary.Functions.GetClassName(hChild, new __Psz(pMemAlloc), 128);
 								String cClass = Mem2String(pMemAlloc, (UInt32)nLength);
 
 								// The return value combines a fixed base with the ID of the first
 								// visible button in Z-order, or is 0 when there is none.
 								if (UpperTrim(cClass) == "BUTTON")
 								{
-									var nWindowStyle = VOWin32APILibrary.Functions.GetWindowLong(hWnd, GWL_STYLE);
+									var nWindowStyle = VOWin32APILibrary.Functions.GetWindowLong(hChild, GWL_STYLE);
 									if ((nWindowStyle & WS_VISIBLE) == WS_VISIBLE)
 									{
-										nRetCode = 0x00005300 + VOWin32APILibrary.Functions.GetWindowLong(hWnd, GWL_ID);
+										nRetCode = 0x00005300 + VOWin32APILibrary.Functions.GetWindowLong(hChild, GWL_ID);
 										break;
 									}
 								}
 
-								hWnd = VOWin32APILibrary.Functions.GetWindow(hWnd, GW_HWNDNEXT);
+								hChild = VOWin32APILibrary.Functions.GetWindow(hChild, GW_HWNDNEXT);
 							}
 
 							// Free the memory buffer
