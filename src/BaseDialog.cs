@@ -443,10 +443,9 @@ namespace Classmate
 		{
 			// sSelf is passed as the init parameter so the dialog procedure can find this object.
 			// DialogBoxParam returns -1 on failure.
-			var myDialog = Marshal.GetFunctionPointerForDelegate(delDialog);
 
 			// Create the dialog
-			nResult = VOWin32APILibrary.Functions.DialogBoxParam(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), ParenthWnd, (void*)myDialog, (Int32)sSelf);
+			nResult = VOWin32APILibrary.Functions.DialogBoxParam(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), ParenthWnd, (void*)Marshal.GetFunctionPointerForDelegate(delDialog), (Int32)sSelf);
 
 			return (nResult > -1);
 		}
@@ -567,11 +566,11 @@ namespace Classmate
 			else
 			{
 				// Within half a step of either end, the scroll position snaps to that end.
-				if (nCX + oClAr.Width > nMaxX - (Int32)(nCorrectX / 2))
+				if (nCX + oClAr.Width > nMaxX - nCorrectX / 2)
 				{
 					nCX = nMaxX - oClAr.Width;
 				}
-				if (nCX < (Int32)(nCorrectX / 2))
+				if (nCX < nCorrectX / 2)
 				{
 					nCX = 0;
 				}
@@ -586,11 +585,11 @@ namespace Classmate
 			}
 			else
 			{
-				if (nCY + oClAr.Height > nMaxY - (Int32)(nCorrectY / 2))
+				if (nCY + oClAr.Height > nMaxY - nCorrectY / 2)
 				{
 					nCY = nMaxY - oClAr.Height;
 				}
-				if (nCY < (Int32)(nCorrectY / 2))
+				if (nCY < nCorrectY / 2)
 				{
 					nCY = 0;
 				}
@@ -648,7 +647,7 @@ namespace Classmate
 		{
 			Int32 nRetCode = 0;
 			IntPtr pMemAlloc;
-			void* hWnd;
+			void* hChild;
 
 			switch (oEvent.uMsg)
 			{
@@ -675,26 +674,26 @@ namespace Classmate
 							pMemAlloc = MemAlloc(128);
 
 							// get first (topmost) window in Z-order
-							hWnd = VOWin32APILibrary.Functions.GetWindow((void*)this.hWnd, GW_CHILD);
-							while (hWnd != null)
+							hChild = VOWin32APILibrary.Functions.GetWindow((void*)this.hWnd, GW_CHILD);
+							while (hChild != null)
 							{
 								// Class names are read into the 128-byte buffer.
-								Int32 nLength = VOWin32APILibrary.Functions.GetClassName(hWnd, new __Psz(pMemAlloc), 128);
+								Int32 nLength = VOWin32APILibrary.Functions.GetClassName(hChild, new __Psz(pMemAlloc), 128);
 								String cClass = Mem2String(pMemAlloc, (UInt32)nLength);
 
 								// The return value combines a fixed base with the ID of the first
 								// visible button in Z-order, or is 0 when there is none.
 								if (UpperTrim(cClass) == "BUTTON")
 								{
-									var nWindowStyle = VOWin32APILibrary.Functions.GetWindowLong(hWnd, GWL_STYLE);
+									var nWindowStyle = VOWin32APILibrary.Functions.GetWindowLong(hChild, GWL_STYLE);
 									if ((nWindowStyle & WS_VISIBLE) == WS_VISIBLE)
 									{
-										nRetCode = 0x00005300 + VOWin32APILibrary.Functions.GetWindowLong(hWnd, GWL_ID);
+										nRetCode = 0x00005300 + VOWin32APILibrary.Functions.GetWindowLong(hChild, GWL_ID);
 										break;
 									}
 								}
 
-								hWnd = VOWin32APILibrary.Functions.GetWindow(hWnd, GW_HWNDNEXT);
+								hChild = VOWin32APILibrary.Functions.GetWindow(hChild, GW_HWNDNEXT);
 							}
 
 							// Free the memory buffer
@@ -874,7 +873,7 @@ namespace Classmate
 
 							// The thumb position in quarter-inch steps becomes a pixel delta from
 							// the current offset.
-							nPixel = (Int32)(oEvent.ToPosition * (CalcVPixelsPerInch() / 4) - nScrolledY);
+							nPixel = oEvent.ToPosition * (CalcVPixelsPerInch() / 4) - nScrolledY;
 							_ScrollWindow(0, nPixel);
 
 							break;
@@ -910,7 +909,7 @@ namespace Classmate
 
 						case SB_THUMBTRACK:
 
-							nPixel = (Int32)(oEvent.ToPosition * (CalcHPixelsPerInch() / 4) - nScrolledX);
+							nPixel = oEvent.ToPosition * (CalcHPixelsPerInch() / 4) - nScrolledX;
 							_ScrollWindow(nPixel, 0);
 
 							break;

@@ -153,9 +153,8 @@ public class cDesignedSDI : cSDI
     public override unsafe int Dispatch(cEvent oEvent)
     {
         int nResult;
-        int n;
+        int nLength;
         void* hChild;
-        void* hNextChild;
         string cClass;
         void* pClass;
 
@@ -170,8 +169,8 @@ public class cDesignedSDI : cSDI
             while (hChild != null)
             {
                 // The class name buffer is 128 bytes, and longer names are cut short.
-                n = GetClassName(hChild, new __Psz((IntPtr)pClass), (int) 128);
-                cClass = Mem2String((IntPtr)pClass, (uint) n);
+                nLength = GetClassName(hChild, new __Psz((IntPtr)pClass), 128);
+                cClass = Mem2String((IntPtr)pClass, (uint) nLength);
                 if (UpperTrim(cClass) == "BUTTON")
                 {
                     var dwStyle = GetWindowLong(hChild, GWL_STYLE);
@@ -181,8 +180,7 @@ public class cDesignedSDI : cSDI
                         break;
                     }
                 }
-                hNextChild = GetWindow(hChild, GW_HWNDNEXT);
-                hChild = hNextChild;
+                hChild = GetWindow(hChild, GW_HWNDNEXT);
             }
             MemFree((IntPtr)pClass);
             return (nResult);
@@ -431,16 +429,14 @@ public class cSDI : cWindow
     public override unsafe int OnActivate(cEvent oEvent)
     {
         void *hFocus;
-        void *hChild;
         // A low word of 0 means the window is being deactivated, which is the moment to record the
         // focused child.
         if (LoWord(oEvent.wParam) == 0)
         {
             hFocus = GetFocus();
-            hChild = hFocus;
-            if ((hFocus != null) && (IsChild((void*)this.hWnd, hChild)))
+            if ((hFocus != null) && (IsChild((void*)this.hWnd, hFocus)))
             {
-                this.hLastFocusedControl = hChild;
+                this.hLastFocusedControl = hFocus;
             }
         }
         return base.OnActivate(oEvent);
@@ -458,7 +454,6 @@ public class cSDI : cWindow
     public override unsafe int OnFocusChange(cFocusChangeEvent oEvent)
     {
         void *hChild;
-        void *hChild2;
         if (oEvent.GotFocus)
         {
             // An in-place active OLE object receives focus first; if it has no window, the
@@ -477,12 +472,11 @@ public class cSDI : cWindow
                 // The first time the window gets focus, focus goes to the first tab stop, and the
                 // message is treated as handled even when that control is not a tab stop.
                 hChild = GetNextDlgTabItem((void*)this.hWnd, null, false);
-                hChild2 = hChild;
-                if ((hChild != null) && ((IntPtr)hChild2 != this.hWnd))
+                if ((hChild != null) && ((IntPtr)hChild != this.hWnd))
                 {
-                    if ((GetWindowLong(hChild2, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
+                    if ((GetWindowLong(hChild, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
                     {
-                        SetFocus(hChild2);
+                        SetFocus(hChild);
                     }
                     return 0;
                 }
