@@ -16,7 +16,6 @@ namespace Classmate
 	public unsafe class cControl : cWindow
 	{
 		private const uint WM_SETFONT = 0x0030;
-		protected const uint CCS_BOTTOM = 0x0003;
 		private const uint CCS_NORESIZE = 0x0004;
 		private const uint CCS_NOPARENTALIGN = 0x0008;
 

@@ -452,9 +452,8 @@ namespace Classmate
 			{
 				if ((oToolbar = ActiveToolbar) != null && !oToolbar.IsVisible())
 				{
-					// Style bits 3 mark a toolbar not docked at the top, so it adds no vertical
-					// offset.
-					if ((oToolbar.WindowStyle & 3u) != 3u)
+					// A toolbar docked at the bottom adds no vertical offset.
+					if ((oToolbar.WindowStyle & CCS_BOTTOM) != CCS_BOTTOM)
 					{
 						nOffsetToolbar = oToolbar.Size.Height;
 					}
@@ -468,7 +467,7 @@ namespace Classmate
 			{
 				if ((oToolbar = ActiveToolbar) != null && oToolbar.IsVisible())
 				{
-					if ((oToolbar.WindowStyle & 3u) != 3u)
+					if ((oToolbar.WindowStyle & CCS_BOTTOM) != CCS_BOTTOM)
 					{
 						nOffsetToolbar = -oToolbar.Size.Height;
 					}

@@ -42,7 +42,7 @@ namespace Classmate
 		protected virtual void SetPrinterDC(void* hNewDC)
 		{
 			hDC = hPrinterDC = hNewDC;
-			int nDpiX = Win32.GetDeviceCaps(hPrinterDC, 88 /* LOGPIXELSX */);
+			int nDpiX = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSX);
 			int nDpiY = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSY);
 			// Device pixels to 0.1 mm, rounded: 4960 pixels at 600 dpi give 2100.
 			_PaperWidth10thMM = (Win32.GetDeviceCaps(hPrinterDC, 110 /* PHYSICALWIDTH */) * 254 + nDpiX / 2) / nDpiX;
@@ -147,7 +147,7 @@ namespace Classmate
 			sMetaPage->hMetaFile = Win32.CloseEnhMetaFile(hCopyDC);
 			sMetaPage->nWidth = _PaperWidth10thMM;
 			sMetaPage->nLength = _PaperLength10thMM;
-			sMetaPage->nDevPixelsPerInchX = sMetaPage->nLogPixelsPerInchX = Win32.GetDeviceCaps(hPrinterDC, 88 /* LOGPIXELSX */);
+			sMetaPage->nDevPixelsPerInchX = sMetaPage->nLogPixelsPerInchX = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSX);
 			sMetaPage->nDevPixelsPerInchY = sMetaPage->nLogPixelsPerInchY = Win32.GetDeviceCaps(hPrinterDC, Win32.LOGPIXELSY);
 			return true;
 		}

@@ -38,6 +38,7 @@ namespace Classmate
 		private const int S_FALSE = 1;
 		private const uint TIMER_ID = 1;
 		private const int EdgeAll = 6;
+		protected const uint CCS_BOTTOM = 0x0003;
 
 		public IntPtr hWnd;
 		public cWindow oParent;
@@ -749,7 +750,7 @@ namespace Classmate
 				oBox.GetRect(&sRect);
 				if ((oBar = ActiveToolbar) != null && oBar != this && oBar.hWnd != IntPtr.Zero && (oBar.WindowStyle & WS_VISIBLE) != 0)
 				{
-					if ((oBar.WindowStyle & 3u) == 3u)
+					if ((oBar.WindowStyle & CCS_BOTTOM) == CCS_BOTTOM)
 					{
 						oBox.Bottom -= oBar.Size.Height;
 					}

@@ -15,7 +15,6 @@ namespace Classmate_Gui
 	public static unsafe class Functions
 	{
 		private const int RT_DIALOG = 5;
-		private const int LOGPIXELSX = 88;
 		private const uint DS_SETFONT = 0x00000040;
 		private const uint BFFM_INITIALIZED = 1;
 		private const uint FR_DIALOGTERM = 0x0040;

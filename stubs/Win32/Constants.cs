@@ -93,6 +93,7 @@ namespace VOWin32APILibrary
 		public const int HORZRES = 8;
 		public const int VERTRES = 10;
 		public const int IMAGE_BITMAP = 0;
+		public const int LOGPIXELSX = 88;
 		public const int LOGPIXELSY = 90;
 		public const int LR_LOADFROMFILE = 16;
 		public const int MA_NOACTIVATE = 3;
