@@ -50,15 +50,15 @@ namespace Classmate {
 						this.hBitmap = VOWin32APILibrary.Functions.LoadImage( 0, pszBitmapName, IMAGE_BITMAP, 0, 0, uiLoadOption | LR_LOADFROMFILE);
 						MemFree( (IntPtr)pszBitmapName);
 					} else {
-						cResourceID oDimension;
+						cResourceID oResourceID;
 						// Any other object is cast to cResourceID, so passing an object of another
 						// type fails at this cast.
 						if ( ((bool)(IsObject(xResourceID))) ) { 
-							oDimension = (cResourceID) __Usual.ToObject(xResourceID);
+							oResourceID = (cResourceID) __Usual.ToObject(xResourceID);
 						} else {
-							oDimension = new cResourceID (xResourceID);
+							oResourceID = new cResourceID (xResourceID);
 						}
-						this.hBitmap = VOWin32APILibrary.Functions.LoadImage(oDimension.HInstance, new __Psz((IntPtr)oDimension.Address), IMAGE_BITMAP, 0, 0, uiLoadOption);
+						this.hBitmap = VOWin32APILibrary.Functions.LoadImage(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), IMAGE_BITMAP, 0, 0, uiLoadOption);
 					}
 				}
 			}
