@@ -16,19 +16,19 @@ namespace Classmate {
 		public cBrush(params __Usual[] b)
 		{
 			int numArgs = b != null ?  b.Length : 0;
-			var value1 = numArgs >= 1 ? b[0] : __Usual._NIL;
-			var value2 = numArgs >= 2 ? b[1] : __Usual._NIL;
+			var xColor = numArgs >= 1 ? b[0] : __Usual._NIL;
+			var nHatchStyle = numArgs >= 2 ? b[1] : __Usual._NIL;
 			// A non-negative number is a stock brush ID; such handles are never deleted.
-			if ( IsNumeric(value1) && value1 >= 0 )
-				this.StockID = (int) value1;
-			else if ( IsObject(value1) ) { 
+			if ( IsNumeric(xColor) && xColor >= 0 )
+				this.StockID = (int) xColor;
+			else if ( IsObject(xColor) ) { 
 				// StockID -1 marks a brush this object creates and must delete; Style -1 means
 				// solid, any number is a hatch style.
 				this.StockID = -1;
-				cColor oColor = (cColor) __Usual.ToObject(value1);
+				cColor oColor = (cColor) __Usual.ToObject(xColor);
 				this.RGBColor = oColor.ColorRef;
-				if ( IsNumeric(value2) )
-					this.Style = (int) value2;
+				if ( IsNumeric(nHatchStyle) )
+					this.Style = (int) nHatchStyle;
 				else
 					this.Style = -1;
 			} else
