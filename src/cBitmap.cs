@@ -38,10 +38,10 @@ namespace Classmate {
 				uint uiLoadOption = (uint)nLoadOption;
 				// A pointer argument is taken as an existing bitmap handle; this object then owns
 				// it and deletes it in Destroy.
-				if ( ((bool)(IsPtr(xResourceID))) ) { 
+				if ( IsPtr(xResourceID) ) { 
 					this.hBitmap = (void*)xResourceID;
 				} else {
-					if ( (bool)(IsString(xResourceID)) ) { 
+					if ( IsString(xResourceID) ) { 
 						// The name is copied to unmanaged memory with a terminating zero and freed
 						// right after LoadImage, since the string is only needed for that call.
 						__Psz pszBitmapName = StringAlloc( (string)(xResourceID + "\x00"));
@@ -53,7 +53,7 @@ namespace Classmate {
 						cResourceID oResourceID;
 						// Any other object is cast to cResourceID, so passing an object of another
 						// type fails at this cast.
-						if ( ((bool)(IsObject(xResourceID))) ) { 
+						if ( IsObject(xResourceID) ) { 
 							oResourceID = (cResourceID) __Usual.ToObject(xResourceID);
 						} else {
 							oResourceID = new cResourceID (xResourceID);

@@ -64,12 +64,12 @@ namespace Classmate {
 			var nBlue = nArgCount >= 3 ? b[2] : __Usual._NIL;
 			// With three arguments the first is red; otherwise a lone number is a packed colour
 			// reference, and anything else leaves black.
-			if ( ((bool)(IsNumeric(nBlue))) ) { 
+			if ( IsNumeric(nBlue) ) { 
 				this.Red = (uint) nRed;
 				this.Green = (uint) nGreen;
 				this.Blue = (uint) nBlue;
 			} else {
-				if ( ((bool)(IsNumeric(nRed))) ) 
+				if ( IsNumeric(nRed) ) 
 					this.ColorRef = (uint) nRed;
 			}
 		}
