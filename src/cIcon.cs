@@ -46,7 +46,7 @@ namespace Classmate
                 oResourceID = (cResourceID)__Usual.ToObject(xResourceID);
                 hIcon = Win32.LoadImage(oResourceID.HInstance,
                     new __Psz((IntPtr)oResourceID.Address),
-                        1u /* IMAGE_ICON */,
+                        Win32.IMAGE_ICON,
                             0, 0, 0u /* LR_DEFAULTCOLOR */);
                 lDestroy = true;
             }
@@ -56,7 +56,7 @@ namespace Classmate
                 oResourceID = new cResourceID(new __Usual[] { xResourceID });
                 hIcon = Win32.LoadImage(oResourceID.HInstance,
                     new __Psz((IntPtr)oResourceID.Address),
-                        1u /* IMAGE_ICON */,
+                        Win32.IMAGE_ICON,
                             0, 0, 0u /* LR_DEFAULTCOLOR */);
                 lDestroy = true;
             }

@@ -258,10 +258,10 @@ namespace Classmate
             if (lStretch) {
                 // Pixel bits follow the header and a color table of 4-byte entries. A 40-byte
                 // header with 256 colors puts the bits at offset 40+1024=1064.
-                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, pBMPInfo->biWidth, pBMPInfo->biHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, 0x00CC0020u /* SRCCOPY */);
+                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, pBMPInfo->biWidth, pBMPInfo->biHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             else {
-                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, 0x00CC0020u /* SRCCOPY */);
+                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             Win32.SetStretchBltMode(hDC, nOldMode);
             // nId is non-null only when a palette was selected above. The previous palette is
