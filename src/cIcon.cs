@@ -123,7 +123,7 @@ namespace Classmate
             if (cBuffer == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
-            hIcon = Win32.ExtractIcon((void*)(IntPtr)Classmate_Gui.Functions.hCMGUIDLL, new __Psz((IntPtr)cBuffer), (uint)nIconIndex);
+            hIcon = Win32.ExtractIcon(Classmate_Gui.Functions.hCMGUIDLL, new __Psz((IntPtr)cBuffer), (uint)nIconIndex);
             MemFree((IntPtr)cBuffer);
             // ExtractIcon returns null when the file has no icon at that index, and 1 when the
             // file is not an executable or icon file. Neither value is a usable handle.

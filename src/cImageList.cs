@@ -145,7 +145,7 @@ namespace Classmate
         /// </summary>
         public virtual bool BeginDrag(int nIndex) {
             // Without a hot spot set, the drag image is held at its top-left corner.
-            if ((object)DragHotSpot == null) {
+            if (DragHotSpot == null) {
                 DragHotSpot = new cPoint(0, 0);
             }
             return Win32.ImageList_BeginDrag(hImageList, nIndex, DragHotSpot.X, DragHotSpot.Y);
