@@ -34,7 +34,7 @@ namespace Classmate {
 			}
 			set {
 				uint nWeight = (uint)(value ? FW_BOLD : FW_NORMAL);
-				if ( (*(this.sLogFont)).lfWeight != (int)(long)nWeight ) {
+				if ( (*(this.sLogFont)).lfWeight != (int)nWeight ) {
 					(*(sLogFont)).lfWeight = (int)nWeight;
 					this.lChanged = true;
 				}
@@ -82,7 +82,7 @@ namespace Classmate {
 			}
 			set {
 				uint x = value;
-				uint y = (uint)(*(sLogFont)).lfPitchAndFamily;
+				uint y = (*(sLogFont)).lfPitchAndFamily;
 				y &= 0x03;
 				y |= x;
 				if ( (*(sLogFont)).lfPitchAndFamily != (byte) y) {
@@ -146,7 +146,7 @@ namespace Classmate {
 			}
 			set {
 				uint nWeight= (uint)(value ? 300 : FW_NORMAL);
-				if ( ((*(sLogFont)).lfWeight ) !=  (int)(long)nWeight ) {
+				if ( ((*(sLogFont)).lfWeight ) !=  (int)nWeight ) {
 					this.sLogFont->lfWeight = (int)nWeight;
 					this.lChanged = true;
 				}
@@ -189,7 +189,7 @@ namespace Classmate {
 				var temp = (byte)((*(sLogFont)).lfPitchAndFamily & 0xFc);
 				temp |= oValue;
 				if ( (*(sLogFont)).lfPitchAndFamily != temp ) {
-					this.sLogFont->lfPitchAndFamily = (byte)temp;
+					this.sLogFont->lfPitchAndFamily = temp;
 					this.lChanged = true;
 				}
 			}
@@ -259,7 +259,7 @@ namespace Classmate {
 			if ( (IntPtr)this.sLogFont == IntPtr.Zero )
 				ThrowOutOfMemoryError("GUI");
 			MemClear( (IntPtr)this.sLogFont, (uint)sizeof( VO._winLOGFONT));
-			(*(sLogFont)).lfHeight = -(int)12;
+			(*(sLogFont)).lfHeight = -12;
 			(*(sLogFont)).lfWeight = FW_NORMAL;
 			(*(sLogFont)).lfCharSet = ANSI_CHARSET;
 			(*(sLogFont)).lfOutPrecision = OUT_TT_PRECIS;
