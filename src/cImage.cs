@@ -367,7 +367,6 @@ namespace Classmate
             //Alloc size for Image
             nHeaderSize = (int)sFileHeader.bfSize;
             byte* cPtr = (byte*)(void*)MemAlloc((uint)nHeaderSize);
-            byte* cXPtr = cPtr;
             if (cPtr == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
@@ -377,7 +376,7 @@ namespace Classmate
                 return false;
             }
             pBMP = GetFunction<DIBCreateFromPtrFunction>((IntPtr)CAPaintFunctions.pDIBCreateFromPtr)(cPtr, (uint)nHeaderSize);
-            MemFree((IntPtr)cXPtr);
+            MemFree((IntPtr)cPtr);
             return IsValid;
 
         }
@@ -406,7 +405,6 @@ namespace Classmate
             uint nFileHeaderSize = (uint)sizeof(VO._WINBITMAPFILEHEADER);
             //Alloc size for Image
             byte* cPtr = (byte*)(void*)MemAlloc(nHeaderSize + nFileHeaderSize);
-            byte* cXPtr = cPtr;
             if (cPtr == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
@@ -422,7 +420,7 @@ namespace Classmate
             //Create bitmap
             pBMP = GetFunction<DIBCreateFromPtrFunction>((IntPtr)CAPaintFunctions.pDIBCreateFromPtr)(cPtr, sBitmapHeader->bfSize);
             //Free memory
-            MemFree((IntPtr)cXPtr);
+            MemFree((IntPtr)cPtr);
             return IsValid;
         }
 
