@@ -193,18 +193,18 @@ namespace Classmate
             int nColors = Classmate_Gui.Functions.DIBColors(pBMPInfo);
             // The previous stretch mode is saved here and restored after drawing.
             int nOldMode = Win32.SetStretchBltMode(hDC, 3 /* COLORONCOLOR */);
-            void* nId;
-            void* nPalette = null;
+            void* hPalette;
+            void* hOldPalette = null;
             // A DIB with its own palette selects that palette. A DIB without a color table on a
             // device below 24 bits per pixel gets a halftone palette.
-            if ((nId = Classmate_Gui.Functions.DIBPalette((VO._WINBITMAPINFO*)pBMPInfo)) != null) {
-                nPalette = Win32.SelectPalette(hDC, nId, false);
+            if ((hPalette = Classmate_Gui.Functions.DIBPalette((VO._WINBITMAPINFO*)pBMPInfo)) != null) {
+                hOldPalette = Win32.SelectPalette(hDC, hPalette, false);
                 Win32.RealizePalette(hDC);
             }
             else if (nColors == 0) {
                 if (Win32.GetDeviceCaps(hDC, 12 /* BITSPIXEL */) < 24) {
-                    nId = Win32.CreateHalftonePalette(hDC);
-                    nPalette = Win32.SelectPalette(hDC, nId, false);
+                    hPalette = Win32.CreateHalftonePalette(hDC);
+                    hOldPalette = Win32.SelectPalette(hDC, hPalette, false);
                     Win32.RealizePalette(hDC);
                 }
             }
@@ -264,13 +264,13 @@ namespace Classmate
                 Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             Win32.SetStretchBltMode(hDC, nOldMode);
-            // nId is non-null only when a palette was selected above. The previous palette is
-            // reselected before nId is deleted, because a selected palette would still be in use
+            // hPalette is non-null only when a palette was selected above. The previous palette is
+            // reselected before hPalette is deleted, because a selected palette would still be in use
             // by the DC.
-            if ((ulong)nId > 0) {
-                Win32.SelectPalette(hDC, nPalette, true);
+            if ((ulong)hPalette > 0) {
+                Win32.SelectPalette(hDC, hOldPalette, true);
                 Win32.RealizePalette(hDC);
-                Win32.DeleteObject(nId);
+                Win32.DeleteObject(hPalette);
             }
             return true;
         }
