@@ -461,14 +461,14 @@ namespace Classmate
             // current position. The temporary file is deleted in every case.
             string cFile = Classmate_Function.Functions.cmGetTempFileName("", "");
             if (Write2File(cFile)) {
-                IntPtr TIHandle;
-                if ((TIHandle = Core.FOpen2(cFile, 0u /* FO_READ */)) != Core.F_ERROR) {
+                IntPtr hTempFile;
+                if ((hTempFile = Core.FOpen2(cFile, 0u /* FO_READ */)) != Core.F_ERROR) {
                     lOk = true;
-                    while (!Core.FEof(TIHandle)) {
-                        uint nOut = FRead3(TIHandle, (IntPtr)cBuffer, 32000u);
+                    while (!Core.FEof(hTempFile)) {
+                        uint nOut = FRead3(hTempFile, (IntPtr)cBuffer, 32000u);
                         // A zero-byte read before end of file counts as a failure. At end of file,
                         // the zero-length write still succeeds.
-                        if (nOut == 0 && !Core.FEof(TIHandle)) {
+                        if (nOut == 0 && !Core.FEof(hTempFile)) {
                             lOk = false;
                             break;
                         }
@@ -478,7 +478,7 @@ namespace Classmate
                         }
 
                     }
-                    Core.FClose(TIHandle);
+                    Core.FClose(hTempFile);
                 }
             }
             MemFree((IntPtr)cBuffer);
