@@ -405,16 +405,16 @@ namespace Classmate {
 		public virtual unsafe __Float SetPointSize( __Float nSize, void* hDC) { 
 			nSize = (__Float)Abs((__Usual)nSize);
 			void* hDCScreen;
-			int y;
+			int nYPixels;
 			if ( (IntPtr)hDC == IntPtr.Zero ) {
 				hDCScreen = VOWin32APILibrary.Functions.GetDC( (void*)IntPtr.Zero);
-				y = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
+				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
 				VOWin32APILibrary.Functions.ReleaseDC( (void*)IntPtr.Zero, hDCScreen);
 			} else
-				y = VOWin32APILibrary.Functions.GetDeviceCaps( hDC, LOGPIXELSY);
+				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDC, LOGPIXELSY);
 			// Points become negative pixel heights: 10 points at 96 dpi gives -round(10 * 96 / 72)
 			// = -13.
-			int nHeight = (int)(- Round( (__Usual)(nSize * (__Float)y / (__Float)72.0), 0));
+			int nHeight = (int)(- Round( (__Usual)(nSize * (__Float)nYPixels / (__Float)72.0), 0));
 			if ( (*(sLogFont)).lfHeight != nHeight ) {
 				(*(sLogFont)).lfHeight = nHeight;
 				this.lChanged = true;
