@@ -127,9 +127,9 @@ namespace Classmate {
 			set {
 				// Italic, strikeout and underline are stored as 0xFF when set and read back as any
 				// non-zero byte.
-				uint numWeight = (uint)(value ? 0xFF : 0);
-				if ( ((*(sLogFont)).lfItalic) != numWeight ) {
-					this.sLogFont->lfItalic = (Byte)numWeight;
+				uint nFlag = (uint)(value ? 0xFF : 0);
+				if ( ((*(sLogFont)).lfItalic) != nFlag ) {
+					this.sLogFont->lfItalic = (Byte)nFlag;
 					this.lChanged = true;
 				}
 			}
@@ -203,9 +203,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfStrikeOut != 0;
 			}
 			set {
-				var numWeight = value ? 0xFF : 0;
-				if ( (*(sLogFont)).lfStrikeOut != (byte) numWeight ) {
-					this.sLogFont->lfStrikeOut = (Byte)numWeight;
+				var nFlag = value ? 0xFF : 0;
+				if ( (*(sLogFont)).lfStrikeOut != (byte) nFlag ) {
+					this.sLogFont->lfStrikeOut = (Byte)nFlag;
 					this.lChanged = true;
 				}
 			}
@@ -219,9 +219,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfUnderline != 0;
 			}
 			set {
-				var numWeight = value ? 0xFF : 0;
-				if ( (*(sLogFont)).lfUnderline != (byte)numWeight ) {
-					this.sLogFont->lfUnderline =(Byte) numWeight;
+				var nFlag = value ? 0xFF : 0;
+				if ( (*(sLogFont)).lfUnderline != (byte)nFlag ) {
+					this.sLogFont->lfUnderline =(Byte) nFlag;
 					this.lChanged = true;
 				}
 			}
