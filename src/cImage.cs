@@ -223,27 +223,27 @@ namespace Classmate
                 // width 50*200/100=100. That exceeds 80, so it becomes 80 wide and 80*100/200=40
                 // high.
                 if (lRetain) {
-                    int nAux = nHeight;
-                    int nAux2 = nWidth;
+                    int nNewHeight = nHeight;
+                    int nNewWidth = nWidth;
                     if (pBMPInfo->biHeight > nHeight) {
-                        nAux2 = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
-                        if (nWidth < nAux2) {
-                            nAux2 = nWidth;
-                            nAux = (int)Round((double)nAux2 * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
+                        nNewWidth = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
+                        if (nWidth < nNewWidth) {
+                            nNewWidth = nWidth;
+                            nNewHeight = (int)Round((double)nNewWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
                         }
                     }
                     else {
                         // The bitmap is no taller than the target, so fit the width first. A
                         // 100x100 bitmap into 200x150 gives height 200. That exceeds 150, so it
                         // becomes 150x150.
-                        nAux = (int)Round((double)nWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
-                        if (pBMPInfo->biWidth < nWidth && nAux > nHeight) {
-                            nAux = nHeight;
-                            nAux2 = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
+                        nNewHeight = (int)Round((double)nWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
+                        if (pBMPInfo->biWidth < nWidth && nNewHeight > nHeight) {
+                            nNewHeight = nHeight;
+                            nNewWidth = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
                         }
                     }
-                    nHeight = nAux;
-                    nWidth = nAux2;
+                    nHeight = nNewHeight;
+                    nWidth = nNewWidth;
                 }
             }
             else {
