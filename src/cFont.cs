@@ -81,12 +81,12 @@ namespace Classmate {
 				return (byte)((*(sLogFont)).lfPitchAndFamily & 0xfc);
 			}
 			set {
-				uint x = value;
-				uint y = (*(sLogFont)).lfPitchAndFamily;
-				y &= 0x03;
-				y |= x;
-				if ( (*(sLogFont)).lfPitchAndFamily != (byte) y) {
-					(*(sLogFont)).lfPitchAndFamily = (byte)y;
+				uint nFamily = value;
+				uint nPitchAndFamily = (*(sLogFont)).lfPitchAndFamily;
+				nPitchAndFamily &= 0x03;
+				nPitchAndFamily |= nFamily;
+				if ( (*(sLogFont)).lfPitchAndFamily != (byte) nPitchAndFamily) {
+					(*(sLogFont)).lfPitchAndFamily = (byte)nPitchAndFamily;
 					this.lChanged = true;
 				}
 			}
