@@ -49,10 +49,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfCharSet;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfCharSet)
+				if (value != (*(sLogFont)).lfCharSet)
 					this.lChanged = true;
-				(*(sLogFont)).lfCharSet = oValue;
+				(*(sLogFont)).lfCharSet = value;
 			}
 		}
 
@@ -64,10 +63,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfEscapement;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfEscapement) 
+				if (value != (*(sLogFont)).lfEscapement) 
 					this.lChanged = true;
-				(*(sLogFont)).lfEscapement = oValue;
+				(*(sLogFont)).lfEscapement = value;
 			}
 		}
 
@@ -100,10 +98,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfHeight;
 			}
 			set {
-				var oValue = value;
-				if ( oValue != (*(sLogFont)).lfHeight )
+				if ( value != (*(sLogFont)).lfHeight )
 					this.lChanged = true;
-				(*(sLogFont)).lfHeight = oValue;
+				(*(sLogFont)).lfHeight = value;
 			}
 		}
 
@@ -170,10 +167,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfOrientation;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfOrientation)
+				if (value != (*(sLogFont)).lfOrientation)
 					this.lChanged = true;
-				(*(sLogFont)).lfOrientation = oValue;
+				(*(sLogFont)).lfOrientation = value;
 			}
 		}
 
@@ -185,9 +181,8 @@ namespace Classmate {
 				return (byte)( (*(sLogFont)).lfPitchAndFamily & 0x03);
 			}
 			set {
-				var oValue = value;
 				var temp = (byte)((*(sLogFont)).lfPitchAndFamily & 0xFc);
-				temp |= oValue;
+				temp |= value;
 				if ( (*(sLogFont)).lfPitchAndFamily != temp ) {
 					this.sLogFont->lfPitchAndFamily = temp;
 					this.lChanged = true;
@@ -235,10 +230,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfWidth;
 			}
 			set {
-				int oValue = value;
-				if ((*(sLogFont)).lfWidth != oValue)
+				if ((*(sLogFont)).lfWidth != value)
 					this.lChanged = true;
-				(*(sLogFont)).lfWidth = oValue;
+				(*(sLogFont)).lfWidth = value;
 			}
 		}
 
