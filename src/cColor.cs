@@ -25,10 +25,9 @@ namespace Classmate {
 			}
 			// Setting ColorRef splits the packed value into the three channel fields.
 			set {
-				var colorref = value;
-				this.dwRed = VOWin32APILibrary.Functions.GetRValue(colorref);
-				this.dwGreen = VOWin32APILibrary.Functions.GetGValue(colorref);
-				this.dwBlue = VOWin32APILibrary.Functions.GetBValue(colorref);
+				this.dwRed = VOWin32APILibrary.Functions.GetRValue(value);
+				this.dwGreen = VOWin32APILibrary.Functions.GetGValue(value);
+				this.dwBlue = VOWin32APILibrary.Functions.GetBValue(value);
 			}
 		}
 

@@ -32,8 +32,7 @@ namespace Classmate
                 return oColor;
             }
             set {
-                cColor oColor = value;
-                Win32.ImageList_SetBkColor(hImageList, oColor.ColorRef);
+                Win32.ImageList_SetBkColor(hImageList, value.ColorRef);
             }
         }
 

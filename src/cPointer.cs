@@ -22,8 +22,7 @@ namespace Classmate
 			}
 			set
 			{
-				cPoint oPt = value;
-				VOWin32APILibrary.Functions.SetCursorPos( oPt.X, oPt.Y );
+				VOWin32APILibrary.Functions.SetCursorPos( value.X, value.Y );
 			}
 		}
 		#endregion
