@@ -38,10 +38,10 @@ namespace Classmate {
 				uint uiLoadOption = (uint)nLoadOption;
 				// A pointer argument is taken as an existing bitmap handle; this object then owns
 				// it and deletes it in Destroy.
-				if ( ((bool)(IsPtr(xResourceID))) ) { 
+				if ( IsPtr(xResourceID) ) { 
 					this.hBitmap = (void*)xResourceID;
 				} else {
-					if ( (bool)(IsString(xResourceID)) ) { 
+					if ( IsString(xResourceID) ) { 
 						// The name is copied to unmanaged memory with a terminating zero and freed
 						// right after LoadImage, since the string is only needed for that call.
 						__Psz pszBitmapName = StringAlloc( (string)(xResourceID + "\x00"));
@@ -50,15 +50,15 @@ namespace Classmate {
 						this.hBitmap = VOWin32APILibrary.Functions.LoadImage( 0, pszBitmapName, IMAGE_BITMAP, 0, 0, uiLoadOption | LR_LOADFROMFILE);
 						MemFree( (IntPtr)pszBitmapName);
 					} else {
-						cResourceID oDimension;
+						cResourceID oResourceID;
 						// Any other object is cast to cResourceID, so passing an object of another
 						// type fails at this cast.
-						if ( ((bool)(IsObject(xResourceID))) ) { 
-							oDimension = (cResourceID) __Usual.ToObject(xResourceID);
+						if ( IsObject(xResourceID) ) { 
+							oResourceID = (cResourceID) __Usual.ToObject(xResourceID);
 						} else {
-							oDimension = new cResourceID (xResourceID);
+							oResourceID = new cResourceID (xResourceID);
 						}
-						this.hBitmap = VOWin32APILibrary.Functions.LoadImage(oDimension.HInstance, new __Psz((IntPtr)oDimension.Address), IMAGE_BITMAP, 0, 0, uiLoadOption);
+						this.hBitmap = VOWin32APILibrary.Functions.LoadImage(oResourceID.HInstance, new __Psz((IntPtr)oResourceID.Address), IMAGE_BITMAP, 0, 0, uiLoadOption);
 					}
 				}
 			}

@@ -25,10 +25,9 @@ namespace Classmate {
 			}
 			// Setting ColorRef splits the packed value into the three channel fields.
 			set {
-				var colorref = value;
-				this.dwRed = VOWin32APILibrary.Functions.GetRValue(colorref);
-				this.dwGreen = VOWin32APILibrary.Functions.GetGValue(colorref);
-				this.dwBlue = VOWin32APILibrary.Functions.GetBValue(colorref);
+				this.dwRed = VOWin32APILibrary.Functions.GetRValue(value);
+				this.dwGreen = VOWin32APILibrary.Functions.GetGValue(value);
+				this.dwBlue = VOWin32APILibrary.Functions.GetBValue(value);
 			}
 		}
 
@@ -64,12 +63,12 @@ namespace Classmate {
 			var nBlue = nArgCount >= 3 ? b[2] : __Usual._NIL;
 			// With three arguments the first is red; otherwise a lone number is a packed colour
 			// reference, and anything else leaves black.
-			if ( ((bool)(IsNumeric(nBlue))) ) { 
+			if ( IsNumeric(nBlue) ) { 
 				this.Red = (uint) nRed;
 				this.Green = (uint) nGreen;
 				this.Blue = (uint) nBlue;
 			} else {
-				if ( ((bool)(IsNumeric(nRed))) ) 
+				if ( IsNumeric(nRed) ) 
 					this.ColorRef = (uint) nRed;
 			}
 		}

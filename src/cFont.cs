@@ -34,7 +34,7 @@ namespace Classmate {
 			}
 			set {
 				uint nWeight = (uint)(value ? FW_BOLD : FW_NORMAL);
-				if ( (*(this.sLogFont)).lfWeight != (int)(long)nWeight ) {
+				if ( (*(this.sLogFont)).lfWeight != (int)nWeight ) {
 					(*(sLogFont)).lfWeight = (int)nWeight;
 					this.lChanged = true;
 				}
@@ -49,10 +49,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfCharSet;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfCharSet)
+				if (value != (*(sLogFont)).lfCharSet)
 					this.lChanged = true;
-				(*(sLogFont)).lfCharSet = oValue;
+				(*(sLogFont)).lfCharSet = value;
 			}
 		}
 
@@ -64,10 +63,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfEscapement;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfEscapement) 
+				if (value != (*(sLogFont)).lfEscapement) 
 					this.lChanged = true;
-				(*(sLogFont)).lfEscapement = oValue;
+				(*(sLogFont)).lfEscapement = value;
 			}
 		}
 
@@ -81,12 +79,12 @@ namespace Classmate {
 				return (byte)((*(sLogFont)).lfPitchAndFamily & 0xfc);
 			}
 			set {
-				uint x = value;
-				uint y = (uint)(*(sLogFont)).lfPitchAndFamily;
-				y &= 0x03;
-				y |= x;
-				if ( (*(sLogFont)).lfPitchAndFamily != (byte) y) {
-					(*(sLogFont)).lfPitchAndFamily = (byte)y;
+				uint nFamily = value;
+				uint nPitchAndFamily = (*(sLogFont)).lfPitchAndFamily;
+				nPitchAndFamily &= 0x03;
+				nPitchAndFamily |= nFamily;
+				if ( (*(sLogFont)).lfPitchAndFamily != (byte) nPitchAndFamily) {
+					(*(sLogFont)).lfPitchAndFamily = (byte)nPitchAndFamily;
 					this.lChanged = true;
 				}
 			}
@@ -100,10 +98,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfHeight;
 			}
 			set {
-				var oValue = value;
-				if ( oValue != (*(sLogFont)).lfHeight )
+				if ( value != (*(sLogFont)).lfHeight )
 					this.lChanged = true;
-				(*(sLogFont)).lfHeight = oValue;
+				(*(sLogFont)).lfHeight = value;
 			}
 		}
 
@@ -127,9 +124,9 @@ namespace Classmate {
 			set {
 				// Italic, strikeout and underline are stored as 0xFF when set and read back as any
 				// non-zero byte.
-				uint numWeight = (uint)(value ? 0xFF : 0);
-				if ( ((*(sLogFont)).lfItalic) != numWeight ) {
-					this.sLogFont->lfItalic = (Byte)numWeight;
+				uint nFlag = (uint)(value ? 0xFF : 0);
+				if ( ((*(sLogFont)).lfItalic) != nFlag ) {
+					this.sLogFont->lfItalic = (Byte)nFlag;
 					this.lChanged = true;
 				}
 			}
@@ -146,7 +143,7 @@ namespace Classmate {
 			}
 			set {
 				uint nWeight= (uint)(value ? 300 : FW_NORMAL);
-				if ( ((*(sLogFont)).lfWeight ) !=  (int)(long)nWeight ) {
+				if ( ((*(sLogFont)).lfWeight ) !=  (int)nWeight ) {
 					this.sLogFont->lfWeight = (int)nWeight;
 					this.lChanged = true;
 				}
@@ -170,10 +167,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfOrientation;
 			}
 			set {
-				var oValue = value;
-				if (oValue != (*(sLogFont)).lfOrientation)
+				if (value != (*(sLogFont)).lfOrientation)
 					this.lChanged = true;
-				(*(sLogFont)).lfOrientation = oValue;
+				(*(sLogFont)).lfOrientation = value;
 			}
 		}
 
@@ -185,11 +181,10 @@ namespace Classmate {
 				return (byte)( (*(sLogFont)).lfPitchAndFamily & 0x03);
 			}
 			set {
-				var oValue = value;
 				var temp = (byte)((*(sLogFont)).lfPitchAndFamily & 0xFc);
-				temp |= oValue;
+				temp |= value;
 				if ( (*(sLogFont)).lfPitchAndFamily != temp ) {
-					this.sLogFont->lfPitchAndFamily = (byte)temp;
+					this.sLogFont->lfPitchAndFamily = temp;
 					this.lChanged = true;
 				}
 			}
@@ -203,9 +198,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfStrikeOut != 0;
 			}
 			set {
-				var numWeight = value ? 0xFF : 0;
-				if ( (*(sLogFont)).lfStrikeOut != (byte) numWeight ) {
-					this.sLogFont->lfStrikeOut = (Byte)numWeight;
+				var nFlag = value ? 0xFF : 0;
+				if ( (*(sLogFont)).lfStrikeOut != (byte) nFlag ) {
+					this.sLogFont->lfStrikeOut = (Byte)nFlag;
 					this.lChanged = true;
 				}
 			}
@@ -219,9 +214,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfUnderline != 0;
 			}
 			set {
-				var numWeight = value ? 0xFF : 0;
-				if ( (*(sLogFont)).lfUnderline != (byte)numWeight ) {
-					this.sLogFont->lfUnderline =(Byte) numWeight;
+				var nFlag = value ? 0xFF : 0;
+				if ( (*(sLogFont)).lfUnderline != (byte)nFlag ) {
+					this.sLogFont->lfUnderline =(Byte) nFlag;
 					this.lChanged = true;
 				}
 			}
@@ -235,10 +230,9 @@ namespace Classmate {
 				return (*(sLogFont)).lfWidth;
 			}
 			set {
-				int oValue = value;
-				if ((*(sLogFont)).lfWidth != oValue)
+				if ((*(sLogFont)).lfWidth != value)
 					this.lChanged = true;
-				(*(sLogFont)).lfWidth = oValue;
+				(*(sLogFont)).lfWidth = value;
 			}
 		}
 
@@ -259,7 +253,7 @@ namespace Classmate {
 			if ( (IntPtr)this.sLogFont == IntPtr.Zero )
 				ThrowOutOfMemoryError("GUI");
 			MemClear( (IntPtr)this.sLogFont, (uint)sizeof( VO._winLOGFONT));
-			(*(sLogFont)).lfHeight = -(int)12;
+			(*(sLogFont)).lfHeight = -12;
 			(*(sLogFont)).lfWeight = FW_NORMAL;
 			(*(sLogFont)).lfCharSet = ANSI_CHARSET;
 			(*(sLogFont)).lfOutPrecision = OUT_TT_PRECIS;
@@ -405,16 +399,16 @@ namespace Classmate {
 		public virtual unsafe __Float SetPointSize( __Float nSize, void* hDC) { 
 			nSize = (__Float)Abs((__Usual)nSize);
 			void* hDCScreen;
-			int y;
+			int nYPixels;
 			if ( (IntPtr)hDC == IntPtr.Zero ) {
 				hDCScreen = VOWin32APILibrary.Functions.GetDC( (void*)IntPtr.Zero);
-				y = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
+				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
 				VOWin32APILibrary.Functions.ReleaseDC( (void*)IntPtr.Zero, hDCScreen);
 			} else
-				y = VOWin32APILibrary.Functions.GetDeviceCaps( hDC, LOGPIXELSY);
+				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDC, LOGPIXELSY);
 			// Points become negative pixel heights: 10 points at 96 dpi gives -round(10 * 96 / 72)
 			// = -13.
-			int nHeight = (int)(- Round( (__Usual)(nSize * (__Float)y / (__Float)72.0), 0));
+			int nHeight = (int)(- Round( (__Usual)(nSize * (__Float)nYPixels / (__Float)72.0), 0));
 			if ( (*(sLogFont)).lfHeight != nHeight ) {
 				(*(sLogFont)).lfHeight = nHeight;
 				this.lChanged = true;

@@ -46,7 +46,7 @@ namespace Classmate
                 oResourceID = (cResourceID)__Usual.ToObject(xResourceID);
                 hIcon = Win32.LoadImage(oResourceID.HInstance,
                     new __Psz((IntPtr)oResourceID.Address),
-                        1u /* IMAGE_ICON */,
+                        Win32.IMAGE_ICON,
                             0, 0, 0u /* LR_DEFAULTCOLOR */);
                 lDestroy = true;
             }
@@ -56,7 +56,7 @@ namespace Classmate
                 oResourceID = new cResourceID(new __Usual[] { xResourceID });
                 hIcon = Win32.LoadImage(oResourceID.HInstance,
                     new __Psz((IntPtr)oResourceID.Address),
-                        1u /* IMAGE_ICON */,
+                        Win32.IMAGE_ICON,
                             0, 0, 0u /* LR_DEFAULTCOLOR */);
                 lDestroy = true;
             }
@@ -123,7 +123,7 @@ namespace Classmate
             if (cBuffer == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
-            hIcon = Win32.ExtractIcon((void*)(IntPtr)Classmate_Gui.Functions.hCMGUIDLL, new __Psz((IntPtr)cBuffer), (uint)nIconIndex);
+            hIcon = Win32.ExtractIcon(Classmate_Gui.Functions.hCMGUIDLL, new __Psz((IntPtr)cBuffer), (uint)nIconIndex);
             MemFree((IntPtr)cBuffer);
             // ExtractIcon returns null when the file has no icon at that index, and 1 when the
             // file is not an executable or icon file. Neither value is a usable handle.

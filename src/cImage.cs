@@ -193,18 +193,18 @@ namespace Classmate
             int nColors = Classmate_Gui.Functions.DIBColors(pBMPInfo);
             // The previous stretch mode is saved here and restored after drawing.
             int nOldMode = Win32.SetStretchBltMode(hDC, 3 /* COLORONCOLOR */);
-            void* nId;
-            void* nPalette = null;
+            void* hPalette;
+            void* hOldPalette = null;
             // A DIB with its own palette selects that palette. A DIB without a color table on a
             // device below 24 bits per pixel gets a halftone palette.
-            if ((nId = Classmate_Gui.Functions.DIBPalette((VO._WINBITMAPINFO*)pBMPInfo)) != null) {
-                nPalette = Win32.SelectPalette(hDC, nId, false);
+            if ((hPalette = Classmate_Gui.Functions.DIBPalette((VO._WINBITMAPINFO*)pBMPInfo)) != null) {
+                hOldPalette = Win32.SelectPalette(hDC, hPalette, false);
                 Win32.RealizePalette(hDC);
             }
             else if (nColors == 0) {
                 if (Win32.GetDeviceCaps(hDC, 12 /* BITSPIXEL */) < 24) {
-                    nId = Win32.CreateHalftonePalette(hDC);
-                    nPalette = Win32.SelectPalette(hDC, nId, false);
+                    hPalette = Win32.CreateHalftonePalette(hDC);
+                    hOldPalette = Win32.SelectPalette(hDC, hPalette, false);
                     Win32.RealizePalette(hDC);
                 }
             }
@@ -223,27 +223,27 @@ namespace Classmate
                 // width 50*200/100=100. That exceeds 80, so it becomes 80 wide and 80*100/200=40
                 // high.
                 if (lRetain) {
-                    int nAux = nHeight;
-                    int nAux2 = nWidth;
+                    int nNewHeight = nHeight;
+                    int nNewWidth = nWidth;
                     if (pBMPInfo->biHeight > nHeight) {
-                        nAux2 = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
-                        if (nWidth < nAux2) {
-                            nAux2 = nWidth;
-                            nAux = (int)Round((double)nAux2 * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
+                        nNewWidth = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
+                        if (nWidth < nNewWidth) {
+                            nNewWidth = nWidth;
+                            nNewHeight = (int)Round((double)nNewWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
                         }
                     }
                     else {
                         // The bitmap is no taller than the target, so fit the width first. A
                         // 100x100 bitmap into 200x150 gives height 200. That exceeds 150, so it
                         // becomes 150x150.
-                        nAux = (int)Round((double)nWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
-                        if (pBMPInfo->biWidth < nWidth && nAux > nHeight) {
-                            nAux = nHeight;
-                            nAux2 = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
+                        nNewHeight = (int)Round((double)nWidth * pBMPInfo->biHeight / pBMPInfo->biWidth, 0);
+                        if (pBMPInfo->biWidth < nWidth && nNewHeight > nHeight) {
+                            nNewHeight = nHeight;
+                            nNewWidth = (int)Round((double)nHeight * pBMPInfo->biWidth / pBMPInfo->biHeight, 0);
                         }
                     }
-                    nHeight = nAux;
-                    nWidth = nAux2;
+                    nHeight = nNewHeight;
+                    nWidth = nNewWidth;
                 }
             }
             else {
@@ -258,19 +258,19 @@ namespace Classmate
             if (lStretch) {
                 // Pixel bits follow the header and a color table of 4-byte entries. A 40-byte
                 // header with 256 colors puts the bits at offset 40+1024=1064.
-                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, pBMPInfo->biWidth, pBMPInfo->biHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, 0x00CC0020u /* SRCCOPY */);
+                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, pBMPInfo->biWidth, pBMPInfo->biHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             else {
-                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, 0x00CC0020u /* SRCCOPY */);
+                Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             Win32.SetStretchBltMode(hDC, nOldMode);
-            // nId is non-null only when a palette was selected above. The previous palette is
-            // reselected before nId is deleted, because a selected palette would still be in use
+            // hPalette is non-null only when a palette was selected above. The previous palette is
+            // reselected before hPalette is deleted, because a selected palette would still be in use
             // by the DC.
-            if ((ulong)nId > 0) {
-                Win32.SelectPalette(hDC, nPalette, true);
+            if ((ulong)hPalette > 0) {
+                Win32.SelectPalette(hDC, hOldPalette, true);
                 Win32.RealizePalette(hDC);
-                Win32.DeleteObject(nId);
+                Win32.DeleteObject(hPalette);
             }
             return true;
         }
@@ -367,7 +367,6 @@ namespace Classmate
             //Alloc size for Image
             nHeaderSize = (int)sFileHeader.bfSize;
             byte* cPtr = (byte*)(void*)MemAlloc((uint)nHeaderSize);
-            byte* cXPtr = cPtr;
             if (cPtr == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
@@ -377,7 +376,7 @@ namespace Classmate
                 return false;
             }
             pBMP = GetFunction<DIBCreateFromPtrFunction>((IntPtr)CAPaintFunctions.pDIBCreateFromPtr)(cPtr, (uint)nHeaderSize);
-            MemFree((IntPtr)cXPtr);
+            MemFree((IntPtr)cPtr);
             return IsValid;
 
         }
@@ -406,7 +405,6 @@ namespace Classmate
             uint nFileHeaderSize = (uint)sizeof(VO._WINBITMAPFILEHEADER);
             //Alloc size for Image
             byte* cPtr = (byte*)(void*)MemAlloc(nHeaderSize + nFileHeaderSize);
-            byte* cXPtr = cPtr;
             if (cPtr == null) {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
@@ -422,7 +420,7 @@ namespace Classmate
             //Create bitmap
             pBMP = GetFunction<DIBCreateFromPtrFunction>((IntPtr)CAPaintFunctions.pDIBCreateFromPtr)(cPtr, sBitmapHeader->bfSize);
             //Free memory
-            MemFree((IntPtr)cXPtr);
+            MemFree((IntPtr)cPtr);
             return IsValid;
         }
 
@@ -463,14 +461,14 @@ namespace Classmate
             // current position. The temporary file is deleted in every case.
             string cFile = Classmate_Function.Functions.cmGetTempFileName("", "");
             if (Write2File(cFile)) {
-                IntPtr TIHandle;
-                if ((TIHandle = Core.FOpen2(cFile, 0u /* FO_READ */)) != Core.F_ERROR) {
+                IntPtr hTempFile;
+                if ((hTempFile = Core.FOpen2(cFile, 0u /* FO_READ */)) != Core.F_ERROR) {
                     lOk = true;
-                    while (!Core.FEof(TIHandle)) {
-                        uint nOut = FRead3(TIHandle, (IntPtr)cBuffer, 32000u);
+                    while (!Core.FEof(hTempFile)) {
+                        uint nOut = FRead3(hTempFile, (IntPtr)cBuffer, 32000u);
                         // A zero-byte read before end of file counts as a failure. At end of file,
                         // the zero-length write still succeeds.
-                        if (nOut == 0 && !Core.FEof(TIHandle)) {
+                        if (nOut == 0 && !Core.FEof(hTempFile)) {
                             lOk = false;
                             break;
                         }
@@ -480,7 +478,7 @@ namespace Classmate
                         }
 
                     }
-                    Core.FClose(TIHandle);
+                    Core.FClose(hTempFile);
                 }
             }
             MemFree((IntPtr)cBuffer);

@@ -32,8 +32,7 @@ namespace Classmate
                 return oColor;
             }
             set {
-                cColor oColor = value;
-                Win32.ImageList_SetBkColor(hImageList, oColor.ColorRef);
+                Win32.ImageList_SetBkColor(hImageList, value.ColorRef);
             }
         }
 
@@ -145,7 +144,7 @@ namespace Classmate
         /// </summary>
         public virtual bool BeginDrag(int nIndex) {
             // Without a hot spot set, the drag image is held at its top-left corner.
-            if ((object)DragHotSpot == null) {
+            if (DragHotSpot == null) {
                 DragHotSpot = new cPoint(0, 0);
             }
             return Win32.ImageList_BeginDrag(hImageList, nIndex, DragHotSpot.X, DragHotSpot.Y);
