@@ -26,7 +26,7 @@ namespace Classmate
 		/// </summary>
 		public static bool LoadCAPaint()
 		{
-			if ((IntPtr)Classmate_Gui.Functions.hCAPaint != IntPtr.Zero)
+			if (Classmate_Gui.Functions.hCAPaint != null)
 			{
 				return true;
 			}

@@ -162,7 +162,7 @@ namespace Classmate
 
             // The pointer is zeroed even when it was already null, so a second Destroy frees
             // nothing twice.
-            sPS = (_winPAGESETUPDLG*)IntPtr.Zero;
+            sPS = null;
 
             return base.Destroy();
         }
@@ -340,7 +340,7 @@ namespace Classmate
             }
 
 
-            sPD = (_WINPRINTDLG*)IntPtr.Zero;
+            sPD = null;
 
             return base.Destroy();
         }

@@ -458,7 +458,7 @@ public class cSDI : cWindow
         {
             // An in-place active OLE object receives focus first; if it has no window, the
             // window's default handling runs instead.
-            if ((IntPtr)this.pIOleInPlaceActiveObject != IntPtr.Zero)
+            if (this.pIOleInPlaceActiveObject != null)
             {
                 this.objIOleInPlaceActiveObject.GetWindow(&hChild);
                 if (hChild != null)

@@ -13,7 +13,7 @@ namespace Classmate {
 			get { 
 				// A zero handle means no bitmap was loaded, so callers get null rather than a
 				// size.
-				if ((IntPtr)this.hBitmap == IntPtr.Zero)
+				if (this.hBitmap == null)
 					return null;
 				VO._WINBITMAP bm;
 				VOWin32APILibrary.Functions.GetObject(this.hBitmap, sizeof( VO._WINBITMAP), &bm);
@@ -75,11 +75,11 @@ namespace Classmate {
 		}
 		#endregion
 		public unsafe virtual bool Destroy() { 
-			if ( (IntPtr)this.hBitmap != IntPtr.Zero )
+			if ( this.hBitmap != null )
 			VOWin32APILibrary.Functions.DeleteObject( this.hBitmap);
 			// The handle is cleared even when it was already zero, so repeated calls from code and
 			// the finaliser delete it only once.
-			this.hBitmap = (void*)IntPtr.Zero;
+			this.hBitmap = null;
 			return true;
 		}
 
@@ -87,7 +87,7 @@ namespace Classmate {
 		// Display a bitmap on the windows device context specified in hDC
 
 		public unsafe virtual bool Draw( void* hDC, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nX, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nY, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nWidth, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nHeight, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nStartCol, [XSharp.Internal.DefaultParameterValue( 0, 0)] int nStartRow) { 
-			if ( (IntPtr)this.hBitmap == IntPtr.Zero )
+			if ( this.hBitmap == null )
 				return false;
 			var oBitmapDim = this.Size;
 			// Zero or an oversized width means the full bitmap width; e.g. a 100-wide bitmap with

@@ -43,9 +43,9 @@ namespace Classmate {
 		
 		public unsafe virtual bool Destroy() { 
 			// Stock brushes are skipped because their handles belong to the system.
-			if ( this.StockID < 0 && (IntPtr)this.hBrush != IntPtr.Zero ) {
+			if ( this.StockID < 0 && this.hBrush != null ) {
 				VOWin32APILibrary.Functions.DeleteObject( this.hBrush);
-				this.hBrush = (void*)IntPtr.Zero;
+				this.hBrush = null;
 			}
 			return true;
 		}
@@ -53,7 +53,7 @@ namespace Classmate {
 		public unsafe virtual void* Handle() {
 			// The handle is created on first use and then reused, so later changes to RGBColor or
 			// Style do not affect an existing brush.
-			if ( (IntPtr)this.hBrush == IntPtr.Zero ) {
+			if ( this.hBrush == null ) {
 				if ( this.StockID < 0 ) {
 					if ( this.Style == -1 )
 						this.hBrush = VOWin32APILibrary.Functions.CreateSolidBrush(RGBColor);

@@ -58,7 +58,7 @@ namespace Classmate
 
             // A null pointer sends GDT_NONE, which clears the control to "no date" instead of
             // setting a value.
-            if (((IntPtr)(sSysTime) == IntPtr.Zero))
+            if ((sSysTime == null))
             {
                 wParam = GDT_NONE;
             }
@@ -77,13 +77,13 @@ namespace Classmate
             // default display format.
             if ((cFormat == ""))
             {
-                pFormat = (void*)IntPtr.Zero;
+                pFormat = null;
             }
             else
             {
                 pFormat = (void*)StringAlloc(cFormat);
 
-                if (((IntPtr)(pFormat) == IntPtr.Zero))
+                if ((pFormat == null))
                 {
                     Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
                 }
@@ -92,7 +92,7 @@ namespace Classmate
             // The control copies the format during the call, so the native buffer can be freed
             // right afterwards.
             lReturn = SendMessage(DTM_SETFORMAT, 0, (int)pFormat);
-            if (((IntPtr)(pFormat) != IntPtr.Zero))
+            if ((pFormat != null))
             {
                 MemFree(new IntPtr(pFormat));
             }
@@ -120,7 +120,7 @@ namespace Classmate
 
             if ((this.oMCFont == null))
             {
-                hFont = (void*)IntPtr.Zero;
+                hFont = null;
             }
             else
             {
@@ -142,7 +142,7 @@ namespace Classmate
             lStructSize = sizeof(_WINSYSTEMTIME);
             pTmp = (byte*)(void*)MemAlloc((uint)(lStructSize * 2));
 
-            if (((IntPtr)(pTmp) == IntPtr.Zero))
+            if ((pTmp == null))
             {
                 Classmate_Function.Functions.ThrowOutOfMemoryError("GUI");
             }
@@ -153,7 +153,7 @@ namespace Classmate
             MemClear(new IntPtr(pTmp), (uint)(lStructSize * 2));
             wParam = 0;
 
-            if (((IntPtr)(sMinTime) != IntPtr.Zero))
+            if ((sMinTime != null))
             {
                 // Flag 1 marks the minimum as valid and flag 2 the maximum; for example, passing
                 // only sMaxTime sends wParam 2.
@@ -161,7 +161,7 @@ namespace Classmate
                 MemCopy(new IntPtr(pTmp), new IntPtr(sMinTime), (uint)lStructSize);
             }
 
-            if (((IntPtr)(sMaxTime) != IntPtr.Zero))
+            if ((sMaxTime != null))
             {
                 wParam |= 2;
                 MemCopy(new IntPtr(pTmp + lStructSize), new IntPtr(sMaxTime), (uint)lStructSize);

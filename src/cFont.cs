@@ -250,7 +250,7 @@ namespace Classmate {
 			var oSize = nArgCount >= 2 ? b[1] : __Usual._NIL;
 			var oName = nArgCount >= 3 ? b[2] : __Usual._NIL;
 			this.sLogFont =(VO._winLOGFONT*)(void*) MemAlloc( (uint)sizeof( VO._winLOGFONT));
-			if ( (IntPtr)this.sLogFont == IntPtr.Zero )
+			if ( this.sLogFont == null )
 				ThrowOutOfMemoryError("GUI");
 			MemClear( (IntPtr)this.sLogFont, (uint)sizeof( VO._winLOGFONT));
 			(*(sLogFont)).lfHeight = -12;
@@ -313,7 +313,7 @@ namespace Classmate {
 			// longer treated as stock.
 			this.StockID = -1;
 			this.lChanged = false;
-			return ((IntPtr)this.hFont != IntPtr.Zero);
+			return (this.hFont != null);
 		}
 
 		//------------------
@@ -321,9 +321,9 @@ namespace Classmate {
 
 		public virtual unsafe void _FreeResource() { 
 			// Stock fonts are never deleted since the system owns them.
-			if ( (IntPtr)this.hFont != IntPtr.Zero && this.StockID < 0 )
+			if ( this.hFont != null && this.StockID < 0 )
 				VOWin32APILibrary.Functions.DeleteObject( this.hFont);
-			this.hFont = (void*)IntPtr.Zero;
+			this.hFont = null;
 		}
 
 		//------------------
@@ -336,16 +336,16 @@ namespace Classmate {
 			// The stock font's attributes are read back into the LOGFONT so the properties report
 			// its real values.
 			VOWin32APILibrary.Functions.GetObject( this.hFont, sizeof( VO._winLOGFONT),this.sLogFont);
-			return ((IntPtr)this.hFont != IntPtr.Zero);
+			return (this.hFont != null);
 		}
 
 		public virtual unsafe bool Destroy() { 
-			if ( (IntPtr)this.hFont != IntPtr.Zero && this.StockID < 0 )
+			if ( this.hFont != null && this.StockID < 0 )
 				VOWin32APILibrary.Functions.DeleteObject( this.hFont);
-			if ( (IntPtr)this.sLogFont != IntPtr.Zero )
+			if ( this.sLogFont != null )
 				MemFree( (IntPtr)this.sLogFont);
-			this.hFont = (void*)IntPtr.Zero;
-			this.sLogFont = (VO._winLOGFONT*) (void*) IntPtr.Zero;
+			this.hFont = null;
+			this.sLogFont = null;
 			this.lChanged = true;
 			this.StockID = -1;
 			return true;
@@ -358,7 +358,7 @@ namespace Classmate {
 			void* hDCScreen;
 			// A zero hDC means the screen DC is borrowed and must be released at the end.
 			if ( (IntPtr)(hDCScreen = hDC) == IntPtr.Zero )
-				hDCScreen = VOWin32APILibrary.Functions.GetDC((void*)IntPtr.Zero);
+				hDCScreen = VOWin32APILibrary.Functions.GetDC(null);
 			void* hFontOld;
 			var nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
 			int nHeight;
@@ -373,13 +373,13 @@ namespace Classmate {
 			} else
 				nHeight *= -1;
 			__Float nPointSize = (__Float)nHeight * (__Float)72.0 / (__Float)nYPixels;
-			if ( (IntPtr)hDC == IntPtr.Zero )
-				VOWin32APILibrary.Functions.ReleaseDC( (void*)IntPtr.Zero, hDCScreen);
+			if ( hDC == null )
+				VOWin32APILibrary.Functions.ReleaseDC( null, hDCScreen);
 			return nPointSize;
 		}
 
 		public virtual unsafe void* Handle() { 
-			if ( (IntPtr)this.hFont == IntPtr.Zero ) {
+			if ( this.hFont == null ) {
 				if ( this.StockID < 0 )
 					this._CreateFont();
 				else
@@ -400,10 +400,10 @@ namespace Classmate {
 			nSize = (__Float)Abs((__Usual)nSize);
 			void* hDCScreen;
 			int nYPixels;
-			if ( (IntPtr)hDC == IntPtr.Zero ) {
-				hDCScreen = VOWin32APILibrary.Functions.GetDC( (void*)IntPtr.Zero);
+			if ( hDC == null ) {
+				hDCScreen = VOWin32APILibrary.Functions.GetDC( null);
 				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDCScreen, LOGPIXELSY);
-				VOWin32APILibrary.Functions.ReleaseDC( (void*)IntPtr.Zero, hDCScreen);
+				VOWin32APILibrary.Functions.ReleaseDC( null, hDCScreen);
 			} else
 				nYPixels = VOWin32APILibrary.Functions.GetDeviceCaps( hDC, LOGPIXELSY);
 			// Points become negative pixel heights: 10 points at 96 dpi gives -round(10 * 96 / 72)

@@ -56,7 +56,7 @@ namespace Classmate
 				oOwner.objIOleInPlaceActiveObject.Release();
 				oOwner.objIOleInPlaceActiveObject = null;
 			}
-			if ((IntPtr)oOwner.pIOleInPlaceActiveObject != IntPtr.Zero)
+			if (oOwner.pIOleInPlaceActiveObject != null)
 			{
 				Marshal.Release((IntPtr)oOwner.pIOleInPlaceActiveObject);
 				oOwner.pIOleInPlaceActiveObject = null;

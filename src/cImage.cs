@@ -171,7 +171,7 @@ namespace Classmate
         public virtual bool Destroy() {
             // The DIB is freed only while the CAPaint library is loaded. Otherwise the pointer is
             // just dropped.
-            if ((IntPtr)Classmate_Gui.Functions.hCAPaint != IntPtr.Zero) {
+            if (Classmate_Gui.Functions.hCAPaint != null) {
                 if (pBMP != null) {
                     GetFunction<DIBDeleteFunction>((IntPtr)CAPaintFunctions.pDIBDelete)(pBMP);
                 }

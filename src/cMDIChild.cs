@@ -197,7 +197,7 @@ namespace Classmate
 				if ((oToolBar = value) != null)
 				{
 					Win32.SetParent(oToolBar.Handle(0u), oMDIShell.Handle(0u));
-					if (this == oMDIShell.GetActiveMDIChild() && (IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
+					if (this == oMDIShell.GetActiveMDIChild() && pIOleInPlaceActiveObject == null)
 					{
 						oToolBar.Show(SW_SHOWNORMAL);
 						// It takes the shell's place while this child is active.
@@ -228,7 +228,7 @@ namespace Classmate
 			// An active in-place object supplies its own accelerators; otherwise a child with
 			// neither accelerator nor menu borrows the shell's table and translates against the
 			// shell window, so commands reach the shell.
-			if ((IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
+			if (pIOleInPlaceActiveObject == null)
 			{
 				if (Accelerator == null && oMenu == null)
 				{
@@ -373,20 +373,20 @@ namespace Classmate
 			if (oEvent.GotFocus)
 			{
 				void* pWindow;
-				if ((IntPtr)pIOleInPlaceActiveObject != IntPtr.Zero)
+				if (pIOleInPlaceActiveObject != null)
 				{
 					objIOleInPlaceActiveObject.GetWindow(&pWindow);
-					if ((IntPtr)pWindow != IntPtr.Zero)
+					if (pWindow != null)
 					{
 						Win32.SetFocus(pWindow);
 					}
 				}
-				else if ((IntPtr)hLastFocusedControl == IntPtr.Zero)
+				else if (hLastFocusedControl == null)
 				{
 					// With nothing remembered, focus goes to the first tab item, and only if it is
 					// a real child carrying WS_TABSTOP.
 					pWindow = Win32.GetNextDlgTabItem((void*)hWnd, null, false);
-					if ((IntPtr)pWindow != IntPtr.Zero && (IntPtr)pWindow != hWnd)
+					if (pWindow != null && (IntPtr)pWindow != hWnd)
 					{
 						if ((Win32.GetWindowLong(pWindow, GWL_STYLE) & WS_TABSTOP) == WS_TABSTOP)
 						{
@@ -470,7 +470,7 @@ namespace Classmate
 
 				// With an in-place object active, the object owns the menu and border space, so it
 				// is told of activation instead of realigning.
-				if ((IntPtr)pIOleInPlaceActiveObject == IntPtr.Zero)
+				if (pIOleInPlaceActiveObject == null)
 				{
 					oMDIShell.DrawMenuBar();
 					oMDIShell.AlignControls();
@@ -483,7 +483,7 @@ namespace Classmate
 			else if ((IntPtr)(int)oEvent.wParam == hWnd)
 			{
 				// This MDIChild is losing the active window
-				if ((IntPtr)pIOleInPlaceActiveObject != IntPtr.Zero)
+				if (pIOleInPlaceActiveObject != null)
 				{
 					objIOleInPlaceActiveObject.OnDocWindowActivate(false);
 					oMDIShell.OnIOleInPlaceUIWindow_SetBorderSpace(null);

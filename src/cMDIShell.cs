@@ -68,7 +68,7 @@ namespace Classmate
 				// without a window object are skipped, so the array may be empty.
 				AChildren = XSharp.__Array.__ArrayNew(new int[1]);
 				hTemp = Win32.GetWindow(hWndClient, GW_CHILD);
-				while ((IntPtr)hTemp != IntPtr.Zero)
+				while (hTemp != null)
 				{
 					if ((oTemp = GuiFunctions.WindowObjectFromHandle((IntPtr)hTemp)) != null)
 					{
@@ -124,7 +124,7 @@ namespace Classmate
 
 			void* pWindow = Win32.GetWindow((void*)hWnd, GW_CHILD);
 			cBoundingBox oBox = CanvasArea;
-			while ((IntPtr)pWindow != IntPtr.Zero)
+			while (pWindow != null)
 			{
 				cWindow oWindow;
 				if ((oWindow = GuiFunctions.WindowObjectFromHandle((IntPtr)pWindow)) != null)
@@ -165,7 +165,7 @@ namespace Classmate
 			void* hWndNext;
 
 			hWndChild = Win32.GetWindow(Handle(MDICLIENT), GW_CHILD);
-			while ((IntPtr)hWndChild != IntPtr.Zero)
+			while (hWndChild != null)
 			{
 				// The next sibling is read before WM_CLOSE, because closing destroys the current
 				// handle and its link to the list.
@@ -255,7 +255,7 @@ namespace Classmate
 			UpdateWindow();
 			void* hWindow = Win32.GetWindow((void*)hWnd, GW_CHILD);
 			void* hDWP = null;
-			while ((IntPtr)hWindow != IntPtr.Zero)
+			while (hWindow != null)
 			{
 				cControl oWindow = null;
 				// Both the MDI client and ordinary controls move by the delta; toolbar and status
@@ -270,7 +270,7 @@ namespace Classmate
 					Win32.GetWindowRect(hWindow, &rect);
 					// Only the top-left point is mapped, as only the new position is deferred.
 					Win32.MapWindowPoints(null, (void*)hWnd, (VO._winPOINT*)(&rect), 1u);
-					if ((IntPtr)hDWP == IntPtr.Zero)
+					if (hDWP == null)
 					{
 						hDWP = Win32.BeginDeferWindowPos(1);
 					}
@@ -279,7 +279,7 @@ namespace Classmate
 				hWindow = Win32.GetWindow(hWindow, GW_HWNDNEXT);
 			}
 
-			if ((IntPtr)hDWP != IntPtr.Zero)
+			if (hDWP != null)
 			{
 				Win32.EndDeferWindowPos(hDWP);
 			}
@@ -404,7 +404,7 @@ namespace Classmate
 				hMDIWindowMenu = oActiveMenu.hWindowMenu;
 				// Without a shared OLE menu the active menu is installed, keeping the Window list
 				// attached either way.
-				if ((IntPtr)hMenuShared == IntPtr.Zero)
+				if (hMenuShared == null)
 				{
 					hMenuShared = oActiveMenu.Handle();
 				}
@@ -423,7 +423,7 @@ namespace Classmate
 
 		public override unsafe int OnIOleInPlaceFrame_TranslateAccelerator(VO._winMSG* sMsg, ushort wID)
 		{
-			if ((IntPtr)sMsg == IntPtr.Zero)
+			if (sMsg == null)
 			{
 				return E_INVALIDARG;
 			}
@@ -448,7 +448,7 @@ namespace Classmate
 			int nDeltaX;
 			int nDeltaY;
 			cToolbar oToolbar;
-			if ((IntPtr)sBorderWidths == IntPtr.Zero)
+			if (sBorderWidths == null)
 			{
 				if ((oToolbar = ActiveToolbar) != null && !oToolbar.IsVisible())
 				{
@@ -488,10 +488,10 @@ namespace Classmate
 				void* hWindow = (void*)Win32.SendMessage(hWndClient, WM_MDIGETACTIVE, 0u, 0);
 				// Children are shifted back by the delta to stay put on screen, except when the
 				// active child is maximized and fills the client.
-				if ((IntPtr)hWindow != IntPtr.Zero && !Win32.IsZoomed(hWindow))
+				if (hWindow != null && !Win32.IsZoomed(hWindow))
 				{
 					hWindow = Win32.GetWindow(hWndClient, GW_CHILD);
-					while ((IntPtr)hWindow != IntPtr.Zero)
+					while (hWindow != null)
 					{
 						VO._winRECT rect;
 						Win32.GetWindowRect(hWindow, &rect);
@@ -535,7 +535,7 @@ namespace Classmate
 			AlignControls();
 			// An active in-place object must resize its own border tools after the frame is
 			// resized.
-			if ((IntPtr)IOleInPlaceActiveObject != IntPtr.Zero)
+			if (IOleInPlaceActiveObject != null)
 			{
 				VO._winRECT sBorderWidths;
 				OnIOleInPlaceUIWindow_GetBorder(&sBorderWidths);

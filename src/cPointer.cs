@@ -96,11 +96,11 @@ namespace Classmate
 		{
 			// The handle is zeroed after release, so a second call or the finalizer after an
 			// explicit call never frees it twice.
-			if ((IntPtr)this.hPointer != IntPtr.Zero)
+			if (this.hPointer != null)
 			{
 				VOWin32APILibrary.Functions.DeleteObject( this.hPointer );
 			}
-			this.hPointer = (void*)IntPtr.Zero;
+			this.hPointer = null;
 			return true;
 		}
 

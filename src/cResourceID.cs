@@ -17,7 +17,7 @@ namespace Classmate
 		/// <summary>
 		/// Accessor method to return the address of the resource.
 		/// </summary>
-		public virtual unsafe void* Address { get { return ((IntPtr)this.pValue == IntPtr.Zero) ? (void*)this.nValue : (void*)this.pValue ; } }
+		public virtual unsafe void* Address { get { return (this.pValue == null) ? (void*)this.nValue : (void*)this.pValue ; } }
 
 		/// <summary>
 		/// Accessor method to return the instance containing this resource.
@@ -110,15 +110,15 @@ namespace Classmate
 		/// </summary>
 		public virtual unsafe bool Destroy() 
 		{
-			if ((IntPtr)this.pValue != IntPtr.Zero)
+			if (this.pValue != null)
 			{
 				// Only string IDs own memory here; numeric IDs have nothing to free.
 				XSharp.RT.Functions.MemFree( (IntPtr)this.pValue );
 			}
-			this.pValue = (void*)IntPtr.Zero;
+			this.pValue = null;
 			this.nValue = 0;
 			// Clearing all fields makes repeated calls harmless.
-			this.hInst = (void*)IntPtr.Zero;
+			this.hInst = null;
 			return true;
 		}
 	} // cResourceID

@@ -376,7 +376,7 @@ namespace Classmate
                 oFont.Underline = true;
             }
             // yHeight is in twips, 20 per point, so 240 gives 12 points.
-            oFont.SetPointSize(((double)(sCharFormat.yHeight)) / 20, (void*)IntPtr.Zero);
+            oFont.SetPointSize(((double)(sCharFormat.yHeight)) / 20, null);
             oFont.CharSet = sCharFormat.bCharSet;
             // The pitch and family byte has no cFont property, so it is written straight into the
             // font's LOGFONT.
@@ -545,7 +545,7 @@ namespace Classmate
                 sCharFormat.dwEffects |= CFE_UNDERLINE;
             }
             // Points times 20 gives twips, so 10.5 points becomes 210.
-            sCharFormat.yHeight = (uint)Round(oFont.GetPointSize((void*)IntPtr.Zero) * 20, 0);
+            sCharFormat.yHeight = (uint)Round(oFont.GetPointSize(null) * 20, 0);
             sCharFormat.bCharSet = oFont.CharSet;
             _winLOGFONT* pLogFont = (_winLOGFONT*)oFont.LogFont;
             sCharFormat.bPitchAndFamily = pLogFont->lfPitchAndFamily;
