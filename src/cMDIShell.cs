@@ -260,11 +260,11 @@ namespace Classmate
 				cControl oWindow = null;
 				// Both the MDI client and ordinary controls move by the delta; toolbar and status
 				// bar stay, since AlignControls places them afterwards.
-				if ((IntPtr)hWindow != (IntPtr)hWndClient)
+				if (hWindow != hWndClient)
 				{
 					oWindow = (cControl)GuiFunctions.WindowObjectFromHandle((IntPtr)hWindow);
 				}
-				if ((IntPtr)hWindow == (IntPtr)hWndClient || (oWindow != null && oWindow != ActiveToolbar && oWindow != oStatusBar))
+				if (hWindow == hWndClient || (oWindow != null && oWindow != ActiveToolbar && oWindow != oStatusBar))
 				{
 					VO._winRECT rect;
 					Win32.GetWindowRect(hWindow, &rect);

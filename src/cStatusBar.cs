@@ -39,7 +39,7 @@ namespace Classmate
 					return;
 				}
 				pszText = XSharp.RT.Functions.StringAlloc(value ?? "");
-				SendMessage(SB_SETTEXT, 0, (void*)(IntPtr)pszText);
+				SendMessage(SB_SETTEXT, 0, (void*)pszText);
 				XSharp.RT.Functions.MemFree((IntPtr)pszText);
 			}
 		}
