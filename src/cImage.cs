@@ -264,9 +264,9 @@ namespace Classmate
                 Win32.StretchDIBits(hDC, nX, nY, nWidth, nHeight, nStartCol, nStartRow, nWidth, nHeight, (uint)((long)(uint)pBMPInfo + nColors * 4) + pBMPInfo->biSize, (VO._WINBITMAPINFO*)pBMPInfo, 0u /* DIB_RGB_COLORS */, Win32.SRCCOPY);
             }
             Win32.SetStretchBltMode(hDC, nOldMode);
-            // hPalette is non-null only when a palette was selected above. The previous palette is
-            // reselected before hPalette is deleted, because a selected palette would still be in use
-            // by the DC.
+            // hPalette is non-null only when a palette was selected above. The previous palette
+            // is reselected before hPalette is deleted, because a selected palette would still be
+            // in use by the DC.
             if ((ulong)hPalette > 0) {
                 Win32.SelectPalette(hDC, hOldPalette, true);
                 Win32.RealizePalette(hDC);
